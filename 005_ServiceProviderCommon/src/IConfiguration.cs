@@ -1,0 +1,6 @@
+namespace ServiceProvider.Common;
+
+public interface IConfiguration
+{
+    string? this[string key] { get; }
+}

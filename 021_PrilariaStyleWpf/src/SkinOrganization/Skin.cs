@@ -1,0 +1,12 @@
+namespace Prilaria.Style.Wpf.SkinOrganization
+{
+    /// <summary>
+    /// Colour themes that can be applied.
+    /// </summary>
+    public enum Skin
+    {
+        BrightSkin,
+        DarkSkin,
+        ClassicSkin
+    }
+}
