@@ -1,5 +1,3 @@
-using EpaDatenklassen.Ihe;
-using EpaDatenklassen.Xml;
 using Prilaria.Dokumentverwaltung.DataClasses.Enum;
 
 namespace Prilaria.Dokumentverwaltung.DataClasses
@@ -22,48 +20,55 @@ namespace Prilaria.Dokumentverwaltung.DataClasses
         Zeitpunkt,
         ArtDerEinrichtung,
         Fachrichtung,
-        Format,
+        Formatcode,
         Vertraulichkeit,
         Autoren,
         Kommentar,
-        Ereignisse,
+        Ereignis,
         BeginnEreignis,
         EndeEreignis
 
     }
 
     /// <summary>
-    /// Mode of the add dialog: new document, upload, metadata edit or replacement.
+    /// Mode of the add dialog: new document, upload, metadata edit, replacement, the details
+    /// step, or the correction of a document already in the ePA.
     /// </summary>
     public enum HinzuVmEnum
     {
-        NewDocument, 
+        Hinzufuegen, 
         UploadEpa,
-        EditMetadata,
-        Replace
+        Bearbeiten,
+        Replace,
+        Details,
+        KorrBereits
     }
     public delegate void ToastEventHandler(object sender, ToastEventArgs e);
 
     /// <summary>
-    /// The Busy and EndBusy values come in pairs: a Busy toast is expected to be closed by one of
-    /// the EndBusy variants.
+    /// The Busy and BusyEnd values come in pairs: a Busy toast is expected to be closed by one of
+    /// the BusyEnd variants (BusyEnd, BusyError, BusyWarning, or IsBusy, which ends it without a
+    /// toast of its own). Info, Error and Warning stand alone.
     /// </summary>
     public enum ToastType
     {
-        Standard,
+        Info,
         Error,
+        Warning,
         Busy,
-        EndBusy,
-        EndBusyError,
-        EndBusyInstant
+        BusyEnd,
+        BusyError,
+        BusyWarning,
+        IsBusy
     }
 
     /// <summary>
-    /// Storage location of a document, either ePA or EL.
+    /// Storage location of a document: in the ePA (dok__ort "E"), as a file in EL (dok__ort "L"),
+    /// or an entry of the EL record itself (TE and xArchiv entries).
     /// </summary>
     public enum SpeicherortTyp
     {
-        ePA, EL
+        Epa, Lokal, Elga
     }
 
     /// <summary>
