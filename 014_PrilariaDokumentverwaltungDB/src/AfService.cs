@@ -4,6 +4,7 @@ using System.Data;
 using Prilaria.Common.Database;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB.Contract;
+using Prilaria.Epa.DbModels;
 using Prilaria.Logger;
 
 namespace Prilaria.Dokumentverwaltung.DB

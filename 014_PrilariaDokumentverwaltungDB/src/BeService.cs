@@ -4,8 +4,8 @@ using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using EpaDatenklassen.Container;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Konnektor;
+using Prilaria.TI.Ihe;
 using Prilaria.Common;
 using Prilaria.Common.Database;
 using Prilaria.Dokumentverwaltung.DataClasses;
@@ -222,7 +222,7 @@ namespace Prilaria.Dokumentverwaltung.DB
                 dok.ContainerEpaDokument.Titel = slp.GetProperty("US");
             }
 
-            dok.Speicherort.Add(SpeicherortTyp.Local);
+            dok.Speicherort.Add(SpeicherortTyp.Lokal);
 
             dok.AlteTeDaten = new Dokument();
             dok.AlteTeDaten.ContainerEpaDokument = new ContainerEpaDokument();
@@ -251,7 +251,7 @@ namespace Prilaria.Dokumentverwaltung.DB
             }
             else
             {
-                dok.ContainerEpaDokument.DocumentEntryUniqueId = EpaDatenklassen.Oid.NeueDokumentOid();
+                dok.ContainerEpaDokument.DocumentEntryUniqueId = Prilaria.TI.Konnektor.Oid.NeueDokumentOid();
                 dok.AlteTeDaten.ContainerEpaDokument.DocumentEntryUniqueId =
                     dok.ContainerEpaDokument.DocumentEntryUniqueId;
                 dok.ContainerEpaDokument.Status = true;

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
-using EpaDatenklassen.Container;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Konnektor;
+using Prilaria.TI.Ihe;
 using Prilaria.Common.Database;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB.Contract;
@@ -158,7 +158,7 @@ namespace Prilaria.Dokumentverwaltung.DB
                             }
                             else if (komtyp.ToLower() == "e")
                             {
-                                teleKom = KontaktTyp.EMail;
+                                teleKom = KontaktTyp.Email;
                             }
 
                             Kontakt kontakt = new Kontakt()

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Logger;

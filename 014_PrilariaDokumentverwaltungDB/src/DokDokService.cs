@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using EpaDatenklassen;
-using EpaDatenklassen.Container;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Konnektor;
+using Prilaria.TI.Ihe;
 using Prilaria.Common.Database;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB.Contract;
@@ -300,9 +299,9 @@ namespace Prilaria.Dokumentverwaltung.DB
 
                     string speicherOrt = "";
                     // Speicherort must not be null here. Only the dokument itself is checked.
-                    if (dokument.Speicherort.Contains(SpeicherortTyp.Server) && dokument.Speicherort.Contains(SpeicherortTyp.Lokal))
+                    if (dokument.Speicherort.Contains(SpeicherortTyp.Epa) && dokument.Speicherort.Contains(SpeicherortTyp.Lokal))
                         speicherOrt = "B";
-                    else if (dokument.Speicherort.Contains(SpeicherortTyp.Server))
+                    else if (dokument.Speicherort.Contains(SpeicherortTyp.Epa))
                         speicherOrt = "E";
                     else if (dokument.Speicherort.Contains(SpeicherortTyp.Lokal))
                         speicherOrt = "L";
@@ -330,9 +329,9 @@ namespace Prilaria.Dokumentverwaltung.DB
                 if (dokument != null)
                 {
                     string speicherOrt = "";
-                    if (dokument.Speicherort.Contains(SpeicherortTyp.Server) && dokument.Speicherort.Contains(SpeicherortTyp.Lokal))
+                    if (dokument.Speicherort.Contains(SpeicherortTyp.Epa) && dokument.Speicherort.Contains(SpeicherortTyp.Lokal))
                         speicherOrt = "B";
-                    else if (dokument.Speicherort.Contains(SpeicherortTyp.Server))
+                    else if (dokument.Speicherort.Contains(SpeicherortTyp.Epa))
                         speicherOrt = "E";
                     else if (dokument.Speicherort.Contains(SpeicherortTyp.Lokal))
                         speicherOrt = "L";
@@ -691,7 +690,7 @@ namespace Prilaria.Dokumentverwaltung.DB
             // Storage codes are read case-insensitively. "B" sets both Server and Lokal, and an
             // unknown code gives an empty list.
             if (speicherort.ToLower() == "e" || speicherort.ToLower() == "b")
-                dokument.Speicherort.Add(SpeicherortTyp.Server);
+                dokument.Speicherort.Add(SpeicherortTyp.Epa);
             if (speicherort.ToLower() == "l" || speicherort.ToLower() == "b")
                 dokument.Speicherort.Add(SpeicherortTyp.Lokal);
             dokument.DokBed = myReader.GetFpString("dok__bed");
@@ -905,9 +904,9 @@ namespace Prilaria.Dokumentverwaltung.DB
             {
                 if(ortListe.Contains(SpeicherortTyp.Lokal))
                     o = "L";
-                if (ortListe.Contains(SpeicherortTyp.Server))
+                if (ortListe.Contains(SpeicherortTyp.Epa))
                     o = "E";
-                if (ortListe.Contains(SpeicherortTyp.Lokal) && ortListe.Contains(SpeicherortTyp.Server))
+                if (ortListe.Contains(SpeicherortTyp.Lokal) && ortListe.Contains(SpeicherortTyp.Epa))
                     o = "B";
             }
             return o;

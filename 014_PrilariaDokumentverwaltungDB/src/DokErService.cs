@@ -6,7 +6,7 @@ using Prilaria.Common.Database;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Logger;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
 
 namespace Prilaria.Dokumentverwaltung.DB;
 

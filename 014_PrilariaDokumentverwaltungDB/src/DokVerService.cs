@@ -1,6 +1,6 @@
 using System.Data;
 using System.Linq;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
 using Prilaria.Common.Database;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB.Contract;

@@ -5,7 +5,8 @@ using System.Data;
 using System.Data.OleDb;
 using System.IO;
 using System.Linq;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
+using Prilaria.TI.Konnektor;
 using Prilaria.Common.Database;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DataClasses.Exceptions;
@@ -345,9 +346,9 @@ namespace Prilaria.Dokumentverwaltung.DB
                 using (OleDbConnection connection = GetDbfDataConnection(_kontext))
                 {
                     _refService.SaveLinks(dokument.ContainerEpaDokument.ReferenceIdList, connection);
-                    // An append (APND) relation with a target marks the target document as
+                    // An Append relation with a target marks the target document as
                     // obsolete. Other relation types, or a blank target, leave it unchanged.
-                    if (dokument.ContainerEpaDokument.Relation != null && dokument.ContainerEpaDokument.Relation.RelationTyp == RelationshipTyp.APND && !string.IsNullOrWhiteSpace(dokument.ContainerEpaDokument.Relation.RelationTarget))
+                    if (dokument.ContainerEpaDokument.Relation != null && dokument.ContainerEpaDokument.Relation.RelationTyp == RelationshipTyp.Append && !string.IsNullOrWhiteSpace(dokument.ContainerEpaDokument.Relation.RelationTarget))
                     {
                         _dokService.VeralteDokument(dokument.ContainerEpaDokument.Relation.RelationTarget,connection);
                         if (_kontext.IstNebenstelle)
@@ -917,7 +918,7 @@ namespace Prilaria.Dokumentverwaltung.DB
                     {
                         _erService.GibEreignisse(connection, dokument);
                         _verService.GibVertraulichkeiten(connection, dokument);
-                        _autService.GibAutoren(connection, dokument, istMuster:true,readRelation:false);
+                        _autService.GibAutoren(connection, dokument, nurFuerDokument:true,nurDuplikate:false);
                     }
                 }
             }
@@ -936,13 +937,13 @@ namespace Prilaria.Dokumentverwaltung.DB
         public ObservableCollection<IheAutor> GibAlleAutoren()
         {
             Dokument dummy = new Dokument();
-            dummy.ContainerEpaDokument = new EpaDatenklassen.Container.ContainerEpaDokument();
+            dummy.ContainerEpaDokument = new Prilaria.TI.Konnektor.ContainerEpaDokument();
             dummy.ContainerEpaDokument.Autor = new ObservableCollection<IheAutor>();
             try
             {
                 using (OleDbConnection connection = GetDbfDataConnection(_kontext))
                 {
-                    _autService.GibAutoren(connection,dummy,istMuster:false,readRelation:false);
+                    _autService.GibAutoren(connection,dummy,nurFuerDokument:false,nurDuplikate:false);
                 }
             }
             catch (Exception)
@@ -970,7 +971,7 @@ namespace Prilaria.Dokumentverwaltung.DB
                     {
                         _erService.GibEreignisse(connection, dokument);
                         _verService.GibVertraulichkeiten(connection, dokument);
-                        _autService.GibAutoren(connection, dokument, istMuster:true,readRelation: false);
+                        _autService.GibAutoren(connection, dokument, nurFuerDokument:true,nurDuplikate: false);
                     }
                 }
             }

@@ -82,13 +82,13 @@ namespace Prilaria.Dokumentverwaltung.DB
         private void MapDokumenteAusEab(List<Dokument> dokumente, IDataReader reader)
         {
             var dok = new Dokument();
-            dok.ContainerEpaDokument = new EpaDatenklassen.Container.ContainerEpaDokument();
+            dok.ContainerEpaDokument = new Prilaria.TI.Konnektor.ContainerEpaDokument();
             dok.Speicherort = new List<SpeicherortTyp> { SpeicherortTyp.Lokal };
             dok.ElNr = reader.GetFpString("eab__pat");
             dok.DokPro = reader.GetFpString("be__pro");
             dok.DokDat = reader.GetFpDate("eab__dat");
             // CreationTime uses the yyyyMMdd form, for example 2021-03-05 becomes "20210305".
-            dok.ContainerEpaDokument.CreationTime = new EpaDatenklassen.Ihe.VarDateTime(dok.DokDat.Year.ToString() + dok.DokDat.Month.ToString("d2") + dok.DokDat.Day.ToString("d2"));
+            dok.ContainerEpaDokument.CreationTime = new Prilaria.TI.Konnektor.VarDateTime(dok.DokDat.Year.ToString() + dok.DokDat.Month.ToString("d2") + dok.DokDat.Day.ToString("d2"));
             var dokBed = reader.GetFpString("eab__typ");
             // Any type other than "a" (case-insensitive) counts as EArztE.
             dok.DokBed = EintragTyp.EArztE;
@@ -106,9 +106,9 @@ namespace Prilaria.Dokumentverwaltung.DB
             dok.ContainerEpaDokument.Titel = titel;
             dok.DokGyr = reader.GetFpString("eab__gyr");
             dok.ContainerEpaDokument.DocumentEntryUniqueId = reader.GetFpString("eab___id");
-            dok.ContainerEpaDokument.Typ = EpaDatenklassen.Ihe.IHEXDSclassCode.GetValue("BRI", "1.3.6.1.4.1.19376.3.276.1.5.8");
+            dok.ContainerEpaDokument.Typ = Prilaria.TI.Ihe.IHEXDSclassCode.GetValue("BRI", "1.3.6.1.4.1.19376.3.276.1.5.8");
             dok.AlteTeDaten = new Dokument();
-            dok.AlteTeDaten.ContainerEpaDokument = new EpaDatenklassen.Container.ContainerEpaDokument();
+            dok.AlteTeDaten.ContainerEpaDokument = new Prilaria.TI.Konnektor.ContainerEpaDokument();
             dok.AlteTeDaten.Speicherort = new List<SpeicherortTyp> { SpeicherortTyp.Lokal };
             dok.AlteTeDaten.ElNr = dok.ElNr;
             dok.AlteTeDaten.DokPro = dok.DokPro;

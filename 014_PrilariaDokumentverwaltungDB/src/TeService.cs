@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Common.Database;
-using EpaDatenklassen;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Konnektor;
+using Prilaria.TI.Ihe;
 using System.Data;
 using System.IO;
 using Prilaria.Logger;
@@ -273,7 +273,7 @@ namespace Prilaria.Dokumentverwaltung.DB
 
                 var dokument = new Dokument
                 {
-                    ContainerEpaDokument = new EpaDatenklassen.Container.ContainerEpaDokument(),
+                    ContainerEpaDokument = new Prilaria.TI.Konnektor.ContainerEpaDokument(),
                     ElNr = elDokument.Te__pat,
                     DokBed = elDokument.Te__bed,
                     DokDat = elDokument.Te__dat,
@@ -310,7 +310,7 @@ namespace Prilaria.Dokumentverwaltung.DB
                 // AlteTeDaten is a separate copy of the values as they were read, including the
                 // full untruncated title. Later changes to dokument therefore leave it untouched.
                 dokument.AlteTeDaten = new Dokument();
-                dokument.AlteTeDaten.ContainerEpaDokument = new EpaDatenklassen.Container.ContainerEpaDokument();
+                dokument.AlteTeDaten.ContainerEpaDokument = new Prilaria.TI.Konnektor.ContainerEpaDokument();
                 dokument.AlteTeDaten.ElNr = elDokument.Te__pat;
                 dokument.AlteTeDaten.ContainerEpaDokument.Titel = elDokument.Te_text;
                 dokument.AlteTeDaten.ContainerEpaDokument.CreationTime = new VarDateTime(elDokument.Te__dat.Year.ToString() + elDokument.Te__dat.Month.ToString("d2") + elDokument.Te__dat.Day.ToString("d2"));

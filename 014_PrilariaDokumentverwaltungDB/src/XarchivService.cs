@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Common.Database;
-using EpaDatenklassen;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Konnektor;
+using Prilaria.TI.Ihe;
 using System.Data;
 
 namespace Prilaria.Dokumentverwaltung.DB
@@ -27,7 +27,7 @@ namespace Prilaria.Dokumentverwaltung.DB
                     // NOTE: Vorlage Xarchiv-Mapping aus elara64
                     var dokument = new Dokument
                     {
-                        ContainerEpaDokument = new EpaDatenklassen.Container.ContainerEpaDokument(),
+                        ContainerEpaDokument = new Prilaria.TI.Konnektor.ContainerEpaDokument(),
                         DokBed = Prilaria.Dokumentverwaltung.DataClasses.EintragTyp.Xarchiv,
                         ElNr = elNr
                     };

@@ -1,5 +1,5 @@
 using Prilaria.Dokumentverwaltung.DataClasses;
-using EpaDatenklassen;
+using Prilaria.TI.Konnektor;
 using Prilaria.Common;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Dokumentverwaltung.Logic.Contract;

@@ -6,9 +6,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using EpaDatenklassen;
-using EpaDatenklassen.Container;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Konnektor;
+using Prilaria.TI.Ihe;
 using Prilaria.Logger.Enum;
 using Prilaria.Logger;
 
@@ -348,9 +347,9 @@ namespace Prilaria.Dokumentverwaltung.Logic
         /// <param name="logger"></param>
         /// <returns></returns>
         /// <exception cref="Exception"></exception>
-        public async Task<List<EpaDatenklassen.Container.ContainerEpaDokument>> GetEpaOrdnerDokumenteAsync(string ordnerID, ILogger logger)
+        public async Task<List<Prilaria.TI.Konnektor.ContainerEpaDokument>> GetEpaOrdnerDokumenteAsync(string ordnerID, ILogger logger)
         {
-            var ordnerContent = new List<EpaDatenklassen.Container.ContainerEpaDokument>();
+            var ordnerContent = new List<Prilaria.TI.Konnektor.ContainerEpaDokument>();
             var suche = new Suchmodell();
             ErfolgsFehlermeldung meldung = null;
             await Task.Run(() => meldung = _epaClient.StarteOrdnerInhaltSuche(suche, ordnerID, ref ordnerContent));

@@ -4,7 +4,7 @@ using Prilaria.Dokumentverwaltung.Logic.Contract;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
 
 namespace Prilaria.Dokumentverwaltung.Logic
 {

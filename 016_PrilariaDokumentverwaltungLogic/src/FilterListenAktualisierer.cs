@@ -1,7 +1,7 @@
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DTO;
 using Prilaria.Dokumentverwaltung.Logic.Contract;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
 using System.Collections.Generic;
 using System.Linq;
 using System;

@@ -101,7 +101,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
         /// with OR.
         /// </summary>
         public void NachFachrichtungAussortieren(List<Dokument> listeZumAuslesen, List<Dokument> alleDokumenteUngefiltert,
-            IEnumerable<Filter<EpaDatenklassen.Ihe.IHEXDSpracticeSettingCode>> fachrichtungFilterListe)
+            IEnumerable<Filter<Prilaria.TI.Ihe.IHEXDSpracticeSettingCode>> fachrichtungFilterListe)
         {
             if (fachrichtungFilterListe != null && fachrichtungFilterListe.Count() > 0)
             {
@@ -147,7 +147,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
         /// The document class must equal the Inhalt of at least one set filter.
         /// </summary>
         public void NachTypAussortieren(List<Dokument> listeZumAuslesen, List<Dokument> alleDokumenteUngefiltert,
-            IEnumerable<Filter<EpaDatenklassen.Ihe.IHEXDSclassCode>> typFilterListe)
+            IEnumerable<Filter<Prilaria.TI.Ihe.IHEXDSclassCode>> typFilterListe)
         {
             if (typFilterListe != null && typFilterListe.Count() > 0)
             {
@@ -238,7 +238,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
         /// The document type must equal the Inhalt of at least one set filter.
         /// </summary>
         public void NachArtAussortieren(List<Dokument> listeZumAuslesen, List<Dokument> alleDokumenteUngefiltert,
-            IEnumerable<Filter<EpaDatenklassen.Ihe.IHEXDStypeCode>> artFilterListe)
+            IEnumerable<Filter<Prilaria.TI.Ihe.IHEXDStypeCode>> artFilterListe)
         {
             if (artFilterListe != null && artFilterListe.Count() > 0)
             {
@@ -283,7 +283,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
         /// filter's author, not when the author objects are equal.
         /// </summary>
         public void NachAutorAussortieren(List<Dokument> listeZumAuslesen, List<Dokument> alleDokumenteUngefiltert,
-            IEnumerable<Filter<EpaDatenklassen.Ihe.IheAutor>> autorFilterListe)
+            IEnumerable<Filter<Prilaria.TI.Ihe.IheAutor>> autorFilterListe)
         {
             if (autorFilterListe != null && autorFilterListe.Count() > 0)
             {
