@@ -14,5 +14,7 @@ namespace ServiceProvider.Common.Rpc
                 source.Array, source.Offset,
                 destination.PointerAsIntPtr, source.Count);
         }
+
+        public static unsafe ref uint ToUIntRef(Span<byte> span) => ref *(uint*)span.Pointer;
     }
 }

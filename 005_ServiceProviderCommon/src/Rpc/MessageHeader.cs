@@ -9,6 +9,7 @@ internal readonly struct MessageHeader
     /// 8-11 parameter length, giving 12 bytes.
     /// </summary>
     public const int HeaderSize = 12;
+    public const int HeaderLength = HeaderSize;
 
     public MessageHeader(MessageType messageType, int messageId, int parameterLength, byte methodNameLength)
     {

@@ -172,12 +172,12 @@ namespace ServiceProvider.Management.Connectivity
         public async Task<PVS> GetPVSTypAsync()
         {
             // Any unparsable reply, including the empty string GetPropertyAsync returns on an HTTP
-            // error, maps to PVS.Unbekannt instead of throwing.
+            // error, maps to PVS.None instead of throwing.
             return Enum.TryParse(await GetPropertyAsync("pvstyp")
                                 .ConfigureAwait(false),
                 out PVS result)
                 ? result
-                : PVS.Unbekannt;
+                : PVS.None;
         }
 
         /// <summary>
@@ -262,7 +262,7 @@ namespace ServiceProvider.Management.Connectivity
                         .ConfigureAwait(false);
 
             // An HTTP error gives an empty string, which fails to parse and counts as not ready.
-            return Enum.TryParse<State>(result, out State state) && state == State.Ready;
+            return Enum.TryParse<State>(result, out State state) && state == State.Running;
         }
 
         /// <summary>
