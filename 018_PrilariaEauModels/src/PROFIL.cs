@@ -35,5 +35,10 @@ namespace Prilaria.Eau.Models
 
         public Guid Id { get; set; }
 
+        /// <summary>
+        /// Baut die FHIR-Ressource des Profils; Klassen ohne eigene Überschreibung liefern null.
+        /// </summary>
+        public virtual Resource ToFhir() => null;
+
     }
 }
