@@ -13,7 +13,7 @@ namespace x.common.Net.Tools
         /// <param name="list"></param>
         /// <param name="item"></param>
         /// <param name="comparison"></param>
-        public static void Insert<T>(IList<T> list, T item, Comparison<T> comparison)
+        public static void Insert<T>(this IList<T> list, T item, Comparison<T> comparison)
         {
             // The list must already be sorted by the same comparison. For an empty list,
             // upperBound is -1, so the item is inserted at index 0.
@@ -30,7 +30,7 @@ namespace x.common.Net.Tools
         /// <param name="comparison"></param>
         /// <param name="lowerBound">für rekursives Einsortieren: bereits geprüfte untere Schranke des Indexes, der zu prüfen ist; am Anfang ist es 1. Element</param>
         /// <param name="upperBound">für rekursives Einsortieren: bereits geprüfte obere Schranke des Indexes, der zu prüfen ist; am Anfang ist es letztes Element</param>
-        public static void Insert<T>(IList<T> list, T item, Comparison<T> comparison, int lowerBound, int upperBound)
+        public static void Insert<T>(this IList<T> list, T item, Comparison<T> comparison, int lowerBound, int upperBound)
         {
             // The bounds are inclusive. When they cross, lowerBound is the insertion index.
             if (upperBound < lowerBound) //nichts zu vergleichen -> einfügen
