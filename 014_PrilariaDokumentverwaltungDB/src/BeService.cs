@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 using Prilaria.TI.Ihe;
 using Prilaria.Common;
 using Prilaria.Common.Database;
@@ -251,7 +252,7 @@ namespace Prilaria.Dokumentverwaltung.DB
             }
             else
             {
-                dok.ContainerEpaDokument.DocumentEntryUniqueId = Prilaria.TI.Konnektor.Oid.NeueDokumentOid();
+                dok.ContainerEpaDokument.DocumentEntryUniqueId = Oid.NeueDokumentOid();
                 dok.AlteTeDaten.ContainerEpaDokument.DocumentEntryUniqueId =
                     dok.ContainerEpaDokument.DocumentEntryUniqueId;
                 dok.ContainerEpaDokument.Status = true;

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 using Prilaria.TI.Ihe;
 using Prilaria.Common.Database;
 using Prilaria.Dokumentverwaltung.DataClasses;

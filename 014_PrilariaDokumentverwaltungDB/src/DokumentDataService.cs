@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using Prilaria.TI.Ihe;
 using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 using Prilaria.Common.Database;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DataClasses.Exceptions;
@@ -346,9 +347,9 @@ namespace Prilaria.Dokumentverwaltung.DB
                 using (OleDbConnection connection = GetDbfDataConnection(_kontext))
                 {
                     _refService.SaveLinks(dokument.ContainerEpaDokument.ReferenceIdList, connection);
-                    // An Append relation with a target marks the target document as
+                    // An append (APND) relation with a target marks the target document as
                     // obsolete. Other relation types, or a blank target, leave it unchanged.
-                    if (dokument.ContainerEpaDokument.Relation != null && dokument.ContainerEpaDokument.Relation.RelationTyp == RelationshipTyp.Append && !string.IsNullOrWhiteSpace(dokument.ContainerEpaDokument.Relation.RelationTarget))
+                    if (dokument.ContainerEpaDokument.Relation != null && dokument.ContainerEpaDokument.Relation.RelationTyp == RelationshipTyp.APND && !string.IsNullOrWhiteSpace(dokument.ContainerEpaDokument.Relation.RelationTarget))
                     {
                         _dokService.VeralteDokument(dokument.ContainerEpaDokument.Relation.RelationTarget,connection);
                         if (_kontext.IstNebenstelle)

@@ -1,5 +1,6 @@
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 using Prilaria.Common;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Dokumentverwaltung.Logic.Contract;

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 using Prilaria.TI.Ihe;
 using Prilaria.Logger.Enum;
 using Prilaria.Logger;
@@ -201,7 +202,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                 {
                     // Only documents stored as files get their full path cut back to the file
                     // name. Text entries have an empty path from AddDataForUpload.
-                    if (!string.IsNullOrWhiteSpace(dok.ContainerEpaDokument.Dateipfad) && dok.Speicherort != null && dok.Speicherort.Contains(SpeicherortTyp.File))
+                    if (!string.IsNullOrWhiteSpace(dok.ContainerEpaDokument.Dateipfad) && dok.Speicherort != null && dok.Speicherort.Contains(SpeicherortTyp.Lokal))
                     {
                         dok.ContainerEpaDokument.Dateipfad = Path.GetFileName(dok.ContainerEpaDokument.Dateipfad);
                     }
@@ -370,10 +371,10 @@ namespace Prilaria.Dokumentverwaltung.Logic
             return ordnerContent;
         }
 
-        public Tuple<ErfolgsFehlermeldung, EpaDownload> DownloadDokument(ContainerEpaDokument dokument)
+        public Tuple<ErfolgsFehlermeldung, ePADownload> DownloadDokument(ContainerEpaDokument dokument)
         {
             var ergebnis = _epaClient.DownloadEpaDokument(dokument, out var meldung);
-            return new Tuple<ErfolgsFehlermeldung, EpaDownload>(ergebnis, meldung);
+            return new Tuple<ErfolgsFehlermeldung, ePADownload>(ergebnis, meldung);
         }
 
         

@@ -11,6 +11,7 @@ using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Dokumentverwaltung.Logic.Contract;
 using DateiTypChecker.Interface;
 using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 using Prilaria.TI.Ihe;
 using Prilaria.Logger;
 using Prilaria.MioViewer;
@@ -79,7 +80,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
             _logger.Info("OpenDokumentFromPath() + Pfad: " + path);
             if (!File.Exists(path))
             {
-                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokument wurde nicht gefunden", ToastTime = 0, Typ = ToastType.Fehler });
+                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokument wurde nicht gefunden", ToastTime = 0, Typ = ToastType.Error });
                 return;
             }
 
@@ -290,7 +291,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
             // end.
             if (!string.IsNullOrWhiteSpace(meldung))
             {
-                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokument konnte nicht geöffnet werden", SubMessage = meldung, Typ = ToastType.Fehler, ToastTime = 0 });
+                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokument konnte nicht geöffnet werden", SubMessage = meldung, Typ = ToastType.Error, ToastTime = 0 });
             }
         }
 
@@ -308,7 +309,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     var fehler = false;
                     var toastId = IdGenerator.GibId();
 
-                    ToastEvent?.Invoke(this, new ToastEventArgs { Typ = ToastType.Warten, ID = toastId, MainMessage = "Dokument wird gelöscht" });
+                    ToastEvent?.Invoke(this, new ToastEventArgs { Typ = ToastType.Busy, ID = toastId, MainMessage = "Dokument wird gelöscht" });
                     // The ePA deletion runs first. The local record is marked deleted only if the
                     // ePA deletion succeeded, or if the document was never in the ePA.
                     if (dokument.Speicherort.Contains(SpeicherortTyp.Epa))
@@ -325,7 +326,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                             catch (Exception e)
                             {
                                 _logger.Error(e, "Fehler beim Löschen eines Dokuments in der ePA");
-                                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Fehler beim Löschen des Dokuments.", ToastTime = 0, Typ = ToastType.Fehler, Exc = e });
+                                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Fehler beim Löschen des Dokuments.", ToastTime = 0, Typ = ToastType.Error, Exc = e });
                                 fehler = true;
                             }
                         });
@@ -341,21 +342,21 @@ namespace Prilaria.Dokumentverwaltung.Logic
                         }
                         catch (Exception e)
                         {
-                            ToastEvent?.Invoke(this, new ToastEventArgs { Typ = ToastType.Fehler, ToastTime = 0, MainMessage = "Fehler beim Löschen des Dokuments in EL", Exc = e, SubMessage = "Probieren Sie es erneut. Kontaktieren Sie Ihren Softwarebetreuer, wenn der Fehler häufiger auftritt." });
+                            ToastEvent?.Invoke(this, new ToastEventArgs { Typ = ToastType.Error, ToastTime = 0, MainMessage = "Fehler beim Löschen des Dokuments in EL", Exc = e, SubMessage = "Probieren Sie es erneut. Kontaktieren Sie Ihren Softwarebetreuer, wenn der Fehler häufiger auftritt." });
                             fehler = true;
                         }
                     }
                     else
                     {
                         // The same toast ID is reused, so this message replaces the waiting toast.
-                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Fehler beim Löschen des Dokuments", SubMessage = meldung.Fehler, ToastTime = 0, Typ = ToastType.Erfolg, ID = toastId });
+                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Fehler beim Löschen des Dokuments", SubMessage = meldung.Fehler, ToastTime = 0, Typ = ToastType.BusyError, ID = toastId });
                         fehler = true;
                     }
 
                     BusyEvent?.Invoke(this, new BusyEventArgs { Busy = false, Text = "Dokument wird gelöscht." });
                     if (!fehler)
                     {
-                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Das Dokument wurde erfolgreich gelöscht", ToastTime = 3, Typ = ToastType.ErfolgToast, ID = toastId });
+                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Das Dokument wurde erfolgreich gelöscht", ToastTime = 3, Typ = ToastType.BusyEnd, ID = toastId });
                         // True is returned only if SetDeleted reports at least one affected
                         // record. A successful ePA-only deletion without a local record returns
                         // false.
@@ -410,7 +411,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                 }
                 catch (Exception e)
                 {
-                    ToastEvent.Invoke(this, new ToastEventArgs { Exc = e, MainMessage = "Fehler beim Speichern des Dokuments.", Typ = ToastType.Fehler, SubMessage = DvRes.Error_Retry });
+                    ToastEvent.Invoke(this, new ToastEventArgs { Exc = e, MainMessage = "Fehler beim Speichern des Dokuments.", Typ = ToastType.Error, SubMessage = DvRes.Error_Retry });
                 }
 
                 // If writing the file failed and no earlier path exists, the storage location and
@@ -429,7 +430,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     }
                     catch (Exception e)
                     {
-                        ToastEvent.Invoke(this, new ToastEventArgs { MainMessage = "Fehler beim Aktualisieren des DateiPfades oder Speicherortes. Dies kann dazu führen, dass das Dokument nicht korrekt gefunden wird.", SubMessage = DvRes.Error_Betreuer, ToastTime = 0, Typ = ToastType.Fehler, Exc = e });
+                        ToastEvent.Invoke(this, new ToastEventArgs { MainMessage = "Fehler beim Aktualisieren des DateiPfades oder Speicherortes. Dies kann dazu führen, dass das Dokument nicht korrekt gefunden wird.", SubMessage = DvRes.Error_Betreuer, ToastTime = 0, Typ = ToastType.Error, Exc = e });
                     }
                 }
             }, dokument);
@@ -476,7 +477,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                 MainMessage = "Das Dokument hat einen Dateityp, der in der ePA nicht akzeptiert wird.",
                 SubMessage = "Folgende Dateitypen sind zulässig:\r\n.jpg, .jpeg, .pdf, .rtf, .tif, .tiff, .xml, .png, .txt",
                 ToastTime = 0,
-                Typ = ToastType.Fehler
+                Typ = ToastType.Error
             });
 
             return false;
@@ -488,7 +489,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
             var meldung = new ErfolgsFehlermeldung();
             var toastID = IdGenerator.GibId();
             var epaAbfrage = await _gibEpaAbfrage();
-            ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokumenten-Upload in ePA begonnen", Typ = ToastType.Warten, ID = toastID, ToastTime = 5 });
+            ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokumenten-Upload in ePA begonnen", Typ = ToastType.Busy, ID = toastID, ToastTime = 5 });
             try
             {
                 if (!string.IsNullOrWhiteSpace(dokument.ContainerEpaDokument.Dateipfad))
@@ -516,23 +517,23 @@ namespace Prilaria.Dokumentverwaltung.Logic
                         }
 
                         _dokumentDataService.AktualisiereSpeicherort(dokument);
-                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Das Dokument wurde in die ePA geladen", Typ = ToastType.ErfolgToast, ID = toastID, ToastTime = 5 });
+                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Das Dokument wurde in die ePA geladen", Typ = ToastType.BusyEnd, ID = toastID, ToastTime = 5 });
                     }
                     catch (Exception e)
                     {
                         // The upload itself succeeded here, so the toast type stays Erfolg even
                         // though saving the storage location failed.
-                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Das Dokument wurde in die ePA geladen, aber die Information darüber konnte nicht korrekt in EL gespeichert werden.", SubMessage = "Dies hat keine negativen Auswirkungen, außer dass die Information über den Speicherort nicht korrekt dargestellt wird. " + DvRes.Error_Betreuer, Typ = ToastType.Erfolg, ID = toastID, ToastTime = 0, Exc = e });
+                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Das Dokument wurde in die ePA geladen, aber die Information darüber konnte nicht korrekt in EL gespeichert werden.", SubMessage = "Dies hat keine negativen Auswirkungen, außer dass die Information über den Speicherort nicht korrekt dargestellt wird. " + DvRes.Error_Betreuer, Typ = ToastType.BusyError, ID = toastID, ToastTime = 0, Exc = e });
                     }
 
                     return;
                 }
 
-                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Upload gescheitert", Typ = ToastType.Erfolg, ID = toastID, ToastTime = 0, SubMessage = meldung.Fehler });
+                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Upload gescheitert", Typ = ToastType.BusyError, ID = toastID, ToastTime = 0, SubMessage = meldung.Fehler });
             }
             catch (Exception e)
             {
-                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Es ist ein Fehler beim Upload des Dokuments in die ePA aufgetreten.", SubMessage = e.Message, ToastTime = 0, Exc = e, Typ = ToastType.ErfolgToast, ID = toastID });
+                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Es ist ein Fehler beim Upload des Dokuments in die ePA aufgetreten.", SubMessage = e.Message, ToastTime = 0, Exc = e, Typ = ToastType.BusyError, ID = toastID });
             }
         }
 
@@ -551,14 +552,14 @@ namespace Prilaria.Dokumentverwaltung.Logic
             // rejected type stops the whole batch.
             if (!SizeCheck(dokumente))
             {
-                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Um ein Dokument in die ePA laden zu können, darf dieses nicht größer als 25 MB sein. Alle Dateien die gemeinsam in die ePA geladen werden dürfen eine Gesamtgröße von 250 MB nicht überschreiten.", ToastTime = 0, Typ = ToastType.Fehler });
+                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Um ein Dokument in die ePA laden zu können, darf dieses nicht größer als 25 MB sein. Alle Dateien die gemeinsam in die ePA geladen werden dürfen eine Gesamtgröße von 250 MB nicht überschreiten.", ToastTime = 0, Typ = ToastType.Error });
                 return false;
             }
 
             var epaAbfrage = await _gibEpaAbfrage();
             var toastID = IdGenerator.GibId();
 
-            ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokumenten-Upload in ePA begonnen", Typ = ToastType.Warten, ID = toastID, ToastTime = 0 });
+            ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokumenten-Upload in ePA begonnen", Typ = ToastType.Busy, ID = toastID, ToastTime = 0 });
             var meldung = new ErfolgsFehlermeldung();
             try
             {
@@ -566,7 +567,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
             }
             catch (Exception e)
             {
-                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Es ist ein Fehler beim Upload des Dokuments in die ePA aufgetreten.", SubMessage = e.Message, ToastTime = 0, Exc = e, Typ = ToastType.ErfolgToast, ID = toastID });
+                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Es ist ein Fehler beim Upload des Dokuments in die ePA aufgetreten.", SubMessage = e.Message, ToastTime = 0, Exc = e, Typ = ToastType.BusyError, ID = toastID });
                 return false;
             }
 
@@ -586,7 +587,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     try
                     {
                         _dokumentDataService.SchreibeDokumente("", dokumente.ToArray());
-                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokumenten-Upload in ePA erfolgreich", Typ = ToastType.ErfolgToast, ID = toastID, ToastTime = 5 });
+                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokumenten-Upload in ePA erfolgreich", Typ = ToastType.BusyEnd, ID = toastID, ToastTime = 5 });
                         foreach (var dok in dokumente)
                         {
                             if (!dok.Speicherort.Contains(SpeicherortTyp.Lokal))
@@ -599,7 +600,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     }
                     catch (IdExistsException e)
                     {
-                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Die Informationen über ein Dokument konnten nicht korrekt in EL gespeichert werden, weil bereits ein Dokument mit dieser ID existiert. Rufen Sie die ePA-Dokumente des Patienten ab um das Problem zu beseitigen.", SubMessage = "Bitte wenden Sie sich an Ihren Softwarebetreuer.", Exc = e, Typ = ToastType.Fehler, ToastTime = 0 });
+                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Die Informationen über ein Dokument konnten nicht korrekt in EL gespeichert werden, weil bereits ein Dokument mit dieser ID existiert. Rufen Sie die ePA-Dokumente des Patienten ab um das Problem zu beseitigen.", SubMessage = "Bitte wenden Sie sich an Ihren Softwarebetreuer.", Exc = e, Typ = ToastType.Error, ToastTime = 0 });
 
                         // The upload already succeeded at this point, so true is returned even
                         // when the local record could not be saved.
@@ -607,20 +608,20 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     }
                     catch (Exception e)
                     {
-                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Die Informationen über manche Dokumente konnten in EL nicht korrekt gespeichert werden. Rufen Sie die ePA-Dokumente des Patienten ab um das Problem zu beseitigen.", Typ = ToastType.Erfolg, ID = toastID, ToastTime = 0, SubMessage = meldung.Fehler, Exc = e });
+                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Die Informationen über manche Dokumente konnten in EL nicht korrekt gespeichert werden. Rufen Sie die ePA-Dokumente des Patienten ab um das Problem zu beseitigen.", Typ = ToastType.BusyError, ID = toastID, ToastTime = 0, SubMessage = meldung.Fehler, Exc = e });
 
                         return true;
                     }
                 }
                 else
                 {
-                    ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokumenten-Upload ePA erfolgreich", Typ = ToastType.ErfolgToast, ID = toastID, ToastTime = 5 });
+                    ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokumenten-Upload ePA erfolgreich", Typ = ToastType.BusyEnd, ID = toastID, ToastTime = 5 });
                     return true;
                 }
             }
             else
             {
-                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Upload gescheitert", Typ = ToastType.Erfolg, ID = toastID, ToastTime = 0, SubMessage = meldung.Fehler });
+                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Upload gescheitert", Typ = ToastType.BusyError, ID = toastID, ToastTime = 0, SubMessage = meldung.Fehler });
                 return false;
             }
         }
@@ -635,7 +636,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
 
             if (!SizeCheck(new List<Dokument>() { dok }))
             {
-                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Um ein Dokument in die ePA laden zu können, darf dieses nicht größer als 25 MB sein.", ToastTime = 0, Typ = ToastType.Fehler });
+                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Um ein Dokument in die ePA laden zu können, darf dieses nicht größer als 25 MB sein.", ToastTime = 0, Typ = ToastType.Error });
                 return false;
             }
             //Dokument-Upload
@@ -643,7 +644,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
             var epaAbfrage = await _gibEpaAbfrage();
             var toastID = IdGenerator.GibId();
 
-            ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokumenten-Upload in ePA begonnen", Typ = ToastType.Warten, ID = toastID, ToastTime = 5 });
+            ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokumenten-Upload in ePA begonnen", Typ = ToastType.Busy, ID = toastID, ToastTime = 5 });
             // Null identifiers are replaced with an empty string before the upload. An author list
             // that is null is not handled here.
             foreach (var autor in dok.ContainerEpaDokument.Autor)
@@ -660,7 +661,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
             }
             catch (Exception e)
             {
-                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Es ist ein Fehler beim Upload des Dokuments in die ePA aufgetreten.", SubMessage = e.Message, ToastTime = 0, Exc = e, Typ = ToastType.ErfolgToast, ID = toastID });
+                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Es ist ein Fehler beim Upload des Dokuments in die ePA aufgetreten.", SubMessage = e.Message, ToastTime = 0, Exc = e, Typ = ToastType.BusyError, ID = toastID });
                 return false;
             }
 
@@ -678,11 +679,11 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     dok.Speicherort.Add(SpeicherortTyp.Epa);
                 }
 
-                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokument wurde in die ePA geladen", Typ = ToastType.ErfolgToast, ID = toastID, ToastTime = 5 });
+                ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokument wurde in die ePA geladen", Typ = ToastType.BusyEnd, ID = toastID, ToastTime = 5 });
                 return true;
             }
 
-            ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Upload gescheitert", Typ = ToastType.Erfolg, ID = toastID, ToastTime = 0, SubMessage = meldung.Fehler });
+            ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Upload gescheitert", Typ = ToastType.BusyError, ID = toastID, ToastTime = 0, SubMessage = meldung.Fehler });
             return false;
         }
 
@@ -793,7 +794,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
             return true;
         }
 
-        private bool DateiCheck(EpaDownload download)
+        private bool DateiCheck(ePADownload download)
         {
             // This checks the downloaded bytes against the declared MIME type before anything is
             // written to disk.
@@ -812,9 +813,9 @@ namespace Prilaria.Dokumentverwaltung.Logic
             return true;
         }
 
-        private async Task<Tuple<Dokument?, ErfolgsFehlermeldung?>> Download(Action<EpaDownload> toDo, Dokument dokument)
+        private async Task<Tuple<Dokument?, ErfolgsFehlermeldung?>> Download(Action<ePADownload> toDo, Dokument dokument)
         {
-            EpaDownload? download = null;
+            ePADownload? download = null;
             var erfolgsMeldung = new ErfolgsFehlermeldung();
             // Each download gets its own toast ID, so the waiting toast is replaced by the result
             // toast.
@@ -822,7 +823,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
             var toastId = IdGenerator.GibId();
 
             BusyEvent?.Invoke(this, new BusyEventArgs { Busy = true, Text = "Dokument wird heruntergeladen" });
-            ToastEvent?.Invoke(this, new ToastEventArgs { ID = toastId, MainMessage = "Dokument wird heruntergeladen", Typ = ToastType.Warten });
+            ToastEvent?.Invoke(this, new ToastEventArgs { ID = toastId, MainMessage = "Dokument wird heruntergeladen", Typ = ToastType.Busy });
 
             try
             {
@@ -844,18 +845,18 @@ namespace Prilaria.Dokumentverwaltung.Logic
                         erfolgsMeldung = null;
                     }
 
-                    ToastEvent?.Invoke(this, new ToastEventArgs { ID = toastId, MainMessage = "Dokument wurde heruntergeladen", Typ = ToastType.ErfolgToast, ToastTime = 3 });
+                    ToastEvent?.Invoke(this, new ToastEventArgs { ID = toastId, MainMessage = "Dokument wurde heruntergeladen", Typ = ToastType.BusyEnd, ToastTime = 3 });
                 }
                 else
                 {
-                    ToastEvent?.Invoke(this, new ToastEventArgs { Typ = ToastType.Erfolg, ID = toastId, MainMessage = "Fehler beim Download des ePA-Dokument: " + erfolgsMeldung.Fehler });
+                    ToastEvent?.Invoke(this, new ToastEventArgs { Typ = ToastType.BusyError, ID = toastId, MainMessage = "Fehler beim Download des ePA-Dokument: " + erfolgsMeldung.Fehler });
                     _logger.Error("Fehler beim Download eines ePA-Dokument " + erfolgsMeldung.Fehler);
                     dokument = null;
                 }
             }
             catch (Exception e)
             {
-                ToastEvent?.Invoke(this, new ToastEventArgs { Typ = ToastType.Erfolg, ID = toastId, MainMessage = "Fehler beim Download des ePA-Dokument: " + erfolgsMeldung?.Fehler, Exc = e });
+                ToastEvent?.Invoke(this, new ToastEventArgs { Typ = ToastType.BusyError, ID = toastId, MainMessage = "Fehler beim Download des ePA-Dokument: " + erfolgsMeldung?.Fehler, Exc = e });
                 dokument = null;
             }
             finally

@@ -55,7 +55,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                 {
                     // Only Append relations with a target can be attached; all others stay in
                     // dokumenteToCheck and are returned unchanged at the end.
-                    if (doc1.ContainerEpaDokument.Relation != null && doc1.ContainerEpaDokument.Relation.RelationTyp == RelationshipTyp.Append && !string.IsNullOrWhiteSpace(doc1.ContainerEpaDokument.Relation.RelationTarget))
+                    if (doc1.ContainerEpaDokument.Relation != null && doc1.ContainerEpaDokument.Relation.RelationTyp == RelationshipTyp.APND && !string.IsNullOrWhiteSpace(doc1.ContainerEpaDokument.Relation.RelationTarget))
                     {
                         foreach (List<Dokument> relationList in docRelationList)
                         {
@@ -117,7 +117,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                         // Every entry except the first is rewritten to append to its predecessor,
                         // so the stored chain matches the final order regardless of the original
                         // target.
-                        relationList[i].ContainerEpaDokument.Relation = new Relationship() { RelationTyp = RelationshipTyp.Append, RelationTarget = relationList[i - 1].ContainerEpaDokument.DocumentEntryUniqueId };
+                        relationList[i].ContainerEpaDokument.Relation = new Relationship() { RelationTyp = RelationshipTyp.APND, RelationTarget = relationList[i - 1].ContainerEpaDokument.DocumentEntryUniqueId };
                     }
                 }
 

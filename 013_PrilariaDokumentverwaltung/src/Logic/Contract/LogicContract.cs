@@ -5,6 +5,7 @@ using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Logger;
 using Prilaria.TI.Ihe;
 using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 
 namespace Prilaria.Dokumentverwaltung.Logic.Contract
 {
