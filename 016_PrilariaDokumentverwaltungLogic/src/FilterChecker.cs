@@ -43,7 +43,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
 
                     if (autor.Vorname?.ToLower().Contains(text) == true || autor.Nachname?.ToLower().Contains(text) == true ||
                         autor.Institution?.ToLower().Contains(text) == true || autor.Namenszusatz?.ToLower().Contains(text) == true ||
-                        autor.Namensvorsatz?.ToLower().Contains(text) == true || autor.VollerName()?.ToLower().Contains(text) == true)
+                        autor.Namensvorsatz?.ToLower().Contains(text) == true || autor.VollerName?.ToLower().Contains(text) == true)
                     {
                         return true;
                     }
@@ -202,7 +202,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     {
                         // Authors are matched by VollerName only. Two different author objects
                         // with the same full name count as the same author.
-                        if (selectedAutorFilterListe.Where(f => f.Inhalt.VollerName() == autor.VollerName()).Count() > 0)
+                        if (selectedAutorFilterListe.Where(f => f.Inhalt.VollerName == autor.VollerName).Count() > 0)
                             found = true;                     
                     }
                     return found;

@@ -256,7 +256,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
             // Authors are grouped and sorted by VollerName(), so two different authors with the
             // same full name collapse into one entry. Inhalt of every filter, retained ones
             // included, must not be null here.
-            return aktuelleAutorFilterListe.GroupBy(f => f.Inhalt.VollerName()).Select(group => group.First()).OrderBy(f => f.Inhalt.VollerName());
+            return aktuelleAutorFilterListe.GroupBy(f => f.Inhalt.VollerName).Select(group => group.First()).OrderBy(f => f.Inhalt.VollerName);
         }
 
         /// <summary>

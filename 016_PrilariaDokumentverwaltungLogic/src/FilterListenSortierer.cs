@@ -301,7 +301,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
 
                             // A document with several authors is kept if any one of them matches.
                             // An empty author list never matches.
-                            if (dokument.ContainerEpaDokument.Autor.Count(x => x.VollerName() == autorFilter.Inhalt.VollerName()) > 0)
+                            if (dokument.ContainerEpaDokument.Autor.Count(x => x.VollerName == autorFilter.Inhalt.VollerName) > 0)
                             {
                                 gefilterteListe.Add(dokument);
                             }

@@ -380,7 +380,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     // The extension comes from the MIME type, not from the file name the user
                     // chose, and it is always appended.
                     var ext = MimeTypen.Dateiendung(download.mimeType);
-                    download.SchreibeDatei(sfd.FileName + "." + ext, _logger);
+                    download.SchreibeDatei(sfd.FileName + "." + ext);
                 }
             }, dokument);
             // Success here means the download went through and passed the type check, whether or
@@ -404,7 +404,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                 try
                 {
                     var pfad = _dateiSpeicherung.ErstelleDateiPfad(download.mimeType);
-                    download.SchreibeDatei(pfad, _logger);
+                    download.SchreibeDatei(pfad);
                     // Only the file name is stored, not the full path. Later lookups go through
                     // the path helper, which rebuilds the full location.
                     dokument.ContainerEpaDokument.Dateipfad = Path.GetFileName(pfad);

@@ -1,4 +1,6 @@
 using Prilaria.TI.Ihe;
+using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 using Prilaria.Common;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.Logic.Contract;
