@@ -24,7 +24,7 @@ namespace Prilaria.TI.Konnektor
         /// </summary>
         public ContainerEpaDokument() : base()
         {
-            this.CreationTime = Prilaria.VarDateTime.Now().ToUniversalTime();
+            this.CreationTime = VarDateTime.Now().ToUniversalTime();
             this.DocumentEntryUniqueId = "";
             this.EntryUuid = "";
             this.Titel = "";

@@ -1,7 +1,6 @@
 using Prilaria.Common;
 using Prilaria.Logger;
 using Prilaria.TI.OPB4;
-using Prilaria.TI.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2891,7 +2891,7 @@ namespace Prilaria.TI.Konnektor
                                     lrErgebnis.StatusResult = lrSigResp.Status.Result.ToString();
                                 }
                                 // SignatureObject ist hier bei ALl-inclusive nicht relevant
-                                string lcSignatureObject = lrSigResp.SignatureObject;
+                                object lcSignatureObject = lrSigResp.SignatureObject?.Item;
 
                                 if ((lrSigResp.OptionalOutputs != null) && (lrSigResp.OptionalOutputs.DocumentWithSignature != null) && (lrSigResp.OptionalOutputs.DocumentWithSignature.Item != null))
                                 {
@@ -2922,7 +2922,7 @@ namespace Prilaria.TI.Konnektor
                                     lrErgebnis.StatusResult = lrSigResp.Status.Result.ToString();
                                 }
                                 // SignatureObject ist hier bei ALl-inclusive nicht relevant
-                                string lcSignatureObject = lrSigResp.SignatureObject;
+                                object lcSignatureObject = lrSigResp.SignatureObject?.Item;
 
                                 if ( (lrSigResp.OptionalOutputs != null) && (lrSigResp.OptionalOutputs.DocumentWithSignature != null) && (lrSigResp.OptionalOutputs.DocumentWithSignature.Item != null ) )
                                 {

@@ -13,5 +13,17 @@ namespace Prilaria.TI.Konnektor
         public RelationshipTyp RelationTyp { get; set; }
     }
 
-
+    /// <summary>
+    /// Kind of link to the target document (IHE XDS association types).
+    /// </summary>
+    public enum RelationshipTyp
+    {
+        APND,
+        RevisionOf,
+        AlternativeTo,
+        TeilVon,
+        SetzeEinMit,
+        SetzeAuf,
+        CopyOf
+    }
 }

@@ -4070,7 +4070,7 @@ namespace Prilaria.TI.OPB4 {
         [System.Xml.Serialization.XmlElementAttribute(Namespace="http://ws.gematik.de/conn/ConnectorContext/v2.0")]
         public ContextType Context;
         
-        public TvMode TvMode1;
+        public TvMode TvMode;
         
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool TvModeSpecified;
@@ -4085,7 +4085,7 @@ namespace Prilaria.TI.OPB4 {
         public bool IncludeRevocationInfo;
         
         public VerifyDocument() {
-            this.TvMode1 = TvMode.UNCONFIRMED;
+            this.TvMode = TvMode.UNCONFIRMED;
         }
     }
     
@@ -4122,7 +4122,7 @@ namespace Prilaria.TI.OPB4 {
         [System.Xml.Serialization.XmlArrayItemAttribute("Schema", IsNullable=false)]
         public DocumentType3[] Schemas;
         
-        public ViewerInfo ViewerInfo2;
+        public ViewerInfo ViewerInfo;
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "0.0.0.0")]
@@ -4189,15 +4189,15 @@ namespace Prilaria.TI.OPB4 {
         [System.Xml.Serialization.XmlElementAttribute(Namespace="http://ws.gematik.de/conn/ConnectorContext/v2.0")]
         public ContextType Context;
         
-        public TvMode TvMode1;
+        public TvMode TvMode;
         
         public string JobNumber;
         
         [System.Xml.Serialization.XmlElementAttribute("SignRequest")]
-        public SignRequest[] SignRequest1;
+        public SignRequest[] SignRequest;
         
         public SignDocument() {
-            this.TvMode1 = TvMode.UNCONFIRMED;
+            this.TvMode = TvMode.UNCONFIRMED;
         }
     }
     
