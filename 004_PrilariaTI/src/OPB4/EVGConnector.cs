@@ -1,5 +1,3 @@
-using Prilaria.Common.ElectronicCard;
-using Prilaria.Common.ElectronicCard.Entities;
 using Prilaria.Logger;
 using System;
 using System.Diagnostics;
