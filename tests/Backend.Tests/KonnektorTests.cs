@@ -115,6 +115,34 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void SignDocument_JeServiceversionEigeneTypen()
+        {
+            foreach (var version in new[] { "7.5.0", "7.4.2" })
+            {
+                string ns = "http://ws.gematik.de/conn/SignatureService/v" + version.Substring(0, 3);
+                string antwort = "<s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/'><s:Body><SignDocumentResponse xmlns='" + ns + "'>" +
+                    "<SignResponse RequestID='R1'><Status xmlns='http://ws.gematik.de/conn/ConnectorCommon/v5.0'><Result>OK</Result></Status>" +
+                    "<SignatureObject xmlns='urn:oasis:names:tc:dss:1.0:core:schema'><Base64Signature Type='urn:ietf:rfc:3275'>AQID</Base64Signature></SignatureObject>" +
+                    "</SignResponse></SignDocumentResponse></s:Body></s:Envelope>";
+                using (var kon = new KonnektorAttrappe(antwort, "text/xml; charset=utf-8"))
+                {
+                    var kontext = Kontext(kon.Url);
+                    kontext.ServiceVersion = version;
+                    var auftrag = new ContainerSignRequest { arrRequests = new[] { new SignaturRequest { RequestID = "R1" } } };
+                    Ergebnis e = new KonnektorClient().SignDocument(kontext, "HBA-1", auftrag, "J-1", "ECC");
+                    Assert.Contains("<SignDocument xmlns=\"" + ns + "\">", kon.Anfrage);
+                    Assert.Contains("<Crypt>ECC</Crypt>", kon.Anfrage);
+                    Assert.Contains("<TvMode>NONE</TvMode>", kon.Anfrage);
+                    Assert.Contains("RequestID=\"R1\"", kon.Anfrage);
+                    Assert.Equal("OK", e.StatusResult);
+                    var resultat = ((ContainerSignResultat)e.Objekt).SignResultate.Single();
+                    Assert.Equal("R1", resultat.RequestID);
+                    Assert.Equal(new byte[] { 1, 2, 3 }, ((Prilaria.TI.OPB4.Base64Signature)resultat.Signaturobjekt).Value);
+                }
+            }
+        }
+
+        [Fact]
         public void StartEventService_LiestCetpRahmen()
         {
             var client = new KonnektorClient();
