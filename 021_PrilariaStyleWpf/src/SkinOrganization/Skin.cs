@@ -7,6 +7,9 @@ namespace Prilaria.Style.Wpf.SkinOrganization
     {
         BrightSkin,
         DarkSkin,
-        ClassicSkin
+        ClassicSkin,
+        EASY,
+        EAZY,
+        EASYSTYLE_FOR_SOFTSOUND
     }
 }
