@@ -3,27 +3,39 @@ using Prilaria.Logger.Enum;
 namespace Prilaria.Logger
 {
     /// <summary>
-    /// Statischer Zugang zum Logger mit den Vorgaben von NLog (<see cref="NLogger()"/>).
+    /// Prozessweiter Logger. Bis Init läuft, schreibt Instance mit den Vorgaben von NLog (<see cref="NLogger()"/>).
     /// </summary>
     public static class Logger
     {
-        private static readonly ILogger _logger = new NLogger();
+        public static ILogger Instance = new NLogger();
 
+        /// <summary>
+        /// Ersetzt Instance durch einen Logger unter ElPfad\Logs (ProjektTyp.EArztBrief); früher geholte
+        /// Instanzen schreiben weiter ins alte Ziel.
+        /// </summary>
+        public static void Init(string elPfad, string station)
+        {
+            Instance = new NLogger(elPfad, station, ProjektTyp.EArztBrief);
+        }
+
+        /// <summary>
+        /// Schreibt über Instance; LogLevel.None schreibt nichts.
+        /// </summary>
         public static void Write(string message, LogLevel level)
         {
             switch (level)
             {
                 case LogLevel.Fehler:
-                    _logger.Error(message);
+                    Instance.Error(message);
                     break;
                 case LogLevel.Warnung:
-                    _logger.Log(LogStufe.Warnung, message);
+                    Instance.Log(LogStufe.Warnung, message);
                     break;
                 case LogLevel.Info:
-                    _logger.Log(LogStufe.Info, message);
+                    Instance.Log(LogStufe.Info, message);
                     break;
                 case LogLevel.Debug:
-                    _logger.Log(LogStufe.Debug, message);
+                    Instance.Log(LogStufe.Debug, message);
                     break;
             }
         }
