@@ -64,7 +64,7 @@ namespace Prilaria.Style.Wpf.SkinOrganization
                 return null;
             }
 
-            string datei = Directory.GetFiles(elPfad, "*.ini")
+            string datei = Directory.GetFiles(elPfad)
                 .FirstOrDefault(f => string.Equals(Path.GetFileName(f), "elwin.ini", StringComparison.OrdinalIgnoreCase));
             if (datei == null)
             {

@@ -1,0 +1,78 @@
+using System;
+using System.Data;
+using System.IO;
+using Prilaria.Common;
+using Prilaria.Common.Database;
+using Prilaria.Logger;
+using Prilaria.Logger.Enum;
+using Prilaria.Style.Wpf.SkinOrganization;
+using Xunit;
+
+namespace Backend.Tests
+{
+    public class SharedLibrariesTests
+    {
+        [Fact]
+        public void DataReader_ReadsVfpFieldsAndEmptyValues()
+        {
+            var tabelle = new DataTable();
+            tabelle.Columns.Add("name", typeof(string));
+            tabelle.Columns.Add("dat", typeof(DateTime));
+            tabelle.Columns.Add("port", typeof(decimal));
+            tabelle.Columns.Add("aktiv", typeof(bool));
+            tabelle.Rows.Add("Muster   ", new DateTime(2024, 5, 1), 443m, true);
+            tabelle.Rows.Add(DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value);
+            using (IDataReader reader = tabelle.CreateDataReader())
+            {
+                Assert.True(reader.Read());
+                Assert.Equal("Muster", reader.GetFpString("name"));
+                Assert.Equal(new DateTime(2024, 5, 1), reader.GetFpDate("dat"));
+                Assert.Equal(443, reader.GetSafeValue<int>("port"));
+                Assert.True(reader.GetSafeValue<bool>("aktiv"));
+                Assert.True(reader.Read());
+                Assert.Equal("", reader.GetFpString("name"));
+                Assert.Equal(DateTime.MinValue, reader.GetFpDate("dat"));
+                Assert.Equal(0, reader.GetFpInt("port"));
+            }
+        }
+
+        [Fact]
+        public void SlProperties_StoreAndLoad_KeepValues()
+        {
+            var props = new SlProperties();
+            props.SetProperty("Erfolgreich", "J");
+            props.SetProperty("Fehler", SlUtils.InsertElLinebreak("a=b\r\nzweite Zeile"));
+            var gelesen = new SlProperties();
+            gelesen.Load(props.Store() + Environment.NewLine + "ohne Gleichheitszeichen");
+            Assert.Equal("J", gelesen.GetProperty("Erfolgreich"));
+            Assert.Equal("a=b" + Environment.NewLine + "zweite Zeile", SlUtils.RemoveElLinebreak(gelesen.GetProperty("Fehler")));
+            Assert.Equal(2, gelesen.GetDictionary().Count);
+        }
+
+        [Fact]
+        public void NLogger_WritesDailyFileUnderElPfad()
+        {
+            string elPfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            new NLogger(elPfad, "PLATZ1", ProjektTyp.AMTS).Error(new InvalidOperationException("kaputt"), "Fehler beim Lesen");
+            string datei = Path.Combine(elPfad, "Logs", "AMTS", "AMTS_" + DateTime.Now.ToString("yyyy-MM-dd") + ".log");
+            using (var stream = new FileStream(datei, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                string text = new StreamReader(stream).ReadToEnd();
+                Assert.Contains("ERROR|PLATZ1|Fehler beim Lesen", text);
+                Assert.Contains("kaputt", text);
+            }
+        }
+
+        [Fact]
+        public void SkinOrganizer_ReadsSkinOfTheWorkstation()
+        {
+            string elPfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(elPfad);
+            File.WriteAllText(Path.Combine(elPfad, "ELWIN.INI"), "[PLATZ1-SysOptions]\r\nSkin=EAZY\r\n[PLATZ2-SysOptions]\r\nSkin=Unbekannt\r\n");
+            SkinOrganizer.ReadSkinValueFromIni(elPfad, "PLATZ1");
+            Assert.Equal(Skin.EAZY, SkinOrganizer.ActiveSkin);
+            SkinOrganizer.ReadSkinValueFromIni(elPfad, "PLATZ2");
+            Assert.Equal(Skin.EASY, SkinOrganizer.ActiveSkin);
+        }
+    }
+}
