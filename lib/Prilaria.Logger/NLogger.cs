@@ -42,7 +42,9 @@ namespace Prilaria.Logger
             _station = station;
             string pfad = Path.Combine(elPfad ?? "", logPath.Replace('\\', Path.DirectorySeparatorChar));
             var config = new LoggingConfiguration();
-            var datei = new FileTarget("datei") { FileName = pfad, Layout = Layout, Encoding = System.Text.Encoding.UTF8 };
+            // Mehrere Instanzen und Arbeitsplätze schreiben in dieselbe Datei unter ElPfad: die Datei
+            // wird je Eintrag geöffnet und wieder geschlossen.
+            var datei = new FileTarget("datei") { FileName = pfad, Layout = Layout, Encoding = System.Text.Encoding.UTF8, KeepFileOpen = false };
             config.AddRule(NLog.LogLevel.Trace, NLog.LogLevel.Fatal, datei);
             var factory = new LogFactory { Configuration = config };
             _logger = factory.GetLogger(station ?? "Prilaria");
