@@ -50,34 +50,25 @@ namespace Prilaria.Common
         }
 
         /// <summary>
-        /// KV-Bereich (erste zwei Ziffern der BSNR, auch Bezirksstelle) auf den Schlüssel der
-        /// Landes-KV abbilden; unbekannte Bereiche geben "99".
+        /// Schlüssel der Landes-KVen (OKV); die Bezirksstellen einer KV liegen unter ihrem Schlüssel,
+        /// nur Baden-Württemberg (52) hat seine Bezirke darüber (53–62).
+        /// </summary>
+        private static readonly int[] Okvs = { 1, 2, 3, 17, 20, 38, 46, 51, 52, 71, 72, 73, 78, 83, 88, 93, 98 };
+
+        /// <summary>
+        /// KV-Bereich (erste zwei Ziffern der BSNR) auf den Schlüssel seiner Landes-KV abbilden;
+        /// ein unbekannter Bereich gibt "99".
         /// </summary>
         public static string GetOkv(string kv)
         {
-            if (!int.TryParse(kv, out int bereich))
+            if (!int.TryParse(kv, out int bereich) || bereich < 1)
             {
                 return "99";
             }
 
-            foreach (var (bis, okv) in OkvBereiche)
-            {
-                if (bereich <= bis)
-                {
-                    return okv == 0 ? "99" : okv.ToString("00");
-                }
-            }
-
-            return "99";
+            int okv = bereich >= 53 && bereich <= 62 ? 52 : Okvs.FirstOrDefault(o => o >= bereich);
+            return okv == 0 ? "99" : okv.ToString("00");
         }
-
-        // Obergrenze des Bereichs und Landes-KV (0: kein KV-Bereich).
-        private static readonly (int bis, int okv)[] OkvBereiche =
-        {
-            (0, 0), (1, 1), (2, 2), (3, 3), (5, 0), (17, 17), (20, 20), (38, 38), (46, 46), (51, 51),
-            (62, 52), (71, 71), (72, 72), (73, 73), (77, 0), (78, 78), (79, 79), (80, 80), (82, 0),
-            (83, 83), (87, 0), (99, 88)
-        };
 
         /// <summary>
         /// Super-PIN des Herstellers für die Mandanten-Freischaltung. Die Ableitung ist nicht Teil
