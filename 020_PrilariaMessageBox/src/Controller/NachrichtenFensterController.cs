@@ -4,7 +4,7 @@ using System.Windows;
 using Prilaria.Logger;
 using Prilaria.Logger.Enum;
 using Prilaria.MessageBox.Gui;
-using Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
+using static Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
 using Prilaria.MessageBox.Kontrakt.Ausnahmen;
 using Prilaria.MessageBox.Model;
 

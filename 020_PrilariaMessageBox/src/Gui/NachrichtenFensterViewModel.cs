@@ -1,4 +1,4 @@
-using Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
+using static Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
 using Prilaria.MessageBox.Controller;
 using Prilaria.MessageBox.Model;
 using System;

@@ -1,5 +1,5 @@
 using System;
-using Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
+using static Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;

@@ -1,7 +1,7 @@
 namespace Prilaria.MessageBox.Kontrakt.DTOs
 {
     using System.Collections.Generic;
-    using Aufzaehlungen;
+    using static Aufzaehlungen;
     using Model;
 
     /// <summary>
