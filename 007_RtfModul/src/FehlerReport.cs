@@ -191,7 +191,7 @@ namespace RtfModul
             if(!string.IsNullOrEmpty(_daten.FormularName))
                 EinfuegenParagraf(" - Aktive Form: " +_daten.FormularName, TextFormatTyp.Normal, dokument, false);
 
-            if(!string.IsNullOrEmpty(_daten.ElLokalPfad))
+            if(!string.IsNullOrEmpty(_daten.ElNummer))
                 EinfuegenParagraf(" - EL-Nr. des aktiven Patienten: " + _daten.ElNummer, TextFormatTyp.Normal, dokument, false);
 
             EinfuegenParagraf(" ", TextFormatTyp.Normal, dokument, true);

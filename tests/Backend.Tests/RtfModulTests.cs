@@ -26,7 +26,7 @@ namespace Backend.Tests
         {
             var daten = new FehlerReportDaten
             {
-                Mandant = "1", Lanr = "123456789", Arbeistplatz = "AP1", ElNummer = "", ElPfad = "", ElLokalPfad = "",
+                Mandant = "1", Lanr = "123456789", Arbeistplatz = "AP1", ElNummer = "", ElPfad = "", ElLokalPfad = "lokal",
                 FormularName = "", Zusatzbemerkung = "", FehlermeldungKopf = "Speichern fehlgeschlagen",
                 Meldungen = new[] { "Datei {x} fehlt", @"bei C:\el\el.cs" }
             };
@@ -47,6 +47,7 @@ namespace Backend.Tests
             Assert.Contains(@"{\f0\fs20\cf1\cb2 Datei \{x\} fehlt}\par", rtf);
             Assert.Contains(@"bei C:\\el\\el.cs}\par", rtf);
             Assert.Contains(@"- Zus\u228?tzliche Bemerkungen:", rtf);
+            Assert.DoesNotContain("EL-Nr.", rtf);
             Assert.EndsWith("}", rtf);
         }
 
