@@ -331,10 +331,10 @@ namespace Prilaria.Dokumentverwaltung.Logic
         }
         
         var headers = mimePart.Headers
-          .Where(h => h.Id == HeaderId.ContentDisposition)
+          .Where(h => h.Id == HeaderId.ContentDescription)
           .Select(h => h.Value);
 
-        // Only the first Content-Disposition value is compared, case-sensitively, against the two
+        // Only the first Content-Description value is compared, case-sensitively, against the two
         // eAB markers.
         if (headers.FirstOrDefault() == "eAB-PDF-signed" ||
             headers.FirstOrDefault() == "eAB-PDF-unsigned")

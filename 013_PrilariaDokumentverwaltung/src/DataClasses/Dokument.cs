@@ -12,6 +12,8 @@ namespace Prilaria.Dokumentverwaltung.DataClasses
     public class Dokument
     {
         private Dokument _selectedAlteVersion;
+        // Held as object so that the class loads where WPF is absent (the document jobs run without it).
+        private object _thumbnail;
 
         public ContainerEpaDokument ContainerEpaDokument { get; set; }
         public List<SpeicherortTyp> Speicherort { get; set; }
@@ -34,7 +36,7 @@ namespace Prilaria.Dokumentverwaltung.DataClasses
         /// <summary>The EL values as read, kept to find and update the original entry.</summary>
         public Dokument AlteTeDaten { get; set; }
         public List<Dokument> AlteVersionen { get; set; } = new List<Dokument>();
-        public BitmapImage Thumbnail { get; set; }
+        public BitmapImage Thumbnail { get => (BitmapImage)_thumbnail; set => _thumbnail = value; }
 
         public event EventHandler SelectedAlteVersionChanged;
 
