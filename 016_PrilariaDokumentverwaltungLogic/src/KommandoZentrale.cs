@@ -521,9 +521,9 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     }
                     catch (Exception e)
                     {
-                        // The upload itself succeeded here, so the toast type stays Erfolg even
+                        // The upload itself succeeded here, so the toast is a warning, not an error, even
                         // though saving the storage location failed.
-                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Das Dokument wurde in die ePA geladen, aber die Information darüber konnte nicht korrekt in EL gespeichert werden.", SubMessage = "Dies hat keine negativen Auswirkungen, außer dass die Information über den Speicherort nicht korrekt dargestellt wird. " + DvRes.Error_Betreuer, Typ = ToastType.BusyError, ID = toastID, ToastTime = 0, Exc = e });
+                        ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Das Dokument wurde in die ePA geladen, aber die Information darüber konnte nicht korrekt in EL gespeichert werden.", SubMessage = "Dies hat keine negativen Auswirkungen, außer dass die Information über den Speicherort nicht korrekt dargestellt wird. " + DvRes.Error_Betreuer, Typ = ToastType.BusyWarning, ID = toastID, ToastTime = 0, Exc = e });
                     }
 
                     return;
