@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using x.common.WPF.Controls.Internal;
+using x.common.WPF.Controls.Primitives;
 using x.common.WPF.Interfaces;
 using x.common.WPF.Validation;
 using x.common.WPF.Tools;

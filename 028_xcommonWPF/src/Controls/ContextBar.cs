@@ -9,6 +9,7 @@ using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Media;
 using x.common.WPF.Commands;
+using x.common.WPF.Interfaces;
 
 namespace x.common.WPF.Controls
 {

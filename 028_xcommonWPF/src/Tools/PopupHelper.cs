@@ -218,7 +218,7 @@ namespace x.common.WPF.Tools
         /// Runs the action only after every open popup or context menu under the source has closed;
         /// it runs immediately when none is open.
         /// </summary>
-        public static void DeferWhilePopupsAreOpen(UIElement source, Action action)
+        public static void DeferWhilePopupsAreOpen(this UIElement source, Action action)
         {
             Action open = null;
             EventHandler closed = null;

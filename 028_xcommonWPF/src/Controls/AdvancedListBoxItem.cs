@@ -1,0 +1,7 @@
+using System.Windows.Controls;
+namespace x.common.WPF.Controls
+{
+    public class AdvancedListBoxItem : ListBoxItem
+    {
+    }
+}

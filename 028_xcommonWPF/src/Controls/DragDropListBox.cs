@@ -1,0 +1,6 @@
+namespace x.common.WPF.Controls
+{
+    public class DragDropListBox : AdvancedListBox
+    {
+    }
+}
