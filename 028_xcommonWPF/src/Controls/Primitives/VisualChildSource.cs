@@ -50,9 +50,9 @@ namespace x.common.WPF.Controls
         private void Detach()
         {
             if (_child == null) return;
-            if (_target != null && _target.Child == _child)
+            if (_target != null && _target.HostedChild == _child)
             {
-                _target.Child = null;
+                _target.HostedChild = null;
             }
             else if (VisualTreeHelper.GetParent(_child) == this)
             {
@@ -67,7 +67,7 @@ namespace x.common.WPF.Controls
             if (_child == null) return;
             if (IsShownAtTarget)
             {
-                _target.Child = _child;
+                _target.HostedChild = _child;
             }
             else
             {
@@ -108,6 +108,13 @@ namespace x.common.WPF.Controls
     {
         public UIElement ElementForMeasure { get; set; }
 
+        /// <summary>Das hier angezeigte Kind der VisualChildSource.</summary>
+        public virtual UIElement HostedChild
+        {
+            get => Child;
+            set => Child = value;
+        }
+
         protected override Size MeasureOverride(Size constraint)
         {
             if (Child == null && ElementForMeasure != null)
@@ -129,7 +136,7 @@ namespace x.common.WPF.Controls
 
         public FullScreenMaximizedContainer()
         {
-            base.Child = _grid;
+            Child = _grid;
             _childHost.Background = SystemColors.WindowBrush;
             _grid.Children.Add(_childHost);
         }
@@ -150,7 +157,7 @@ namespace x.common.WPF.Controls
             }
         }
 
-        public new UIElement Child
+        public override UIElement HostedChild
         {
             get => _childHost.Child;
             set => _childHost.Child = value;
