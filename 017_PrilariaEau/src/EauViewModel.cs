@@ -573,8 +573,8 @@ namespace Prilaria.Eau
                 var karten = ctd.GibAlleKarten();
                 var terminals = ctd.GibAlleTerminals();
 
-                var hbas = karten.Where(k => k.Typ == KarteTyp.HBA);
-                var smcbs = karten.Where(k => k.Typ == KarteTyp.SMCB);
+                var hbas = karten.Where(k => k.Typ == KarteTyp.Hba);
+                var smcbs = karten.Where(k => k.Typ == KarteTyp.Smcb);
 
                 if(hbas.Any())
                 {

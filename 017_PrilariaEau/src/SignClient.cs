@@ -42,8 +42,8 @@ namespace Prilaria.Eau
                     param.DokumentBeschreibung = "Eau_" + eau.Id;
                     param.DokumentMimeTyp = "text/plain; charset=utf-8";
                     param.EinfuegenDokumentInSignatur = true;
-                    param.EinfuegenSperrinformation = karte.Typ == KarteTyp.SmcB;
-                    param.SignaturTyp = SignaturTypTyp.Massensignatur;
+                    param.EinfuegenSperrinformation = karte.Typ == KarteTyp.Smcb;
+                    param.SignaturTyp = SignaturTypTyp.Cms;
                     param.EingabeDaten = Encoding.UTF8.GetBytes(eau.Xml);
                     param.DokumentTyp = "eAU";
                     param.DokumentBeschreibungProtokoll = "eAU mit der ID  " + eau.Id;
@@ -52,7 +52,7 @@ namespace Prilaria.Eau
 
                 }
                 string pinCode = null;
-                if (karte.Typ == KarteTyp.SmcB)
+                if (karte.Typ == KarteTyp.Smcb)
                 {
                     pinCode = tia.GibUserIdZumHandle(karte.Handle);
                 }
@@ -61,7 +61,7 @@ namespace Prilaria.Eau
                 {
                     if (sigModus.IstKomfortSignaturMoeglich)
                     {
-                        var sigantwort = tia.SignierenDokument(sigParams, karte.Handle, SignaturCryptTyp.CMS,
+                        var sigantwort = tia.SignierenDokument(sigParams, karte.Handle, SignaturCryptTyp.NichtGesetzt,
                             pinCode, true);
                         foreach (var ergebnis in sigantwort)
                         {
@@ -78,7 +78,7 @@ namespace Prilaria.Eau
                     }
                     else
                     {
-                        var sigantwort = tia.SignierenDokument(sigParams, karte.Handle, SignaturCryptTyp.CMS,
+                        var sigantwort = tia.SignierenDokument(sigParams, karte.Handle, SignaturCryptTyp.NichtGesetzt,
                             pinCode, false);
                         foreach (var ergebnis in sigantwort)
                         {

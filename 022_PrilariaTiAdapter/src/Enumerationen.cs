@@ -6,7 +6,11 @@ namespace Prilaria.TiAdapter
     /// <summary>
     /// Unbekannt comes first, so it is the default value of an uninitialised field.
     /// </summary>
-    Unbekannt, Egk, Kvk, Hba, Smcb, Terminal
+    Unbekannt, Egk, Kvk, Hba, Smcb, Terminal,
+    /// <summary>
+    /// SMC-B-Variante, die wie eine SMC-B zu den SMC-Bs gezählt wird.
+    /// </summary>
+    SmcbEsa
   }
   /// <summary>
   /// KIM-Version.
@@ -48,7 +52,11 @@ namespace Prilaria.TiAdapter
     /// <summary>
     /// There is no Unbekannt member here, so the default value is Ch.
     /// </summary>
-    Ch, Qes, Smc, Nfd, NfdRead, Dpe, DpeRead, Amts, AmtsRep
+    Ch, Qes, Smc, Nfd, NfdRead, Dpe, DpeRead, Amts, AmtsRep,
+    /// <summary>
+    /// Mobile PIN: wird wie die PIN des HBA mit der User-ID der Karte entsperrt; der Konnektor kennt dafür keine PIN-Referenz.
+    /// </summary>
+    MobilePin
   }
   /// <summary>
   /// PIN-Ergebnis
@@ -78,7 +86,11 @@ namespace Prilaria.TiAdapter
   /// </summary>
   public enum PinStatusTyp
   {
-    Unbekannt, Verifiziert, Transport, Leer, Gesperrt, Verifizierbar, Ausgeschaltet
+    Unbekannt, Verifiziert, Transport, Leer, Gesperrt, Verifizierbar, Ausgeschaltet,
+    /// <summary>
+    /// Stati, in denen die Karte nicht bearbeitet werden darf: PIN wartet auf Offline- bzw. Online-Prüfung, Signatur abgelaufen.
+    /// </summary>
+    WartetAufOfflinePruefung, WartetAufOnlinePruefung, SignaturAbgelaufen
   }
 
   public enum SignaturCryptTyp

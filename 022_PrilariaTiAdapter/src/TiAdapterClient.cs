@@ -916,7 +916,7 @@ namespace Prilaria.TiAdapter
                     foreach(var karte in alleKarten)
                     {
                         // eGK and KVK cards are never queried one by one here.
-                        if (karte.Typ == KarteTyp.KvkBemuster || karte.Typ == KarteTyp.Egk)
+                        if (karte.Typ == KarteTyp.Kvk || karte.Typ == KarteTyp.Egk)
                             continue;
                         // Handles listed as having no certificate are skipped. Entries are trimmed
                         // before the comparison, so stray blanks do not cause a second query.

@@ -85,7 +85,7 @@ namespace Prilaria.Amts.Bo
 
             // The representative counts as present only when the status is Freigeschaltet, while
             // the insured counts as present also when the PIN has not yet been changed.
-            VertreterPinVorhanden = (ergebnisVorlage.Status == PinStatusTyp.Freigeschaltet);
+            VertreterPinVorhanden = (ergebnisVorlage.Status == PinStatusTyp.Verifizierbar);
             // The representative's message replaces the insured's message only when the insured
             // has no active PIN.
             if ((!VersichertenPinVorhanden) && (VertreterPinVorhanden))
@@ -109,20 +109,20 @@ namespace Prilaria.Amts.Bo
 
             switch (status)
             {
-                case PinStatusTyp.Freigeschaltet:
-                case PinStatusTyp.Pin_ist_noch_nicht_geaendert_worden:
+                case PinStatusTyp.Verifizierbar:
+                case PinStatusTyp.Transport:
                     // This flag is set for either person, which matches its meaning: the service
                     // is active for the insured or the representative.
                     VersichertenPinVorhanden = true;
                     PinStatusMeldung = "Die PIN für den eMP ist für den " + daten + " aktiviert.";
                     break;
-                case PinStatusTyp.Pin_ist_gesperrt:
+                case PinStatusTyp.Ausgeschaltet:
                     PinStatusMeldung = "Die PIN des " + daten +
                                        " für den eMP ist deaktiviert! Somit können keine eMP-Daten auf die eGK geschrieben oder gelesen werden!\nAktivieren Sie die PIN über die Schaltfläche 'PIN aktivieren'.";
                     break;
-                case PinStatusTyp.Pin_wartet_auf_Offline_Pruefung:
-                case PinStatusTyp.Pin_wartet_auf_Online_Pruefung:
-                case PinStatusTyp.Signatur_abgelaufen:
+                case PinStatusTyp.WartetAufOfflinePruefung:
+                case PinStatusTyp.WartetAufOnlinePruefung:
+                case PinStatusTyp.SignaturAbgelaufen:
                     PinStatusMeldung = "Die PIN des " + daten + " für den eMP hat einen Status (" + status.ToString() +
                                        ") welcher ein Bearbeiten der Karte nicht erlaubt.\nGehen Sie in den Menüpunkt 'Optionen->TI-Einstellungen' und ändern Sie den Status im Reiter 'Karten und Terminals' so, dass Sie die PIN aktivieren können.";
                     break;

@@ -102,7 +102,7 @@ namespace Prilaria.Amts.Daten
                 var karten = _tiClient.GibAlleKarten();
                 foreach (var karte in karten)
                 {
-                    if (karte.Typ == KarteTyp.eGK)
+                    if (karte.Typ == KarteTyp.Egk)
                     {
                         egk.Add(karte);
 
@@ -110,7 +110,7 @@ namespace Prilaria.Amts.Daten
 
                     // Both SMC-B variants go into the same list; card types other than eGK and
                     // SMC-B are dropped.
-                    if (karte.Typ == KarteTyp.SmcB || karte.Typ == KarteTyp.SmcBEsa)
+                    if (karte.Typ == KarteTyp.Smcb || karte.Typ == KarteTyp.SmcbEsa)
                     {
                         smcb.Add(karte);
                     }
@@ -435,10 +435,10 @@ namespace Prilaria.Amts.Daten
         {
             if (person == AmtsBo.Ti.PinPerson.Staff)
             {
-                return PinArtTyp.ApsStaff;
+                return PinArtTyp.AmtsRep;
             }
 
-            return PinArtTyp.ApsPatient;
+            return PinArtTyp.Amts;
         }
 
         /// <summary>

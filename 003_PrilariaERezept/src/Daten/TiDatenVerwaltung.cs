@@ -31,10 +31,10 @@ namespace Prilaria.ERezept.Daten
                 // here instead of taken from the stored configuration.
                 _adapterClient.KonnektorDaten.Url = Umgebung.Instanz.TitusKonnektorUrl;
                 _adapterClient.KonnektorDaten.ClientId = "elwin";
-                _adapterClient.KonnektorDaten.ServicesVerbindung = TiVerbindungTyp.Https;
+                _adapterClient.KonnektorDaten.ServicesVerbindung = TiVerbindungTyp.ServerTlsClientTls;
                 _adapterClient.KonnektorDaten.ServiceDienstPort = 443;
                 _adapterClient.KonnektorDaten.TlsPort = 9999;
-                _adapterClient.KonnektorDaten.ServiceDienstVerbindung = TiVerbindungTyp.Https;
+                _adapterClient.KonnektorDaten.ServiceDienstVerbindung = TiVerbindungTyp.ServerTlsClientTls;
                 _adapterClient.KonnektorDaten.ServerZertifikatPfad = Path.Combine(elPfad, Umgebung.Instanz.TitusServerZertifikat); 
                 _adapterClient.KonnektorDaten.ProduktTypVersion = new Version("4.80.2");
 
@@ -157,9 +157,9 @@ namespace Prilaria.ERezept.Daten
             {
                 // An empty userId selects the signature PIN. Any other value checks the login PIN
                 // for that user.
-                PinArtTyp pinArt = userId == "" ? PinArtTyp.Signatur : PinArtTyp.Login;
+                PinArtTyp pinArt = userId == "" ? PinArtTyp.Qes : PinArtTyp.Ch;
                 PinStatus pinStatus = this._adapterClient.GibPinStatus(kartenHandle, pinArt, userId);
-                return pinStatus.Status == PinStatusTyp.IstFreigeschaltet;
+                return pinStatus.Status == PinStatusTyp.Verifiziert;
             }
             catch (TiAdapterException ex)
             {
@@ -179,15 +179,15 @@ namespace Prilaria.ERezept.Daten
             {
                 string userId = this._adapterClient.GibUserIdZumHandle(kartenHandle);
 
-                PinAenderung pinStatus = this._adapterClient.VerifizierenPin(kartenHandle, KarteTyp.HBA, userId);
+                PinAenderung pinStatus = this._adapterClient.VerifizierenPin(kartenHandle, KarteTyp.Hba, userId);
                 switch (pinStatus.Ergebnis)
                 {
-                    case PinErgebnisTyp.IstOk:
+                    case PinErgebnisTyp.Ok:
                         break;
-                    case PinErgebnisTyp.FehlerHandle:
+                    case PinErgebnisTyp.Fehler:
                         ret = "Bei der Freischaltung ist ein Fehler aufgetreten.";
                         break;
-                    case PinErgebnisTyp.FehlerPinFalsch:
+                    case PinErgebnisTyp.PinFalsch:
                         ret = "Die eingegeben PIN war falsch. Es bleiben noch " + pinStatus.VerbleibendeVersuche.ToString() + " Versuche.";
                         break;
                     default:
@@ -227,7 +227,7 @@ namespace Prilaria.ERezept.Daten
 
             try
             {
-                KarteTyp typ = kartenTyp == "SMCB" ? KarteTyp.SMCB : KarteTyp.HBA;
+                KarteTyp typ = kartenTyp == "SMCB" ? KarteTyp.Smcb : KarteTyp.Hba;
 
                 List<Karte> karten = this._adapterClient.GibAlleKarten();
                 Karte karte;
@@ -261,7 +261,7 @@ namespace Prilaria.ERezept.Daten
         {
             try
             {
-                return this._adapterClient.GibAlleKarten().Where(k => k.Typ == KarteTyp.HBA).ToList();
+                return this._adapterClient.GibAlleKarten().Where(k => k.Typ == KarteTyp.Hba).ToList();
             }
             catch (TiAdapterException ex)
             {
@@ -275,7 +275,7 @@ namespace Prilaria.ERezept.Daten
         {
             try
             {
-                return this._adapterClient.GibKartenZertifikat(kartenHandle, ZertifikatTyp.AUT, userId);
+                return this._adapterClient.GibKartenZertifikat(kartenHandle, ZertifikatTyp.Authentisierung, userId);
             }
             catch (TiAdapterException ex)
             {
@@ -292,7 +292,7 @@ namespace Prilaria.ERezept.Daten
             try
             {
 
-                return this._adapterClient.GibExterneAuthentifizierung(cardHandle, challengeHash, EaSignaturTyp.Base64, EaSignaturSchema.RsaPssSha256, "");
+                return this._adapterClient.GibExterneAuthentifizierung(cardHandle, challengeHash, EaSignaturTyp.Pkcs1, EaSignaturSchema.Pss, "");
             }
             catch (TiAdapterException ex)
             {
@@ -361,7 +361,7 @@ namespace Prilaria.ERezept.Daten
                         var signierenP = new SignierenParameter();
                         signierenP.DokumentBeschreibung = "eRezept für Medikation " + id;
                         signierenP.DokumentId = suffix + id;
-                        signierenP.SignaturTyp = SignaturTypTyp.Base64;
+                        signierenP.SignaturTyp = SignaturTypTyp.Cms;
                         signierenP.DokumentMimeTyp = "text/plain; charset=utf-8";
                         signierenP.EinfuegenSperrinformation = true;
                         signierenP.EinfuegenDokumentInSignatur = true;
@@ -374,7 +374,7 @@ namespace Prilaria.ERezept.Daten
                     if (parameter.Count > 0)
                     {
                         // Ab diesem Zeitpunkt werden alle xml dokumente mit der HBA signiert
-                        List<SignierenErgebnis> ergebnisse = this._adapterClient.SignierenDokument(parameter, karte.Handle, SignaturCryptTyp.CADES, userId, true);
+                        List<SignierenErgebnis> ergebnisse = this._adapterClient.SignierenDokument(parameter, karte.Handle, SignaturCryptTyp.NichtGesetzt, userId, true);
                         // Jede Erzeugung der Signatur muss geprüft werden
                         foreach (SignierenErgebnis e in ergebnisse)
                         {
@@ -417,7 +417,7 @@ namespace Prilaria.ERezept.Daten
             try
             {
                 ZertifikatErgebnis result = this._adapterClient.VerifizierenZertifikat(new System.Security.Cryptography.X509Certificates.X509Certificate2(zertifikat), Umgebung.Instanz.AktuelleZeit,"");
-                ret = result.Ergebnis == ZertifikatErgebnisTyp.Ok;
+                ret = result.Ergebnis == ZertifikatErgebnisTyp.Gueltig;
                 if (!ret)
                     throw new TiDatenException("Fehler bei der Zertifikatsüberprüfung: " + result.Fehler);
 
@@ -505,13 +505,13 @@ namespace Prilaria.ERezept.Daten
                 // PU oder RU ermitteln
                 if (Umgebung.Instanz.Typ == UmgebungTyp.PU)
                 {
-                    idpTyp = TiUmgebungTyp.Pu;
+                    idpTyp = TiUmgebungTyp.PU;
                     fdId = "CI-0000485";
                     idpId = "CI-0000484";
                 }
                 else
                 {
-                    idpTyp = TiUmgebungTyp.Ru;
+                    idpTyp = TiUmgebungTyp.RU;
                     fdId = "CI-0000471";
                     idpId = "CI-0000472";
 

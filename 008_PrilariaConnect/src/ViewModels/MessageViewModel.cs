@@ -112,7 +112,7 @@ namespace Prilaria.Connect.ViewModels
 
 			try
 			{
-				VerifizierungErgebnis result = await Task.Run(() => adapter.VerifizierenDokument(SignaturTypTyp.External, "Verifikation eArztbrief", ms.ToArray(), ""));
+				VerifizierungErgebnis result = await Task.Run(() => adapter.VerifizierenDokument(SignaturTypTyp.Cms, "Verifikation eArztbrief", ms.ToArray(), ""));
 				if (result is { })
 				{
 					StringBuilder sb = new StringBuilder();

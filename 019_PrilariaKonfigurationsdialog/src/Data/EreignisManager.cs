@@ -145,7 +145,7 @@ namespace Prilaria.Konfigurationsdialog.Data
 
                 // Any connection type other than WebClient makes the client non-web-server; this
                 // is also the value when the lookup throws before this line.
-                istWebServer = richtigeCetpKonfig.Verbindung == TiVerbindungTyp.WebClient;
+                istWebServer = richtigeCetpKonfig.Verbindung == TiVerbindungTyp.ServerTlsClientTls;
             }
             catch (Exception ex)
             {

@@ -59,7 +59,7 @@ namespace Prilaria.Konfigurationsdialog.Data
                     Parallel.ForEach(kartenliste, karte =>
                     {
                         //Schlüsselkarte nicht abrufen
-                        if (karte.Typ != KarteTyp.Schlsselkarte)
+                        if (karte.Typ != KarteTyp.Terminal)
                         {
                             KarteModel zuHinzufuegendeKarte = new KarteModel()
                             {
@@ -165,18 +165,18 @@ namespace Prilaria.Konfigurationsdialog.Data
             {
                 //gSMC-Karte
                 case KarteTyp.Smcb:
-                    return PinArtTyp.Pin;
+                    return PinArtTyp.Smc;
 
                 //eGK
                 case KarteTyp.Egk:
-                    return PinArtTyp.Puk;
+                    return PinArtTyp.Ch;
 
                 //eHBA
                 case KarteTyp.Hba:
-                    return PinArtTyp.Pin;
+                    return PinArtTyp.Ch;
 
                 default:
-                    return PinArtTyp.Puk;
+                    return PinArtTyp.Ch;
             }
         }
 
@@ -284,7 +284,7 @@ namespace Prilaria.Konfigurationsdialog.Data
                 string userId = string.Empty;
                 // A user id is looked up only for PIN and MobilePin; other PIN types are unlocked
                 // with an empty id.
-                if (pinArt == PinArtTyp.Pin || pinArt == PinArtTyp.MobilePin)
+                if (pinArt == PinArtTyp.Ch || pinArt == PinArtTyp.MobilePin)
                 {
                     userId = this._tiAdapterClient.GibUserIdZumHandle(karteHandle);
                 }
@@ -296,7 +296,7 @@ namespace Prilaria.Konfigurationsdialog.Data
                 this._logger.Fehler(e, "Beim Entsperren einer Karte ist ein Fehler aufgetreten", false);
                 // Failures are not thrown but come back as ProzessFehler, unlike the other PIN
                 // methods.
-                antwort.Ergebnis = PinErgebnisTyp.ProzessFehler;
+                antwort.Ergebnis = PinErgebnisTyp.Fehler;
             }
             return antwort;
         }
@@ -311,7 +311,7 @@ namespace Prilaria.Konfigurationsdialog.Data
             {
                 // The eGK PIN is always activated as CardholderVerification, whatever card the
                 // handle refers to.
-                this._tiAdapterClient.AktivierenPin(karteHandle, PinArtTyp.CardholderVerification);
+                this._tiAdapterClient.AktivierenPin(karteHandle, PinArtTyp.Ch);
             }
             catch(Exception e)
             {

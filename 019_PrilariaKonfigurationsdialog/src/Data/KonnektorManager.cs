@@ -71,8 +71,8 @@ namespace Prilaria.Konfigurationsdialog.Data
                             ServiceDienstPort = konn.ServiceDienstPort,
                             TlsPort = konn.TlsPort,
                             ServerZertifikatPfad = konn.ServerZertifikatPfad,
-                            ServicesVerbindung = konn.ServicesVerbindung == TiVerbindungTyp.Keine ? Authentisierung.Keine : Authentisierung.TlsServerUndClient,
-                            ServiceDienstVerbindung = konn.ServiceDienstVerbindung == TiVerbindungTyp.Keine ? Authentisierung.Keine : Authentisierung.TlsServerUndClient,
+                            ServicesVerbindung = konn.ServicesVerbindung == TiVerbindungTyp.KeinTls ? Authentisierung.Keine : Authentisierung.TlsServerUndClient,
+                            ServiceDienstVerbindung = konn.ServiceDienstVerbindung == TiVerbindungTyp.KeinTls ? Authentisierung.Keine : Authentisierung.TlsServerUndClient,
                             CetpDaten = konn.CetpDaten ?? new List<CetpKonfiguration>(),
                             OnlineCheck = (OnlineUeberpruefung)Enum.Parse(typeof(VsdmOnlineCheckTyp), konn.VsdmOnlineCheck.ToString())
 
@@ -102,8 +102,8 @@ namespace Prilaria.Konfigurationsdialog.Data
                     Url = konnektorModel.Hostname,
                     VsdmOnlineCheck = (VsdmOnlineCheckTyp)Enum.Parse(typeof(OnlineUeberpruefung), konnektorModel.OnlineCheck.ToString()),
                     // Muss gesetzt sein!
-                    ServicesVerbindung = TiVerbindungTyp.Ungesetzt,
-                    ServiceDienstVerbindung = TiVerbindungTyp.Ungesetzt,
+                    ServicesVerbindung = TiVerbindungTyp.ServerTlsClientTls,
+                    ServiceDienstVerbindung = TiVerbindungTyp.ServerTlsClientTls,
                 };
 
                 _tiAdapterClient.EinfuegenKonnektor(neuerKonnektor);
@@ -203,12 +203,12 @@ namespace Prilaria.Konfigurationsdialog.Data
                 };
                 // Authentisierung.Keine is 0, so Keine maps to Keine and TLS maps back to
                 // Ungesetzt, not to the type originally read.
-                neuerKonnektor.ServicesVerbindung = (int)konnektor.ServicesVerbindung == 0 ? TiVerbindungTyp.Keine : TiVerbindungTyp.Ungesetzt;
+                neuerKonnektor.ServicesVerbindung = (int)konnektor.ServicesVerbindung == 0 ? TiVerbindungTyp.KeinTls : TiVerbindungTyp.ServerTlsClientTls;
                 // The certificate path is kept only when the services connection uses TLS,
                 // otherwise it is cleared.
                 neuerKonnektor.ServerZertifikatPfad = konnektor.ServicesVerbindung == Authentisierung.TlsServerUndClient ? konnektor.ServerZertifikatPfad : string.Empty;
 
-                neuerKonnektor.ServiceDienstVerbindung = (int)konnektor.ServiceDienstVerbindung == 0 ? TiVerbindungTyp.Keine : TiVerbindungTyp.Ungesetzt;
+                neuerKonnektor.ServiceDienstVerbindung = (int)konnektor.ServiceDienstVerbindung == 0 ? TiVerbindungTyp.KeinTls : TiVerbindungTyp.ServerTlsClientTls;
                 // Ports are saved as 0 when the value is null or the service connection is Keine;
                 // for example TLS with TlsPort 443 keeps 443, Keine with 443 saves 0.
                 neuerKonnektor.TlsPort = konnektor.TlsPort.HasValue && (int)konnektor.ServiceDienstVerbindung != 0 ? konnektor.TlsPort.Value : 0;
@@ -286,8 +286,8 @@ namespace Prilaria.Konfigurationsdialog.Data
                         ServiceDienstPort = konn.ServiceDienstPort,
                         TlsPort = konn.TlsPort,
                         ServerZertifikatPfad = konn.ServerZertifikatPfad,
-                        ServicesVerbindung = konn.ServicesVerbindung == TiVerbindungTyp.Keine ? Authentisierung.Keine : Authentisierung.TlsServerUndClient,
-                        ServiceDienstVerbindung = konn.ServiceDienstVerbindung == TiVerbindungTyp.Keine ? Authentisierung.Keine : Authentisierung.TlsServerUndClient,
+                        ServicesVerbindung = konn.ServicesVerbindung == TiVerbindungTyp.KeinTls ? Authentisierung.Keine : Authentisierung.TlsServerUndClient,
+                        ServiceDienstVerbindung = konn.ServiceDienstVerbindung == TiVerbindungTyp.KeinTls ? Authentisierung.Keine : Authentisierung.TlsServerUndClient,
                         CetpDaten = konn.CetpDaten ?? new List<CetpKonfiguration>(),
                         OnlineCheck = (OnlineUeberpruefung)Enum.Parse(typeof(VsdmOnlineCheckTyp), konn.VsdmOnlineCheck.ToString())
                     };

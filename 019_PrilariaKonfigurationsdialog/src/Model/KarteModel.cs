@@ -14,7 +14,7 @@ namespace Prilaria.Konfigurationsdialog.Model
             Iccsn = string.Empty;
             Halter = string.Empty;
             Slot = 0;
-            Typ = KarteTyp.EGK;
+            Typ = KarteTyp.Egk;
             Kvnr = string.Empty;
             TerminalId = string.Empty;
             PinStatus = new PinStatus();

@@ -1295,7 +1295,7 @@ namespace Prilaria.TiAdapter.Daten
                 // Any schema other than Pkcs15 selects PSS; any type other than Rsa selects the
                 // ECDSA URI.
                 param.SignatureSchemes = (signaturSchema == EaSignaturSchema.Pkcs15) ? "RSASSA-PKCS1-v1_5" : "RSASSA-PSS";
-                param.SignatureType = (signaturTyp == EaSignaturTyp.Rsa) ? "urn:ietf:rfc:3447" : "urn:bsi:tr:03111:ecdsa";
+                param.SignatureType = (signaturTyp == EaSignaturTyp.Pkcs1) ? "urn:ietf:rfc:3447" : "urn:bsi:tr:03111:ecdsa";
                 param.Base64Value = zuSignierendeDaten;
 
                 Ergebnis ergebnis = Client.AuthExternalAuthenticate(kontext, param);

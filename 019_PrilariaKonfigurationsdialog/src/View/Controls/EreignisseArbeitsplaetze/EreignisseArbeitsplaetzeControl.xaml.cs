@@ -144,7 +144,7 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.EreignisseArbeitsplaetze
             // state. An empty list defaults to no TLS.
             if (_ereignisseArbeitsplaetzeViewModel.CetpDatenDesKonnektors.Any())
             {
-                if (_ereignisseArbeitsplaetzeViewModel.CetpDatenDesKonnektors.First().Verbindung != TiVerbindungTyp.KeinTLS)
+                if (_ereignisseArbeitsplaetzeViewModel.CetpDatenDesKonnektors.First().Verbindung != TiVerbindungTyp.KeinTls)
                 {
                     RadioButtonTLS.IsChecked = true;
                 }
@@ -371,7 +371,7 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.EreignisseArbeitsplaetze
                 {
                     ZertifikatPasswort = ZertifikatPasswort,
                     ZertifikatPfad = Zertifikatspfad,
-                    Verbindung = IstTls ? TiVerbindungTyp.TLS : TiVerbindungTyp.KeinTLS,
+                    Verbindung = IstTls ? TiVerbindungTyp.ServerTlsClientTls : TiVerbindungTyp.KeinTls,
                     Port = 9011,
                     Arbeitsplatz = KonUndManVm.Arbeitsplatz
                 });
@@ -382,7 +382,7 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.EreignisseArbeitsplaetze
             {
                 foreach (var konfig in AusgewaehlterKonnektor.CetpDaten)
                 {
-                    konfig.Verbindung = IstTls ? TiVerbindungTyp.TLS : TiVerbindungTyp.KeinTLS;
+                    konfig.Verbindung = IstTls ? TiVerbindungTyp.ServerTlsClientTls : TiVerbindungTyp.KeinTls;
                     konfig.ZertifikatPasswort = ZertifikatPasswort;
                     konfig.ZertifikatPfad = Zertifikatspfad;
                 }

@@ -85,11 +85,11 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
                     try
                     {
                         var neuePinErgebnis = _terminalsUndKartenViewModel.AendernPin();
-                        if(neuePinErgebnis.Ergebnis == PinErgebnisTyp.FalschErsterEingabeversuch)
+                        if(neuePinErgebnis.Ergebnis == PinErgebnisTyp.PinFalsch)
                         {
                             XceedMessagebox.NeueFehlerMessagebox($"Anscheinend haben Sie eine falsche PIN eingegeben.\nSie haben noch {neuePinErgebnis.VerbleibendeVersuche} Versuche!", "PIN falsch", false);
                         }
-                        else if (neuePinErgebnis.Ergebnis == PinErgebnisTyp.AbbruchPinGesperrt)
+                        else if (neuePinErgebnis.Ergebnis == PinErgebnisTyp.IstBlockiert)
                         {
                             XceedMessagebox.NeueFehlerMessagebox("Anscheinend haben Sie eine falsche PIN eingegeben.\nDie PIN ist nun für diese Karte gesperrt. Bitte entsperren Sie diese Karte Mithilfe Ihrer PUK.", "PIN falsch. Karte gesperrt", false);
                         }
@@ -119,11 +119,11 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
                 // The fallback new PinAenderung() is unreachable because Cancel was excluded
                 // above; it only keeps the expression total.
                 neuePinErgebnis = auswahl == MessageBoxResult.Yes ? _terminalsUndKartenViewModel.AendernPinHba(PinArtTyp.Ch) : auswahl == MessageBoxResult.No ? _terminalsUndKartenViewModel.AendernPinHba(PinArtTyp.Qes) : new PinAenderung();
-                if (neuePinErgebnis.Ergebnis == PinErgebnisTyp.FalschErsterEingabeversuch)
+                if (neuePinErgebnis.Ergebnis == PinErgebnisTyp.PinFalsch)
                 {
                     XceedMessagebox.NeueFehlerMessagebox($"Anscheinend haben Sie eine falsche PIN eingegeben.\nSie haben noch {neuePinErgebnis.VerbleibendeVersuche} Versuche!", "PIN falsch", false);
                 }
-                else if (neuePinErgebnis.Ergebnis == PinErgebnisTyp.AbbruchPinGesperrt)
+                else if (neuePinErgebnis.Ergebnis == PinErgebnisTyp.IstBlockiert)
                 {
                     XceedMessagebox.NeueFehlerMessagebox($"Anscheinend haben Sie eine falsche PIN eingegeben.\nDie PIN.{pinartName} ist nun für diese Karte gesperrt. Bitte entsperren Sie diese Karte Mithilfe Ihrer PUK.", "PIN falsch. Karte gesperrt", false);
                 }
@@ -180,7 +180,7 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
                             case MessageBoxResult.Cancel:
                                 break;
                             default:
-                                var pinArt = auswahl == MessageBoxResult.Yes ? PinArtTyp.Patient : PinArtTyp.Vertreter;
+                                var pinArt = auswahl == MessageBoxResult.Yes ? PinArtTyp.Ch : PinArtTyp.AmtsRep;
                                 neuePinErgebnis = _terminalsUndKartenViewModel.AendernPin(pinArt);
                                 break;
                         }
@@ -195,7 +195,7 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
                     {
                         // Any result other than success, including a wrong first attempt, gets the
                         // same generic message here.
-                        if (neuePinErgebnis.Ergebnis != PinErgebnisTyp.Erfolgreich)
+                        if (neuePinErgebnis.Ergebnis != PinErgebnisTyp.Ok)
                         {
                             XceedMessagebox.NeueFehlerMessagebox("Beim Ändern der PIN ist ein Fehler aufgetreten. Möglicherweise haben Sie die falsche PIN eingegeben.\nBitte beachten Sie die verbleibenden PIN-Versuche und versuchen Sie es erneut.", "Fehler bei PIN-Änderung", false);
                         }
@@ -257,11 +257,11 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
                         {
                             case MessageBoxResult.Yes:
                                 XceedMessagebox.NeueInfoMessagebox("Bitte entsperren Sie die Karte am Lesegerät und vergeben Sie anschließend die neue PIN.", "");
-                                pinErgebnis = _terminalsUndKartenViewModel.EntsperrenKarte(PinArtTyp.ExternalAuth, true);
+                                pinErgebnis = _terminalsUndKartenViewModel.EntsperrenKarte(PinArtTyp.Smc, true);
                                break;
                             case MessageBoxResult.No:
                                 XceedMessagebox.NeueInfoMessagebox("Bitte entsperren Sie die Karte am Lesegerät.", "");
-                                pinErgebnis = _terminalsUndKartenViewModel.EntsperrenKarte(PinArtTyp.ExternalAuth, false);
+                                pinErgebnis = _terminalsUndKartenViewModel.EntsperrenKarte(PinArtTyp.Smc, false);
                                 break;
                             // Only the SMC-B branch returns on cancel, so its cancel shows no
                             // error; HBA and eGK cancels fall through to the error check.
@@ -278,7 +278,7 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
                                 }
                             default:
                                 {
-                                    var usedPinArt = auswahl == MessageBoxResult.Yes ? PinArtTyp.Patient : PinArtTyp.Vertreter;
+                                    var usedPinArt = auswahl == MessageBoxResult.Yes ? PinArtTyp.Ch : PinArtTyp.AmtsRep;
                                     var frageNeuePintypCast = XceedMessagebox.MessageboxMitEntscheidung("Möchten Sie im Anschluss gleich eine neue PIN vergeben?", "Entsperrungsvorgang", "Ja, neue PIN vergeben", "Nein, keine neue PIN vergeben", "Abbrechen");
                                     if (frageNeuePintypCast != MessageBoxResult.Cancel)
                                     {
@@ -294,7 +294,7 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
             {
                 XceedMessagebox.NeueFehlerMessagebox("Beim Entsperren der Karte ist ein Fehler aufgetreten", "Fehler beim Entsperren", true);
             }
-            if(pinErgebnis != PinErgebnisTyp.Erfolgreich)
+            if(pinErgebnis != PinErgebnisTyp.Ok)
             {
                 XceedMessagebox.NeueFehlerMessagebox("Beim Entsperren der Karte ist ein Fehler aufgetreten", "Fehler beim Entsperren", true);
             }
@@ -314,11 +314,11 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
                 try
                 {
                     var resultat = _terminalsUndKartenViewModel.ErhoeheSicherheitszustand();
-                    if (resultat.Ergebnis == PinErgebnisTyp.FalschErsterEingabeversuch)
+                    if (resultat.Ergebnis == PinErgebnisTyp.PinFalsch)
                     {
                         XceedMessagebox.NeueFehlerMessagebox($"Anscheinend haben Sie eine falsche PIN eingegeben\nSie haben noch {resultat.VerbleibendeVersuche} Versuche!", "PIN falsch", false);
                     }
-                    else if (resultat.Ergebnis == PinErgebnisTyp.AbbruchPinGesperrt)
+                    else if (resultat.Ergebnis == PinErgebnisTyp.IstBlockiert)
                     {
                         XceedMessagebox.NeueFehlerMessagebox("Anscheinend haben Sie eine falsche PIN eingegeben\nDie PIN.CH ist nun für diese Karte gesperrt. Bitte entsperren Sie diese Karte Mithilfe Ihrer PUK.", "PIN falsch. Karte gesperrt", false);
                     }
