@@ -114,7 +114,7 @@ namespace Prilaria.TiAdapter.Daten
             {
                 byte[] ecode = new byte[2];
 
-                if (Encoding.Default.GetBytes(new char[] { c }, 0, 1, ecode, 0) == 1)
+                if (Encoding.GetEncoding(1252).GetBytes(new char[] { c }, 0, 1, ecode, 0) == 1)
                     erg = (int)ecode[0];
                 else
                     erg = (int)((((uint)ecode[0]) << 16) + (uint)ecode[1]);

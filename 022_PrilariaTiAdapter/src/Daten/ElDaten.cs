@@ -584,7 +584,7 @@ namespace Prilaria.TiAdapter.Daten {
                         // Only the digits of the stored LANR are kept, and ti_hba is looked up
                         // with this value. A LANR stored with separators, such as "12-345",
                         // therefore matches the ti_hba row "12345".
-                        hbaDaten.Lanr = reader.GetFpString("bs_lanr").GibNurZahlen(); // NON-NLS
+                        hbaDaten.Lanr = Hilfsfunktionen.GibNurZahlen(reader.GetFpString("bs_lanr")); // NON-NLS
                         // Title and first name are joined first and trimmed, then the surname is
                         // added and the whole is trimmed again. With no title, "Anna" and "Muster"
                         // give "Anna Muster" without a leading blank.
