@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
-using System.Runtime.Serialization;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Prilaria.TI.Konnektor;
@@ -11,78 +11,98 @@ using Prilaria.TiAdapter;
 using Prilaria.TiAdapter.Daten;
 using Xunit;
 
-public class TiAdapterTests
+namespace Backend.Tests
 {
-    // Antwortet anstelle der TI-Lage-API und merkt sich die angefragte Adresse.
-    class TiLageHandler : HttpClientHandler
+    public class TiAdapterTests
     {
-        readonly HttpStatusCode _code;
-        readonly string _json;
-        public Uri Adresse;
-        public TiLageHandler(HttpStatusCode code, string json) { _code = code; _json = json; }
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage r, CancellationToken t)
+        // Antwortet anstelle der TI-Lage-API und merkt sich die angefragte Adresse.
+        class TiLageHandler : HttpClientHandler
         {
-            Adresse = r.RequestUri;
-            return Task.FromResult(new HttpResponseMessage(_code) { Content = new StringContent(_json) });
+            readonly HttpStatusCode _code;
+            readonly string _json;
+            public Uri Adresse;
+            public TiLageHandler(HttpStatusCode code, string json) { _code = code; _json = json; }
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage r, CancellationToken t)
+            {
+                Adresse = r.RequestUri;
+                return Task.FromResult(new HttpResponseMessage(_code) { Content = new StringContent(_json) });
+            }
         }
-    }
 
-    static List<FachdienstStatus> Abfragen(TiLageHandler handler, TiUmgebungTyp umgebung)
-    {
-        var rest = new RestDaten();
-        typeof(RestDaten).GetField("_clientHandler", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(rest, handler);
-        return rest.AbfragenTiFachdienstStatus(umgebung);
-    }
+        static List<FachdienstStatus> Abfragen(TiLageHandler handler, TiUmgebungTyp umgebung)
+        {
+            var rest = new RestDaten();
+            typeof(RestDaten).GetField("_clientHandler", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(rest, handler);
+            return rest.AbfragenTiFachdienstStatus(umgebung);
+        }
 
-    [Fact]
-    public void FachdienstStatusAusTiLage()
-    {
-        var handler = new TiLageHandler(HttpStatusCode.OK,
-            "[{\"time\":\"2024-05-02T10:00:00\",\"ci\":\"CI-0000471\",\"bu\":\"RU\",\"organization\":\"gematik\",\"product\":\"E-Rezept\",\"pdt\":\"erp\",\"availability\":1,\"comment\":\"ok\"}," +
-            "{\"time\":\"2024-05-02T10:00:00\",\"ci\":\"CI-0000472\",\"bu\":\"INT\",\"availability\":0}]");
-        var status = Abfragen(handler, TiUmgebungTyp.RU);
+        [Fact]
+        public void FachdienstStatusAusTiLage()
+        {
+            var handler = new TiLageHandler(HttpStatusCode.OK,
+                "[{\"time\":\"2024-05-02T10:00:00\",\"ci\":\"CI-0000471\",\"bu\":\"RU\",\"organization\":\"gematik\",\"product\":\"E-Rezept\",\"pdt\":\"erp\",\"availability\":1,\"comment\":\"ok\"}," +
+                "{\"time\":\"2024-05-02T10:00:00\",\"ci\":\"CI-0000472\",\"bu\":\"INT\",\"availability\":0}]");
+            var status = Abfragen(handler, TiUmgebungTyp.RU);
 
-        Assert.EndsWith("/tilage/bu/RU", handler.Adresse.AbsoluteUri);
-        Assert.Equal(2, status.Count);
-        Assert.Equal("CI-0000471", status[0].FachdienstId);
-        Assert.True(status[0].IstVerfuegbar);
-        Assert.Equal(TiUmgebungTyp.RU, status[0].Umgebung);
-        Assert.Equal("ok", status[0].Kommentar);
-        Assert.False(status[1].IstVerfuegbar);
-        Assert.Equal(TiUmgebungTyp.Intern, status[1].Umgebung);
-        Assert.Equal("", status[1].Kommentar);
-    }
+            Assert.EndsWith("/tilage/bu/RU", handler.Adresse.AbsoluteUri);
+            Assert.Equal(2, status.Count);
+            Assert.Equal("CI-0000471", status[0].FachdienstId);
+            Assert.True(status[0].IstVerfuegbar);
+            Assert.Equal(TiUmgebungTyp.RU, status[0].Umgebung);
+            Assert.Equal("ok", status[0].Kommentar);
+            Assert.False(status[1].IstVerfuegbar);
+            Assert.Equal(TiUmgebungTyp.Intern, status[1].Umgebung);
+            Assert.Equal("", status[1].Kommentar);
+        }
 
-    [Fact]
-    public void FachdienstStatusUnbekannteAdresse()
-    {
-        var ex = Assert.Throws<TiAdapterException>(() => Abfragen(new TiLageHandler(HttpStatusCode.NotFound, ""), TiUmgebungTyp.PU));
-        Assert.Contains("nicht bekannt", ex.Message);
-    }
+        [Fact]
+        public void FachdienstStatusUnbekannteAdresse()
+        {
+            var ex = Assert.Throws<TiAdapterException>(() => Abfragen(new TiLageHandler(HttpStatusCode.NotFound, ""), TiUmgebungTyp.PU));
+            Assert.Contains("nicht bekannt", ex.Message);
+        }
 
-    [Fact]
-    public void PasswortVerschluesselnUndEntschluesseln()
-    {
-        string gespeichert = Hilfsfunktionen.VerschluesselnPasswort("Konnektor-Pw1");
-        Assert.NotEqual("Konnektor-Pw1", gespeichert);
-        Assert.Equal("Konnektor-Pw1", Hilfsfunktionen.EntschluesselnPasswort(gespeichert));
-        Assert.Equal("", Hilfsfunktionen.EntschluesselnPasswort(""));
-    }
+        [Fact]
+        public void PasswortVerschluesselnUndEntschluesseln()
+        {
+            string gespeichert = Hilfsfunktionen.VerschluesselnPasswort("Konnektor-Pw1");
+            Assert.NotEqual("Konnektor-Pw1", gespeichert);
+            Assert.Equal("Konnektor-Pw1", Hilfsfunktionen.EntschluesselnPasswort(gespeichert));
+            Assert.Equal("", Hilfsfunktionen.EntschluesselnPasswort(""));
+        }
 
-    [Fact]
-    public void KonnektorErgebnisseAufAdapterTypen()
-    {
-        object tiDaten = FormatterServices.GetUninitializedObject(typeof(TiDaten));
-        object Rufe(string methode, object arg) => typeof(TiDaten).GetMethod(methode, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tiDaten, new[] { arg });
+        const string Soap = "<s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/' xmlns:c='http://ws.gematik.de/conn/ConnectorCommon/v5.0'" +
+            " xmlns:cs='http://ws.gematik.de/conn/CardService/v8.1' xmlns:cc='http://ws.gematik.de/conn/CardServiceCommon/v2.0'><s:Body>{0}</s:Body></s:Envelope>";
 
-        var karte = (Karte)Rufe("GibKartenInformationen", new KartenInfo { CardHandle = "H1", CardType = "HBAx", SlotId = "x", ObjectSystemVersion = "4.4.0" });
-        Assert.Equal(KarteTyp.Hba, karte.Typ);
-        Assert.Equal("H1", karte.Handle);
-        Assert.Equal(new Version(4, 4, 0), karte.ObjektVersion);
-        Assert.Equal(KarteTyp.Smcb, ((Karte)Rufe("GibKartenInformationen", new KartenInfo { CardType = "HSMB" })).Typ);
-        Assert.Equal(KarteTyp.Unbekannt, ((Karte)Rufe("GibKartenInformationen", new KartenInfo { CardType = "ZOD_2.0" })).Typ);
+        static string KarteXml(string typ, string slot, string kvnr) =>
+            "<cs:Card><c:CardHandle>H-" + typ + "</c:CardHandle><cc:CardType>" + typ + "</cc:CardType><cc:Iccsn>80276</cc:Iccsn><cc:CtId>CT1</cc:CtId>" +
+            "<cc:SlotId>" + slot + "</cc:SlotId><cs:InsertTime>2024-01-02T03:04:05Z</cs:InsertTime><cs:CardHolderName>Praxis</cs:CardHolderName>" + kvnr + "</cs:Card>";
 
-        Assert.Equal(PinErgebnisTyp.IstBlockiert, Rufe("GibPinErgbnis", "nowblocked"));
-        Assert.Equal(PinErgebnisTyp.PinFalsch, Rufe("GibPinErgbnis", "REJECTED"));
+        [Fact]
+        public void KonnektorErgebnisseAufAdapterTypen()
+        {
+            using (var events = new KonnektorAttrappe(string.Format(Soap, "<GetCardsResponse xmlns='http://ws.gematik.de/conn/EventService/v7.2'>" +
+                "<c:Status><c:Result>OK</c:Result></c:Status><cs:Cards>" + KarteXml("EGK", "1", "<cs:Kvnr>A123456789</cs:Kvnr>") + KarteXml("HBAx", "2", "") +
+                KarteXml("SMC-B", "3", "") + KarteXml("SMC-KT", "4", "") + "</cs:Cards></GetCardsResponse>"), "text/xml"))
+            using (var cards = new KonnektorAttrappe(string.Format(Soap, "<cs:VerifyPinResponse><c:Status><c:Result>OK</c:Result></c:Status>" +
+                "<cc:PinResult>REJECTED</cc:PinResult><cc:LeftTries>2</cc:LeftTries></cs:VerifyPinResponse>"), "text/xml"))
+            {
+                var dienste = new TiDienstVerwaltung(new Konnektor(), "WP1", "M1");
+                dienste.SetzenDienste(new List<TiDienst> {
+                    new TiDienst { Name = "EventService", DienstVersion = new Version(7, 2, 0), Url = events.Url },
+                    new TiDienst { Name = "CardService", DienstVersion = new Version(8, 1, 2), Url = cards.Url } });
+                var tiDaten = new TiDaten(dienste, null, new KonnektorClient());
+
+                List<Karte> karten = tiDaten.GibAlleKarten();
+                Assert.Equal(new[] { KarteTyp.Egk, KarteTyp.Hba, KarteTyp.Smcb, KarteTyp.Terminal }, karten.Select(k => k.Typ).ToArray());
+                Assert.Equal("A123456789", karten[0].Kvnr);
+                Assert.Equal(3, karten[2].Slot);
+
+                PinAenderung pin = tiDaten.VerifizierenPin("H-SMC-B", KarteTyp.Smcb);
+                Assert.Contains("PIN.SMC", cards.Anfrage);
+                Assert.Equal(PinErgebnisTyp.PinFalsch, pin.Ergebnis);
+                Assert.Equal(2, pin.VerbleibendeVersuche);
+            }
+        }
     }
 }
