@@ -24,7 +24,7 @@ namespace x.archiv.Contract.Interfaces.Extern
 		/// The result pairs the HTTP status with the returned text, so callers should check the
 		/// status before using the text.
 		/// </summary>
-		Task<(HttpStatusCode, string)> EchoAsync(string echoString);
+		Task<(HttpStatusCode status, string echoString)> EchoAsync(string echoString);
 
 		Task<bool> HasApiKeyAsync();
 
@@ -35,13 +35,13 @@ namespace x.archiv.Contract.Interfaces.Extern
 		/// Returns the status together with the list, so a failed call can be told apart from an
 		/// empty result.
 		/// </summary>
-		Task<(HttpStatusCode, IList<MediDokExaminationInformationDto>)> 
+		Task<(HttpStatusCode status, IList<MediDokExaminationInformationDto> result)> 
 			GetExaminationInformationAsync(string patientId, MediDokExaminationQueryDto dto);
         Task SaveKarteiSettingsAsync(KarteikarteDto settings);
         Task SaveOthersSettingsAsync(OthersDto settings);
         Task<KarteikarteDto> LoadKarteiSettingsAsync();
         Task<OthersDto> LoadOthersSettingsAsync();
-        Task<(HttpStatusCode, IEnumerable<string>)> GetCategoryListAsync();
+        Task<(HttpStatusCode status, IEnumerable<string> categoryList)> GetCategoryListAsync();
 		Task ActivatePluginAsync();
     }
 }
