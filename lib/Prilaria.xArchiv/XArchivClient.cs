@@ -1,0 +1,62 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading.Tasks;
+using x.archiv.Body;
+using x.archiv.Contract.Dtos;
+using x.archiv.Contract.Interfaces.Extern;
+
+namespace Prilaria.xArchiv
+{
+    /// <summary>
+    /// Opens xArchiv documents of the current patient from Elwin. The connection to the xArchiv
+    /// server (Schnittstelle) is made on first use and kept; it reports the current patient and user
+    /// to the server through SignalR, as the practice system's own side does.
+    /// </summary>
+    public class XArchivClient : IDisposable
+    {
+        private IXArchivePvsSchnittstelle _schnittstelle;
+
+        public string ElPfad { get; set; }
+
+        /// <summary>
+        /// Passed to xArchiv as the practitioner.
+        /// </summary>
+        public string Mandant { get; set; }
+
+        public string PatNr { get; set; }
+
+        public string Station { get; set; }
+
+        /// <summary>
+        /// Passed to xArchiv as the user.
+        /// </summary>
+        public string Login { get; set; }
+
+        /// <summary>
+        /// Folder of the ServiceProvider's data (serviceprovider.ini): ElPfad\SeP.
+        /// </summary>
+        public string SePPfad => Path.Combine(ElPfad, "SeP");
+
+        /// <summary>
+        /// Has xArchiv show the document with the given reference of patient PatNr.
+        /// </summary>
+        public Task OpenDocumentAsync(int documentReference)
+        {
+            return GibSchnittstelle().OpenDocument(ContextCreator.GetContext(Login, Mandant), PatNr,
+                documentReference.ToString(CultureInfo.InvariantCulture));
+        }
+
+        private IXArchivePvsSchnittstelle GibSchnittstelle()
+        {
+            return _schnittstelle ??= new Schnittstelle(SePPfad,
+                () => new CurrentContextDto { UserId = Login, PractitionerId = Mandant, PatientId = PatNr });
+        }
+
+        public void Dispose()
+        {
+            _schnittstelle?.Dispose();
+            _schnittstelle = null;
+        }
+    }
+}
