@@ -2,8 +2,8 @@
 // It answers, on 127.0.0.1 only, the REST calls of 025's RestAdapter under /{Instanz}/xarchiv/rest/
 // (apikey, echo, pingmedidok, ping, PerformMediDokFeature, OpenDocument, GetExaminationInformation,
 // KarteiSettings, OthersSettings, GetCategoryList) and the ASP.NET SignalR 2 connection of
-// 025's SignalRConnection under /{Instanz}/xArchiv/signalr/ (negotiate, connect/start/send/abort over
-// server-sent events, hub "SessionHub"). Its data (pairing, examinations with their documents,
+// 025's SignalRConnection under /{Instanz}/xArchiv/signalr/signalr/ (the hub URL plus the client's default
+// "/signalr"; negotiate, connect/start/send/abort over server-sent events, hub "SessionHub"). Its data (pairing, examinations with their documents,
 // settings) is held in memory; what the clients asked for is kept in lists for inspection.
 using System;
 using System.Collections.Generic;
@@ -127,9 +127,10 @@ namespace XArchivServer
                 {
                     Rest(ctx, teile.Skip(3).ToArray());
                 }
-                else if (teile[2].Equals("signalr", StringComparison.OrdinalIgnoreCase) && teile.Length == 4)
+                else if (teile.Length == 5 && teile[2].Equals("signalr", StringComparison.OrdinalIgnoreCase)
+                                          && teile[3].Equals("signalr", StringComparison.OrdinalIgnoreCase))
                 {
-                    SignalR(ctx, teile[3].ToLowerInvariant());
+                    SignalR(ctx, teile[4].ToLowerInvariant());
                 }
                 else
                 {
@@ -237,7 +238,7 @@ namespace XArchivServer
                     lock (_verbindungen) _verbindungen[id] = new SseVerbindung();
                     Antworten(ctx, HttpStatusCode.OK, new JObject
                     {
-                        ["Url"] = $"/{Instanz}/xArchiv/signalr", ["ConnectionToken"] = id, ["ConnectionId"] = id,
+                        ["Url"] = $"/{Instanz}/xArchiv/signalr/signalr", ["ConnectionToken"] = id, ["ConnectionId"] = id,
                         ["KeepAliveTimeout"] = null, ["DisconnectTimeout"] = 30.0, ["ConnectionTimeout"] = 110.0,
                         ["TryWebSockets"] = false, ["ProtocolVersion"] = query["clientProtocol"] ?? "1.5",
                         ["TransportConnectTimeout"] = 5.0, ["LongPollDelay"] = 0.0
