@@ -9,6 +9,9 @@ namespace ServiceProvider.Common.Utils;
 /// </summary>
 internal sealed class INIFileAccess
 {
+		// kernel32 exists only on Windows; elsewhere (Mono) the file is read by ManagedIni.
+		private static bool IsWindows => System.Environment.OSVersion.Platform == System.PlatformID.Win32NT;
+
 		[DllImport("kernel32.dll", CharSet = CharSet.Ansi, EntryPoint = "GetPrivateProfileString")]
 		private static extern int GetPrivateProfileString(string lpAppName, string lpKeyName, string lpDefault, StringBuilder lpReturnedString, uint nSize, string lpFileName);
 
@@ -28,6 +31,11 @@ internal sealed class INIFileAccess
 		/// <returns>Ermittelter Wert</returns>
 		public static string GetPrivateProfileString(string appName, string keyName, string defaultValue, string fileName)
 		{
+				if (!IsWindows)
+				{
+						return ManagedIni.Read(appName, keyName, fileName) ?? defaultValue;
+				}
+
 				// Values longer than 1023 characters are cut off by the API, because the buffer
 				// holds 1024 characters including the terminator.
 				var data = new StringBuilder(1024);
@@ -45,6 +53,11 @@ internal sealed class INIFileAccess
 		/// <returns>Den ermittelten Wert. Ist der Wert nicht in der Datei enthalten, wird -1 zurückgegeben.</returns>
 		public static int GetPrivateProfileInt(string appName, string keyName, string fileName)
 		{
+				if (!IsWindows)
+				{
+						return int.TryParse(ManagedIni.Read(appName, keyName, fileName), out var value) ? value : -1;
+				}
+
 				// -1 means the key is missing, so a stored value of -1 cannot be told apart from a
 				// missing key.
 				return GetPrivateProfileInt(appName, keyName, -1, fileName);
