@@ -34,11 +34,6 @@ namespace Prilaria.xArchiv
         public string Login { get; set; }
 
         /// <summary>
-        /// Folder of the ServiceProvider's data (serviceprovider.ini): ElPfad\SeP.
-        /// </summary>
-        public string SePPfad => Path.Combine(ElPfad, "SeP");
-
-        /// <summary>
         /// Has xArchiv show the document with the given reference of patient PatNr.
         /// </summary>
         public Task OpenDocumentAsync(int documentReference)
@@ -49,7 +44,8 @@ namespace Prilaria.xArchiv
 
         private IXArchivePvsSchnittstelle GibSchnittstelle()
         {
-            return _schnittstelle ??= new Schnittstelle(SePPfad,
+            // The ServiceProvider's data (serviceprovider.ini, the xarchiv table) lies in ElPfad\SeP.
+            return _schnittstelle ??= new Schnittstelle(Path.Combine(ElPfad, "SeP"),
                 () => new CurrentContextDto { UserId = Login, PractitionerId = Mandant, PatientId = PatNr });
         }
 
