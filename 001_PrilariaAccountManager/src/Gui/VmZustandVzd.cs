@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using Prilaria.AccountManager.Daten;
 using Prilaria.AccountManager.Interface.Logging;
-using Prilaria.AccountManager.Interface.Verwaltung.TiModulAccount;
 
 namespace Prilaria.AccountManager.Gui
 {
