@@ -114,6 +114,11 @@ namespace Prilaria.AccountManager.Daten
                 Logger.Logeintrag("Ausnahme beim Start des Clientmoduls: " + ex.LoggerAnzeige(), LoggingStufe.Fehler);
                 return ex.KundenAnzeige();
             }
+            catch (Exception ex)
+            {
+                Logger.Logeintrag("Ausnahme beim Start des Clientmoduls", ex);
+                return "Beim Start des Clientmoduls ist folgender Fehler aufgetreten: " + ex.Message;
+            }
         }
 
         public string StoppenClientModul()

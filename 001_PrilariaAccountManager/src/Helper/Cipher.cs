@@ -75,7 +75,7 @@ namespace Prilaria.AccountManager.Helper
             if (iAsc >= 128)
             {
                 byte[] buffer = new byte[2];
-                int back = Encoding.Default.GetBytes(new char[] { c }, 0, 1, buffer, 0);
+                int back = Encoding.GetEncoding(1252).GetBytes(new char[] { c }, 0, 1, buffer, 0);
                 if (back == 1)
                 {
                     iAsc = buffer[0];
