@@ -1,10 +1,8 @@
 using Hl7.Fhir.Model;
 using Prilaria.ERezept.Bo;
-using Prilaria.ERezept.Bo.ProfilTypen;
 using Prilaria.ERezept.Daten;
 using Prilaria.ERezept.Helfer;
 using Prilaria.ERezept.Logging;
-using Prilaria.ERezept.Qes;
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;

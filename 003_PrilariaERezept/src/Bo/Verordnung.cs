@@ -1,6 +1,5 @@
 using Hl7.Fhir.Model;
 using Newtonsoft.Json.Linq;
-using Prilaria.ERezept.Bo.ProfilTypen;
 using Prilaria.ERezept.Daten;
 using Prilaria.ERezept.Helfer;
 using System;

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Data;
 using System.Data.OleDb;
 using Prilaria.Common.Database;
-using Prilaria.Common.Wpf.Dialogs;
 using Prilaria.ERezept.Bo;
 using Prilaria.ERezept.Helfer;
 
