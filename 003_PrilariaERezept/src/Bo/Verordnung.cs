@@ -351,8 +351,8 @@ namespace Prilaria.ERezept.Bo
                 }
                 ressource.Extension.Add(extMehrfachVeordnung);
 
-                ressource.Status = MedicationRequest.medicationrequestStatus.Active;
-                ressource.Intent = MedicationRequest.medicationRequestIntent.Order;
+                ressource.Status = MedicationRequest.MedicationrequestStatus.Active;
+                ressource.Intent = MedicationRequest.MedicationRequestIntent.Order;
 
                 //Medikation
                 ressource.Medication = new ResourceReference(MedikationDaten.LokaleUrl);

@@ -70,7 +70,7 @@ namespace Prilaria.ERezept.Daten
                 flowtyp = "https://gematik.de/fhir/erp/CodeSystem/GEM_ERP_CS_FlowType";
             }
 
-            if (workflowtyp == WorkflowTyp.KeinTyp)
+            if (workflowtyp == WorkflowTyp.Unbekannt)
             {
                 throw new ErezeptException("Es wurde keine gültiger Workflowtyp übergeben.");
             }

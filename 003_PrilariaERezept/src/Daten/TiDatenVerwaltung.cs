@@ -339,7 +339,7 @@ namespace Prilaria.ERezept.Daten
                             // OK skall deaktiviert werden - nun aktivieren
                             if (this._adapterClient.DeaktivierenKomfortsignatur(karte.Handle, userId, false))
                             {
-                                KomfortSignaturModus kmfNeu = this._adapterClient.AktivierenKomfortSignatur(karte.Handle, userId, "");
+                                AktivierungKomfortSignatur kmfNeu = this._adapterClient.AktivierenKomfortSignatur(karte.Handle, userId, "");
                                 // Reactivation returns a new user id. Signing must use this new
                                 // id, not the old one.
                                 userId = kmfNeu.UserIdNeu;
