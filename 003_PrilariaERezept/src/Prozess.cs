@@ -312,7 +312,9 @@ namespace Prilaria.ERezept
             _rezeptAktuell = new RezeptFhirDaten ();
             PruefenTiUmgebung ();
             _rezeptAktuell.AlleMedikationIds = medikationIds;
-            _rezeptAktuell.MedikationId = "";
+            // The first medication is the current one, so an Erstellen step run directly (the
+            // gematik tests) finds its seeded status entry; the dialog sets each one in turn.
+            _rezeptAktuell.MedikationId = medikationIds [0];
             _rezeptAktuell.ErstellenFhirDateien = erstellenFhirDateien;
             _rezeptAktuell.FhirNichtValidieren = fhirNichtValidieren;
             _rezeptAktuell.RezeptNichtAktivieren = rezeptNichtAktivieren;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 
 namespace Prilaria.ERezept
 {
@@ -17,6 +19,7 @@ namespace Prilaria.ERezept
         /// the pinned value instead.
         /// </summary>
         private DateTime? _aktuelleZeit; 
+        private Dictionary<string, string> _einstellungen = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// Private so Instanz stays the only instance; a fresh process always starts on PU.
@@ -156,11 +159,11 @@ namespace Prilaria.ERezept
                 switch (Typ)
                 {
                     case UmgebungTyp.PU:
-                        clientId = "IDP_CLIENT_ID_PU";
+                        clientId = GibEinstellung("IdpClientIdPU");
                         break;
                     case UmgebungTyp.RU:
                     case UmgebungTyp.RUErp:
-                        clientId = "IDP_CLIENT_ID_RU";
+                        clientId = GibEinstellung("IdpClientIdRU");
                         break;
                     case UmgebungTyp.Titus:
                         clientId = "gematikTestPs";
@@ -192,7 +195,7 @@ namespace Prilaria.ERezept
         {
             get
             {
-                // For PU this gives "ElapheLongissima/24.1 Prilaria GmbH/IDP_CLIENT_ID_PU".
+                // For PU this gives "ElapheLongissima/24.1 Prilaria GmbH/" followed by the PU client id.
                 return "ElapheLongissima/24.1 Prilaria GmbH/" + IdpClientId;
             }
         }
@@ -200,6 +203,42 @@ namespace Prilaria.ERezept
         /// <summary>
         /// URL für den Konnektor 2 
         /// </summary>
+        /// <summary>
+        /// Passwort der Titus-Client-Zertifikatsdatei (Einstellung der Installation)
+        /// </summary>
+        public string TitusZertifikatPasswort
+        {
+            get { return GibEinstellung("TitusZertifikatPasswort"); }
+        }
+
+        /// <summary>
+        /// Liest die Einstellungen der Installation aus dem Abschnitt [eRezept] der elwin.ini im EL-Pfad:
+        /// IdpClientIdPU, IdpClientIdRU (beim IDP registrierte Client-IDs) und TitusZertifikatPasswort.
+        /// Fehlt die Datei oder ein Eintrag, bleibt der Wert leer.
+        /// </summary>
+        public void LesenEinstellungen(string elPfad)
+        {
+            _einstellungen.Clear();
+            string datei = Path.Combine(elPfad ?? "", "elwin.ini");
+            if (!File.Exists(datei))
+                return;
+            bool istAbschnitt = false;
+            foreach (string zeile in File.ReadAllLines(datei))
+            {
+                string z = zeile.Trim();
+                if (z.StartsWith("["))
+                    istAbschnitt = string.Equals(z, "[eRezept]", StringComparison.OrdinalIgnoreCase);
+                else if (istAbschnitt && z.Contains("=") && !z.StartsWith(";"))
+                    _einstellungen[z.Substring(0, z.IndexOf('=')).Trim()] = z.Substring(z.IndexOf('=') + 1).Trim();
+            }
+        }
+
+        private string GibEinstellung(string name)
+        {
+            string wert;
+            return _einstellungen.TryGetValue(name, out wert) ? wert : "";
+        }
+
         public string TitusKonnektorUrl
         {
             get
