@@ -235,9 +235,11 @@ namespace Prilaria.ERezept.Gui
             // These properties have private setters or are computed from AlleHba, so the view only
             // refreshes when notified here.
             OnPropertyChanged("AlleHba");
+            OnPropertyChanged("AktuellerHba");
             OnPropertyChanged("AnsichtSignatur");
             OnPropertyChanged("AnsichtKeinHba");
             OnPropertyChanged("AktivierenSignieren");
+            OnPropertyChanged("EnabledSignieren");
         }
 
         public string WartenText
