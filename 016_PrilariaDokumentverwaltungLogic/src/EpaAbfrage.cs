@@ -6,9 +6,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using EpaDatenklassen;
-using EpaDatenklassen.Container;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
+using Prilaria.TI.Ihe;
 using Prilaria.Logger.Enum;
 using Prilaria.Logger;
 
@@ -202,7 +202,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
                 {
                     // Only documents stored as files get their full path cut back to the file
                     // name. Text entries have an empty path from AddDataForUpload.
-                    if (!string.IsNullOrWhiteSpace(dok.ContainerEpaDokument.Dateipfad) && dok.Speicherort != null && dok.Speicherort.Contains(SpeicherortTyp.File))
+                    if (!string.IsNullOrWhiteSpace(dok.ContainerEpaDokument.Dateipfad) && dok.Speicherort != null && dok.Speicherort.Contains(SpeicherortTyp.Lokal))
                     {
                         dok.ContainerEpaDokument.Dateipfad = Path.GetFileName(dok.ContainerEpaDokument.Dateipfad);
                     }
@@ -348,9 +348,9 @@ namespace Prilaria.Dokumentverwaltung.Logic
         /// <param name="logger"></param>
         /// <returns></returns>
         /// <exception cref="Exception"></exception>
-        public async Task<List<EpaDatenklassen.Container.ContainerEpaDokument>> GetEpaOrdnerDokumenteAsync(string ordnerID, ILogger logger)
+        public async Task<List<Prilaria.TI.Konnektor.ContainerEpaDokument>> GetEpaOrdnerDokumenteAsync(string ordnerID, ILogger logger)
         {
-            var ordnerContent = new List<EpaDatenklassen.Container.ContainerEpaDokument>();
+            var ordnerContent = new List<Prilaria.TI.Konnektor.ContainerEpaDokument>();
             var suche = new Suchmodell();
             ErfolgsFehlermeldung meldung = null;
             await Task.Run(() => meldung = _epaClient.StarteOrdnerInhaltSuche(suche, ordnerID, ref ordnerContent));
@@ -371,10 +371,10 @@ namespace Prilaria.Dokumentverwaltung.Logic
             return ordnerContent;
         }
 
-        public Tuple<ErfolgsFehlermeldung, EpaDownload> DownloadDokument(ContainerEpaDokument dokument)
+        public Tuple<ErfolgsFehlermeldung, ePADownload> DownloadDokument(ContainerEpaDokument dokument)
         {
             var ergebnis = _epaClient.DownloadEpaDokument(dokument, out var meldung);
-            return new Tuple<ErfolgsFehlermeldung, EpaDownload>(ergebnis, meldung);
+            return new Tuple<ErfolgsFehlermeldung, ePADownload>(ergebnis, meldung);
         }
 
         
