@@ -1,6 +1,5 @@
 using Hl7.Fhir.Model;
 using Newtonsoft.Json.Linq;
-using Prilaria.ERezept.Bo.ProfilTypen;
 using Prilaria.ERezept.Daten;
 using Prilaria.ERezept.Helfer;
 using System;
@@ -352,8 +351,8 @@ namespace Prilaria.ERezept.Bo
                 }
                 ressource.Extension.Add(extMehrfachVeordnung);
 
-                ressource.Status = MedicationRequest.medicationrequestStatus.Active;
-                ressource.Intent = MedicationRequest.medicationRequestIntent.Order;
+                ressource.Status = MedicationRequest.MedicationrequestStatus.Active;
+                ressource.Intent = MedicationRequest.MedicationRequestIntent.Order;
 
                 //Medikation
                 ressource.Medication = new ResourceReference(MedikationDaten.LokaleUrl);
