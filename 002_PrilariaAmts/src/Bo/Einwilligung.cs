@@ -1,6 +1,5 @@
 using Prilaria.Amts.Helper;
 using Prilaria.Amts.Interface.Fehler;
-using Prilaria.Amts.Interface.Fehler.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.IO;

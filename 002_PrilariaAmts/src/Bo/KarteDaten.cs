@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Prilaria.Amts.Bo.Ti;
 using Prilaria.Amts.Daten;
-using Prilaria.Amts.Interface.Ti;
 using Prilaria.Amts.Interface.Fehler;
 using Prilaria.Amts.Interface.Logging;
 using Prilaria.TiAdapter;

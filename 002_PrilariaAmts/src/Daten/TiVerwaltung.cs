@@ -429,11 +429,11 @@ namespace Prilaria.Amts.Daten
         }
 
         /// <summary>
-        /// Every value other than Staff maps to the patient PIN type.
+        /// The representative has the AMTS representative PIN, the insured person the AMTS PIN.
         /// </summary>
         private PinArtTyp GibPinTyp(AmtsBo.Ti.PinPerson person)
         {
-            if (person == AmtsBo.Ti.PinPerson.Staff)
+            if (person == AmtsBo.Ti.PinPerson.Vertreter)
             {
                 return PinArtTyp.AmtsRep;
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using Prilaria.Amts.Interface.Fehler;
 using Prilaria.TiAdapter;
+using TiVerbindung = Prilaria.TiAdapter.TiVerbindungTyp;
 
 namespace Prilaria.Amts.Bo.Ti
 {

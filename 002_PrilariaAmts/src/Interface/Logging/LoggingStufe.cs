@@ -1,0 +1,7 @@
+namespace Prilaria.Amts.Interface.Logging {
+  public enum LoggingStufe {
+    Fehler,
+    Warnung,
+    Info
+  }
+}
