@@ -83,9 +83,10 @@ namespace Prilaria.Amts.Bo
                 return;
             }
 
-            // The representative counts as present only when the status is Freigeschaltet, while
-            // the insured counts as present also when the PIN has not yet been changed.
-            VertreterPinVorhanden = (ergebnisVorlage.Status == PinStatusTyp.Verifizierbar);
+            // The representative counts as present only when the PIN is enabled (verifiable or
+            // already verified), while the insured counts as present also when the PIN has not
+            // yet been changed.
+            VertreterPinVorhanden = (ergebnisVorlage.Status == PinStatusTyp.Verifizierbar || ergebnisVorlage.Status == PinStatusTyp.Verifiziert);
             // The representative's message replaces the insured's message only when the insured
             // has no active PIN.
             if ((!VersichertenPinVorhanden) && (VertreterPinVorhanden))
@@ -110,6 +111,7 @@ namespace Prilaria.Amts.Bo
             switch (status)
             {
                 case PinStatusTyp.Verifizierbar:
+                case PinStatusTyp.Verifiziert:
                 case PinStatusTyp.Transport:
                     // This flag is set for either person, which matches its meaning: the service
                     // is active for the insured or the representative.

@@ -193,9 +193,12 @@ namespace Prilaria.Amts.Gui
             {
                 return;
             }
-            _karteDaten.AuswertenKarten();
-            _pinDaten.EgkHandle = _karteDaten.EgkHandle;
-            OnChanged(nameof(PinStatus));
+            if (!_karteDaten.IstTiAn)
+            {
+                MeldenFehler("Es besteht keine Verbindung zur TI (Mandant oder Arbeitsplatz sind nicht in der TI).", null);
+                return;
+            }
+            AuswertenKarten();
             if (_karteDaten.Fehler != "")
             {
                 MeldenFehler(_karteDaten.Fehler, null);
@@ -206,7 +209,7 @@ namespace Prilaria.Amts.Gui
 
         public async void EinlesenEmp()
         {
-            if (!PruefenTi())
+            if (!PruefenKarten(true))
             {
                 return;
             }
@@ -227,7 +230,7 @@ namespace Prilaria.Amts.Gui
 
         public async void SchreibenEmp(DependencyObject fenster)
         {
-            if (!PruefenTi())
+            if (!PruefenKarten(true))
             {
                 return;
             }
@@ -254,7 +257,7 @@ namespace Prilaria.Amts.Gui
 
         public async void EinlesenEinwilligung()
         {
-            if (!PruefenTi())
+            if (!PruefenKarten(true))
             {
                 return;
             }
@@ -280,7 +283,7 @@ namespace Prilaria.Amts.Gui
                 MeldenFehler(fehlend, fenster);
                 return;
             }
-            if (!PruefenTi())
+            if (!PruefenKarten(true))
             {
                 return;
             }
@@ -309,7 +312,7 @@ namespace Prilaria.Amts.Gui
         /// </summary>
         public async void LoeschenEmp()
         {
-            if (!PruefenTi())
+            if (!PruefenKarten(true))
             {
                 return;
             }
@@ -332,7 +335,7 @@ namespace Prilaria.Amts.Gui
 
         public async void AktivierenPin()
         {
-            if (PruefenTi())
+            if (PruefenKarten(false))
             {
                 AuswertenPinAktion(await AusfuehrenKartenaktion(() => _pinDaten.PinAktivieren()), "Die Aktivierung der PIN");
             }
@@ -340,7 +343,7 @@ namespace Prilaria.Amts.Gui
 
         public async void DeaktivierenPin(DependencyObject fenster)
         {
-            if (!PruefenTi())
+            if (!PruefenKarten(false))
             {
                 return;
             }
@@ -354,7 +357,7 @@ namespace Prilaria.Amts.Gui
 
         public async void AendernPinVersicherter()
         {
-            if (PruefenTi())
+            if (PruefenKarten(false))
             {
                 AuswertenPinAktion(await AusfuehrenKartenaktion(() => _pinDaten.AendernVersichertenPin()), "Die Änderung der PIN des Versicherten");
             }
@@ -362,7 +365,7 @@ namespace Prilaria.Amts.Gui
 
         public async void AendernPinVertreter()
         {
-            if (PruefenTi())
+            if (PruefenKarten(false))
             {
                 AuswertenPinAktion(await AusfuehrenKartenaktion(() => _pinDaten.AendernVertreterPin()), "Die Änderung der PIN des Vertreters");
             }
@@ -752,6 +755,35 @@ namespace Prilaria.Amts.Gui
                 return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// Looks the cards up when the eGK (and, for eMP and consent, the SMC-B) has not been
+        /// found yet.
+        /// </summary>
+        private bool PruefenKarten(bool mitSmcb)
+        {
+            if (!PruefenTi())
+            {
+                return false;
+            }
+            if (!_karteDaten.IstEgkVorhanden || (mitSmcb && !_karteDaten.IstSmcbVorhanden))
+            {
+                AuswertenKarten();
+                if (!_karteDaten.IstEgkVorhanden || (mitSmcb && !_karteDaten.IstSmcbVorhanden))
+                {
+                    MeldenFehler(_karteDaten.Fehler, null);
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private void AuswertenKarten()
+        {
+            _karteDaten.AuswertenKarten();
+            _pinDaten.EgkHandle = _karteDaten.EgkHandle;
+            OnChanged(nameof(PinStatus));
         }
 
         private async Task<T> AusfuehrenKartenaktion<T>(Func<Task<T>> aktion)
