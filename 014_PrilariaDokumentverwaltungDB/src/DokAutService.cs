@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
-using EpaDatenklassen.Container;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
+using Prilaria.TI.Ihe;
 using Prilaria.Common.Database;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB.Contract;
@@ -158,7 +159,7 @@ namespace Prilaria.Dokumentverwaltung.DB
                             }
                             else if (komtyp.ToLower() == "e")
                             {
-                                teleKom = KontaktTyp.EMail;
+                                teleKom = KontaktTyp.Email;
                             }
 
                             Kontakt kontakt = new Kontakt()

@@ -5,7 +5,9 @@ using System.Data;
 using System.Data.OleDb;
 using System.IO;
 using System.Linq;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
+using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 using Prilaria.Common.Database;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DataClasses.Exceptions;
@@ -917,7 +919,7 @@ namespace Prilaria.Dokumentverwaltung.DB
                     {
                         _erService.GibEreignisse(connection, dokument);
                         _verService.GibVertraulichkeiten(connection, dokument);
-                        _autService.GibAutoren(connection, dokument, istMuster:true,readRelation:false);
+                        _autService.GibAutoren(connection, dokument, nurFuerDokument:true,nurDuplikate:false);
                     }
                 }
             }
@@ -936,13 +938,13 @@ namespace Prilaria.Dokumentverwaltung.DB
         public ObservableCollection<IheAutor> GibAlleAutoren()
         {
             Dokument dummy = new Dokument();
-            dummy.ContainerEpaDokument = new EpaDatenklassen.Container.ContainerEpaDokument();
+            dummy.ContainerEpaDokument = new Prilaria.TI.Konnektor.ContainerEpaDokument();
             dummy.ContainerEpaDokument.Autor = new ObservableCollection<IheAutor>();
             try
             {
                 using (OleDbConnection connection = GetDbfDataConnection(_kontext))
                 {
-                    _autService.GibAutoren(connection,dummy,istMuster:false,readRelation:false);
+                    _autService.GibAutoren(connection,dummy,nurFuerDokument:false,nurDuplikate:false);
                 }
             }
             catch (Exception)
@@ -970,7 +972,7 @@ namespace Prilaria.Dokumentverwaltung.DB
                     {
                         _erService.GibEreignisse(connection, dokument);
                         _verService.GibVertraulichkeiten(connection, dokument);
-                        _autService.GibAutoren(connection, dokument, istMuster:true,readRelation: false);
+                        _autService.GibAutoren(connection, dokument, nurFuerDokument:true,nurDuplikate: false);
                     }
                 }
             }
