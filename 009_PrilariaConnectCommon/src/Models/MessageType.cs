@@ -43,6 +43,56 @@ namespace Prilaria.Connect.Common.Models
         KimAbwesenheit,
         EauLieferungV11,
         EauStornoV11,
-        EauFehlerKasseV11
+        EauFehlerKasseV11,
+        // Die folgenden Namen nutzen KomUtils (Dienstkennung und Datenbankkürzel), die ViewModels und 017.
+        eArztbriefPruefprotokoll,
+        eNachrichtPruefprotokoll,
+        eDmpEinsendung,
+        eDmpQuittung,
+        DaleUvAuftrag,
+        DaleUvQuittung,
+        eAbrechnung,
+        eAbrechnungQuittung,
+        eAbrechnungRueckmeldung,
+        LdtLaborbefund,
+        LdtLaborbefundQuittung,
+        LdtLaborbefundStatus,
+        LdtLaborbefundAnforderung,
+        VermittlungscodeAnforderung,
+        VermittlungscodeLieferung,
+        VermittlungscodePtv11Anforderung,
+        VermittlungscodePtv11Lieferung,
+        eTsFehler,
+        TssZusatzhonorarAnforderung,
+        TssZusatzhonorarLieferung,
+        KvCfnFehler,
+        eAu,
+        eAuStorno,
+        eAuFehler,
+        eAuV11,
+        eAuStornoV11,
+        eAuFehlerV11,
+        KimMailDefault,
+        KimMailAbwesenheitsnotiz,
+        /// <summary>
+        /// Zustellbericht (DSN, multipart/report delivery-status).
+        /// </summary>
+        Ndr,
+        /// <summary>
+        /// Lesebestätigung (MDN, multipart/report disposition-notification), ohne und mit weiteren Inhalten.
+        /// </summary>
+        Quittung,
+        Quittung_und_Inhaltsdaten,
+        /// <summary>
+        /// Selbst geschriebene Nachricht ohne Dienstkennung.
+        /// </summary>
+        Normal,
+        // Andere Namen derselben Typen: ein versendeter Arztbrief (EArztbrief) ist beim Lesen ein
+        // eArztbrief (Arztbrief), ein Zustellbericht ein Ndr, die Fehlernachricht der Kasse eine eAU-Fehlernachricht.
+        EArztbrief = eArztbrief,
+        Arztbrief = eArztbrief,
+        MailInDeliveryStatusNotification = Ndr,
+        FaultLoadAndStore = eAuFehler,
+        FaultReceiveExchange = eAuFehlerV11
     }
 }
