@@ -4,9 +4,9 @@ using System.Windows;
 using System.Runtime.InteropServices;
 using Prilaria.Connect.Helper;
 using System.IO;
-using Prilaria.Connect.Entities;
 using Prilaria.MessageBox.Kontrakt;
 using Prilaria.Style.Wpf;
+using SkinOrganization = Prilaria.Style.Wpf.SkinOrganization;
 using System.Diagnostics;
 
 namespace Prilaria.Connect

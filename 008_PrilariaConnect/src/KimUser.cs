@@ -40,5 +40,7 @@ namespace Prilaria.Connect
         public List<string> Fachgebiete { get; set; }
 
         public List<string> KomleData { get; set; }
+
+        public string DomainId { get; set; }
     }
 }

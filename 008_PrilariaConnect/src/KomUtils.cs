@@ -8,7 +8,7 @@ using System.Text;
 
 namespace Prilaria.Connect
 {
-    public class KomUtils
+    public static class KomUtils
     {
         /// <summary>
         /// The same version appears in both values in different formats, so they must be changed
@@ -32,7 +32,7 @@ namespace Prilaria.Connect
             return "";
         }
 
-        public static MimeMessage GetCommonMimeMessage(IKomAccount from, bool empfangsBestaetigung)
+        public static MimeMessage GetCommonMimeMessage(this IKomAccount from, bool empfangsBestaetigung)
         {
             var message = new MimeMessage();
             // Parse throws if the account mail is not a valid address.
@@ -548,7 +548,7 @@ namespace Prilaria.Connect
         /// <summary>
         /// Matching is exact and case-sensitive. Two DALE-UV descriptions map to the same type.
         /// </summary>
-        public static AnhangTyp GetAnhangTypFromContentDesc(string contentDescription) //Laut Standard
+        public static AnhangTyp GetAnhangTypFromContentDesc(this string contentDescription) //Laut Standard
         {
             switch (contentDescription)
             {

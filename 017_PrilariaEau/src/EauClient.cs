@@ -11,6 +11,7 @@ using Prilaria.Common;
 using Prilaria.Eau.Data;
 using Prilaria.Eau.Dto;
 using Prilaria.Eau.Helper;
+using Prilaria.Connect.Helper;
 using Prilaria.Logger;
 using Prilaria.Style.Wpf.SkinOrganization;
 using System.Windows.Threading;

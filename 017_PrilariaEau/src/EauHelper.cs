@@ -1,6 +1,7 @@
 using Hl7.Fhir.Rest;
 using Hl7.Fhir.Serialization;
 using Prilaria.Common;
+using Prilaria.Connect.Helper;
 using Prilaria.Eau.Dto;
 using Prilaria.Logger;
 using System;

@@ -1,6 +1,5 @@
 using Prilaria.Common;
 using Prilaria.Common.Wpf.Command;
-using Prilaria.Common.Wpf.Interface;
 using Prilaria.Controls.Wpf;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Prilaria.Common.Extensions;
 using Prilaria.Connect.Data;
 using Prilaria.Connect.Helper;
 using Prilaria.Connect.Interfaces;

@@ -11,7 +11,6 @@ using DateiTypChecker;
 using MimeKit;
 using Prilaria.Common;
 using Prilaria.Common.Wpf.Command;
-using Prilaria.Connect.Common.Extentions;
 using Prilaria.Connect.Common.Models;
 using Prilaria.Connect.Data;
 using Prilaria.Connect.Interfaces;

@@ -9,7 +9,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Prilaria.Common;
 using Prilaria.Common.Wpf.Command;
-using Prilaria.Connect.Common.Extentions;
 using Prilaria.Connect.Data;
 using Prilaria.Connect.Interfaces;
 using Prilaria.Logger;

@@ -1,3 +1,4 @@
+using System;
 using Prilaria.Common;
 using Prilaria.Common.Wpf.Command;
 using Prilaria.Connect.Common.Models;

@@ -6,13 +6,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using AccountManager.Accounts;
 using MailKit.Security;
 using Prilaria.Common;
 using Prilaria.Common.Wpf.Command;
 using Prilaria.Connect.Common.Models;
 using Prilaria.Connect.Data;
-using Prilaria.Connect.Enums;
 using Prilaria.Connect.Helper;
 using Prilaria.Connect.Interfaces;
 using Prilaria.Connect.KIM;
@@ -20,6 +18,7 @@ using Prilaria.Connect.Messaging;
 using Prilaria.Connect.Views;
 using Prilaria.Logger;
 using Prilaria.MessageBox.Kontrakt;
+using MessageHeader = Prilaria.Connect.KIM.MessageHeader;
 
 namespace Prilaria.Connect.ViewModels
 {

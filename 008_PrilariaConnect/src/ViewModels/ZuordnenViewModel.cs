@@ -1,6 +1,4 @@
 using Prilaria.Common;
-using Prilaria.Common.Extensions;
-using Prilaria.Common.Wpf.Behavior;
 using Prilaria.Common.Wpf.Command;
 using Prilaria.Connect.Common.Models;
 using Prilaria.Connect.Data;

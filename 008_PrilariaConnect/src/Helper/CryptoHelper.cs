@@ -4,9 +4,9 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 
 
-namespace Prilaria.Eau.Helper
+namespace Prilaria.Connect.Helper
 {
-    internal class CryptoHelper
+    public class CryptoHelper
     {
         static Encoding Enc = Encoding.GetEncoding(1252);
 

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 
-namespace Prilaria.Eau
+namespace Prilaria.Connect.Helper
 {
     /// <summary>
     /// Runs one LDAPS search per call; failures show up in HatFehler and Fehlermeldung instead of
