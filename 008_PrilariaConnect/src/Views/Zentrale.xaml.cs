@@ -61,6 +61,17 @@ namespace Prilaria.Connect.Views
             Sorting = lastSortDescriptions?.ToList();
         }
 
+        /// <summary>
+        /// Die markierten Nachrichten des Ordners, die sein DeleteCommand löscht.
+        /// </summary>
+        private void dgMessages_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (_vm.SelectedFolder != null)
+            {
+                _vm.SelectedFolder.SelectedMessages = new System.Collections.ObjectModel.ObservableCollection<MessageViewModel>(((DataGrid)sender).SelectedItems.OfType<MessageViewModel>());
+            }
+        }
+
         private void zentrale_Closing(object sender, CancelEventArgs e)
         {
             // Closing is cancelled while the view model is busy, but the form dimensions are still
