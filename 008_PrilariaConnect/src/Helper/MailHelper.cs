@@ -12,7 +12,8 @@ namespace Prilaria.Connect.Helper
     {
         /// <summary>
         /// Datensatz mit neuer Id im Ordner <paramref name="folder"/>; der Typ kommt aus der KIM-Dienstkennung,
-        /// ein Zustellbericht (multipart/report delivery-status) ist Ndr, eine Lesebestätigung (disposition-notification) Quittung.
+        /// ein Zustellbericht (multipart/report delivery-status) ist Ndr, eine Eingangsbestätigung (disposition-notification)
+        /// Quittung, mit weiteren Teilen als Text und Bestätigung Quittung_und_Inhaltsdaten: so verknüpft der Abruf sie mit der gesendeten Nachricht.
         /// </summary>
         public static Message GetMessageFromMimeMessage(this MimeMessage mimeMessage, KomAccount account, string folder)
         {
@@ -23,7 +24,7 @@ namespace Prilaria.Connect.Helper
                 {
                     typ = MessageType.Ndr;
                 }
-                else if (report.ReportType == "disposition-notification" && typ == MessageType.Unbekannt)
+                else if (report.ReportType == "disposition-notification")
                 {
                     typ = report.Count > 2 ? MessageType.Quittung_und_Inhaltsdaten : MessageType.Quittung;
                 }
