@@ -41,7 +41,7 @@ namespace Backend.Tests
             var gelesen = Neu(m);
 
             var typen = gelesen.Attachments.Select(a => a.Headers[HeaderId.ContentDescription].GetAnhangTypFromContentDesc()).ToList();
-            Assert.Equal(new[] { AnhangTyp.eArztbriefPdfUnsigned, AnhangTyp.eArztbriefXml }, typen);
+            Assert.Equal("eArztbriefPdfUnsigned eArztbriefXml", string.Join(" ", typen));
             var xml = new MemoryStream();
             ((MimePart)gelesen.Attachments.Last()).Content.DecodeTo(xml);
             Assert.Equal("Mustermann", CdaHelper.GetPatient(XDocument.Parse(System.Text.Encoding.UTF8.GetString(xml.ToArray()).TrimStart('\uFEFF'))).Nachname);
@@ -93,7 +93,7 @@ namespace Backend.Tests
             var gelesen = Neu(m);
 
             Assert.Null(gelesen.Headers[HeaderId.DispositionNotificationTo]);
-            Assert.Equal(new[] { AnhangTyp.DaleUvAuftragsdatei, AnhangTyp.DaleUvNutzdaten }, gelesen.Attachments.Select(a => a.Headers[HeaderId.ContentDescription].GetAnhangTypFromContentDesc()));
+            Assert.Equal("DaleUvAuftragsdatei DaleUvNutzdaten", string.Join(" ", gelesen.Attachments.Select(a => a.Headers[HeaderId.ContentDescription].GetAnhangTypFromContentDesc())));
             Assert.Equal(AnhangTyp.DaleUvQuittung, "DALE-UV-Quittungsdatei".GetAnhangTypFromContentDesc());
             Assert.Equal(MessageType.DaleUvQuittung, KomUtils.GetMessageTypeFromDienstkennung("DALE-UV;Quittung;V1.0"));
         }
