@@ -25,7 +25,7 @@ namespace Prilaria.Connect.Data
     public class DataService : IFormDimStore
     {
         private const string MESSAGE_SPALTEN = "msg___id, msg__acc, msg_betr, msg__dat, msg_send, msg_sndl, msg_empf, msg___cc, msg_mid, msg_vers, msg__typ, msg_gel, msg_gprf, msg_gzpt, msg_qerh, msg_qanf, msg_qver, msg__qid, msg_fold, msg_zuor, msg__pat, msg_pinf, msg_anh, msg_verb";
-        private const string MESSAGE_TABELLE = "CREATE TABLE messages FREE (msg___id C(36), msg__acc C(32), msg_betr M, msg__dat T, msg_send C(254), msg_sndl M, msg_empf M, msg___cc M, msg_mid C(254), msg_vers L, msg__typ C(10), msg_gel L, msg_gprf C(10), msg_gzpt T, msg_qerh L, msg_qanf L, msg_qver L, msg__qid C(36), msg_fold C(10), msg_zuor L, msg__pat C(6), msg_pinf C(100), msg_anh L, msg_verb L)";
+        private const string MESSAGE_TABELLE = "CREATE TABLE messages FREE (msg___id C(36), msg__acc C(32), msg_betr M, msg__dat T, msg_send C(254), msg_sndl M, msg_empf M, msg___cc M, msg_mid C(254), msg_vers L, msg__typ C(10), msg_gel L, msg_gprf C(10), msg_gzpt T NULL, msg_qerh L, msg_qanf L, msg_qver L, msg__qid C(36), msg_fold C(10), msg_zuor L, msg__pat C(6), msg_pinf C(100), msg_anh L, msg_verb L)";
         private const string ARZTBRIEF_SPALTEN = "ab___id, ab__pat, ab_datei, ab__dat, ab__typ, ab_slanr, ab_elanr, ab_email, ab__text, ab_profil, ab_arztnr, ab_props";
 
         private readonly IKontext _kontext;
@@ -427,7 +427,7 @@ namespace Prilaria.Connect.Data
             using (var con = GetDataConnection())
             {
                 CreateArztbriefTabelle(con);
-                using (var reader = con.ExecuteQueryWithParameters($"SELECT {ARZTBRIEF_SPALTEN} FROM arztbrief WHERE TTOD(ab__dat) = ?", datum.Date))
+                using (var reader = con.ExecuteQueryWithParameters($"SELECT {ARZTBRIEF_SPALTEN} FROM arztbrief WHERE ab__dat >= ? AND ab__dat < ?", datum.Date, datum.Date.AddDays(1)))
                 {
                     while (reader.Read())
                     {
