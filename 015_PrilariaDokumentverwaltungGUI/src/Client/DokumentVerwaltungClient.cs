@@ -7,8 +7,9 @@ using System.Threading.Tasks;
 using System.Windows;
 using DateiTypChecker;
 using DateiTypChecker.Interface;
-using EpaDatenklassen;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
+using Prilaria.TI.Ihe;
 using Microsoft.Web.WebView2.Core;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB;
@@ -22,7 +23,7 @@ using Prilaria.Epa.DbService;
 using Prilaria.Logger;
 using Prilaria.Logger.Enum;
 using Prilaria.MessageBox.Kontrakt;
-using Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
+using static Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
 using Prilaria.MessageBox.Kontrakt.DTOs;
 using Prilaria.MessageBox.Model;
 using Prilaria.MioViewer;
@@ -126,7 +127,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
         {
             var doks = new[] { GibElDokument(dokument) };
 
-            Init(GibKontext(kontext), StartPositionTyp.Detailansicht, doks);
+            Init(GibKontext(kontext), StartPositionTyp.Details, doks);
             var malWiederHergeben = GibAenderungen();
 
             return malWiederHergeben;
@@ -134,7 +135,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
 
         public ElDok[] DateiHinzufuegen(ElKontext kontext)
         {
-            Init(GibKontext(kontext), StartPositionTyp.Hinzufuegen, null);
+            Init(GibKontext(kontext), StartPositionTyp.Hinzu, null);
             var malWiederHergeben = GibAenderungen();
 
             return malWiederHergeben;
@@ -459,10 +460,10 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                 case StartPositionTyp.Liste:
                     await _verwaltungVM.ActivateListeVm(_listeVM);
                     break;
-                case StartPositionTyp.Detailansicht:
+                case StartPositionTyp.Details:
                     _verwaltungVM.ActivateDetailVM(_detailVM);
                     break;
-                case StartPositionTyp.Hinzufuegen:
+                case StartPositionTyp.Hinzu:
                     _verwaltungVM.ActivateHinzuVM(_hinzuVM);
                     // The add view starts at step 1 of the range 1 to 4.
                     _hinzuVM.Stufe = 1;
@@ -632,7 +633,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
             };
 
             // When starting in add mode, the add view model begins with no document.
-            if (startPosition == StartPositionTyp.Hinzufuegen)
+            if (startPosition == StartPositionTyp.Hinzu)
             {
                 hinzuVM.SetzeDokument(null);
             }
@@ -660,7 +661,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
         {
             // Only the detail start position with exactly one passed document selects anything. A
             // null array or any other length leaves the detail view without a selection.
-            if (startPosition == StartPositionTyp.Detailansicht && dokumente is { Length: 1 })
+            if (startPosition == StartPositionTyp.Details && dokumente is { Length: 1 })
             {
                 var gesuchtesDokument = dokumente[0];
                 Prilaria.Dokumentverwaltung.DataClasses.Dokument dok = null;
@@ -750,14 +751,14 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
 
             var toastId = IdGenerator.GibId();
             _verwaltungVM.IsBusy = true;
-            _verwaltungVM.Toast(new ToastEventArgs() { MainMessage = "Verbindung zur ePA wird hergestellt", Typ = ToastType.StartBusy, ID = toastId });
+            _verwaltungVM.Toast(new ToastEventArgs() { MainMessage = "Verbindung zur ePA wird hergestellt", Typ = ToastType.Busy, ID = toastId });
             var epaClient = new Prilaria.Epa.EpaClient(_epaKontext);
             // epaClient.Init runs on a pool thread, so the UI stays responsive while the
             // connection is being made.
             await Task.Run(() => epaClient.Init(_kontext.ElNr));
             _epaAbfrage = new EpaAbfrage(epaClient, _patient, _pfadHelfer);
             _verwaltungVM.IsBusy = false;
-            _verwaltungVM.Toast(new ToastEventArgs() { MainMessage = "Verbindung zur ePA wurde hergestellt", Typ = ToastType.FinishedBusy, ID = toastId });
+            _verwaltungVM.Toast(new ToastEventArgs() { MainMessage = "Verbindung zur ePA wurde hergestellt", Typ = ToastType.BusyEnd, ID = toastId });
             return _epaAbfrage;
         }
 
@@ -896,7 +897,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                 Te__pro = dok.DokPro,
                 Te_dtim = dok.DokDtim,
                 GUID = dok.ContainerEpaDokument.DocumentEntryUniqueId,
-                Epa = dok.Speicherort?.Contains(SpeicherortTyp.EpaVorhanden) == true && !dok.Speicherort.Contains(SpeicherortTyp.EAkteVorhanden),
+                Epa = dok.Speicherort?.Contains(SpeicherortTyp.Epa) == true && !dok.Speicherort.Contains(SpeicherortTyp.Lokal),
                 Typ = dok.ContainerEpaDokument.Typ != null ? dok.ContainerEpaDokument.Typ.DisplayName : "Dokument"
             };
             return elDok;

@@ -21,7 +21,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
         /// <summary>
         /// Zeigt den Toast in die Mitte des Controls
         /// </summary>
-        public void ZeigeToast(string text, int durationInSec = 3, string heading = "", ToastType toastType = ToastType.Default, Action actionWennToastEingeblendet = null, Action actionWennToastAusgeblendet = null, bool isBusy = false, int? id = null)
+        public void ZeigeToast(string text, int durationInSec = 3, string heading = "", ToastType toastType = ToastType.Info, Action actionWennToastEingeblendet = null, Action actionWennToastAusgeblendet = null, bool isBusy = false, int? id = null)
         {
             // A handler is attached twice; the move-in one also refreshes the close-all visibility
             // once the notice has fully slid in.

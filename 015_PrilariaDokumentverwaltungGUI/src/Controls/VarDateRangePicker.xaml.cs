@@ -1,4 +1,5 @@
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
+using Prilaria.TI.Konnektor;
 using Prilaria.Dokumentverwaltung.GUI.VM;
 using System.Collections.Generic;
 using System.ComponentModel;

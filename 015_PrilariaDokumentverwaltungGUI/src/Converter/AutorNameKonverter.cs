@@ -1,4 +1,4 @@
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using System;
 using System.Collections.Generic;

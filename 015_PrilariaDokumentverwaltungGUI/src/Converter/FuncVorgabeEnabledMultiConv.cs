@@ -26,7 +26,7 @@ public class FuncVorgabeEnabledMultiConv : IMultiValueConverter
         {
             // In Ersetzen or KorrBereits mode these seven fields are locked regardless of any
             // Vorgabe.
-            if (values[0] is HinzuVmEnum modus && (modus == HinzuVmEnum.Ersetzen || modus == HinzuVmEnum.KorrBereits))
+            if (values[0] is HinzuVmEnum modus && (modus == HinzuVmEnum.Replace || modus == HinzuVmEnum.KorrBereits))
             {
                 if (target == "healthcareFacilityTypeCode" || target == "practiceSettingCode" ||
                     target == "classCode" || target == "formatCode" ||

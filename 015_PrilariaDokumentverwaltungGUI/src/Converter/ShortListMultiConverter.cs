@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
+using Prilaria.TI.Konnektor;
 
 namespace Prilaria.Dokumentverwaltung.GUI.Converter;
 

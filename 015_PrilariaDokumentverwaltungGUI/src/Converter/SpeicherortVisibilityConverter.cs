@@ -22,11 +22,11 @@ namespace Prilaria.Dokumentverwaltung.GUI.Converter
             {
                 if (parameter is string para)
                 {
-                    if (para == "Upload" && liste.Contains(SpeicherortTyp.Upload))
+                    if (para == "Upload" && liste.Contains(SpeicherortTyp.Epa))
                     {
                         return Visibility.Collapsed;
                     }
-                    if (para == "Download" && liste.Contains(SpeicherortTyp.Download))
+                    if (para == "Download" && liste.Contains(SpeicherortTyp.Lokal))
                     {
                         return Visibility.Collapsed;
                     }
@@ -37,11 +37,11 @@ namespace Prilaria.Dokumentverwaltung.GUI.Converter
                 if (parameter is string para)
                 {
                     // Throws if the document's Speicherort is null.
-                    if (para == "Upload" && dok.Speicherort.Contains(SpeicherortTyp.Upload))
+                    if (para == "Upload" && dok.Speicherort.Contains(SpeicherortTyp.Epa))
                     {
                         return Visibility.Collapsed;
                     }
-                    if (para == "Download" && dok.Speicherort.Contains(SpeicherortTyp.Download))
+                    if (para == "Download" && dok.Speicherort.Contains(SpeicherortTyp.Lokal))
                     {
                         return Visibility.Collapsed;
                     }

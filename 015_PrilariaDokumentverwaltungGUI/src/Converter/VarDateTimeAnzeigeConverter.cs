@@ -1,4 +1,4 @@
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
 using System;
 using System.Globalization;
 using System.Windows.Data;

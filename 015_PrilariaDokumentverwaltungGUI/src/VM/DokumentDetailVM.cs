@@ -111,7 +111,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                 {
                     if (erfolg)
                     {
-                        ToastEvent?.Invoke(this, new ToastEventArgs {MainMessage = "Dokument wurde heruntergeladen", Typ = ToastType.Result, ToastTime = 3});
+                        ToastEvent?.Invoke(this, new ToastEventArgs {MainMessage = "Dokument wurde heruntergeladen", Typ = ToastType.Info, ToastTime = 3});
                         Logger.Info("Dokument wurde in Ordner heruntergeladen");
                     }
                     else
@@ -208,7 +208,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
             // ePA-only documents still go through the type-specific steps below. Those steps must
             // not overwrite this message, which is why each of them checks for EpaVorschauError
             // before setting PFAD_NICHT_GEFUNDEN.
-            if (DokToShow.Speicherort.Contains(SpeicherortTyp.EPA) && !DokToShow.Speicherort.Contains(SpeicherortTyp.Krankenblatt))
+            if (DokToShow.Speicherort.Contains(SpeicherortTyp.Epa) && !DokToShow.Speicherort.Contains(SpeicherortTyp.Lokal))
             {
                 ErrorText = EpaVorschauError;
             }

@@ -22,7 +22,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
         {
             // A container is created up front so DateiPfad can be read and written without null
             // checks.
-            this.Dokument = new Dokument() { ContainerEpaDokument = new EpaDatenklassen.Container.ContainerEpaDokument()};
+            this.Dokument = new Dokument() { ContainerEpaDokument = new ContainerEpaDokument()};
         }
 
         public Dokument Dokument { get; set; }

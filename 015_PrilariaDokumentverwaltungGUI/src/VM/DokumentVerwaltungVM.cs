@@ -370,7 +370,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
             {
                 // The single-document preview is kept when editing metadata or replacing, since
                 // there it shows the existing document.
-                if (this._hinzuVM.Funktion != HinzuVmEnum.BearbeitenMetadaten && this._hinzuVM.Funktion != HinzuVmEnum.Replace)
+                if (this._hinzuVM.Funktion != HinzuVmEnum.Bearbeiten && this._hinzuVM.Funktion != HinzuVmEnum.Replace)
                 {
                     _hinzuVM.EinzeldokumentVorschau = "";
                 }

@@ -1,7 +1,7 @@
 using Prilaria.Common;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using System;
-using EpaDatenklassen.Ihe;
+using Prilaria.TI.Ihe;
 
 namespace Prilaria.Dokumentverwaltung.GUI.VM
 {

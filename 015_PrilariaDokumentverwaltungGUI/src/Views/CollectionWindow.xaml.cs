@@ -4,7 +4,7 @@ using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DataClasses.Enum;
 using Prilaria.Dokumentverwaltung.GUI.VM;
 using Prilaria.MessageBox.Kontrakt;
-using Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
+using static Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
 using Prilaria.MessageBox.Kontrakt.DTOs;
 using Prilaria.MessageBox.Model;
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Prilaria.Dokumentverwaltung.GUI.Controls;
-using Prilaria.Dokumentverwaltung.GUI.ViewModels;
 
 namespace Prilaria.Dokumentverwaltung.GUI.Views
 {

@@ -2,8 +2,6 @@ using System;
 using System.Windows.Input;
 using System.Windows.Controls;
 using Prilaria.Dokumentverwaltung.GUI.Controls;
-using Prilaria.Dokumentverwaltung.Logic.Contracts;
-using Prilaria.Dokumentverwaltung.DataClasses.Contracts;
 
 namespace Prilaria.Dokumentverwaltung.GUI.Views
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Prilaria.Dokumentverwaltung.Logic.Contracts;
-using Prilaria.Dokumentverwaltung.DataClasses.Contracts;
 
 namespace Prilaria.Dokumentverwaltung.GUI.Views
 {

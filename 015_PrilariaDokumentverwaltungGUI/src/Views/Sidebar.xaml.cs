@@ -8,7 +8,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using Prilaria.Dokumentverwaltung.GUI.VM;
 using Prilaria.MessageBox.Kontrakt;
-using Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
+using static Prilaria.MessageBox.Kontrakt.Aufzaehlungen;
 using Prilaria.MessageBox.Kontrakt.DTOs;
 using Prilaria.MessageBox.Model;
 
