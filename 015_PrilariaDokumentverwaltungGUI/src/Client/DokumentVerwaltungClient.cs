@@ -366,7 +366,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
         {
             var creator = new ValueSetCreator();
             var epaValueSetLocation = Path.Combine(kontext.ElPfad, "TI", "EpaValueSets");
-            creator.FillValueSets(epaValueSetLocation, _logger);
+            creator.FillValueSets(epaValueSetLocation);
             ValueSetsInitialized?.Invoke(this, EventArgs.Empty);
         }
 

@@ -19,7 +19,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Converter
             string result = string.Empty;
             if (value is IEnumerable<IheAutor> autoren)
             {
-                result = string.Join(", ", autoren.Select(x => x.VollerName()));
+                result = string.Join(", ", autoren.Select(x => x.VollerName));
             }
             return result;
         }

@@ -51,7 +51,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Converter
             }
             if( value is IheAutor autor)
             {
-                return autor.VollerName();
+                return autor.VollerName;
             }
             if( value is Dokument dok)
             {

@@ -1,4 +1,5 @@
 using Prilaria.TI.Ihe;
+using Prilaria.TI.Konnektor;
 using System;
 using System.Globalization;
 using System.Windows.Data;

@@ -2,6 +2,8 @@ using Prilaria.Common;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.Logic;
 using Prilaria.Dokumentverwaltung.Logic.Contract;
+using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 using System;
 using System.IO;
 using System.Web;
