@@ -11,6 +11,9 @@ using System.Net.Sockets;
 
 namespace Prilaria.Konfigurationsdialog.Data
 {
+    // 004's namespace Prilaria.Konnektor would hide the TiAdapter's class.
+    using Konnektor = global::Prilaria.TiAdapter.Konnektor;
+
     /// <summary>
     /// Ereignismanager um die Ereignisse zu verwalten
     /// </summary>

@@ -309,9 +309,9 @@ namespace Prilaria.Konfigurationsdialog.Data
         {
             try
             {
-                // The eGK PIN is always activated as CardholderVerification, whatever card the
-                // handle refers to.
-                this._tiAdapterClient.AktivierenPin(karteHandle, PinArtTyp.Ch);
+                // The eGK's PIN.CH leaves its transport state through a PIN change at the terminal;
+                // the TiAdapter enables (AktivierenPin) only the AMTS, DPE and NFD PINs.
+                this._tiAdapterClient.AendernPin(karteHandle, PinArtTyp.Ch);
             }
             catch(Exception e)
             {

@@ -8,6 +8,9 @@ using System.Linq;
 
 namespace Prilaria.Konfigurationsdialog.Data
 {
+    // 004's namespace Prilaria.Konnektor would hide the TiAdapter's class.
+    using Konnektor = global::Prilaria.TiAdapter.Konnektor;
+
     /// <summary>
     /// Wraps the TI adapter for connector data and turns adapter failures into dialog exceptions;
     /// Initialisieren must be called before any other member, or the null client fails the first

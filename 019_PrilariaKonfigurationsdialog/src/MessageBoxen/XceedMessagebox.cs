@@ -32,6 +32,14 @@ namespace Prilaria.Konfigurationsdialog.MessageBoxen
         }
         
         /// <summary>
+        /// A plain Yes/No question.
+        /// </summary>
+        internal static MessageBoxResult MessageboxMitEntscheidung(String fragestellung, String caption)
+        {
+            return MessageBox.Show(ParentWindow, fragestellung, caption, MessageBoxButton.YesNo, MessageBoxImage.Question);
+        }
+
+        /// <summary>
         /// Shows a Yes/No/Cancel question with relabelled buttons; Yes maps to the first label, No
         /// to the second and Cancel to the third.
         /// </summary>
