@@ -66,9 +66,9 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.KonnektorUndMandanten
             GibManagementDaten();
 
             _ersteInitialisierungBereitsErfolgt = true;
-            // Raised after the flag is set so that bound tabs re-read the permission with the
-            // loaded client.
-            OnPropertyChanged(nameof(this.DarfNutzerMitAllenTabsInteragieren));
+            // Raised after the flag is set so that the bindings, which were read before, and the
+            // bound tabs re-read everything with the loaded connector and client.
+            OnPropertyChanged(String.Empty);
         }
 
         #region Konnektor Area
