@@ -204,8 +204,8 @@ namespace Prilaria.Konfigurationsdialog.Data
                     ClientId = konnektor.ClientID,
 
                 };
-                // Authentisierung.Keine is 0, so Keine maps to Keine and TLS maps back to
-                // Ungesetzt, not to the type originally read.
+                // Authentisierung.Keine is 0, so Keine maps to KeinTls and TLS maps back to
+                // ServerTlsClientTls, not to the type originally read.
                 neuerKonnektor.ServicesVerbindung = (int)konnektor.ServicesVerbindung == 0 ? TiVerbindungTyp.KeinTls : TiVerbindungTyp.ServerTlsClientTls;
                 // The certificate path is kept only when the services connection uses TLS,
                 // otherwise it is cleared.
