@@ -43,7 +43,7 @@ namespace Prilaria.ERezept.Daten
                 cetp.Arbeitsplatz = arbeitsPlatz;
                 cetp.Port = 9998;
                 cetp.ZertifikatPfad = Path.Combine(elPfad, Umgebung.Instanz.TitusClientZertifikat);
-                cetp.ZertifikatPasswort = "<ZERTIFIKAT_PASSWORT>";
+                cetp.ZertifikatPasswort = Umgebung.Instanz.TitusZertifikatPasswort;
                 _adapterClient.KonnektorDaten.CetpDaten.Add(cetp);
 
                 // The TI client name is built from the local client id, so client "1" becomes
@@ -339,7 +339,7 @@ namespace Prilaria.ERezept.Daten
                             // OK skall deaktiviert werden - nun aktivieren
                             if (this._adapterClient.DeaktivierenKomfortsignatur(karte.Handle, userId, false))
                             {
-                                KomfortSignaturModus kmfNeu = this._adapterClient.AktivierenKomfortSignatur(karte.Handle, userId, "");
+                                AktivierungKomfortSignatur kmfNeu = this._adapterClient.AktivierenKomfortSignatur(karte.Handle, userId, "");
                                 // Reactivation returns a new user id. Signing must use this new
                                 // id, not the old one.
                                 userId = kmfNeu.UserIdNeu;
