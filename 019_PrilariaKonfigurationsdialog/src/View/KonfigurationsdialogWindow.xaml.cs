@@ -19,7 +19,9 @@ namespace Prilaria.Konfigurationsdialog.View
         internal KonfigurationsdialogWindow(DataManager dataManager, Verbindungsinformationen verbindungsinformationen)
         {
             InitializeComponent();
-            XceedMessagebox.ParentWindow = this;
+            // A message box can own the window only once it has a handle; boxes shown while the
+            // controls are built have no owner.
+            SourceInitialized += (s, e) => XceedMessagebox.ParentWindow = this;
 
             var konnektorUndMandanten = new KonnektorUndMandantenControl(dataManager, verbindungsinformationen);
             var konUndManVm = konnektorUndMandanten.KonnektorUndMandantViewModel;
