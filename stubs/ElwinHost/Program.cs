@@ -19,6 +19,7 @@ namespace ElwinHost
     {
         static readonly Dictionary<string, object> Objekte = new Dictionary<string, object>();
 
+        [STAThread]
         public static int Main(string[] args)
         {
             var eingabe = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
