@@ -8,6 +8,9 @@ using System.Linq;
 
 namespace Prilaria.Konfigurationsdialog.Data
 {
+    // 004's namespace Prilaria.Konnektor would hide the TiAdapter's class.
+    using Konnektor = global::Prilaria.TiAdapter.Konnektor;
+
     /// <summary>
     /// Wraps the TI adapter for connector data and turns adapter failures into dialog exceptions;
     /// Initialisieren must be called before any other member, or the null client fails the first
@@ -201,8 +204,8 @@ namespace Prilaria.Konfigurationsdialog.Data
                     ClientId = konnektor.ClientID,
 
                 };
-                // Authentisierung.Keine is 0, so Keine maps to Keine and TLS maps back to
-                // Ungesetzt, not to the type originally read.
+                // Authentisierung.Keine is 0, so Keine maps to KeinTls and TLS maps back to
+                // ServerTlsClientTls, not to the type originally read.
                 neuerKonnektor.ServicesVerbindung = (int)konnektor.ServicesVerbindung == 0 ? TiVerbindungTyp.KeinTls : TiVerbindungTyp.ServerTlsClientTls;
                 // The certificate path is kept only when the services connection uses TLS,
                 // otherwise it is cleared.
