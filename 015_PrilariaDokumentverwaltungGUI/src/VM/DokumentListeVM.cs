@@ -189,8 +189,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                 if (AreYouSureDeleteLinkFunc == null || AreYouSureDeleteLinkFunc("Verknüpfungen lösen?", "Sollen alle Verknüpfungen des Dokuments gelöst werden?"))
                 {
                     _dokumentDataService.DeleteLinks(SelectedDokument);
-                    LinkFilter.Gesetzt = false;
-                    Filtere();
+                    Toast("Verknüpfungen wurden gelöst", ToastType.Info);
                 }
             }, () => SelectedDokument != null);
             RemoveFromCollectionCommand = new RelayCommand(() =>
