@@ -37,11 +37,11 @@ namespace Prilaria.Eau
             // message gets the health insurer's copy.
             if (this.IstStorno)
             {
-                xslt.Load(typeof(StornoV110));
+                xslt.Load(StornoV110.Xslt());
             }
             else
             {
-                xslt.Load(typeof(KrankenkasseV110));
+                xslt.Load(KrankenkasseV110.Xslt());
             }
 
             xslt.Transform(xpd, xwriter);
