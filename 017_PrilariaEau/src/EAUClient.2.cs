@@ -1,13 +1,8 @@
 using Hl7.Fhir.Model;
 using MimeKit;
 using Prilaria.Connect.Common.Helper;
-using Prilaria.Connect.Interfaces.DTO.Results.Dto;
-using Prilaria.Connect.Interfaces.Groupware;
 using Prilaria.Eau.Data;
 using Prilaria.Logger;
-using Prilaria.TiAdapter.Messages;
-using Prilaria.TiAdapter.Messages.Fhir;
-using Prilaria.TiAdapter.Services;
 using System;
 using System.Data.OleDb;
 using System.Linq;

@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using Prilaria.Common.Wpf;
 using Prilaria.Eau.Helper;
-using Prilaria.Eau.Odata;
-using Prilaria.Eau.StyleSheets.Forms;
 
 namespace Prilaria.Eau
 {

@@ -1,4 +1,3 @@
-using Hl7.Fhir.Utility;
 using MimeKit;
 using Prilaria.Common;
 using Prilaria.Connect;
@@ -9,7 +8,6 @@ using Prilaria.Connect.Interfaces;
 using Prilaria.Connect.KIM;
 using Prilaria.Eau.Data;
 using Prilaria.Eau.Dto;
-using Prilaria.Eau.Validation;
 using Prilaria.Logger;
 using System;
 using System.Collections.Generic;
@@ -18,6 +16,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
+using MessageHeader = Prilaria.Connect.KIM.MessageHeader;
 
 namespace Prilaria.Eau
 {

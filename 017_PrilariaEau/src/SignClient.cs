@@ -3,7 +3,6 @@ using Prilaria.Connect;
 using Prilaria.Eau.Data;
 using Prilaria.Eau.Dto;
 using Prilaria.Eau.Helper;
-using Prilaria.Eau.Validation;
 using Prilaria.HzV.Haevg.Hpm;
 using Prilaria.Logger;
 using Prilaria.TiAdapter;
