@@ -1,5 +1,6 @@
 using Prilaria.Dokumentverwaltung.DataClasses;
-using EpaDatenklassen;
+using Prilaria.TI.Konnektor;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 using Prilaria.Common;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Dokumentverwaltung.Logic.Contract;
@@ -330,10 +331,10 @@ namespace Prilaria.Dokumentverwaltung.Logic
         }
         
         var headers = mimePart.Headers
-          .Where(h => h.Id == HeaderId.ContentDisposition)
+          .Where(h => h.Id == HeaderId.ContentDescription)
           .Select(h => h.Value);
 
-        // Only the first Content-Disposition value is compared, case-sensitively, against the two
+        // Only the first Content-Description value is compared, case-sensitively, against the two
         // eAB markers.
         if (headers.FirstOrDefault() == "eAB-PDF-signed" ||
             headers.FirstOrDefault() == "eAB-PDF-unsigned")
