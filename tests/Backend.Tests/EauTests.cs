@@ -65,6 +65,18 @@ namespace Backend.Tests
             Assert.Equal("urn:uuid:9b2f3c4d-0000-4000-8000-000000000001", storno.Entry.Select(e => e.Resource).OfType<List>().Single().Entry[0].Item.Identifier.Value);
         }
 
+        // SendEaus: lokale Prüfung mit dem Legacy-Validator gegen die Profile unter ElPfad\Fhir\Profile (hier leer)
+        [Fact]
+        public void SendEau_ValidatorPrueftGegenProfile()
+        {
+            var elPfad = Path.Combine(Path.GetTempPath(), "eau" + Guid.NewGuid().ToString("N"));
+            foreach (var p in new[] { "codesystem", "kbv.ita.for-1.1.0", "kbv.ita.eau-1.1.1", "kbv.basis-1.3.0", "de.basisprofil.r4-1.3.2", "hl7.fhir.r4.core-4.0.1" })
+                Directory.CreateDirectory(Path.Combine(elPfad, "Fhir", "Profile", p));
+            EauClient.Kontext.ElPfad = elPfad;
+            Assert.False(FhirValidator.ValidateEau(new EauHelper(new Kontext()).GetEauXml(Zeile()).Item1, out var ergebnis));
+            Assert.Contains("KBV_PR_EAU_Bundle|1.1.0", ergebnis);
+        }
+
         // ShowEau/ShowEauStorno: HTML aus dem Bundle über die Stylesheets der Ansicht
         [Fact]
         public void ShowEau_HtmlAusStylesheet()
