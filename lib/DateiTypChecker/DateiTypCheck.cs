@@ -42,6 +42,23 @@ namespace DateiTypChecker
             return DateiEntsprichtMimeType(kopf.Take(gelesen).ToArray(), mimeType);
         }
 
+        /// <summary>
+        /// MIME-Typ einer Datei: zuerst aus den ersten Bytes (Signatur), sonst aus der Endung (MimeKit).
+        /// </summary>
+        public string GibMimeType(string pfad)
+        {
+            var kopf = new byte[8];
+            using (var datei = File.OpenRead(pfad))
+            {
+                datei.Read(kopf, 0, kopf.Length);
+            }
+
+            var mimeType = MimeTypeHeaderDict.FirstOrDefault(m => m.Key != "application/xml" && DateiEntsprichtMimeType(kopf, m.Key) == true).Key;
+            if (mimeType == "application/zip" && Path.GetExtension(pfad).ToLowerInvariant() != ".zip")
+                mimeType = null;
+            return mimeType ?? MimeKit.MimeTypes.GetMimeType(pfad);
+        }
+
         public bool? DateiEntsprichtMimeType(byte[] inhalt, string mimeType)
         {
             if (inhalt == null || mimeType == null || !MimeTypeHeaderDict.TryGetValue(mimeType.Split(';')[0].Trim(), out var koepfe))

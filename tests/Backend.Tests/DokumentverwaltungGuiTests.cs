@@ -1,8 +1,7 @@
-extern alias DateiTyp;
 using System;
 using System.IO;
 using System.Text;
-using DateiTyp::DateiTypChecker;
+using DateiTypChecker;
 using Xunit;
 
 namespace Backend.Tests
