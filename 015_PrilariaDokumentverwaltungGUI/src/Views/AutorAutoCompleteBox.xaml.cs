@@ -1,5 +1,8 @@
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.GUI.Controls;
+using Prilaria.Controls.Wpf;
+// The authors of a document are IheAutor throughout (AutorDisplayConverter, AutorNameKonverter).
+using GroupAutor = Prilaria.TI.Ihe.IheAutor;
 
 // ReSharper disable once IdentifierTypo
 namespace Prilaria.Dokumentverwaltung.GUI.Views
