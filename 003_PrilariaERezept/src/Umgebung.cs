@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 
 namespace Prilaria.ERezept
 {
@@ -19,7 +17,7 @@ namespace Prilaria.ERezept
         /// the pinned value instead.
         /// </summary>
         private DateTime? _aktuelleZeit; 
-        private Dictionary<string, string> _einstellungen = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private string _elPfad;
 
         /// <summary>
         /// Private so Instanz stays the only instance; a fresh process always starts on PU.
@@ -201,9 +199,6 @@ namespace Prilaria.ERezept
         }
 
         /// <summary>
-        /// URL für den Konnektor 2 
-        /// </summary>
-        /// <summary>
         /// Passwort der Titus-Client-Zertifikatsdatei (Einstellung der Installation)
         /// </summary>
         public string TitusZertifikatPasswort
@@ -212,33 +207,23 @@ namespace Prilaria.ERezept
         }
 
         /// <summary>
-        /// Liest die Einstellungen der Installation aus dem Abschnitt [eRezept] der elwin.ini im EL-Pfad:
+        /// Die Einstellungen der Installation stehen im Abschnitt [eRezept] der elwin.ini im EL-Pfad:
         /// IdpClientIdPU, IdpClientIdRU (beim IDP registrierte Client-IDs) und TitusZertifikatPasswort.
         /// Fehlt die Datei oder ein Eintrag, bleibt der Wert leer.
         /// </summary>
         public void LesenEinstellungen(string elPfad)
         {
-            _einstellungen.Clear();
-            string datei = Path.Combine(elPfad ?? "", "elwin.ini");
-            if (!File.Exists(datei))
-                return;
-            bool istAbschnitt = false;
-            foreach (string zeile in File.ReadAllLines(datei))
-            {
-                string z = zeile.Trim();
-                if (z.StartsWith("["))
-                    istAbschnitt = string.Equals(z, "[eRezept]", StringComparison.OrdinalIgnoreCase);
-                else if (istAbschnitt && z.Contains("=") && !z.StartsWith(";"))
-                    _einstellungen[z.Substring(0, z.IndexOf('=')).Trim()] = z.Substring(z.IndexOf('=') + 1).Trim();
-            }
+            _elPfad = elPfad;
         }
 
         private string GibEinstellung(string name)
         {
-            string wert;
-            return _einstellungen.TryGetValue(name, out wert) ? wert : "";
+            return Prilaria.Common.ElwinIni.LeseWert(_elPfad, "eRezept", name) ?? "";
         }
 
+        /// <summary>
+        /// URL für den Konnektor 2 
+        /// </summary>
         public string TitusKonnektorUrl
         {
             get

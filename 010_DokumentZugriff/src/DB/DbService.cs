@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using System.IO;
-using Version = Prilaria.Common.Version;
 
 namespace DokumentZugriff.DB
 {

@@ -1,3 +1,4 @@
+using Prilaria.Common;
 using System;
 using System.IO;
 using System.Linq;
@@ -27,7 +28,7 @@ namespace Prilaria.Style.Wpf.SkinOrganization
         /// </summary>
         public static void ReadSkinValueFromIni(string elPfad, string arbeitsplatz)
         {
-            string wert = LeseIniWert(elPfad, arbeitsplatz + "-SysOptions", "Skin");
+            string wert = ElwinIni.LeseWert(elPfad, arbeitsplatz + "-SysOptions", "Skin");
             ActiveSkin = Enum.TryParse(wert, true, out Skin skin) && Enum.IsDefined(typeof(Skin), skin) ? skin : Skin.EASY;
         }
 
@@ -51,45 +52,6 @@ namespace Prilaria.Style.Wpf.SkinOrganization
                 default:
                     return Color.FromRgb(0x81, 0xc7, 0x00);
             }
-        }
-
-        /// <summary>
-        /// Wert aus einer INI-Datei; null, wenn Datei, Abschnitt oder Schlüssel fehlen. Der Dateiname
-        /// wird ohne Groß-/Kleinschreibung gesucht.
-        /// </summary>
-        private static string LeseIniWert(string elPfad, string abschnitt, string schluessel)
-        {
-            if (string.IsNullOrEmpty(elPfad) || !Directory.Exists(elPfad))
-            {
-                return null;
-            }
-
-            string datei = Directory.GetFiles(elPfad)
-                .FirstOrDefault(f => string.Equals(Path.GetFileName(f), "elwin.ini", StringComparison.OrdinalIgnoreCase));
-            if (datei == null)
-            {
-                return null;
-            }
-
-            bool imAbschnitt = false;
-            foreach (string roh in File.ReadAllLines(datei))
-            {
-                string zeile = roh.Trim();
-                if (zeile.StartsWith("["))
-                {
-                    imAbschnitt = string.Equals(zeile.Trim('[', ']'), abschnitt, StringComparison.OrdinalIgnoreCase);
-                }
-                else if (imAbschnitt)
-                {
-                    int pos = zeile.IndexOf('=');
-                    if (pos > 0 && string.Equals(zeile.Substring(0, pos).Trim(), schluessel, StringComparison.OrdinalIgnoreCase))
-                    {
-                        return zeile.Substring(pos + 1).Trim();
-                    }
-                }
-            }
-
-            return null;
         }
     }
 }
