@@ -1,6 +1,9 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
+using Moq;
 using Prilaria.Common;
 using Prilaria.Common.Database;
 using Prilaria.Logger;
@@ -34,6 +37,24 @@ namespace Backend.Tests
                 Assert.Equal(DateTime.MinValue, reader.GetFpDate("dat"));
                 Assert.Equal(0, reader.GetFpInt("port"));
             }
+        }
+
+        [Fact]
+        public void DbUtils_PutsTableNameIntoFromAndBindsTheRest()
+        {
+            var befehl = new Mock<IDbCommand>();
+            befehl.SetupProperty(x => x.CommandText);
+            befehl.Setup(x => x.Parameters).Returns(new SqlCommand().Parameters);
+            befehl.Setup(x => x.CreateParameter()).Returns(() => new SqlParameter());
+            var verbindung = new Mock<IDbConnection>();
+            verbindung.Setup(x => x.CreateCommand()).Returns(befehl.Object);
+
+            // 002 DatenVerwaltung's query: the egk_<year> table stands in the FROM position.
+            verbindung.Object.ExecuteQueryWithParameters("SELECT TOP 1 egk_pgeb FROM ?  WHERE egk_pvnr = ? ORDER BY egk_date desc", "egk_2023", "A123456789");
+            Assert.Equal("SELECT TOP 1 egk_pgeb FROM egk_2023  WHERE egk_pvnr = ? ORDER BY egk_date desc", befehl.Object.CommandText);
+            Assert.Equal("A123456789", Assert.Single(befehl.Object.Parameters.Cast<SqlParameter>()).Value);
+
+            Assert.Throws<ArgumentException>(() => verbindung.Object.ExecuteQueryWithParameters("SELECT * FROM ? WHERE te__pat = ?", "te_1 WHERE 1=1 --", "7"));
         }
 
         [Fact]

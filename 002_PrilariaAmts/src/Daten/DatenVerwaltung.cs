@@ -197,12 +197,12 @@ namespace Prilaria.Amts.Daten
                     // reported as an error.
                     if (datum != DateTime.MinValue)
                     {
-                        // The year picks the table, for example "egk_2023" for a date in 2023; a
-                        // table name cannot be a parameter, so it goes into the query text (digits only).
+                        // The year picks the source, for example "egk_2023" for a date in 2023; it
+                        // is passed as a parameter in the FROM position.
                         string spalte = "egk_" + datum.Year.ToString("0000");
 
-                        query = "SELECT TOP 1 egk_pgeb, egk_psex, egk_pnam, egk_pnzs, egk_ptit, egk_pvnm, egk_pnvw FROM " + spalte + "  WHERE egk_pvnr = ? ORDER BY egk_date desc";
-                        reader = connection.ExecuteQueryWithParameters(query, versicherter.Kvnr);
+                        query = "SELECT TOP 1 egk_pgeb, egk_psex, egk_pnam, egk_pnzs, egk_ptit, egk_pvnm, egk_pnvw FROM ?  WHERE egk_pvnr = ? ORDER BY egk_date desc";
+                        reader = connection.ExecuteQueryWithParameters(query, spalte, versicherter.Kvnr);
                         if (reader.Read())
                         {
                             found = true;

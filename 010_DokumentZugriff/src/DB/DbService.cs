@@ -17,8 +17,7 @@ namespace DokumentZugriff.DB
     internal class DbService
     {
         /// <summary>
-        /// The first "?" stands for the te_ table name, which is put in before the query runs (a table
-        /// name cannot be a parameter); the patient is the parameter.
+        /// The table name is passed as a parameter here, with the te_ table name as first argument.
         /// </summary>
         private const string TE_SELECT = "SELECT * FROM ? WHERE te__pat = ?";
         private const string PKB_SELECT = "SELECT * FROM el_pkb WHERE pat = ?";
@@ -121,7 +120,7 @@ namespace DokumentZugriff.DB
                 for (int i = teFirst; i <= teLast; i++)
                 {
                     string teName = "te_" + i.ToString();
-                    using (var dataReader = DbUtils.ExecuteQueryWithParameters(dataCon, TE_SELECT.Replace("FROM ?", "FROM " + teName), tcPat))
+                    using (var dataReader = DbUtils.ExecuteQueryWithParameters(dataCon, TE_SELECT, teName, tcPat))
                     {
                         while (dataReader.Read())
                         {
