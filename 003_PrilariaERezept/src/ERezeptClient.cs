@@ -76,7 +76,6 @@ namespace Prilaria.ERezept
 				// The environment is held in a shared instance, so it applies to everything in
 				// this AppDomain, not just this client.
 				Umgebung.Instanz.SetzenTyp(umgebung);
-				Umgebung.Instanz.LesenEinstellungen(elWinPfad);
 				// On success the method returns "". If construction throws, _prozess keeps its
 				// previous value, which is null on a first call.
 				_prozess = new Prozess(elWinPfad, elLokalPfad, mandant, platz, _logger, true);

@@ -17,7 +17,6 @@ namespace Prilaria.ERezept
         /// the pinned value instead.
         /// </summary>
         private DateTime? _aktuelleZeit; 
-        private string _elPfad;
 
         /// <summary>
         /// Private so Instanz stays the only instance; a fresh process always starts on PU.
@@ -157,11 +156,11 @@ namespace Prilaria.ERezept
                 switch (Typ)
                 {
                     case UmgebungTyp.PU:
-                        clientId = GibEinstellung("IdpClientIdPU");
+                        clientId = "IDP_CLIENT_ID_PU";
                         break;
                     case UmgebungTyp.RU:
                     case UmgebungTyp.RUErp:
-                        clientId = GibEinstellung("IdpClientIdRU");
+                        clientId = "IDP_CLIENT_ID_RU";
                         break;
                     case UmgebungTyp.Titus:
                         clientId = "gematikTestPs";
@@ -193,32 +192,9 @@ namespace Prilaria.ERezept
         {
             get
             {
-                // For PU this gives "ElapheLongissima/24.1 Prilaria GmbH/" followed by the PU client id.
+                // For PU this gives "ElapheLongissima/24.1 Prilaria GmbH/IDP_CLIENT_ID_PU".
                 return "ElapheLongissima/24.1 Prilaria GmbH/" + IdpClientId;
             }
-        }
-
-        /// <summary>
-        /// Passwort der Titus-Client-Zertifikatsdatei (Einstellung der Installation)
-        /// </summary>
-        public string TitusZertifikatPasswort
-        {
-            get { return GibEinstellung("TitusZertifikatPasswort"); }
-        }
-
-        /// <summary>
-        /// Die Einstellungen der Installation stehen im Abschnitt [eRezept] der elwin.ini im EL-Pfad:
-        /// IdpClientIdPU, IdpClientIdRU (beim IDP registrierte Client-IDs) und TitusZertifikatPasswort.
-        /// Fehlt die Datei oder ein Eintrag, bleibt der Wert leer.
-        /// </summary>
-        public void LesenEinstellungen(string elPfad)
-        {
-            _elPfad = elPfad;
-        }
-
-        private string GibEinstellung(string name)
-        {
-            return Prilaria.Common.ElwinIni.LeseWert(_elPfad, "eRezept", name) ?? "";
         }
 
         /// <summary>

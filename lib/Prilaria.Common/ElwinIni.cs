@@ -5,7 +5,7 @@ using System.Linq;
 namespace Prilaria.Common
 {
     /// <summary>
-    /// Liest Werte aus der elwin.ini im EL-Pfad (Skin des Arbeitsplatzes, Einstellungen der Installation).
+    /// Liest Werte aus der elwin.ini im EL-Pfad (Skin des Arbeitsplatzes).
     /// </summary>
     public static class ElwinIni
     {

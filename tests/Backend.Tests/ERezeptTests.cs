@@ -104,13 +104,7 @@ public class ERezeptTests
 
     static Fachdienst FachdienstMit(VauServer server)
     {
-        // Die Client-ID beim IDP ist eine Einstellung der Installation (elwin.ini) und Teil des User-Agents
-        string elPfad = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "erezept-test");
-        System.IO.Directory.CreateDirectory(elPfad);
-        System.IO.File.WriteAllText(System.IO.Path.Combine(elPfad, "elwin.ini"), "[eRezept]\r\nIdpClientIdPU=TestClient\r\n");
         Umgebung.Instanz.SetzenTyp(1);
-        Umgebung.Instanz.LesenEinstellungen(elPfad);
-        Assert.Equal("ElapheLongissima/24.1 Prilaria GmbH/TestClient", Umgebung.Instanz.UserAgent);
         var vau = new VauDienst(new ErezeptLogger());
         Setzen(vau, "_clientHandler", server);
         var fachdienst = new Fachdienst(vau, new ErezeptLogger());

@@ -43,7 +43,7 @@ namespace Prilaria.ERezept.Daten
                 cetp.Arbeitsplatz = arbeitsPlatz;
                 cetp.Port = 9998;
                 cetp.ZertifikatPfad = Path.Combine(elPfad, Umgebung.Instanz.TitusClientZertifikat);
-                cetp.ZertifikatPasswort = Umgebung.Instanz.TitusZertifikatPasswort;
+                cetp.ZertifikatPasswort = "<ZERTIFIKAT_PASSWORT>";
                 _adapterClient.KonnektorDaten.CetpDaten.Add(cetp);
 
                 // The TI client name is built from the local client id, so client "1" becomes
