@@ -5,6 +5,7 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Xml;
+using EmpEditor;
 using Prilaria.Amts.Bo;
 using Prilaria.Amts.Daten;
 using Prilaria.Amts.Helper;
@@ -172,6 +173,7 @@ namespace Prilaria.Amts.Gui
             _view = view;
             _view.Einwilligung = _vmEinwilligung;
             _view.EinwilligungChangedHandler += OnEinwilligungChanged;
+            EmpBearbeitenHandler = OeffnenEmpEditor;
         }
 
         #region Karten, eMP und Einwilligung
@@ -465,6 +467,23 @@ namespace Prilaria.Amts.Gui
             OnChanged(nameof(KannProgrammBeenden));
         }
 
+        /// <summary>
+        /// Opens the eMP editor over the eMP's XML beside the dialog; saving takes the XML into
+        /// EmpAktuell (a text the eMP refuses keeps the editor open), and both answers go to
+        /// OnEmpRueckgabe.
+        /// </summary>
+        private void OeffnenEmpEditor(object sender, EmpEventArgs args)
+        {
+            var editor = new EmpEditorFenster(args.EmpAktuell.Xml) { Owner = Window.GetWindow(_view) };
+            editor.Gespeichert += (s, e) =>
+            {
+                args.EmpAktuell.Xml = editor.Xml;
+                OnEmpRueckgabe(this, new EmpRueckgabeEventArgs { Status = EmpRueckgabeStatus.Gespeichert });
+            };
+            editor.Abgebrochen += (s, e) => OnEmpRueckgabe(this, new EmpRueckgabeEventArgs { Status = EmpRueckgabeStatus.Abgebrochen });
+            editor.Show();
+        }
+
         private void StartenBearbeitung(Emp emp, DependencyObject fenster)
         {
             if (EmpBearbeitenHandler == null)
@@ -559,12 +578,12 @@ namespace Prilaria.Amts.Gui
                     _datenQuelle.EmpQuelle = DatenQuelleOrt.Karte;
                     SpeichernDaten(true);
                     AnzeigenUebertragHinweisDanach();
-                    BeendenUebertragung();
+                    BeendenUebertragung(false);
                     break;
                 case UebertragungStatus.Fehler:
                 case UebertragungStatus.Abbruch:
                     AnzeigenUebertragHinweisDanach();
-                    BeendenUebertragung();
+                    BeendenUebertragung(false);
                     break;
             }
         }
@@ -574,10 +593,17 @@ namespace Prilaria.Amts.Gui
             Hinweis = args.Hinweis;
         }
 
-        private void BeendenUebertragung()
+        /// <summary>
+        /// In an end state DatenUebertrag sets its closing text after the status event, so the
+        /// hint handler stays subscribed for it (the transfer makes no further step).
+        /// </summary>
+        private void BeendenUebertragung(bool hinweisAbmelden = true)
         {
             _datenUebertrag.StatusHandler -= OnUebertragungStatus;
-            _datenUebertrag.HinweisHandler -= OnUebertragungHinweis;
+            if (hinweisAbmelden)
+            {
+                _datenUebertrag.HinweisHandler -= OnUebertragungHinweis;
+            }
             _datenUebertrag = null;
             OnChanged(nameof(IstDatenUebertragung));
         }
