@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using MimeKit;
 using Prilaria.Connect;
@@ -96,6 +97,18 @@ namespace Backend.Tests
             Assert.Equal("DaleUvAuftragsdatei DaleUvNutzdaten", string.Join(" ", gelesen.Attachments.Select(a => a.Headers[HeaderId.ContentDescription].GetAnhangTypFromContentDesc())));
             Assert.Equal(AnhangTyp.DaleUvQuittung, "DALE-UV-Quittungsdatei".GetAnhangTypFromContentDesc());
             Assert.Equal(MessageType.DaleUvQuittung, KomUtils.GetMessageTypeFromDienstkennung("DALE-UV;Quittung;V1.0"));
+        }
+
+        // ShowAdressVerzeichnis/Adresssuche: Parameter aus AdressSuche, Filter aus LdapClient; eine Eingabe wird Teilwort, ein eingegebener * bleibt Zeichen
+        [Fact]
+        public void AdressSucheFilter()
+        {
+            var parameter = typeof(AdressSuche).GetMethod("CreateParameter", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(new AdressSuche(null, new ConnectKontext()), new object[] { new SuchParameter { Nachname = "Schmi", Ort = "Ber*", NurMail = true } });
+            var filter = typeof(LdapClient).GetMethod("BuildFilter", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(new LdapClient("localhost", 0), new[] { parameter });
+
+            Assert.Equal(@"(&(sn=*Schmi*)(localityName=*Ber\2a*)(mail=*))", filter);
         }
 
         // CDA des eArztbriefs: Patient, Arzt (LANR) und Praxis (BSNR); ein anderes XML ist kein CDA

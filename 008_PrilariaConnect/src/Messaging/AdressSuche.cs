@@ -86,7 +86,7 @@ namespace Prilaria.Connect.Messaging
 
 	
 		/// <summary>
-		/// Text criteria are sent as prefix patterns, so "Schmi" becomes "Schmi*". Flag criteria
+		/// Text criteria are sent as typed; LdapClient matches them as substrings. Flag criteria
 		/// are added only when set.
 		/// </summary>
 		private List<KeyValuePair<string, string>> CreateParameter(SuchParameter filter)
@@ -94,32 +94,32 @@ namespace Prilaria.Connect.Messaging
 			List<KeyValuePair<string, string>> parameter = new List<KeyValuePair<string, string>>();
 			if (!string.IsNullOrWhiteSpace(filter.Nachname))
 			{
-				parameter.Add(new KeyValuePair<string, string>("nachname", filter.Nachname + "*"));
+				parameter.Add(new KeyValuePair<string, string>("nachname", filter.Nachname));
 			}
 			if (!string.IsNullOrWhiteSpace(filter.Vorname))
 			{
-				parameter.Add(new KeyValuePair<string, string>("vorname", filter.Vorname + "*"));
+				parameter.Add(new KeyValuePair<string, string>("vorname", filter.Vorname));
 			}
 			if (!string.IsNullOrWhiteSpace(filter.Ort))
 			{
-				parameter.Add(new KeyValuePair<string, string>("stadt", filter.Ort + "*"));
+				parameter.Add(new KeyValuePair<string, string>("stadt", filter.Ort));
 			}
 			if (!string.IsNullOrWhiteSpace(filter.Mail))
 			{
-				parameter.Add(new KeyValuePair<string, string>("mail", filter.Mail + "*"));
+				parameter.Add(new KeyValuePair<string, string>("mail", filter.Mail));
 			}
 			if (!string.IsNullOrWhiteSpace(filter.Organisation))
 			{
-				parameter.Add(new KeyValuePair<string, string>("organisation", filter.Organisation + "*"));
+				parameter.Add(new KeyValuePair<string, string>("organisation", filter.Organisation));
 			}
 			if (!string.IsNullOrWhiteSpace(filter.Alles))
 			{
-				parameter.Add(new KeyValuePair<string, string>("alles", filter.Alles + "*"));
+				parameter.Add(new KeyValuePair<string, string>("alles", filter.Alles));
 			}
 			// Unlike the other fields, a whitespace-only postcode is still sent.
 			if (!string.IsNullOrEmpty(filter.Plz))
 			{
-				parameter.Add(new KeyValuePair<string, string>("plz", filter.Plz + "*"));
+				parameter.Add(new KeyValuePair<string, string>("plz", filter.Plz));
 			}
 			if (filter.Person)
 			{
