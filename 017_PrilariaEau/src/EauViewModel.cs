@@ -99,7 +99,7 @@ namespace Prilaria.Eau
 
         /// <summary>
         /// Delivery and cancellation mails differ only in the service header, the subject and file
-        /// prefix, and the eAU versus eAUStorno content value; change both together.
+        /// prefix, and the eAU versus eAUStorno Content-Description; change both together.
         /// </summary>
         private MimeKit.MimeMessage CreateEauMail(string id, string from, string to, Stream eauStream)
         {
@@ -118,7 +118,7 @@ namespace Prilaria.Eau
                 ContentTransferEncoding = MimeKit.ContentEncoding.Base64,
                 ContentDisposition = new MimeKit.ContentDisposition("attachment"),
             };
-            data.Headers.Add(MimeKit.HeaderId.ContentType, "eAU");
+            data.Headers.Add(MimeKit.HeaderId.ContentDescription, "eAU");
             var dataContent = new MimeKit.MimeContent(eauStream);
             data.Content = dataContent;
             data.FileName = "EEAU0_" + id + ".p7s";
@@ -148,7 +148,7 @@ namespace Prilaria.Eau
                 ContentTransferEncoding = MimeKit.ContentEncoding.Base64,
                 ContentDisposition = new MimeKit.ContentDisposition("attachment"),
             };
-            data.Headers.Add(MimeKit.HeaderId.ContentType, "eAUStorno");
+            data.Headers.Add(MimeKit.HeaderId.ContentDescription, "eAUStorno");
             var dataContent = new MimeKit.MimeContent(eauStornoStream);
             data.Content = dataContent;
             data.FileName = "EEAU0_Storno_" + id + ".p7s";

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using Task = System.Threading.Tasks.Task;
 using System.Xml;
@@ -10,6 +11,9 @@ using System.Xml.XPath;
 using System.Xml.Xsl;
 using Hl7.Fhir.Model;
 using Hl7.Fhir.Serialization;
+using MimeKit;
+using Prilaria.Connect.Common.Models;
+using Prilaria.Connect.Helper;
 using Prilaria.Eau;
 using Prilaria.Eau.Dto;
 using Prilaria.Eau.StyleSheets;
@@ -110,6 +114,30 @@ namespace Backend.Tests
 
             oo.Meta.Profile = new[] { "https://fhir.kbv.de/StructureDefinition/KBV_PR_EAU_health_insurance_Practitioner|1.0.1" };
             Assert.Null(FhirHelper.ParseFehlernachricht(new FhirXmlSerializer().SerializeToString(oo)).Item1);
+        }
+
+        // SendEaus: KIM-Mail der eAU und des Stornos, wie EauViewModel sie baut, gelesen wie ReceiveViewModel (Typ, Anhang am Content-Description)
+        [Fact]
+        public void SendEau_KimMailGelesen()
+        {
+            var vm = new EauViewModel(new Kontext());
+            foreach (var (methode, art, typ) in new[] { ("CreateEauMail", "eAU", MessageType.eAuV11), ("CreateEauStornoMail", "eAUStorno", MessageType.eAuStornoV11) })
+            {
+                var p7s = new byte[] { 0x30, 0x82, 0x01, 0x0a };
+                var mail = (MimeMessage)typeof(EauViewModel).GetMethod(methode, BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(vm, new object[] { "abc", "praxis@kim.example", "kasse@kim.example", new MemoryStream(p7s) });
+                var s = new MemoryStream();
+                mail.WriteTo(s);
+                s.Position = 0;
+                var gelesen = MimeMessage.Load(s);
+
+                Assert.Equal(typ, gelesen.GetMessageFromMimeMessage(new KomAccount { Id = "e1" }, "sent").Typ);
+                var anhang = (MimePart)gelesen.Attachments.Single(a => a.Headers[HeaderId.ContentDescription] == art);
+                Assert.Equal(("application/octet-stream", ".p7s"), (anhang.ContentType.MimeType, Path.GetExtension(anhang.FileName)));
+                var inhalt = new MemoryStream();
+                anhang.Content.DecodeTo(inhalt);
+                Assert.Equal(p7s, inhalt.ToArray());
+            }
         }
 
         // SendEaus, HzV: Prüfung über das HPM (SOAP) gegen einen kleinen Antworter auf 127.0.0.1
