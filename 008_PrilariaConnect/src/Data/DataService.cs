@@ -253,7 +253,8 @@ namespace Prilaria.Connect.Data
         #region Praxis, Konnektor und Patienten
 
         /// <summary>
-        /// Praxis aus el_im, Ärzte des Mandanten aus el_ibs.
+        /// Praxis aus el_im, Ärzte des Mandanten aus el_ibs. Profile bleibt leer und ProfileAktiv false: el_ipro,
+        /// die Profiltabelle des Baums (014), führt weder die LANR eines Profils noch einen Schalter für Profile.
         /// </summary>
         public MandantInfo SelectMandantInfo()
         {
