@@ -23,8 +23,8 @@ namespace RtfModul
             var std = new TextFormatierung()
             {
                 Id = "Standard",
-                Hintergrund = new Farbe(Brushes.White.Color.R,Brushes.White.Color.G,Brushes.White.Color.B, Brushes.White.Color.A),
-                Textfarbe   = new Farbe(Brushes.Black.Color.R, Brushes.Black.Color.G, Brushes.Black.Color.B, Brushes.Black.Color.A),
+                Hintergrund = new Farbe(Brushes.White.Color.R,Brushes.White.Color.B,Brushes.White.Color.G, Brushes.White.Color.A),
+                Textfarbe   = new Farbe(Brushes.Black.Color.R, Brushes.Black.Color.B, Brushes.Black.Color.G, Brushes.Black.Color.A),
                 Fontname    = "Courier New",
                 Schriftgroesse = 13.0
             };

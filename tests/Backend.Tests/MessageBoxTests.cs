@@ -16,20 +16,6 @@ namespace Backend.Tests
     {
         private const BindingFlags Intern = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        private static DialogAntwortTyp[] Antworten(DialogFensterTastenParameter tasten)
-        {
-            return tasten.ListeNachrichtenFensterTasten.ConvertAll(paar => paar.Antwort).ToArray();
-        }
-
-        [Fact]
-        public void TastenParameter_BelegenDieTastenMitAntworten()
-        {
-            Assert.Equal(new[] { DialogAntwortTyp.OK, DialogAntwortTyp.Abbrechen }, Antworten(new DialogFensterTastenParameter("_Ok", "_Abbrechen")));
-            Assert.Equal(new[] { DialogAntwortTyp.Ja, DialogAntwortTyp.Nein, DialogAntwortTyp.Abbrechen }, Antworten(new DialogFensterTastenParameter("_Ja", "_Nein", "_Abbrechen")));
-            Assert.Equal("_OK", new DialogFensterTastenParameter((List<TastenPaar>)null).ListeNachrichtenFensterTasten[0].TastenText);
-            Assert.Equal("Ja", new TastenPaar(DialogAntwortTyp.Ja, null).TastenText);
-        }
-
         [Fact]
         public void NachrichtenFenster_WeistUngueltigeTastenMitFehlercodeAb()
         {

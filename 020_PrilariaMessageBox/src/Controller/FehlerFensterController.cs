@@ -74,6 +74,7 @@ namespace Prilaria.MessageBox.Controller
                     fehlerInfos, fehlercode, DialogAntwortTyp.None, tastenFreischaltenZeit, fehlerReportDatenStruct);
 
                 var wnd = new FehlerFenster(model, elPfad, arbeitsPlatz);
+                wnd.Owner = model.Owner;
                 wnd.ShowDialog();
                 // The answer is read from the model after the modal window closes; it stays None
                 // if the window sets nothing.

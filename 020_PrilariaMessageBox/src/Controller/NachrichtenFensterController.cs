@@ -77,6 +77,7 @@ namespace Prilaria.MessageBox.Controller
                 // button, as opposed to the chosen default.
                 var model = new NachrichtenDialog(owner, titel, icon, meldung, tastenPaare, defaultAntwort, DialogAntwortTyp.Abbrechen, tastenFreischaltenZeit);
                 var wnd = new NachrichtenFenster(model, elPfad, arbeitsPlatz);
+                wnd.Owner = model.Owner;
                 wnd.ShowDialog();
 
                 result = model.DialogAntwort;

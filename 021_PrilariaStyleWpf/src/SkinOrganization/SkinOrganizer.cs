@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using System.Windows.Media;
 
 namespace Prilaria.Style.Wpf.SkinOrganization
 {
@@ -12,11 +11,6 @@ namespace Prilaria.Style.Wpf.SkinOrganization
     /// </summary>
     public static class SkinOrganizer
     {
-        /// <summary>
-        /// Schlüssel des Akzent-Pinsels, den ChangeSkin in die Ressourcen des Fensters legt.
-        /// </summary>
-        public const string AkzentBrushKey = "SkinAkzentBrush";
-
         /// <summary>
         /// Zuletzt gelesener oder gesetzter Skin; EASY, solange keiner gelesen wurde.
         /// </summary>
@@ -33,25 +27,11 @@ namespace Prilaria.Style.Wpf.SkinOrganization
         }
 
         /// <summary>
-        /// Setzt den Skin und legt seinen Akzent-Pinsel in die Ressourcen des Fensters.
+        /// Setzt den Skin des Fensters als aktiven Skin.
         /// </summary>
         public static void ChangeSkin(Skin skin, Window window)
         {
             ActiveSkin = skin;
-            window.Resources[AkzentBrushKey] = new SolidColorBrush(Akzentfarbe(skin));
-        }
-
-        private static Color Akzentfarbe(Skin skin)
-        {
-            switch (skin)
-            {
-                case Skin.EAZY:
-                    return Color.FromRgb(0x5a, 0x8f, 0x00);
-                case Skin.EASYSTYLE_FOR_SOFTSOUND:
-                    return Color.FromRgb(0x80, 0x80, 0x80);
-                default:
-                    return Color.FromRgb(0x81, 0xc7, 0x00);
-            }
         }
     }
 }
