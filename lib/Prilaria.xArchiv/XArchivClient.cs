@@ -1,7 +1,9 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Net.Http;
 using System.Threading.Tasks;
+using Prilaria.Logger;
 using x.archiv.Body;
 using x.archiv.Contract.Dtos;
 using x.archiv.Contract.Interfaces.Extern;
@@ -16,6 +18,7 @@ namespace Prilaria.xArchiv
     public class XArchivClient : IDisposable
     {
         private IXArchivePvsSchnittstelle _schnittstelle;
+        private ILogger _logger;
 
         public string ElPfad { get; set; }
 
@@ -34,12 +37,21 @@ namespace Prilaria.xArchiv
         public string Login { get; set; }
 
         /// <summary>
-        /// Has xArchiv show the document with the given reference of patient PatNr.
+        /// Has xArchiv show the document with the given reference of patient PatNr. A wrong server address or a
+        /// failed request is logged (in the document management's log under ElPfad), not thrown.
         /// </summary>
-        public Task OpenDocumentAsync(int documentReference)
+        public async Task OpenDocumentAsync(int documentReference)
         {
-            return GibSchnittstelle().OpenDocument(ContextCreator.GetContext(Login, Mandant), PatNr,
-                documentReference.ToString(CultureInfo.InvariantCulture));
+            try
+            {
+                await GibSchnittstelle().OpenDocument(ContextCreator.GetContext(Login, Mandant), PatNr,
+                    documentReference.ToString(CultureInfo.InvariantCulture));
+            }
+            catch (Exception e) when (e is UriFormatException || e is HttpRequestException)
+            {
+                _logger ??= new NLogger(ElPfad, Station, @"Logs\Dokumentenverwaltung\DokVer_${shortdate}.log");
+                _logger.Error(e, "Fehler beim Öffnen des xArchiv-Dokuments " + documentReference);
+            }
         }
 
         private IXArchivePvsSchnittstelle GibSchnittstelle()

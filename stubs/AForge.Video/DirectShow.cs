@@ -1,9 +1,13 @@
 // Stand-in for AForge.Video.DirectShow, which no registry serves: the members that 023's VideoCaptureControl calls.
-// The camera is a device that cannot be had here: no video input device is attached, so the list of devices is
-// empty and a device cannot be started.
+// One video input device, "Bilddatei-Kamera", whose frames come from the image file "Kamera.jpg" beside the program
+// (AppDomain base directory): while started it raises that picture as NewFrame ten times a second. Without that file
+// no device is attached, so the list of devices is empty and a device cannot be started.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Drawing;
+using System.IO;
+using System.Threading;
 
 namespace AForge.Video.DirectShow
 {
@@ -27,19 +31,40 @@ namespace AForge.Video.DirectShow
     }
 
     /// <summary>
-    /// The devices of one category that are attached: none on this machine.
+    /// The devices of one category that are attached: the image file camera among the video input devices while its
+    /// file is there.
     /// </summary>
     public class FilterInfoCollection : ReadOnlyCollection<FilterInfo>
     {
+        private const string KameraName = "Bilddatei-Kamera";
+
+        private static string KameraDatei => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Kamera.jpg");
+
         public FilterInfoCollection(Guid category)
-            : base(new List<FilterInfo>())
+            : base(Geraete(category))
         {
+        }
+
+        private static List<FilterInfo> Geraete(Guid category)
+        {
+            var geraete = new List<FilterInfo>();
+            if (category == FilterCategory.VideoInputDevice && File.Exists(KameraDatei))
+                geraete.Add(new FilterInfo(KameraName, KameraDatei));
+            return geraete;
         }
     }
 
+    /// <summary>
+    /// The device with the given moniker (the image file camera's moniker is its file). Frames are raised on a thread of
+    /// their own, each a new bitmap that is disposed once the handlers have returned.
+    /// </summary>
     public class VideoCaptureDevice
     {
+        private const int BildAbstandMs = 100;
+
         private readonly string _moniker;
+        private volatile bool _anhalten;
+        private Thread _thread;
 
         public VideoCaptureDevice(string deviceMoniker)
         {
@@ -48,18 +73,49 @@ namespace AForge.Video.DirectShow
 
         public event NewFrameEventHandler NewFrame;
 
+        /// <summary>
+        /// Starts raising frames; a running device stays as it is.
+        /// </summary>
         public void Start()
         {
-            throw new InvalidOperationException("Die Kamera " + _moniker + " ist nicht angeschlossen.");
+            if (_thread != null && _thread.IsAlive)
+                return;
+            if (!File.Exists(_moniker))
+                throw new InvalidOperationException("Die Kamera " + _moniker + " ist nicht angeschlossen.");
+            Bitmap bild;
+            using (var datei = Image.FromStream(new MemoryStream(File.ReadAllBytes(_moniker))))
+                bild = new Bitmap(datei);
+            _anhalten = false;
+            _thread = new Thread(() => Aufnehmen(bild)) { IsBackground = true, Name = "Kamera " + _moniker };
+            _thread.Start();
         }
 
+        /// <summary>
+        /// Asks the device to stop and returns without waiting.
+        /// </summary>
         public void SignalToStop()
         {
+            _anhalten = true;
         }
 
+        /// <summary>
+        /// The image file camera has no settings, so there is no page to show.
+        /// </summary>
         public void DisplayPropertyPage(IntPtr parentWindow)
         {
-            throw new InvalidOperationException("Die Kamera " + _moniker + " ist nicht angeschlossen.");
+        }
+
+        private void Aufnehmen(Bitmap bild)
+        {
+            using (bild)
+            {
+                while (!_anhalten)
+                {
+                    using (var frame = new Bitmap(bild))
+                        NewFrame?.Invoke(this, new NewFrameEventArgs(frame));
+                    Thread.Sleep(BildAbstandMs);
+                }
+            }
         }
     }
 }

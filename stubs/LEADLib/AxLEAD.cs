@@ -125,8 +125,9 @@ namespace AxLEADLib
         }
 
         /// <summary>
-        /// Writes the page as JPEG or TIF with iBitsPerPixel (1, 8 or 24; 0 keeps the page's). iQuality 1..255 sets
-        /// the JPEG quality (255 is best). SAVE_APPEND adds the page to an existing TIF.
+        /// Writes the page as JPEG or TIF with iBitsPerPixel (1, 8 or 24; 0 keeps the page's). iQuality is LEAD's
+        /// quality factor for JPEG, from 2 (best) to 255 (most compression); 0 and 1 (lossless) write the best JPEG
+        /// that System.Drawing has. SAVE_APPEND adds the page to an existing TIF.
         /// </summary>
         public short Save(string pszName, short iFormat, short iBitsPerPixel, short iQuality, short iModify)
         {
@@ -146,7 +147,7 @@ namespace AxLEADLib
                         Tif.Umwandeln(bild, bits <= 8 ? (short)8 : (short)24);
                         var jpeg = ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == ImageFormat.Jpeg.Guid);
                         var parameter = new EncoderParameters(1);
-                        parameter.Param[0] = new EncoderParameter(Encoder.Quality, iQuality > 0 ? Math.Min(100L, iQuality * 100L / 255) : 75L);
+                        parameter.Param[0] = new EncoderParameter(Encoder.Quality, JpegQualitaet(iQuality));
                         bild.Save(pszName, jpeg, parameter);
                     }
                     break;
@@ -154,6 +155,13 @@ namespace AxLEADLib
                     throw new ArgumentException("Dateiformat " + iFormat + " wird nicht unterstützt.", nameof(iFormat));
             }
             return 0;
+        }
+
+        // LEAD's factor 2..255 onto System.Drawing's JPEG quality 100..1.
+        private static long JpegQualitaet(short faktor)
+        {
+            long f = Math.Min(Math.Max((int)faktor, 2), 255);
+            return 100 - (f - 2) * 99 / 253;
         }
 
         /// <summary>

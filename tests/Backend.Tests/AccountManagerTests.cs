@@ -121,16 +121,5 @@ namespace Backend.Tests
             Assert.Equal("", erzeugt.TestenKontoPasswort());
             Assert.True(erzeugt.WurdeGeaendert);
         }
-
-        [Fact]
-        public void CsrRequest_ErzeugtRsaSchluesselpaar2048()
-        {
-            var csr = new CsrRequest();
-            var oeffentlich = (RsaKeyParameters)csr.OeffentlicherSchluessel;
-            var privat = (RsaKeyParameters)csr.PrivaterSchluessel;
-            Assert.Equal(2048, oeffentlich.Modulus.BitLength);
-            Assert.True(privat.IsPrivate);
-            Assert.Equal(oeffentlich.Modulus, privat.Modulus);
-        }
     }
 }

@@ -104,16 +104,41 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Scannen_ohne_Scanner_meldet_NoScannerEvent()
+        public void Scannen_holt_die_Seiten_aus_dem_Scanner_Ordner_und_speichert_sie_als_Tif()
         {
-            using (var scan = new WfScanControl())
+            // The TWAIN stand-in's source: the image files in "Scanner" beside the program, in name order.
+            var ordner = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scanner");
+            Directory.CreateDirectory(ordner);
+            try
             {
-                scan.Init();
-                bool gemeldet = false;
-                scan.NoScannerEvent += (s, e) => gemeldet = true;
+                File.Copy(Bild("seite"), Path.Combine(ordner, "seite1.jpg"));
+                using (var zweite = new Bitmap(200, 100))
+                    zweite.Save(Path.Combine(ordner, "seite2.png"), ImageFormat.Png);
+                using (var scan = new WfScanControl())
+                {
+                    scan.Init();
+                    bool keinScanner = false;
+                    scan.NoScannerEvent += (s, e) => keinScanner = true;
+                    var ziel = Path.Combine(Path.GetTempPath(), "scan" + Guid.NewGuid().ToString("N"));
 
-                Assert.Equal(0, scan.TwainAcquire());
-                Assert.True(gemeldet);
+                    scan.TwainAcquire();
+                    scan.Append(ziel); // saves the first page, scans the second
+                    var gespeichert = scan.Save(ziel);
+
+                    Assert.False(keinScanner);
+                    Assert.Equal(ziel + ".tif", gespeichert.Path);
+                    using (var tif = Image.FromFile(gespeichert.Path))
+                    {
+                        Assert.Equal(2, tif.GetFrameCount(FrameDimension.Page));
+                        Assert.Equal(new Size(400, 300), tif.Size);
+                        tif.SelectActiveFrame(FrameDimension.Page, 1);
+                        Assert.Equal(new Size(200, 100), tif.Size);
+                    }
+                }
+            }
+            finally
+            {
+                Directory.Delete(ordner, true);
             }
         }
     }

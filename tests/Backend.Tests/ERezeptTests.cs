@@ -224,11 +224,13 @@ public class ERezeptTests
         Assert.Equal("VqqN6vgjbSBcIijNcacQGg", Base64Url.Encode(km.Unwrap(new byte[0], bob, 128, header)));
     }
 
+    // 022's TI-Lage query is tested in TiAdapterTests; this answers it with what 003 picks from: the RU ids of the
+    // Fachdienst and the IDP.
     class TiLage : HttpClientHandler
     {
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage r, CancellationToken t) =>
             Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(
-                "[{\"time\":\"2024-05-02T10:00:00\",\"ci\":\"CI-0000471\",\"bu\":\"RU\",\"product\":\"E-Rezept-Fachdienst\",\"availability\":1},{\"time\":\"2024-05-02T10:00:00\",\"ci\":\"CI-0000472\",\"bu\":\"RU\",\"product\":\"Identity Provider Dienst\",\"availability\":0}]") });
+                "[{\"time\":\"2024-05-02\",\"ci\":\"CI-0000471\",\"product\":\"\",\"availability\":1},{\"time\":\"2024-05-02\",\"ci\":\"CI-0000472\",\"product\":\"\",\"availability\":0}]") });
     }
 
     [Fact]

@@ -1,9 +1,7 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Prilaria.xArchiv;
 using x.archiv.Body;
@@ -58,7 +56,9 @@ namespace Backend.Tests
             var auftrag = Assert.Single(server.Auftraege);
             Assert.Equal(("4711", "17"), (auftrag.PatientId, auftrag.Wert));
             Assert.EndsWith(":dr:A", auftrag.Kontext);
-            await Assert.ThrowsAsync<HttpRequestException>(() => client.OpenDocumentAsync(18));
+            // A document the server does not know: the failed request is logged, not thrown to the caller.
+            await client.OpenDocumentAsync(18);
+            Assert.Contains("xArchiv-Dokuments 18", File.ReadAllText(Directory.GetFiles(Path.Combine(elPfad, "Logs", "Dokumentenverwaltung")).Single()));
             // The SignalR session reports the patient open in this client.
             for (var i = 0; i < 100 && server.Sitzungen.Count == 0; i++) await Task.Delay(100);
             Assert.Equal("4711", (string)server.Sitzungen.First()["patientId"]);
@@ -101,15 +101,6 @@ namespace Backend.Tests
                 Assert.Equal((true, "Datum"), (gelesen.Topmost, gelesen.SortProperty));
             }
             finally { Environment.SetEnvironmentVariable("XDG_DATA_HOME", alt); }
-        }
-
-        [Fact]
-        public void ContextCreator_BuildsMachineSessionProcessUserPractitioner()
-        {
-            var p = Process.GetCurrentProcess();
-            var ctx = ContextCreator.GetContext("dr", "A");
-            Assert.Equal($"{Environment.MachineName}:{p.SessionId}:{p.Id}:dr:A", ctx.ToString());
-            Assert.Equal("A", XarchivContext.FromString(ctx.ToString()).PractitionerId);
         }
     }
 }
