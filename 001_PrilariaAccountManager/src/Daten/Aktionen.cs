@@ -400,7 +400,8 @@ namespace Prilaria.AccountManager.Daten
         public bool RegistrierenKimKonto(KimAccount konto)
         {
             var karte = GibKarteZumKonto(konto);
-            if (!GibAdministrationsModul(konto).RegistrierenKonto(konto.Email, konto.Passwort.Wert, karte.Handle, GibUserId(konto)))
+            if (!Ausfuehren("Registrieren des Kontos " + konto.Email, () =>
+                    GibAdministrationsModul(konto).RegistrierenKonto(konto.Email, konto.Passwort.Wert, karte.Handle, GibUserId(konto))))
                 return false;
             konto.Status = ErstellungStatusTyp.Registriert;
             SpeichernKonto(konto);
@@ -410,7 +411,8 @@ namespace Prilaria.AccountManager.Daten
         public bool DeregistrierenKimKonto(KimAccount konto)
         {
             var karte = GibKarteZumKonto(konto);
-            if (!GibAdministrationsModul(konto).DeregistrierenKonto(konto.Email, konto.Passwort.Wert, karte.Handle, GibUserId(konto)))
+            if (!Ausfuehren("Deregistrieren des Kontos " + konto.Email, () =>
+                    GibAdministrationsModul(konto).DeregistrierenKonto(konto.Email, konto.Passwort.Wert, karte.Handle, GibUserId(konto))))
                 return false;
             konto.Status = ErstellungStatusTyp.Deregistriert;
             SpeichernKonto(konto);
@@ -423,7 +425,8 @@ namespace Prilaria.AccountManager.Daten
         public ErstellungStatusTyp AbfragenKontoStatus(KimAccount konto)
         {
             var karte = GibKarteZumKonto(konto);
-            var status = GibAdministrationsModul(konto).ErmittelnKontoStatus(konto.Email, konto.Passwort.Wert, karte.Handle, GibUserId(konto));
+            var status = Ausfuehren("Abfragen des Status des Kontos " + konto.Email, () =>
+                GibAdministrationsModul(konto).ErmittelnKontoStatus(konto.Email, konto.Passwort.Wert, karte.Handle, GibUserId(konto)));
             var neu = status == KontoStatusTyp.Registriert ? ErstellungStatusTyp.Registriert
                     : status == KontoStatusTyp.Deregistriert ? ErstellungStatusTyp.Deregistriert
                     : status == KontoStatusTyp.Gesperrt ? ErstellungStatusTyp.Gesperrt
@@ -439,6 +442,7 @@ namespace Prilaria.AccountManager.Daten
         public string SetzenKimVerion(KimAccount konto, string version)
         {
             var cm = GibClientmodul(konto);
+            SchreibenAdminYaml(cm, GibUserId(konto));
             new IbmCmKonfiguration(cm, CmParameter, Logger).SetzenKimVersion(version, konto, GibKarteZumKonto(konto).Handle);
             Ausfuehren("Speichern des Clientmoduls", () =>
             {
@@ -466,7 +470,9 @@ namespace Prilaria.AccountManager.Daten
         /// </summary>
         public void AendernKarteZuKonto(KimAccount konto, AccountKarte karte)
         {
-            new IbmCmKonfiguration(GibClientmodul(konto), CmParameter, Logger).SetzenTiZertifikat(konto, karte.Handle);
+            var cm = GibClientmodul(konto);
+            SchreibenAdminYaml(cm, GibUserId(karte.Typ == Bo.KarteTyp.HBA, karte.Iccsn));
+            new IbmCmKonfiguration(cm, CmParameter, Logger).SetzenTiZertifikat(konto, karte.Handle);
             konto.Iccsn = karte.Iccsn;
             konto.IstHbaAccount = karte.Typ == Bo.KarteTyp.HBA;
             SpeichernKonto(konto);
@@ -570,7 +576,26 @@ namespace Prilaria.AccountManager.Daten
         /// </summary>
         private string GibUserId(KimAccount konto)
         {
-            return konto.IstHbaAccount ? Ausfuehren("Lesen der User-ID", () => TiAdapter.GibUserId(konto.Iccsn)) : "";
+            return GibUserId(konto.IstHbaAccount, konto.Iccsn);
+        }
+
+        private string GibUserId(bool istHba, string iccsn)
+        {
+            return istHba ? Ausfuehren("Lesen der User-ID", () => TiAdapter.GibUserId(iccsn)) : "";
+        }
+
+        /// <summary>
+        /// admin.yml für die Client-Aufrufe des Clientmoduls (-e client), bei einem eHBA mit dessen User-ID
+        /// </summary>
+        private void SchreibenAdminYaml(ClientModulDaten cm, string userId)
+        {
+            var konnektor = GibKonnektorDaten();
+            Ausfuehren("Schreiben der Datei " + CmParameter.AdminYaml, () =>
+            {
+                new DateiManager().SchreibenYamlDatei(Path.Combine(CmParameter.ProgrammPfad, CmParameter.AdminYaml),
+                    cm.ErstellenAdminYaml(konnektor, Mandant, ArbeitsPlatz, userId));
+                return true;
+            });
         }
 
         private CetpKonfiguration GibCetpDaten()
@@ -606,7 +631,7 @@ namespace Prilaria.AccountManager.Daten
         {
             var cm = GibClientmodul(konto);
             var cetp = GibCetpDaten();
-            return new ClientModulRest(cm.IpAdresse, cm.HttpPort, cetp?.ZertifikatPfad, cetp?.ZertifikatPasswort);
+            return Ausfuehren("Lesen des Clientzertifikats", () => new ClientModulRest(cm.IpAdresse, cm.HttpPort, cetp?.ZertifikatPfad, cetp?.ZertifikatPasswort));
         }
 
         private void FuellenAnfrage(StandardRequest anfrage, KimAccount konto)
