@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Prilaria.AccountManager.Bo;
 using Prilaria.AccountManager.Interface.Logging;
 using Prilaria.TiAdapter;
@@ -27,7 +25,7 @@ namespace Prilaria.AccountManager.Daten
                 Status.PlatzInTi = tiStatus.PlatzInTi;
                 Status.LokaleIpAdresse = tiAdapter.KonnektorDaten.CetpDaten.FirstOrDefault(c => c.Arbeitsplatz == platz)?.ArbeitsplatzIpv4 ?? "";
                 if (string.IsNullOrEmpty(Status.LokaleIpAdresse))
-                    Status.LokaleIpAdresse = ErmittelnLokaleIp(tiAdapter.KonnektorDaten.Url, logger);
+                    Status.LokaleIpAdresse = tiAdapter.DienstVerwaltung.ErmittelnLokaleIp();
             }
             catch (Exception ex)
             {
@@ -48,29 +46,5 @@ namespace Prilaria.AccountManager.Daten
         public AccountManagerStatus Status { get; private set; }
 
         public Aktionen AktionsManager { get; private set; }
-
-        /// <summary>
-        /// lokale IPv4-Adresse wie im TiAdapter: die einzige des Rechners, sonst die der Verbindung zum Konnektor
-        /// </summary>
-        private static string ErmittelnLokaleIp(string konnektorUrl, IAccountLogger logger)
-        {
-            try
-            {
-                var adressen = Dns.GetHostEntry(Dns.GetHostName()).AddressList.Where(a => a.AddressFamily == AddressFamily.InterNetwork).ToList();
-                if (adressen.Count == 1)
-                    return adressen[0].ToString();
-                // ein verbundener UDP-Socket sendet nichts, das System wählt aber die lokale Adresse der Route
-                using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.IP))
-                {
-                    socket.Connect(konnektorUrl, 8500);
-                    return ((IPEndPoint)socket.LocalEndPoint).Address.ToString();
-                }
-            }
-            catch (Exception ex)
-            {
-                logger.Logeintrag("Die lokale IP-Adresse konnte nicht ermittelt werden", ex);
-                return "";
-            }
-        }
     }
 }
