@@ -24,6 +24,8 @@ namespace Prilaria.AccountManager.Daten
                 Status.MandantInTi = tiStatus.MandantInTi;
                 Status.PlatzInTi = tiStatus.PlatzInTi;
                 Status.LokaleIpAdresse = tiAdapter.KonnektorDaten.CetpDaten.FirstOrDefault(c => c.Arbeitsplatz == platz)?.ArbeitsplatzIpv4 ?? "";
+                if (string.IsNullOrEmpty(Status.LokaleIpAdresse))
+                    Status.LokaleIpAdresse = tiAdapter.DienstVerwaltung.ErmittelnLokaleIp();
             }
             catch (Exception ex)
             {
