@@ -251,7 +251,8 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                 if (patientIsInitialized)
                 {
                     var auth = InitAuth();
-                    var isTiActive = _dokumentDataService.IsTiActive();
+                    // The ePA needs both the TI at this station and the ePA's activation (el_is.is__epa).
+                    var isTiActive = _dokumentDataService.IsTiActive() && _dokumentDataService.IsEpaAllowed();
                     _kommandoZentrale = GetKommandoZentrale(_kontext);
                     InitVMs(auth, isTiActive);
                 }
