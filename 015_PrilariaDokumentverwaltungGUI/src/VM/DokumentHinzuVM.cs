@@ -1,6 +1,7 @@
 using Prilaria.Common;
 using Prilaria.Common.Wpf.Command;
 using Prilaria.Dokumentverwaltung.DataClasses;
+using Prilaria.Dokumentverwaltung.DataClasses.Exceptions;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Dokumentverwaltung.Logic.Contract;
 using Prilaria.Logger;
@@ -57,6 +58,9 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
         private Dokument _zuErsetzen;
         private bool _moveDocuments;
         private DateTime _authAblauf;
+        private ObservableCollection<IheAutor> _autorListe;
+        private Dictionary<string, Dokument> _musterListe;
+        private Dokument _aktivesMuster;
 
         public event AdornerEventHandler AdornerEvent;
         public event EventHandler<Tuple<int, int>> StufeChangedEvent;
@@ -109,6 +113,54 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
 
         public IEnumerable<IHEXDSclassCode> TypListe => IHEXDSclassCode.Alle;
         public IEnumerable<IHEXDStypeCode> ArtListe => IHEXDStypeCode.Alle;
+        public IEnumerable<LanguageCode> SprachListe => (LanguageCode[])System.Enum.GetValues(typeof(LanguageCode));
+        public IEnumerable<IHEXDShealthcareFacilityTypeCode> EinrichtungsartListe => IHEXDShealthcareFacilityTypeCode.Alle;
+        public IEnumerable<IHEXDSpracticeSettingCode> FachrichtungListe => IHEXDSpracticeSettingCode.Alle;
+        public IEnumerable<IHEXDSformatCodeDE> FormatCodeListe => IHEXDSformatCodeDE.Alle;
+        public List<Filter<IHEXDSconfidentialityCode>> VertraulichkeitAuswahl => Auswahl(IHEXDSconfidentialityCode.Alle, Metadaten?.ConfidentialityCode);
+        public List<Filter<IHEXDSeventCodeList>> EreignisAuswahl => Auswahl(IHEXDSeventCodeList.Alle, Metadaten?.Ereignis);
+        public IEnumerable<Vorgabe> VorgabenListe => new Vorgabe().AlleVorgabenGruppiert.Select(x => x.Item1);
+
+        /// <summary>The authors EL knows: those of its stored documents and the Mandant's doctors.</summary>
+        public ObservableCollection<IheAutor> AutorListe => _autorListe ??= Lade(() =>
+        {
+            var autoren = _dokumentDataService.GibAlleAutoren();
+            foreach (var arzt in _dokumentDataService.GibAerzteMandant())
+            {
+                var autor = new IheAutor { Identifier = arzt.bs_lanr, Nachname = arzt.bs_name, Vorname = arzt.bs_vorn, Namensvorsatz = arzt.bs__tit, AutorGuid = Guid.NewGuid().ToString() };
+                if (!autoren.Contains(autor)) autoren.Add(autor);
+            }
+            return autoren;
+        }, "Autoren");
+
+        /// <summary>The templates: documents stored under a template name (dok_must).</summary>
+        public Dictionary<string, Dokument> MusterListe => _musterListe ??= Lade(_dokumentDataService.GibAlleMuster, "Muster");
+
+        /// <summary>A chosen template gives its metadata to the documents.</summary>
+        public Dokument AktivesMuster
+        {
+            get => _aktivesMuster;
+            set
+            {
+                SetProperty(ref _aktivesMuster, value);
+                if (value == null || Dokumente == null) return;
+                var muster = value.ContainerEpaDokument;
+                foreach (var dok in Dokumente.Select(x => x.Dokument.ContainerEpaDokument))
+                {
+                    dok.Typ = muster.Typ ?? dok.Typ;
+                    dok.Art = muster.Art ?? dok.Art;
+                    dok.FormatCode = muster.FormatCode ?? dok.FormatCode;
+                    dok.Sprache = muster.Sprache ?? dok.Sprache;
+                    dok.Einrichtungsart = muster.Einrichtungsart ?? dok.Einrichtungsart;
+                    dok.Fachrichtung = muster.Fachrichtung ?? dok.Fachrichtung;
+                    dok.Kommentare = muster.Kommentare ?? dok.Kommentare;
+                    dok.ConfidentialityCode = new ObservableCollection<IHEXDSconfidentialityCode>(muster.ConfidentialityCode);
+                    dok.Ereignis = new ObservableCollection<IHEXDSeventCodeList>(muster.Ereignis);
+                    dok.Autor = new ObservableCollection<IheAutor>(muster.Autor);
+                }
+                RaisePropertyChanged(nameof(Metadaten));
+            }
+        }
 
         public ObservableCollection<ImageCapture> VideoCaptures { get => _videoCaptures; set => SetProperty(ref _videoCaptures, value); }
 
@@ -160,6 +212,8 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
         public ICommand WeiterCommand { get; }
         public ICommand ZurueckCommand { get; }
         public ICommand SpeichernCommand { get; }
+        public ICommand AutorHinzuCommand { get; }
+        public ICommand AutorEntfernenCommand { get; }
 
         public DokumentHinzuVM(IDokumentDataService dokumentDataService, Kontext kontext, IDateiSpeicherung dateiSpeicherung, ILogger logger,
                                Action<bool, Dokument> declareChange, IKommandoZentrale kommandoZentrale, IPfadHelfer pfadHelfer,
@@ -213,6 +267,18 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                     Stufe--;
             });
             SpeichernCommand = new RelayCommand(async () => await Speichern(), () => Dokumente != null && Dokumente.Count > 0);
+            AutorHinzuCommand = new RelayCommand<IheAutor>(autor =>
+            {
+                if (autor != null && Metadaten?.Autor.Contains(autor) == false) Metadaten.Autor.Add(autor);
+            });
+            AutorEntfernenCommand = new RelayCommand<IheAutor>(autor => Metadaten?.Autor.Remove(autor));
+            // The ticked codes follow the metadata shown.
+            PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName != nameof(Metadaten)) return;
+                RaisePropertyChanged(nameof(VertraulichkeitAuswahl));
+                RaisePropertyChanged(nameof(EreignisAuswahl));
+            };
         }
 
         /// <summary>
@@ -223,6 +289,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
         public void SetzeDokument(Dokument dokument, bool raiseStufe = true)
         {
             _zuErsetzen = null;
+            AktivesMuster = null;
             int stufe;
             if (dokument == null)
             {
@@ -290,6 +357,55 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
             _iniHelfer.WriteValue(_kontext.Station + "-SysOptions", MoveDocumentsKey, verschieben ? "J" : "N");
         }
 
+        /// <summary>Each value as a choice to tick; ticking adds it to the metadata's list, unticking removes it.</summary>
+        private static List<Filter<T>> Auswahl<T>(IEnumerable<T> alle, ObservableCollection<T> gewaehlt)
+        {
+            return (alle ?? Enumerable.Empty<T>()).Select(wert =>
+            {
+                var filter = new Filter<T> { Inhalt = wert, Gesetzt = gewaehlt?.Contains(wert) == true };
+                filter.GesetztChanged += (s, an) =>
+                {
+                    if (!an) gewaehlt?.Remove(wert);
+                    else if (gewaehlt?.Contains(wert) == false) gewaehlt.Add(wert);
+                };
+                return filter;
+            }).ToList();
+        }
+
+        private T Lade<T>(Func<T> lesen, string was) where T : new()
+        {
+            try
+            {
+                return lesen();
+            }
+            catch (Exception e)
+            {
+                Logger?.Error(e, "Fehler beim Laden der " + was);
+                return new T();
+            }
+        }
+
+        /// <summary>
+        /// Stores edited metadata. An entry that dok_dok already holds stays as the old version: the
+        /// edit is stored as a new entry that revises it, and the old one is deprecated.
+        /// </summary>
+        private void SpeichereAenderung(Dokument dok)
+        {
+            try
+            {
+                _dokumentDataService.UpdateDokument(dok);
+            }
+            catch (IdExistsException)
+            {
+                var container = dok.ContainerEpaDokument;
+                var alteId = container.DocumentEntryUniqueId;
+                container.Relation = new Relationship { RelationTyp = RelationshipTyp.RevisionOf, RelationTarget = alteId };
+                container.DocumentEntryUniqueId = Oid.NeueDokumentOid();
+                _dokumentDataService.UpdateDokument(dok);
+                _dokumentDataService.VeralteDokumente(new List<string> { alteId });
+            }
+        }
+
         private void ZuStufeZwei(HinzuVmEnumUnter quelle)
         {
             UnterStufe = (int)quelle;
@@ -316,7 +432,10 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                 Titel = vorlage?.Titel ?? Path.GetFileNameWithoutExtension(pfad),
                 Typ = vorlage?.Typ,
                 Art = vorlage?.Art,
-                MimeType = MimeMapping.GetMimeMapping(Path.GetFileName(pfad))
+                MimeType = MimeMapping.GetMimeMapping(Path.GetFileName(pfad)),
+                // A new entry is the current one (dok_stat "A"), as BeService sets it; a replacement revises the old.
+                Status = true,
+                Relation = vorlage == null ? null : new Relationship { RelationTyp = RelationshipTyp.RevisionOf, RelationTarget = vorlage.DocumentEntryUniqueId }
             };
             return new DokumentVM
             {
@@ -340,8 +459,9 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                 if (Funktion == HinzuVmEnum.UploadEpa)
                 {
                     if (!Validiere()) return;
-                    _dokumentDataService.UpdateDokument(doks[0]);
-                    await _kommandoZentrale.SingleUploadEpa(doks[0]);
+                    SpeichereAenderung(doks[0]);
+                    if (await _kommandoZentrale.SingleUploadEpa(doks[0]))
+                        _dokumentDataService.AktualisiereSpeicherort(doks[0]);
                     DokumentUpdatedEvent?.Invoke(this, doks[0]);
                     ZurListeEvent?.Invoke(this, doks[0]);
                     return;
@@ -353,12 +473,13 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                 }
                 if (Funktion == HinzuVmEnum.Bearbeiten)
                 {
-                    _dokumentDataService.UpdateDokument(doks[0]);
+                    SpeichereAenderung(doks[0]);
                     DokumentUpdatedEvent?.Invoke(this, doks[0]);
                     ZurListeEvent?.Invoke(this, doks[0]);
                     return;
                 }
 
+                var verschoben = new List<string>();
                 foreach (var dok in doks)
                 {
                     var container = dok.ContainerEpaDokument;
@@ -366,16 +487,24 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                     container.Typ ??= Metadaten.Typ;
                     container.Art ??= Metadaten.Art;
                     container.CreationTime ??= Metadaten.CreationTime;
+                    container.Sprache ??= Metadaten.Sprache;
+                    container.Einrichtungsart ??= Metadaten.Einrichtungsart;
+                    container.Fachrichtung ??= Metadaten.Fachrichtung;
+                    container.FormatCode ??= Metadaten.FormatCode;
+                    if (container.ConfidentialityCode.Count == 0) container.ConfidentialityCode = new ObservableCollection<IHEXDSconfidentialityCode>(Metadaten.ConfidentialityCode);
+                    if (container.Autor.Count == 0) container.Autor = new ObservableCollection<IheAutor>(Metadaten.Autor);
                     if (string.IsNullOrWhiteSpace(container.DocumentEntryUniqueId))
                         container.DocumentEntryUniqueId = Oid.NeueDokumentOid();
                     var quelle = container.Dateipfad;
-                    container.Dateipfad = _dateiSpeicherung.SpeicherDateiLokal(quelle);
+                    container.Dateipfad = _dateiSpeicherung.SpeicherDateiLokal(quelle)
+                                          ?? throw new IOException($"Die Datei {quelle} konnte nicht in EL gespeichert werden.");
                     if (_moveDocuments && Funktion == HinzuVmEnum.Hinzufuegen && UnterStufe == (int)HinzuVmEnumUnter.Oeffnen && File.Exists(container.Dateipfad))
-                        File.Delete(quelle);
+                        verschoben.Add(quelle);
                     dok.DokText = container.Titel;
                     dok.AlteTeDaten = AltesTeDokument;
                 }
                 _dokumentDataService.SchreibeDokumente(null, doks.ToArray());
+                verschoben.ForEach(File.Delete);
                 if (_zuErsetzen != null)
                 {
                     _dokumentDataService.VeralteDokumente(new List<string> { _zuErsetzen.ContainerEpaDokument.DocumentEntryUniqueId });
