@@ -229,7 +229,8 @@ namespace Prilaria.Dokumentverwaltung.Logic
                 {
                     if (autor != null)
                     {
-                        Filter<IheAutor> bisherigerFilter = bisherigeAutorFilterListe != null ? bisherigeAutorFilterListe.Where(x => x.Inhalt == autor).FirstOrDefault() : null;
+                        // Matched by full name, as the list groups them: each load reads new author objects.
+                        Filter<IheAutor> bisherigerFilter = bisherigeAutorFilterListe != null ? bisherigeAutorFilterListe.Where(x => x.Inhalt.VollerName == autor.VollerName).FirstOrDefault() : null;
                         Filter<IheAutor> neuerFilter = new Filter<IheAutor>();
 
                         neuerFilter.Inhalt = autor;

@@ -2,9 +2,11 @@ using Prilaria.Common;
 using Prilaria.Common.Wpf.Command;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB.Contract;
+using Prilaria.Dokumentverwaltung.DTO;
 using Prilaria.Dokumentverwaltung.Logic.Contract;
 using Prilaria.Epa;
 using Prilaria.Logger;
+using Prilaria.TI.Ihe;
 using Prilaria.TI.Konnektor;
 using Prilaria.xArchiv;
 using System;
@@ -20,8 +22,9 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
     /// <summary>
     /// The list of the patient's documents: EL's own entries (dok, BE, TE, eArztbrief, xArchiv)
     /// joined by RelationshipManager, the ePA's entries when fetched, filtered by the search text,
-    /// the chosen collection and the link filter. It hands the chosen document on to the details,
-    /// the add form (edit, replace, upload) and the command centre (open, delete).
+    /// the chosen collection, the filter bar's lists and the profile's permanent filter. It hands
+    /// the chosen document on to the details, the add form (edit, replace, upload) and the command
+    /// centre (open, delete).
     /// </summary>
     public class DokumentListeVM : BindableBase
     {
@@ -47,6 +50,16 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
         private bool _linkModus;
         private Dokument _linkAnker;
         private DateTime _authAblauf;
+        private ProfilPermanentFilter _permanentFilter;
+        private IEnumerable<VarDateTime> _varDateBesteTreffer;
+        private Filter<Tuple<DateTime, DateTime>> _datumFilter;
+        private ObservableCollection<Filter<SpeicherortTyp>> _ortFilterListe;
+        private ObservableCollection<Filter<IHEXDSpracticeSettingCode>> _fachrichtungFilterListe;
+        private ObservableCollection<Filter<IHEXDStypeCode>> _artFilterListe;
+        private ObservableCollection<Filter<IHEXDSclassCode>> _typFilterListe;
+        private ObservableCollection<Filter<IheAutor>> _autorFilterListe;
+        private ObservableCollection<Filter<string>> _elTypFilterListe;
+        private ObservableCollection<Filter<Dokument>> _dokumentFilterListe;
 
         public event EventHandler<Dokument> ZeigeDetailEvent;
         public event EventHandler HinzuEvent;
@@ -107,6 +120,34 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
 
         public Filter<List<string>> LinkFilter { get; } = new Filter<List<string>> { Inhalt = new List<string>() };
 
+        // The filter bar's lists: each offers the values of the documents that the other lists' choices leave.
+        public ObservableCollection<Filter<SpeicherortTyp>> OrtFilterListe { get => _ortFilterListe; private set => SetProperty(ref _ortFilterListe, value); }
+        public ObservableCollection<Filter<IHEXDSpracticeSettingCode>> FachrichtungFilterListe { get => _fachrichtungFilterListe; private set => SetProperty(ref _fachrichtungFilterListe, value); }
+        public ObservableCollection<Filter<IHEXDStypeCode>> ArtFilterListe { get => _artFilterListe; private set => SetProperty(ref _artFilterListe, value); }
+        public ObservableCollection<Filter<IHEXDSclassCode>> TypFilterListe { get => _typFilterListe; private set => SetProperty(ref _typFilterListe, value); }
+        public ObservableCollection<Filter<IheAutor>> AutorFilterListe { get => _autorFilterListe; private set => SetProperty(ref _autorFilterListe, value); }
+        public ObservableCollection<Filter<string>> ElTypFilterListe { get => _elTypFilterListe; private set => SetProperty(ref _elTypFilterListe, value); }
+
+        /// <summary>The documents EL handed over, each a filter of its own.</summary>
+        public ObservableCollection<Filter<Dokument>> DokumentFilterListe { get => _dokumentFilterListe; private set => SetProperty(ref _dokumentFilterListe, value); }
+
+        /// <summary>The creation times the date picker offers.</summary>
+        public IEnumerable<VarDateTime> VarDateBesteTreffer { get => _varDateBesteTreffer; private set => SetProperty(ref _varDateBesteTreffer, value); }
+
+        public Filter<Tuple<DateTime, DateTime>> DatumFilter { get => _datumFilter; private set => SetProperty(ref _datumFilter, value); }
+
+        /// <summary>The range chosen in the date picker becomes the date filter.</summary>
+        public Tuple<DateTime, DateTime> VarDateZeitspanneErgebnis
+        {
+            get => DatumFilter?.Inhalt;
+            set
+            {
+                DatumFilter = value == null ? null : new Filter<Tuple<DateTime, DateTime>> { Inhalt = value, Gesetzt = true };
+                if (DatumFilter != null) DatumFilter.GesetztChanged += OnDatumFilterGesetzt;
+                Filtere();
+            }
+        }
+
         public ICommand OeffnenCommand { get; }
         public ICommand DetailsCommand { get; }
         public ICommand BearbeitenCommand { get; }
@@ -118,6 +159,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
         public ICommand SaveLinkCommand { get; }
         public ICommand CancelLinkCommand { get; }
         public ICommand DeleteLinkCommand { get; }
+        public ICommand ZeigeLinksCommand { get; }
         public ICommand RemoveFromCollectionCommand { get; }
         public ICommand EpaAbrufenCommand { get; }
         public ICommand EpaProtokollCommand { get; }
@@ -169,7 +211,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                 LinkModus = true;
                 LinkEvent?.Invoke(this, true);
             }, () => SelectedDokument != null);
-            SaveLinkCommand = new RelayCommand(() =>
+            SaveLinkCommand = new RelayCommand(async () =>
             {
                 var auswahl = new List<Dokument> { _linkAnker };
                 if (SelectedDokument != null && SelectedDokument != _linkAnker) auswahl.Add(SelectedDokument);
@@ -179,19 +221,29 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                     Toast("Dokumente wurden verknüpft", ToastType.Info);
                 }
                 BeendeLinkModus();
+                await RefreshFromDatabase();
             });
             CancelLinkCommand = new RelayCommand(() =>
             {
                 if (LinkModus) BeendeLinkModus();
             });
-            DeleteLinkCommand = new RelayCommand(() =>
+            DeleteLinkCommand = new RelayCommand(async () =>
             {
                 if (AreYouSureDeleteLinkFunc == null || AreYouSureDeleteLinkFunc("Verknüpfungen lösen?", "Sollen alle Verknüpfungen des Dokuments gelöst werden?"))
                 {
                     _dokumentDataService.DeleteLinks(SelectedDokument);
                     Toast("Verknüpfungen wurden gelöst", ToastType.Info);
+                    await RefreshFromDatabase();
                 }
             }, () => SelectedDokument != null);
+            // The link filter shows the chosen document with the documents linked to it.
+            ZeigeLinksCommand = new RelayCommand(() =>
+            {
+                LinkFilter.Inhalt = SelectedDokument.ContainerEpaDokument.ReferenceIdList.ToList();
+                LinkFilter.Gesetzt = true;
+                Filtere();
+            }, () => SelectedDokument?.ContainerEpaDokument.ReferenceIdList.Count > 1);
+            LinkFilter.GesetztChanged += OnFilterGesetzt;
             RemoveFromCollectionCommand = new RelayCommand(() =>
             {
                 _dokumentDataService.DeleteDokFromCollection(SelectedCollection, SelectedDokument);
@@ -216,11 +268,24 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                                                                       _dokumentDataService.GibTeDokumente(), _dokumentDataService.GibEabDokumente());
                     if (_dokumentDataService.IsXArchiv())
                         liste.AddRange(_dokumentDataService.GetXarchivDokumente());
+                    _permanentFilter ??= _dokumentDataService.GetProfilPermanentFilter();
+                    SetzeLinks(liste);
                     return liste;
                 });
                 foreach (var epaDok in _epaDokumente)
                     MergeEpaDokument(alle, epaDok);
+                // Each document lists the older versions it revises (RevisionOf), newest first.
+                foreach (var dok in alle.Where(d => !d.Deleted))
+                {
+                    dok.AlteVersionen = new List<Dokument>();
+                    for (var alt = Vorgaenger(alle, dok); alt != null && alt != dok && !dok.AlteVersionen.Contains(alt); alt = Vorgaenger(alle, alt))
+                        dok.AlteVersionen.Add(alt);
+                }
+                // The handed-over documents' filters follow the documents as loaded anew.
+                foreach (var filter in DokumentFilterListe ?? Enumerable.Empty<Filter<Dokument>>())
+                    filter.Inhalt = alle.FirstOrDefault(d => d.ContainerEpaDokument.DocumentEntryUniqueId == filter.Inhalt.ContainerEpaDokument.DocumentEntryUniqueId) ?? filter.Inhalt;
                 AlleDokumenteUngefiltert = alle;
+                VarDateBesteTreffer = alle.Where(d => d.ContainerEpaDokument.CreationTime.HasValue).Select(d => d.ContainerEpaDokument.CreationTime.Value).ToList();
                 Filtere();
             }
             catch (Exception e)
@@ -237,12 +302,12 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
         /// <summary>Shows only the documents EL handed over (by GUID, else by date and file).</summary>
         public void FilterAufDokumente(ElDokument[] dokumente)
         {
-            var ids = AlleDokumenteUngefiltert.Where(d => dokumente.Any(e =>
+            var filter = AlleDokumenteUngefiltert.Where(d => dokumente.Any(e =>
                     (!string.IsNullOrWhiteSpace(e.GUID) && e.GUID == d.ContainerEpaDokument.DocumentEntryUniqueId) ||
                     (!string.IsNullOrWhiteSpace(e.Te_spec) && e.Te__dat == d.DokDat && e.Te_spec == d.ContainerEpaDokument.Dateipfad)))
-                .Select(d => d.ContainerEpaDokument.DocumentEntryUniqueId).ToList();
-            LinkFilter.Inhalt = ids;
-            LinkFilter.Gesetzt = true;
+                .Select(d => new Filter<Dokument> { Inhalt = d, Gesetzt = true }).ToList();
+            filter.ForEach(f => f.GesetztChanged += OnFilterGesetzt);
+            DokumentFilterListe = new ObservableCollection<Filter<Dokument>>(filter);
             Filtere();
         }
 
@@ -360,12 +425,91 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
         private void Filtere()
         {
             if (AlleDokumenteUngefiltert == null) return;
-            var gefiltert = AlleDokumenteUngefiltert.Where(d => !d.Deleted
-                                                               && _filterChecker.TextFilterCheck(d, SuchText)
-                                                               && _filterChecker.LinkFilterCheck(d, LinkFilter)
-                                                               && (SelectedCollection == null || SelectedCollection.Content.Contains(d)))
-                                                    .OrderByDescending(d => d.DokDat);
+            var basis = AlleDokumenteUngefiltert.Where(d => !d.Deleted && ImProfil(d)).ToList();
+            var gefiltert = basis.Where(d => _filterChecker.TextFilterCheck(d, SuchText)
+                                             && _filterChecker.OrtFilterCheck(d, OrtFilterListe)
+                                             && _filterChecker.DatumFilterCheck(d, DatumFilter?.Inhalt)
+                                             && _filterChecker.FachrichtungFilterCheck(d, FachrichtungFilterListe)
+                                             && _filterChecker.ArtFilterCheck(d, ArtFilterListe)
+                                             && _filterChecker.TypFilterCheck(d, TypFilterListe)
+                                             && _filterChecker.AutorFilterCheck(d, AutorFilterListe)
+                                             && _filterChecker.DokumentFilterCheck(d, DokumentFilterListe)
+                                             && _filterChecker.LinkFilterCheck(d, LinkFilter)
+                                             && _filterChecker.ElTypFilterCheck(d, ElTypFilterListe)
+                                             && (SelectedCollection == null || SelectedCollection.Content.Contains(d)))
+                             .OrderByDescending(d => d.DokDat);
             Dokumente = new ObservableCollection<Dokument>(gefiltert);
+            OrtFilterListe = new ObservableCollection<Filter<SpeicherortTyp>>(_filterListenAktualisierer.AktualisiereOrtListe(OnFilterGesetzt, OrtFilterListe, Auslese(basis, FilterTyp.Ort)));
+            FachrichtungFilterListe = new ObservableCollection<Filter<IHEXDSpracticeSettingCode>>(_filterListenAktualisierer.AktualisiereFachrichtungListe(OnFilterGesetzt, FachrichtungFilterListe, Auslese(basis, FilterTyp.Fachrichtung)));
+            ArtFilterListe = new ObservableCollection<Filter<IHEXDStypeCode>>(_filterListenAktualisierer.AktualisiereArtListe(OnFilterGesetzt, ArtFilterListe, Auslese(basis, FilterTyp.Art)));
+            TypFilterListe = new ObservableCollection<Filter<IHEXDSclassCode>>(_filterListenAktualisierer.AktualisiereTypListe(OnFilterGesetzt, TypFilterListe, Auslese(basis, FilterTyp.Typ)));
+            AutorFilterListe = new ObservableCollection<Filter<IheAutor>>(_filterListenAktualisierer.AktualisiereAutorListe(OnFilterGesetzt, AutorFilterListe, Auslese(basis, FilterTyp.Autor)));
+            ElTypFilterListe = new ObservableCollection<Filter<string>>(_filterListenAktualisierer.AktualisiereElTypListe(OnFilterGesetzt, ElTypFilterListe, Auslese(basis, FilterTyp.ElDok)));
+        }
+
+        /// <summary>The documents that every filter list's choice leaves, but those of the list named.</summary>
+        private List<Dokument> Auslese(List<Dokument> basis, FilterTyp ohne)
+        {
+            var liste = new List<Dokument>(basis);
+            if (ohne != FilterTyp.Ort) _filterListenSortierer.NachOrtAussortieren(liste, basis, OrtFilterListe);
+            _filterListenSortierer.NachDatumAussortieren(liste, basis, DatumFilter);
+            if (ohne != FilterTyp.Fachrichtung) _filterListenSortierer.NachFachrichtungAussortieren(liste, basis, FachrichtungFilterListe);
+            if (ohne != FilterTyp.Art) _filterListenSortierer.NachArtAussortieren(liste, basis, ArtFilterListe);
+            if (ohne != FilterTyp.Typ) _filterListenSortierer.NachTypAussortieren(liste, basis, TypFilterListe);
+            if (ohne != FilterTyp.Autor) _filterListenSortierer.NachAutorAussortieren(liste, basis, AutorFilterListe);
+            if (ohne != FilterTyp.ElDok) _filterListenSortierer.NachElTypAussortieren(liste, basis, ElTypFilterListe);
+            _filterListenSortierer.NachDokumentAussortieren(liste, basis, DokumentFilterListe);
+            return liste;
+        }
+
+        private void OnFilterGesetzt(object sender, bool gesetzt) => Filtere();
+
+        /// <summary>Removing the date filter clears the date pickers too; the range they then report is dropped.</summary>
+        private void OnDatumFilterGesetzt(object sender, bool gesetzt)
+        {
+            DatumFilterEntferntEvent?.Invoke(this, EventArgs.Empty);
+            DatumFilter = null;
+            Filtere();
+        }
+
+        /// <summary>
+        /// With the profile's permanent filter on, only the profile's own entries show, and entries of
+        /// the excepted types; entries of no profile (ePA, xArchiv) always show.
+        /// </summary>
+        private bool ImProfil(Dokument dok)
+        {
+            return _permanentFilter?.FilterAktiv != true || string.IsNullOrWhiteSpace(dok.DokPro)
+                   || string.Equals(dok.DokPro.Trim(), _kontext.Profil?.Trim(), StringComparison.OrdinalIgnoreCase)
+                   || _permanentFilter.Ausnahmen.Contains(dok.DokBed?.ToUpper());
+        }
+
+        /// <summary>Each linked document's ReferenceIdList holds its own id and the ids linked to it (dok_ref).</summary>
+        private void SetzeLinks(List<Dokument> liste)
+        {
+            List<Tuple<string, string>> links;
+            try
+            {
+                links = _dokumentDataService.GetLinks();
+            }
+            catch (Exception e)
+            {
+                _logger?.Error(e, "Fehler beim Laden der Verknüpfungen");
+                return;
+            }
+            foreach (var dok in liste)
+            {
+                var id = dok.ContainerEpaDokument.DocumentEntryUniqueId;
+                var verknuepft = links.Where(l => l.Item1 == id || l.Item2 == id).Select(l => l.Item1 == id ? l.Item2 : l.Item1).ToList();
+                dok.ContainerEpaDokument.ReferenceIdList = verknuepft.Count == 0 ? new List<string>() : verknuepft.Prepend(id).Distinct().ToList();
+            }
+        }
+
+        private static Dokument Vorgaenger(List<Dokument> alle, Dokument dok)
+        {
+            var relation = dok.ContainerEpaDokument.Relation;
+            return relation?.RelationTyp == RelationshipTyp.RevisionOf
+                ? alle.FirstOrDefault(x => x.ContainerEpaDokument.DocumentEntryUniqueId == relation.RelationTarget)
+                : null;
         }
 
         private void BeendeLinkModus()
