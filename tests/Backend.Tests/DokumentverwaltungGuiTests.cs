@@ -1,8 +1,21 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using DateiTypChecker;
+using Moq;
+using Prilaria.Dokumentverwaltung.DataClasses;
+using Prilaria.Dokumentverwaltung.DB.Contract;
+using Prilaria.Dokumentverwaltung.GUI.VM;
+using Prilaria.Dokumentverwaltung.Logic;
+using Prilaria.Dokumentverwaltung.Logic.Contract;
+using Prilaria.Logger;
+using Prilaria.TI.Ihe;
+using Prilaria.TI.Konnektor;
 using Xunit;
+using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
 
 namespace Backend.Tests
 {
@@ -37,6 +50,66 @@ namespace Backend.Tests
             {
                 Directory.Delete(ordner, true);
             }
+        }
+    
+        // DokumentListeVM holds no WPF type, so it loads under Mono; DokumentHinzuVM does not (its
+        // ImageCapture list holds a BitmapImage).
+        private static DokumentListeVM ListeVM(Func<List<Dokument>> dokumente, ProfilPermanentFilter permanentFilter = null)
+        {
+            var daten = new Mock<IDokumentDataService>();
+            daten.Setup(x => x.GibAlleDokumente()).Returns(dokumente);
+            daten.Setup(x => x.GibBeDokumente()).Returns(() => new List<Dokument>());
+            daten.Setup(x => x.GibTeDokumente()).Returns(() => new List<Dokument>());
+            daten.Setup(x => x.GibEabDokumente()).Returns(() => new List<Dokument>());
+            daten.Setup(x => x.GetLinks()).Returns(new List<Tuple<string, string>>());
+            daten.Setup(x => x.GetProfilPermanentFilter()).Returns(permanentFilter);
+            return new DokumentListeVM(daten.Object, new FilterChecker(), new FilterListenSortierer(), new FilterListenAktualisierer(),
+                                       new Kontext { Profil = "A" }, null, null, new Mock<ILogger>().Object, new Mock<IKommandoZentrale>().Object,
+                                       (hinzu, dok) => { }, new RelationshipManager(), null, DateTime.Today, true, null);
+        }
+
+        private static Dokument Dok(string id, string profil = null, string eintrag = null, string autor = null)
+        {
+            var dok = new Dokument { DokPro = profil, DokBed = eintrag, Speicherort = new List<SpeicherortTyp> { SpeicherortTyp.Lokal },
+                                     ContainerEpaDokument = new ContainerEpaDokument { DocumentEntryUniqueId = id } };
+            if (autor != null) dok.ContainerEpaDokument.Autor.Add(new IheAutor { Nachname = autor });
+            return dok;
+        }
+
+        [Fact]
+        public async Task DokumentListeFiltertNachProfilUndFilterleiste()
+        {
+            var vm = ListeVM(() => new List<Dokument> { Dok("1", "A", "Dokument", "Müller"), Dok("2", "B", "Befund", "Meier"), Dok("3", "B", "Dokument", "Meier") },
+                             new ProfilPermanentFilter { FilterAktiv = true, Ausnahmen = { "BEFUND" } });
+            string[] Ids() => vm.Dokumente.Select(d => d.ContainerEpaDokument.DocumentEntryUniqueId).OrderBy(x => x).ToArray();
+
+            await vm.RefreshFromDatabase();
+            Assert.Equal(new[] { "1", "2" }, Ids());
+
+            vm.AutorFilterListe.Single(f => f.Inhalt.Nachname == "Meier").Gesetzt = true;
+            Assert.Equal(new[] { "2" }, Ids());
+            // The author list still offers the other author; the entry list only what the choice leaves.
+            Assert.Equal(2, vm.AutorFilterListe.Count);
+            Assert.Equal(new[] { "Befund" }, vm.ElTypFilterListe.Select(f => f.Inhalt).ToArray());
+
+            // Loading anew reads new author objects; the choice stays.
+            await vm.RefreshFromDatabase();
+            Assert.True(vm.AutorFilterListe.Single(f => f.Inhalt.Nachname == "Meier").Gesetzt);
+            Assert.Equal(new[] { "2" }, Ids());
+        }
+
+        [Fact]
+        public async Task DokumentListeFuelltDieAltenVersionen()
+        {
+            Dokument erste = Dok("2.25.1"), zweite = Dok("2.25.2"), dritte = Dok("2.25.3");
+            zweite.ContainerEpaDokument.Relation = new Relationship { RelationTyp = RelationshipTyp.RevisionOf, RelationTarget = "2.25.1" };
+            dritte.ContainerEpaDokument.Relation = new Relationship { RelationTyp = RelationshipTyp.RevisionOf, RelationTarget = "2.25.2" };
+            var vm = ListeVM(() => new List<Dokument> { erste, zweite, dritte });
+
+            await vm.RefreshFromDatabase();
+
+            Assert.Equal(new[] { zweite, erste }, dritte.AlteVersionen);
+            Assert.Empty(erste.AlteVersionen);
         }
     }
 }
