@@ -1,7 +1,8 @@
 // Stand-in for the host program "Elwin" (no COM here): it finds a class by its [ProgId] or full name among the
 // assemblies in its folder, as CreateObject would, and runs calls read from a file or standard input, one a line:
-//   new <var> <ProgId>   set <var> <Property> <value>   get <var> <Property>   call <var> <Method> <args…>
-// "$var" passes an object made before; each result and each event the objects raise is printed.
+//   new <var> <ProgId>   set <var> <Property> <value>   get <var> <Property>   call <var> <Method> <args…>   warte <Sekunden>
+// "$var" passes an object made before, "$var.Property.0.Field" a value within it, "$_" the last result; text given for
+// a byte[] is taken as its UTF-8 bytes. Each result and each event the objects raise is printed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -54,12 +55,14 @@ namespace ElwinHost
                     break;
                 case "set":
                     var ziel = Objekte[t[1]];
-                    var prop = ziel.GetType().GetProperty(t[2]) ?? throw new MissingMemberException(t[2]);
-                    prop.SetValue(ziel, Umwandeln(t[3], prop.PropertyType));
+                    var prop = ziel.GetType().GetProperty(t[2]);
+                    var feld = ziel.GetType().GetField(t[2]);   // the generated SOAP types have public fields
+                    if (prop != null) prop.SetValue(ziel, Umwandeln(t[3], prop.PropertyType));
+                    else (feld ?? throw new MissingMemberException(t[2])).SetValue(ziel, Umwandeln(t[3], feld.FieldType));
                     break;
                 case "get":
                     var quelle = Objekte[t[1]];
-                    Ausgeben((quelle.GetType().GetProperty(t[2]) ?? throw new MissingMemberException(t[2])).GetValue(quelle));
+                    Ausgeben(Objekte["_"] = (quelle.GetType().GetProperty(t[2]) ?? throw new MissingMemberException(t[2])).GetValue(quelle));
                     break;
                 case "call":
                     var o = Objekte[t[1]];
@@ -74,9 +77,15 @@ namespace ElwinHost
                     }
                     if (methode == null) throw new MissingMethodException(o.GetType().Name, t[2]);
                     var p = methode.GetParameters();
-                    Ausgeben(methode.Invoke(o, argumente));
+                    var ergebnis = methode.Invoke(o, argumente);
+                    if (methode.ReturnType != typeof(void)) Objekte["_"] = ergebnis;
+                    Ausgeben(ergebnis);
                     for (int i = 0; i < p.Length; i++)
                         if (p[i].ParameterType.IsByRef) { Console.Write("  " + p[i].Name + " = "); Ausgeben(argumente[i]); }
+                    break;
+                case "warte":
+                    // lets events that a call caused arrive before the next line
+                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(double.Parse(t[1], System.Globalization.CultureInfo.InvariantCulture)));
                     break;
                 default:
                     throw new ArgumentException("unknown command " + t[0]);
@@ -105,9 +114,18 @@ namespace ElwinHost
         static object Umwandeln(string wert, Type typ)
         {
             if (typ.IsByRef) typ = typ.GetElementType();
-            if (wert.StartsWith("$")) return Objekte[wert.Substring(1)];
+            if (wert.StartsWith("$") && !wert.Contains(","))
+            {
+                // $var, or $var.Property.Property… with a number to pick from a list ($_ is the last result)
+                var pfad = wert.Substring(1).Split('.');
+                object o = Objekte[pfad[0]];
+                foreach (var teil in pfad.Skip(1))
+                    o = int.TryParse(teil, out int i) ? ((IList)o)[i] : o.GetType().GetProperty(teil)?.GetValue(o) ?? o.GetType().GetField(teil).GetValue(o);
+                if (!typ.IsArray || o == null || typ.IsInstanceOfType(o)) return o;
+            }
             if (wert == "null") return null;
             if (typ == typeof(object) || typ == typeof(string)) return wert;
+            if (typ == typeof(byte[])) return Encoding.UTF8.GetBytes(wert);
             if (typ.IsEnum) return Enum.Parse(typ, wert, true);
             if (typ.IsArray)
             {
@@ -124,20 +142,42 @@ namespace ElwinHost
             if (wert == null) { Console.WriteLine("null"); return; }
             var typ = wert.GetType();
             if (typ.IsPrimitive || typ.IsEnum || wert is string || wert is decimal || wert is DateTime) { Console.WriteLine(wert); return; }
-            if (wert is IEnumerable liste)
+            if (wert is IEnumerable liste && !(wert is byte[]))
             {
                 Console.WriteLine(typ.Name + ":");
                 foreach (var x in liste) { Console.Write("  - "); Ausgeben(x); }
                 return;
             }
+            Console.WriteLine(wert is byte[] ? Text(wert, 0) : Felder(wert, 0));
+        }
+
+        // An object's public properties and fields, each value on the same line (see Text).
+        static string Felder(object wert, int tiefe)
+        {
+            var typ = wert.GetType();
             var sb = new StringBuilder(typ.Name + " {");
             foreach (var prop in typ.GetProperties().Where(x => x.GetIndexParameters().Length == 0))
             {
                 object v;
                 try { v = prop.GetValue(wert); } catch (Exception ex) { v = "<" + (ex.InnerException ?? ex).Message + ">"; }
-                sb.Append(" " + prop.Name + "=" + (v is IEnumerable && !(v is string) ? "[" + string.Join(", ", ((IEnumerable)v).Cast<object>()) + "]" : v));
+                sb.Append(" " + prop.Name + "=" + Text(v, tiefe + 1));
             }
-            Console.WriteLine(sb + " }");
+            foreach (var feld in typ.GetFields()) sb.Append(" " + feld.Name + "=" + Text(feld.GetValue(wert), tiefe + 1));
+            return sb + " }";
+        }
+
+        // A value within a line: bytes as Base64, lists in brackets, an object that writes itself by its ToString
+        // (its lines joined), any other object by its properties and fields, down to a few levels.
+        static string Text(object v, int tiefe)
+        {
+            if (v == null) return "";
+            if (v is byte[] bytes) return Convert.ToBase64String(bytes);
+            if (v is IEnumerable liste && !(v is string)) return "[" + string.Join(", ", liste.Cast<object>().Select(x => Text(x, tiefe + 1))) + "]";
+            var typ = v.GetType();
+            if (typ.IsPrimitive || typ.IsEnum || v is string || v is decimal || v is DateTime || tiefe > 6
+                || typ.GetMethod("ToString", Type.EmptyTypes).DeclaringType != typeof(object))
+                return string.Join("; ", v.ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
+            return Felder(v, tiefe);
         }
 
         static void Abonnieren(string name, object obj)
@@ -156,8 +196,9 @@ namespace ElwinHost
 
         static void Ereignis(string name, object[] argumente)
         {
-            Console.Write("event " + name + ": ");
-            Ausgeben(argumente.Length == 1 ? argumente[0] : argumente);
+            // One line at once: events come on other threads while the calls go on.
+            var wert = argumente.Length == 1 ? argumente[0] : argumente;
+            Console.WriteLine("event " + name + ": " + Text(wert, 0));
         }
 
         static List<string> Zerlegen(string zeile)

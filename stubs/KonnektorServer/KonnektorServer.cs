@@ -69,6 +69,11 @@ namespace KonnektorServer
                     return;
                 }
 
+                if (Beantworte(ctx, pfad, anfrage))
+                {
+                    return;
+                }
+
                 Antworten(ctx, HttpStatusCode.NotFound, "text/plain", Encoding.UTF8.GetBytes(pfad));
             }
             catch (Exception e)
