@@ -300,15 +300,26 @@ namespace KonnektorServer
             PinVerlangen(karte, karte.Typ == "HBA" ? "PIN.CH" : "PIN.SMC");
             var typ = Text(op, Ns.Dss + "SignatureType") ?? Rsa;
             var daten = Bytes(op.Descendants(Ns.Dss + "Base64Data").First());
-            ISigner signer;
-            if (typ == Ecdsa) signer = new DsaDigestSigner(new ECDsaSigner(), new NullDigest(), PlainDsaEncoding.Instance);
-            else if (typ != Rsa) throw new KonnektorFehler(4111, "Signaturtyp " + typ + " gibt es für ExternalAuthenticate nicht");
-            else if (Text(op, op.Name.Namespace + "SignatureSchemes") == "RSASSA-PKCS1-v1_5") signer = new RsaDigestSigner(new NullDigest());
-            else signer = PssSigner.CreateRawSigner(new RsaBlindedEngine(), new Sha256Digest());
-            signer.Init(true, new ParametersWithRandom(GibSchluessel(karte, "C.AUT", typ == Ecdsa ? "ECC" : "RSA").Paar.Private, _zufall));
-            signer.BlockUpdate(daten, 0, daten.Length);
+            if (typ != Rsa && typ != Ecdsa) throw new KonnektorFehler(4111, "Signaturtyp " + typ + " gibt es für ExternalAuthenticate nicht");
+            var schluessel = new ParametersWithRandom(GibSchluessel(karte, "C.AUT", typ == Ecdsa ? "ECC" : "RSA").Paar.Private, _zufall);
+            byte[] signatur;
+            if (typ == Rsa && Text(op, op.Name.Namespace + "SignatureSchemes") == "RSASSA-PKCS1-v1_5")
+            {
+                // PKCS#1 v1.5 over the given DigestInfo as it is: block type 1 with the private key
+                var rsa = new Org.BouncyCastle.Crypto.Encodings.Pkcs1Encoding(new RsaBlindedEngine());
+                rsa.Init(true, schluessel);
+                signatur = rsa.ProcessBlock(daten, 0, daten.Length);
+            }
+            else
+            {
+                ISigner signer = typ == Ecdsa ? new DsaDigestSigner(new ECDsaSigner(), new NullDigest(), PlainDsaEncoding.Instance)
+                    : (ISigner)PssSigner.CreateRawSigner(new RsaBlindedEngine(), new Sha256Digest());
+                signer.Init(true, schluessel);
+                signer.BlockUpdate(daten, 0, daten.Length);
+                signatur = signer.GenerateSignature();
+            }
             return Antwort(op, true, new XElement(Ns.Dss + "SignatureObject",
-                new XElement(Ns.Dss + "Base64Signature", new XAttribute("Type", typ), B64(signer.GenerateSignature()))));
+                new XElement(Ns.Dss + "Base64Signature", new XAttribute("Type", typ), B64(signatur))));
         }
 
         private XElement ReadCardCertificate(XElement op)
