@@ -68,6 +68,7 @@ namespace Prilaria.TI.Konnektor.DienstRef
 
         private const string RequestFacilityAuthorizationAction2 = "http://ws.gematik.de/conn/phrs/PHRManagementService/v2.0/RequestFacilityAuthorization";
         private const string GetAuthorizationListAction = "http://ws.gematik.de/conn/phrs/PHRManagementService/v1.3/GetAuthorizationList";
+        private const string GetAuthorizationListAction2 = "http://ws.gematik.de/conn/phrs/PHRManagementService/v2.0/GetAuthorizationList";
 
         private const string GetAuthorizationStateAction = "http://ws.gematik.de/conn/phrs/PHRManagementService/v2.0/GetAuthorizationState";
         private const string RegistryStoredQueryAction = "urn:ihe:iti:2007:RegistryStoredQuery";
@@ -1042,8 +1043,9 @@ namespace Prilaria.TI.Konnektor.DienstRef
             }
             XElement requestXML = new XElement(xmlnamespace + "GetAuthorizationList", meinKontext.ToXmlElement());
 
-            // The 1.3 action is always sent, even when the body uses the 2.0 namespace.
-            var strContent = new StringContent(CreateSoapRequest(requestXML, GetAuthorizationListAction, meinKontext.Konnektoradresse).ToString(), Encoding.UTF8, "application/soap+xml");
+            // The action goes with the body's namespace.
+            string aktion = xmlnamespace == Namespaces.PHRM20 ? GetAuthorizationListAction2 : GetAuthorizationListAction;
+            var strContent = new StringContent(CreateSoapRequest(requestXML, aktion, meinKontext.Konnektoradresse).ToString(), Encoding.UTF8, "application/soap+xml");
 
             Endpoint = meinKontext.Konnektoradresse;
             var httpResponse = this._httpClient.PostAsync(Endpoint, strContent).GetAwaiter().GetResult();
