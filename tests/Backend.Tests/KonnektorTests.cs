@@ -173,5 +173,32 @@ namespace Backend.Tests
             }
             finally { client.StopEventService(Kontext("http://127.0.0.1:1/"), port); }
         }
+
+        // ePA 2.0: the authorisation list goes out with the v2.0 action that its v2.0 body needs (the stand-in checks it).
+        [Fact]
+        public void GetEpaAutorisierungsliste_Version2_ListetErteilteBerechtigung()
+        {
+            int port = KonnektorAttrappe.FreierPort();
+            var server = new KonnektorServer.KonnektorServer();
+            server.Starten(port);
+            try
+            {
+                var kontext = Kontext("http://127.0.0.1:" + port + "/PHRManagementService");
+                kontext.ServiceVersion = "2.0.1";
+                var client = new KonnektorClient();
+                var hcid = (string)client.ErmittleAktenanbieter(kontext, "X110411675").Objekt;
+                Assert.Equal("OK", client.AktiviereAktenkonto(kontext, "EGK-1", hcid, "X110411675").StatusResult);
+                Assert.Equal("OK", client.ErfrageBerechtigung(kontext, new ContainerErfrageBerechtigung
+                    { KVNR = "X110411675", HomeCommunityId = hcid, EhcHandle = "EGK-1", ExpirationDate = DateTime.Today.AddDays(30) }).StatusResult);
+
+                var liste = client.GetEpaAutorisierungsliste(kontext);
+
+                Assert.Equal("OK", liste.StatusResult);
+                var eintrag = Assert.Single((System.Collections.Generic.List<ePaAutorisierung>)liste.Objekt);
+                Assert.Equal("X110411675", eintrag.KVNR);
+                Assert.Equal(DateTime.Today.AddDays(30), eintrag.GueltigBis);
+            }
+            finally { server.Beenden(); }
+        }
     }
 }
