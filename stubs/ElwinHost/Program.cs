@@ -47,7 +47,7 @@ namespace ElwinHost
             switch (t[0])
             {
                 case "new":
-                    var typ = FindeTyp(t[2]) ?? throw new TypeLoadException("no class with ProgId or name " + t[2]);
+                    var typ = FindeTyp(t[2]) ?? Type.GetType(t[2]) ?? throw new TypeLoadException("no class with ProgId or name " + t[2]);
                     var obj = Activator.CreateInstance(typ);
                     Objekte[t[1]] = obj;
                     Abonnieren(t[1], obj);
