@@ -11,6 +11,9 @@ using Prilaria.Logger.Enum;
 using Prilaria.Style.Wpf.SkinOrganization;
 using Xunit;
 
+// One test class at a time: Mono's loader has crashed the test host when several classes loaded assemblies at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Backend.Tests
 {
     public class SharedLibrariesTests
