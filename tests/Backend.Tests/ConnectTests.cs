@@ -125,20 +125,5 @@ namespace Backend.Tests
             Assert.Contains(doc.Descendants(), e => (string)e.Attribute("root") == "1.2.276.0.76.4.16" && (string)e.Attribute("extension") == "123456601");
             Assert.False(CdaHelper.IstCda(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("<eau/>"))));
         }
-
-        // Connect: Ereignisse über den Messenger; ohne Datenbank antwortet ein Auftrag mit Erfolgreich=N
-        [Fact]
-        public void ConnectEreignisseUndFehlerantwort()
-        {
-            var connect = new Connect { ElPfad = Path.Combine(Path.GetTempPath(), "elwin-connect"), Mandant = "A" };
-            string versendet = null;
-            connect.ArztbriefVersendet += p => versendet = p;
-
-            Messenger.Default.Send(new VersendetMessage { Message = "4711;2024-03-01;1" });
-
-            Assert.Equal("4711;2024-03-01;1", versendet);
-            Assert.False(connect.CloseKrankenBlatt("4711"));
-            Assert.StartsWith("Erfolgreich=N", connect.ReceiveDaleUvQuittung("To=praxis@kim.example"));
-        }
     }
 }

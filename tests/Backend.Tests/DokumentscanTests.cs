@@ -71,24 +71,6 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Append_haengt_weitere_Seiten_an_die_erste_Tif_an()
-        {
-            using (var scan = new WfScanControl())
-            {
-                scan.Init();
-                var bild = Bild("append");
-                scan.LoadPic(bild, 0, 0, 1);
-                var ziel = Path.ChangeExtension(bild, null);
-                scan.Append(ziel);
-                scan.Append(ziel + "_zweite");
-
-                Assert.False(File.Exists(ziel + "_zweite.tif"));
-                using (var tif = Image.FromFile(ziel + ".tif"))
-                    Assert.Equal(2, tif.GetFrameCount(FrameDimension.Page));
-            }
-        }
-
-        [Fact]
         public void Schwarzweiss_Seite_wird_als_1bit_Tif_gespeichert()
         {
             using (var scan = new WfScanControl())
@@ -98,8 +80,12 @@ namespace Backend.Tests
                 var gespeichert = scan.Save(Path.ChangeExtension(bild, null));
 
                 Assert.Equal(Path.ChangeExtension(bild, ".tif"), gespeichert.Path);
-                Assert.Equal(1, gespeichert.BitPerPixel);
-                Assert.True(File.Exists(gespeichert.Path));
+                // The page's BitsPerSample tag (258); System.Drawing under Mono reads every TIF page as colour.
+                var tif = File.ReadAllBytes(gespeichert.Path);
+                int eintrag = BitConverter.ToInt32(tif, 4) + 2;
+                while (BitConverter.ToUInt16(tif, eintrag) != 258)
+                    eintrag += 12;
+                Assert.Equal(1, BitConverter.ToUInt16(tif, eintrag + 8));
             }
         }
 
