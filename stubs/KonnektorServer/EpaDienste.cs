@@ -1,9 +1,10 @@
 // Part of the Konnektor stand-in (see KonnektorServer.cs): the ePA services PHRManagementService and PHRService, SOAP 1.2
 // with WS-Addressing, as 004's PhrService sends them (PHRManagementService v1.3 and v2.0, PHRService ContextHeader v1.3
 // and v2.0). The stand-in is one record provider (one home community): every insured person with a well-formed insurant
-// id has a record there, which ActivateAccount activates and RequestFacilityAuthorization opens to the calling Mandant
-// until its expiration date. Each record's registry (document entries, submission sets, folders, associations as ebRIM
-// 3.0) and the documents' bytes are kept in memory: ITI-41 takes them as MTOM (multipart/related, XOP) or inline, ITI-18
+// id has a record there, which ActivateAccount activates (with the provider's folders, [Ordner] in KonnektorDaten.ini, into
+// which each uploaded document is filed) and RequestFacilityAuthorization opens to the calling Mandant until its
+// expiration date. Each record's registry (document entries, submission sets, folders, associations as ebRIM 3.0) and the
+// documents' bytes are kept in memory: ITI-41 takes them as MTOM (multipart/related, XOP) or inline, ITI-18
 // searches them, ITI-43 returns them as MTOM, ITI-86 (RemoveDocuments) and ITI-62 (DeleteDocumentSet) delete them.
 // Error codes other than 4000 (syntax) are the stand-in's own.
 using System;
@@ -98,6 +99,14 @@ namespace KonnektorServer
         private readonly object _epaSperre = new object();
         private readonly Dictionary<string, EpaAkte> _epaAkten = new Dictionary<string, EpaAkte>();
         private readonly List<EpaBerechtigung> _epaBerechtigungen = new List<EpaBerechtigung>();
+        private readonly List<EpaOrdnerVorlage> _epaOrdner = new List<EpaOrdnerVorlage>();
+
+        /// <summary>A folder that every record has from its activation on ([Ordner Code]): its name, the classCodes it takes.</summary>
+        private sealed class EpaOrdnerVorlage
+        {
+            public string Code, Name;
+            public string[] Klassen;
+        }
 
         /// <summary>One insured person's record: activation, registry objects (ids urn:uuid) and document bytes by uniqueId.</summary>
         private sealed class EpaAkte
@@ -233,6 +242,21 @@ namespace KonnektorServer
                         throw new EpaSoapFehler(7210, "Das Aktenkonto von " + akte.Kvnr + " ist bereits aktiviert.", "Business");
                     }
                     akte.Aktiviert = true;
+                    string patient = akte.Kvnr + "^^^&1.2.276.0.76.4.8&ISO";
+                    foreach (var v in _epaOrdner)
+                    {
+                        string id = EpaNeueUuid();
+                        XElement Bezug(string name, params object[] inhalt) => new XElement(EpaRim + name, new XAttribute("id", EpaNeueUuid()),
+                            new XAttribute(name == "Classification" ? "classifiedObject" : "registryObject", id), inhalt);
+                        akte.Objekte.Add(new XElement(EpaRim + "RegistryPackage", new XAttribute("id", id), new XAttribute("status", EpaFreigegeben),
+                            EpaSlot("lastUpdateTime", DateTime.UtcNow.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture)),
+                            new XElement(EpaRim + "Name", new XElement(EpaRim + "LocalizedString", new XAttribute("value", v.Name))),
+                            Bezug("Classification", new XAttribute("classificationScheme", EpaCodeSchemata["CodeList"]), new XAttribute("nodeRepresentation", v.Code)),
+                            Bezug("Classification", new XAttribute("classificationNode", EpaOrdnerKnoten)),
+                            Bezug("ExternalIdentifier", new XAttribute("identificationScheme", EpaSchemaPatient[2]), new XAttribute("value", patient)),
+                            Bezug("ExternalIdentifier", new XAttribute("identificationScheme", EpaSchemaUniqueId[2]),
+                                new XAttribute("value", "2.25." + new System.Numerics.BigInteger(Guid.NewGuid().ToByteArray().Concat(new byte[1]).ToArray())))));
+                    }
                     break;
                 case "RequestFacilityAuthorization":
                     EpaEhcHandle(body);
@@ -421,6 +445,20 @@ namespace KonnektorServer
                 akte.Inhalte[EpaWert(o, EpaSchemaUniqueId)] = bytes;
             }
             akte.Objekte.AddRange(objekte);
+            // Each document goes into the record's folder that takes its classCode, else into the one that names none.
+            foreach (var o in objekte.Where(o => EpaArt(o) == "DocumentEntry"))
+            {
+                var klassen = o.Elements(EpaRim + "Classification").Where(k => (string)k.Attribute("classificationScheme") == EpaCodeSchemata["ClassCode"])
+                    .Select(k => (string)k.Attribute("nodeRepresentation"));
+                var v = _epaOrdner.FirstOrDefault(x => x.Klassen.Intersect(klassen).Any()) ?? _epaOrdner.FirstOrDefault(x => x.Klassen.Length == 0);
+                var ordner = akte.Objekte.FirstOrDefault(x => EpaArt(x) == "Folder" && x.Elements(EpaRim + "Classification")
+                    .Any(k => (string)k.Attribute("nodeRepresentation") == v?.Code));
+                if (ordner == null) continue;
+                akte.Objekte.Add(new XElement(EpaRim + "Association", new XAttribute("id", EpaNeueUuid()), new XAttribute("associationType", EpaHatMitglied),
+                    new XAttribute("sourceObject", EpaId(ordner)), new XAttribute("targetObject", EpaId(o)), new XAttribute("status", EpaFreigegeben)));
+                ordner.Elements(EpaRim + "Slot").Where(s => (string)s.Attribute("name") == "lastUpdateTime").Remove();
+                ordner.AddFirst(EpaSlot("lastUpdateTime", DateTime.UtcNow.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture)));
+            }
             return EpaRegistryResponse(EpaErfolg, null);
         }
 

@@ -131,6 +131,9 @@ namespace KonnektorServer
                     _karten.Add(karte);
                     if (w.TryGetValue("Slot", out var slot)) Einstecken(karte, int.Parse(slot));
                 }
+                else if (name[0] == "Ordner")
+                    _epaOrdner.Add(new EpaOrdnerVorlage { Code = name[1], Name = w["Name"],
+                        Klassen = w.TryGetValue("Klassen", out var klassen) ? klassen.Split(',').Select(x => x.Trim()).ToArray() : new string[0] });
             }
         }
 
