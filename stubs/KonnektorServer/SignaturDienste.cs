@@ -190,8 +190,8 @@ namespace KonnektorServer
             return doc;
         }
 
-        /// <summary>Checks a CMS signature (with its content or the document given apart): VALID, INVALID; and its value.</summary>
-        private (string, byte[]) PruefeCms(byte[] signatur, byte[] dokument)
+        /// <summary>Checks a CMS signature (with its content or the document given apart): VALID, INVALID; its value and the signer's certificate.</summary>
+        private (string, byte[], byte[]) PruefeCms(byte[] signatur, byte[] dokument)
         {
             try
             {
@@ -199,31 +199,38 @@ namespace KonnektorServer
                 var signer = cms.GetSignerInfos().GetSigners().Single();
                 var z = cms.GetCertificates().EnumerateMatches(signer.SignerID).FirstOrDefault();
                 bool gueltig = cms.SignedContent != null && z != null && signer.Verify(z) && Ausgestellt(z, DateTime.UtcNow);
-                return (gueltig ? "VALID" : "INVALID", signer.GetSignature());
+                return (gueltig ? "VALID" : "INVALID", signer.GetSignature(), z?.GetEncoded());
             }
             catch (Exception e) when (e is CmsException || e is ArgumentException || e is InvalidOperationException || e is System.IO.IOException)
             {
-                return ("INVALID", null);
+                return ("INVALID", null, null);
             }
         }
 
-        /// <summary>Checks the XML signature in the document (at the XPath, else the first ds:Signature) with the certificate it carries.</summary>
+        /// <summary>PruefeXml without the certificate (ReadNFD's report).</summary>
         private (string, byte[]) PruefeXmlSignatur(byte[] daten, string xpath)
+        {
+            var (ergebnis, wert, _) = PruefeXml(daten, xpath);
+            return (ergebnis, wert);
+        }
+
+        /// <summary>Checks the XML signature in the document (at the XPath, else the first ds:Signature) with the certificate it carries.</summary>
+        private (string, byte[], byte[]) PruefeXml(byte[] daten, string xpath)
         {
             try
             {
                 var doc = Laden(daten);
                 var element = (XmlElement)(xpath != null ? doc.SelectSingleNode(xpath) : doc.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl).Item(0));
-                if (element == null) return ("INVALID", null);
+                if (element == null) return ("INVALID", null, null);
                 var sx = new SignedXml(doc);
                 sx.LoadXml(element);
                 var z = sx.KeyInfo.OfType<KeyInfoX509Data>().SelectMany(d => d.Certificates.Cast<X509Certificate2>()).FirstOrDefault();
                 bool gueltig = z != null && sx.CheckSignature(z, true) && Ausgestellt(DotNetUtilities.FromX509Certificate(z), DateTime.UtcNow);
-                return (gueltig ? "VALID" : "INVALID", sx.SignatureValue);
+                return (gueltig ? "VALID" : "INVALID", sx.SignatureValue, z?.RawData);
             }
             catch (Exception e) when (e is XmlException || e is System.Security.Cryptography.CryptographicException || e is InvalidCastException)
             {
-                return ("INVALID", null);
+                return ("INVALID", null, null);
             }
         }
 
@@ -231,14 +238,33 @@ namespace KonnektorServer
             new XElement(name, new XElement(ns + "HighLevelResult", ergebnis),
                 new XElement(ns + "TimestampType", "SYSTEM_TIMESTAMP"), new XElement(ns + "Timestamp", DateTime.UtcNow));
 
-        private static XElement Pruefbericht(string ergebnis, byte[] wert) =>
+        private XElement Pruefbericht(string ergebnis, byte[] wert, byte[] zertifikat = null) =>
             new XElement(Ns.Vr + "VerificationReport", new XElement(Ns.Vr + "IndividualReport",
                 new XElement(Ns.Vr + "SignedObjectIdentifier", wert != null ? new XElement(Ns.Ds + "SignatureValue", B64(wert)) : null),
                 new XElement(Ns.Dss + "Result",
                     new XElement(Ns.Dss + "ResultMajor", "urn:oasis:names:tc:dss:1.0:resultmajor:Success"),
                     new XElement(Ns.Dss + "ResultMinor", ergebnis == "VALID"
                         ? "urn:oasis:names:tc:dss:1.0:resultminor:valid:signature:OnAllDocuments"
-                        : "urn:oasis:names:tc:dss:1.0:resultminor:invalid:IncorrectSignature"))));
+                        : "urn:oasis:names:tc:dss:1.0:resultminor:invalid:IncorrectSignature")),
+                zertifikat != null ? new XElement(Ns.Vr + "Details", Detailbericht(ergebnis, zertifikat)) : null));
+
+        /// <summary>The detail with the signer's certificate as the only one of its path, issued by the stand-in's CA.</summary>
+        private XElement Detailbericht(string ergebnis, byte[] zertifikat)
+        {
+            var z = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(zertifikat);
+            bool ausgestellt = Ausgestellt(z, DateTime.UtcNow);
+            XElement Ok(string name, bool ok) => new XElement(Ns.Vr + name, new XElement(Ns.Vr + "ResultMajor", "urn:oasis:names:tc:dss:1.0:detail:" + (ok ? "valid" : "invalid")));
+            var kennung = new XElement(Ns.Vr + "CertificateIdentifier",
+                new XElement(Ns.Ds + "X509IssuerName", z.IssuerDN.ToString()), new XElement(Ns.Ds + "X509SerialNumber", z.SerialNumber.ToString()));
+            return new XElement(Ns.Vr + "DetailedSignatureReport", Ok("FormatOK", true), new XElement(Ns.Vr + "SignatureOK", Ok("SigMathOK", ergebnis == "VALID")),
+                new XElement(Ns.Vr + "CertificatePathValidity", Ok("PathValiditySummary", ausgestellt), kennung,
+                    new XElement(Ns.Vr + "PathValidityDetail",
+                        new XElement(Ns.Vr + "CertificateValidity", kennung, new XElement(Ns.Vr + "Subject", z.SubjectDN.ToString()),
+                            Ok("ChainingOK", ausgestellt), Ok("ValidityPeriodOK", z.IsValid(DateTime.UtcNow)), Ok("ExtensionsOK", true),
+                            new XElement(Ns.Vr + "CertificateValue", B64(zertifikat)), new XElement(Ns.Vr + "SignatureOK", Ok("SigMathOK", ausgestellt)),
+                            new XElement(Ns.Vr + "CertificateStatus", Ok("CertStatusOK", true))),
+                        Ok("TrustAnchor", ausgestellt))));
+        }
 
         private XElement VerifyDocument(XElement op)
         {
@@ -248,11 +274,14 @@ namespace KonnektorServer
             var objekt = op.Element(Ns.Dss + "SignatureObject");
             var signatur = objekt?.Element(Ns.Dss + "Base64Signature");
             if (signatur == null && daten == null) throw new KonnektorFehler(4112, "Weder Signatur noch signiertes Dokument angegeben");
-            var (ergebnis, wert) = signatur != null ? PruefeCms(Bytes(signatur), daten)
-                : PruefeXmlSignatur(daten, (string)objekt?.Element(Ns.Dss + "SignaturePtr")?.Attribute("XPath"));
-            bool bericht = op.Descendants(Ns.Vr + "ReturnVerificationReport").Any();
+            var (ergebnis, wert, zertifikat) = signatur != null ? PruefeCms(Bytes(signatur), daten)
+                : PruefeXml(daten, (string)objekt?.Element(Ns.Dss + "SignaturePtr")?.Attribute("XPath"));
+            var bericht = op.Descendants(Ns.Vr + "ReturnVerificationReport").FirstOrDefault();
+            // The certificates only with IncludeCertificateValues and all details (the default level).
+            bool details = (bool?)bericht?.Element(Ns.Vr + "IncludeCertificateValues") == true
+                && ((string)bericht.Element(Ns.Vr + "ReportDetailLevel") ?? ":allDetails").EndsWith(":allDetails");
             return Antwort(op, true, PruefErgebnis(ns + "VerificationResult", ns, ergebnis),
-                bericht ? new XElement(ns + "OptionalOutputs", Pruefbericht(ergebnis, wert)) : null);
+                bericht != null ? new XElement(ns + "OptionalOutputs", Pruefbericht(ergebnis, wert, details ? zertifikat : null)) : null);
         }
 
         private XElement GetJobNumber(XElement op) =>

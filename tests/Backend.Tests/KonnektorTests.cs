@@ -143,34 +143,6 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void VerifyDocument_PrueftSignaturGegenDasDokument()
-        {
-            // Against the Konnektor stand-in: the HBA signs a finding detached (CMS); the signature checks out
-            // against that document and not against another one.
-            using (var konnektor = new KonnektorServer.KonnektorServer())
-            {
-                int port = KonnektorAttrappe.FreierPort();
-                konnektor.Starten(port);
-                var kontext = Kontext("http://127.0.0.1:" + port + "/SignatureService");
-                kontext.ServiceVersion = "7.5.5";
-                var client = new KonnektorClient();
-                byte[] befund = Encoding.UTF8.GetBytes("Befund: RR 130/85");
-                var auftrag = new ContainerSignRequest { arrRequests = new[] { new SignaturRequest { RequestID = "B1", SignaturTyp = "urn:ietf:rfc:5652",
-                    Dokument = new Dokument { ID = "B1", Item = new Prilaria.TI.OPB4.Base64Data { MimeType = "text/plain", Value = befund } } } } };
-                konnektor.PinEingeben("CT1", "222222");
-                Ergebnis signiert = client.SignDocument(kontext, "hba-2", auftrag, "", "ECC");
-                Assert.Equal("OK", signiert.StatusResult);
-                var signatur = new Prilaria.TI.OPB4.SignatureObject { Item = ((ContainerSignResultat)signiert.Objekt).SignResultate.Single().Signaturobjekt };
-                foreach (var (dokument, erwartet) in new[] { (befund, "VALID"), (Encoding.UTF8.GetBytes("Befund: RR 180/85"), "INVALID") })
-                {
-                    Ergebnis geprueft = client.VerifyDocument(kontext, new ContainerVerifyRequest { SignatureObject = signatur, Dokument = new Dokument { Item = dokument } });
-                    Assert.Equal("OK", geprueft.StatusResult);
-                    Assert.Equal(erwartet, ((ContainerVerifyResultat)geprueft.Objekt).HigLevelResult);
-                }
-            }
-        }
-
-        [Fact]
         public void StartEventService_LiestCetpRahmen()
         {
             var client = new KonnektorClient();

@@ -4,6 +4,8 @@ using System.Net;
 using System.Net.Http;
 using System.Reflection;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Prilaria.TI.Konnektor;
@@ -102,6 +104,34 @@ namespace Backend.Tests
                 Assert.Contains("PIN.SMC", cards.Anfrage);
                 Assert.Equal(PinErgebnisTyp.PinFalsch, pin.Ergebnis);
                 Assert.Equal(2, pin.VerbleibendeVersuche);
+            }
+        }
+
+        [Fact]
+        public void VerifizierenDokument_CmsSignaturMitUnterzeichner()
+        {
+            // As 008's "Signatur prüfen" on a received eArztbrief, against the Konnektor stand-in: the HBA signs the letter
+            // as CMS with its content; the check gives the result and the signer's certificate, and a changed letter is invalid.
+            using (var konnektor = new KonnektorServer.KonnektorServer())
+            {
+                int port = KonnektorAttrappe.FreierPort();
+                konnektor.Starten(port);
+                var dienste = new TiDienstVerwaltung(new Konnektor(), "WP1", "M1");
+                dienste.SetzenDienste(new List<TiDienst> {
+                    new TiDienst { Name = "SignatureService", DienstVersion = new Version(7, 5, 5), Url = "http://127.0.0.1:" + port + "/SignatureService" } });
+                var tiDaten = new TiDaten(dienste, null, new KonnektorClient());
+                konnektor.PinEingeben("CT1", "222222");
+                byte[] cms = tiDaten.SignierenDokument(new List<SignierenParameter> { new SignierenParameter { DokumentId = "B1", DokumentMimeTyp = "text/plain",
+                    EingabeDaten = Encoding.UTF8.GetBytes("Arztbrief: RR 130/85"), SignaturTyp = SignaturTypTyp.Cms, EinfuegenDokumentInSignatur = true } },
+                    "hba-2", SignaturCryptTyp.Ecc).Single().SignierteDaten;
+
+                VerifizierungErgebnis gueltig = tiDaten.VerifizierenDokument(SignaturTypTyp.Cms, "Verifikation eArztbrief", cms, "");
+                Assert.Equal(ZertifikatErgebnisTyp.Gueltig, gueltig.Ergebnis);
+                Assert.Equal("Dr. med. Hans Muster", gueltig.Pruefzertifikate[0].GetNameInfo(X509NameType.SimpleName, false));
+
+                byte[] geaendert = (byte[])cms.Clone();
+                geaendert[Encoding.ASCII.GetString(cms).IndexOf("130/85") + 1] = (byte)'8';
+                Assert.Equal(ZertifikatErgebnisTyp.Ungueltig, tiDaten.VerifizierenDokument(SignaturTypTyp.Cms, "Verifikation eArztbrief", geaendert, "").Ergebnis);
             }
         }
     }

@@ -1870,7 +1870,7 @@ namespace Prilaria.TI.Konnektor
 
         /// <summary>
         /// Maps a verify response. PruefZertifikat is never null once optional outputs exist: it
-        /// starts empty and is then sized to the number of reports.
+        /// holds the certificates that the reports carry, none for a report without them.
         /// </summary>
         internal static ContainerVerifyResultat VerifyResponse2VerifyResult1(OPB4.VerifyDocumentResponse1 respCon)
         {
@@ -1907,18 +1907,7 @@ namespace Prilaria.TI.Konnektor
                     resultat.PruefZertifikat = new byte[0][];
                     if (outputs.VerificationReport != null && outputs.VerificationReport.IndividualReport != null && outputs.VerificationReport.IndividualReport.Length != 0)
                     {
-                        int index = 0;
-                        // The array is sized to the number of reports, but it is filled only for
-                        // reports that have a signature value. Slots at the end can therefore stay
-                        // null. For example, 3 reports with 2 values give [v1, v2, null].
-                        resultat.PruefZertifikat = new byte[outputs.VerificationReport.IndividualReport.Length][];
-                        foreach (OPB4.IndividualReportType report in outputs.VerificationReport.IndividualReport)
-                        {
-                            if (report.SignedObjectIdentifier != null && report.SignedObjectIdentifier.SignatureValue != null)
-                            {
-                                resultat.PruefZertifikat[index++] = report.SignedObjectIdentifier.SignatureValue.Value;
-                            }
-                        }
+                        resultat.PruefZertifikat = outputs.VerificationReport.IndividualReport.SelectMany(BerichtZertifikate).ToArray();
                     }
                 }
                 if (respCon.VerificationResult != null)
@@ -1930,6 +1919,19 @@ namespace Prilaria.TI.Konnektor
                 }
             }
             return resultat;
+        }
+
+        /// <summary>
+        /// The certificates of an individual report's detail (DetailedSignatureReport, its certificate
+        /// path), which the connector gives with IncludeCertificateValues and all details.
+        /// </summary>
+        private static IEnumerable<byte[]> BerichtZertifikate(OPB4.IndividualReportType report)
+        {
+            XmlNamespaceManager ns = new XmlNamespaceManager(new NameTable());
+            ns.AddNamespace("vr", "urn:oasis:names:tc:dss-x:1.0:profiles:verificationreport:schema#");
+            return (report.Details?.Any ?? new XmlElement[0])
+                .SelectMany(detail => detail.SelectNodes("self::vr:DetailedSignatureReport/vr:CertificatePathValidity/vr:PathValidityDetail/vr:CertificateValidity/vr:CertificateValue", ns).Cast<XmlNode>())
+                .Select(wert => Convert.FromBase64String(wert.InnerText));
         }
 
         /// <summary>
@@ -1971,15 +1973,7 @@ namespace Prilaria.TI.Konnektor
                     resultat.PruefZertifikat = new byte[0][];
                     if (outputs.VerificationReport != null && outputs.VerificationReport.IndividualReport != null && outputs.VerificationReport.IndividualReport.Length != 0)
                     {
-                        int index = 0;
-                        resultat.PruefZertifikat = new byte[outputs.VerificationReport.IndividualReport.Length][];
-                        foreach (OPB4.IndividualReportType report in outputs.VerificationReport.IndividualReport)
-                        {
-                            if (report.SignedObjectIdentifier != null && report.SignedObjectIdentifier.SignatureValue != null)
-                            {
-                                resultat.PruefZertifikat[index++] = report.SignedObjectIdentifier.SignatureValue.Value;
-                            }
-                        }
+                        resultat.PruefZertifikat = outputs.VerificationReport.IndividualReport.SelectMany(BerichtZertifikate).ToArray();
                     }
                 }
                 if (respCon.VerificationResult != null)
