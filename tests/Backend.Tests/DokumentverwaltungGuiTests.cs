@@ -54,12 +54,12 @@ namespace Backend.Tests
     
         // DokumentListeVM holds no WPF type, so it loads under Mono; DokumentHinzuVM does not (its
         // ImageCapture list holds a BitmapImage).
-        private static DokumentListeVM ListeVM(Func<List<Dokument>> dokumente, ProfilPermanentFilter permanentFilter = null)
+        private static DokumentListeVM ListeVM(Func<List<Dokument>> dokumente, ProfilPermanentFilter permanentFilter = null, Func<List<Dokument>> te = null)
         {
             var daten = new Mock<IDokumentDataService>();
             daten.Setup(x => x.GibAlleDokumente()).Returns(dokumente);
             daten.Setup(x => x.GibBeDokumente()).Returns(() => new List<Dokument>());
-            daten.Setup(x => x.GibTeDokumente()).Returns(() => new List<Dokument>());
+            daten.Setup(x => x.GibTeDokumente()).Returns(te ?? (() => new List<Dokument>()));
             daten.Setup(x => x.GibEabDokumente()).Returns(() => new List<Dokument>());
             daten.Setup(x => x.GetLinks()).Returns(new List<Tuple<string, string>>());
             daten.Setup(x => x.GetProfilPermanentFilter()).Returns(permanentFilter);
@@ -99,17 +99,29 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public async Task DokumentListeFuelltDieAltenVersionen()
+        public async Task DokumentListeZeigtAlteVersionenNurBeimRevidierendenEintrag()
         {
-            Dokument erste = Dok("2.25.1"), zweite = Dok("2.25.2"), dritte = Dok("2.25.3");
-            zweite.ContainerEpaDokument.Relation = new Relationship { RelationTyp = RelationshipTyp.RevisionOf, RelationTarget = "2.25.1" };
-            dritte.ContainerEpaDokument.Relation = new Relationship { RelationTyp = RelationshipTyp.RevisionOf, RelationTarget = "2.25.2" };
-            var vm = ListeVM(() => new List<Dokument> { erste, zweite, dritte });
+            // A TE entry, revised by a dok_dok row, revised in turn by another; each load reads new objects.
+            var geloescht = false;
+            Dokument Revision(string id, string ziel)
+            {
+                var dok = Dok(id);
+                dok.ContainerEpaDokument.Relation = new Relationship { RelationTyp = RelationshipTyp.RevisionOf, RelationTarget = ziel };
+                dok.Deleted = geloescht && id == "2.25.3";
+                return dok;
+            }
+            var vm = ListeVM(() => new List<Dokument> { Revision("2.25.2", "2.25.1"), Revision("2.25.3", "2.25.2") },
+                             te: () => new List<Dokument> { Dok("2.25.1", eintrag: "Brief") });
+            string[] Ids(IEnumerable<Dokument> doks) => doks.Select(d => d.ContainerEpaDokument.DocumentEntryUniqueId).ToArray();
 
             await vm.RefreshFromDatabase();
+            Assert.Equal(new[] { "2.25.3" }, Ids(vm.Dokumente));
+            Assert.Equal(new[] { "2.25.2", "2.25.1" }, Ids(vm.Dokumente[0].AlteVersionen));
 
-            Assert.Equal(new[] { zweite, erste }, dritte.AlteVersionen);
-            Assert.Empty(erste.AlteVersionen);
+            // The newest deleted (as 014's SetDeleted stores a deleted entry revising a TE entry): all are gone.
+            geloescht = true;
+            await vm.RefreshFromDatabase();
+            Assert.Empty(vm.Dokumente);
         }
     }
 }

@@ -1,7 +1,6 @@
 using Prilaria.Common;
 using Prilaria.Common.Wpf.Command;
 using Prilaria.Dokumentverwaltung.DataClasses;
-using Prilaria.Dokumentverwaltung.DataClasses.Exceptions;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Dokumentverwaltung.Logic.Contract;
 using Prilaria.Logger;
@@ -13,6 +12,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Web;
 using System.Windows.Input;
@@ -386,25 +386,28 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
         }
 
         /// <summary>
-        /// Stores edited metadata. An entry that dok_dok already holds stays as the old version: the
-        /// edit is stored as a new entry that revises it, and the old one is deprecated.
+        /// Stores edited metadata as a new entry that revises the one edited, as 014's SetDeleted
+        /// writes its revising entry; the old one stays as the old version, deprecated where dok_dok
+        /// holds it (a TE, BE or eArztbrief entry carries AlteTeDaten instead). Both changes are
+        /// declared as a replacement's are, and the old one heads the new version's older versions.
         /// </summary>
         private void SpeichereAenderung(Dokument dok)
         {
-            try
-            {
-                _dokumentDataService.UpdateDokument(dok);
-            }
-            catch (IdExistsException)
-            {
-                var container = dok.ContainerEpaDokument;
-                var alteId = container.DocumentEntryUniqueId;
-                container.Relation = new Relationship { RelationTyp = RelationshipTyp.RevisionOf, RelationTarget = alteId };
-                container.DocumentEntryUniqueId = Oid.NeueDokumentOid();
-                _dokumentDataService.UpdateDokument(dok);
+            var alt = Kopie(dok);
+            alt.ContainerEpaDokument = Kopie(dok.ContainerEpaDokument);
+            var alteId = alt.ContainerEpaDokument.DocumentEntryUniqueId;
+            dok.ContainerEpaDokument.Relation = new Relationship { RelationTyp = RelationshipTyp.RevisionOf, RelationTarget = alteId };
+            dok.ContainerEpaDokument.DocumentEntryUniqueId = Oid.NeueDokumentOid();
+            _dokumentDataService.UpdateDokument(dok);
+            if (dok.AlteTeDaten == null)
                 _dokumentDataService.VeralteDokumente(new List<string> { alteId });
-            }
+            _declareChange(false, alt);
+            _declareChange(true, dok);
+            dok.AlteVersionen = dok.AlteVersionen.Prepend(alt).ToList();
         }
+
+        /// <summary>A shallow copy: the edited entry under its old id, before it becomes the new version.</summary>
+        private static T Kopie<T>(T quelle) => (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(quelle, null);
 
         private void ZuStufeZwei(HinzuVmEnumUnter quelle)
         {

@@ -274,8 +274,9 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                 });
                 foreach (var epaDok in _epaDokumente)
                     MergeEpaDokument(alle, epaDok);
-                // Each document lists the older versions it revises (RevisionOf), newest first.
-                foreach (var dok in alle.Where(d => !d.Deleted))
+                // Each document lists the older versions it revises (RevisionOf), newest first; the list
+                // shows them only there, and those of a deleted document not at all.
+                foreach (var dok in alle)
                 {
                     dok.AlteVersionen = new List<Dokument>();
                     for (var alt = Vorgaenger(alle, dok); alt != null && alt != dok && !dok.AlteVersionen.Contains(alt); alt = Vorgaenger(alle, alt))
@@ -425,7 +426,8 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
         private void Filtere()
         {
             if (AlleDokumenteUngefiltert == null) return;
-            var basis = AlleDokumenteUngefiltert.Where(d => !d.Deleted && ImProfil(d)).ToList();
+            var revidiert = new HashSet<Dokument>(AlleDokumenteUngefiltert.SelectMany(d => d.AlteVersionen));
+            var basis = AlleDokumenteUngefiltert.Where(d => !d.Deleted && !revidiert.Contains(d) && ImProfil(d)).ToList();
             var gefiltert = basis.Where(d => _filterChecker.TextFilterCheck(d, SuchText)
                                              && _filterChecker.OrtFilterCheck(d, OrtFilterListe)
                                              && _filterChecker.DatumFilterCheck(d, DatumFilter?.Inhalt)
