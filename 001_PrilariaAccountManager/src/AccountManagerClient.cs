@@ -104,7 +104,7 @@ namespace Prilaria.AccountManager
         /// </summary>
         public string ErstellenKimAccount()
         {
-            Logger.LogeintragMethode(true);
+            Logger?.LogeintragMethode(true);
             try
             {
                 var antwort = PruefenStartBedingung();
