@@ -159,9 +159,13 @@ namespace Prilaria.AccountManager.Bo
             // written.
             string verschluesselteDaten = cipher.VerschluesselnPasswort(daten);
 
-            // Creates the folder if needed. Path.GetDirectoryName returns null for a root path,
-            // and CreateDirectory(null) then throws.
-            Directory.CreateDirectory(Path.GetDirectoryName(vergleichPfad));
+            // Creates the folder if needed. Path.GetDirectoryName returns null for a root path
+            // and an empty string for a bare file name; then no folder is created.
+            string ordner = Path.GetDirectoryName(vergleichPfad);
+            if (!string.IsNullOrEmpty(ordner))
+            {
+                Directory.CreateDirectory(ordner);
+            }
             File.WriteAllText(vergleichPfad, verschluesselteDaten);
 
 
