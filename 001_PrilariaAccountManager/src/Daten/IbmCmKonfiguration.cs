@@ -111,7 +111,7 @@ namespace Prilaria.AccountManager.Daten
             string arguments = "-e admin" +
                                " -t koncert" +
                                " -k " + CmParameter.KonfigurationBin +
-                               " -kcf " + konnektorZertifikat +
+                               " -kcf \"" + MaskierenArgument(konnektorZertifikat) + "\"" +
                                " -kid " + konnektorId.ToString() +
                                " -m \"" + MaskierenArgument(CmDaten.MasterPasswort.Wert) + "\"";
 
@@ -145,7 +145,7 @@ namespace Prilaria.AccountManager.Daten
             string arguments = "-e admin" +
                                " -t konkey" +
                                " -k " + CmParameter.KonfigurationBin +
-                               " -kkf " + clientZertifikat +
+                               " -kkf \"" + MaskierenArgument(clientZertifikat) + "\"" +
                                " -kkp \"" + MaskierenArgument(passwort.Wert) + "\"" +
                                " -kid " + konnektorId.ToString() +
                                " -m \"" + MaskierenArgument(CmDaten.MasterPasswort.Wert) + "\"";
@@ -179,7 +179,7 @@ namespace Prilaria.AccountManager.Daten
             string arguments = "-e admin" +
                                " -t clientkey" +
                                " -k " + CmParameter.KonfigurationBin +
-                               " -ckf " + clientZertifikat +
+                               " -ckf \"" + MaskierenArgument(clientZertifikat) + "\"" +
                                " -ckp \"" + MaskierenArgument(passwort.Wert) + "\"" +
                                " -m \"" + MaskierenArgument(CmDaten.MasterPasswort.Wert) + "\"";
 
