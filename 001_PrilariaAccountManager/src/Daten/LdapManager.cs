@@ -93,7 +93,7 @@ namespace Prilaria.AccountManager.Daten
                                                      "postalcode", "localityname", "stateorprovincename", "countrycode", "komledata", "professionoid"}; 
 
             var results = DurchsuchenVzd(kimAddresse, suchAttributes);
-            if (results != null)
+            if (results != null && results.Count > 0)
             {
                 ergebnis.WurdeGefunden = true;
                 foreach (SearchResultEntry entry in results)
