@@ -95,14 +95,16 @@ namespace Prilaria.AccountManager.Gui
         /// <summary>
         /// The check is done in PreviewMouseLeftButtonDown, before the CheckBox toggles itself.
         /// Marking the event handled after OK stops the click from toggling it again, so the view
-        /// model changes the value through the binding. After Cancel, the normal toggle still runs.
+        /// model changes the value through the binding. After Cancel, the event is also marked
+        /// handled, so the box keeps its state.
         /// </summary>
         private void Check_KimVersionMouse(object sender, MouseButtonEventArgs e)
         {
             CheckBox callback = sender as CheckBox;
             if (callback != null)
             {
-                e.Handled = AbfrageAenderungKimVersion(callback);
+                AbfrageAenderungKimVersion(callback);
+                e.Handled = true;
             }
         }
 
