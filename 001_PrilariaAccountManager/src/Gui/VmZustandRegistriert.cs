@@ -42,11 +42,10 @@ namespace Prilaria.AccountManager.Gui
             var cm = AktionManager.ClientModule.FirstOrDefault(m => m.Id == AktuellesKonto.ClientmodulId);
             if (cm != null)
                 IstGrosseDateien = cm.NutzenGrosseDateien;
-            // This relies on _karten being set. If EinlesenKarten throws, _karten stays null and
-            // the next line fails.
+            // If EinlesenKarten throws, _karten stays null and no linked card is found.
             EinlesenKarten();
             //Darstellung für die bereits verknüpfte Karte
-            var karte = _karten.FirstOrDefault(k => k.Iccsn == AktuellesKonto.Iccsn);
+            var karte = _karten?.FirstOrDefault(k => k.Iccsn == AktuellesKonto.Iccsn);
             // When the linked card is not in the terminal, the user is asked to insert it, using
             // the stored ICCSN.
             if (karte != null)
