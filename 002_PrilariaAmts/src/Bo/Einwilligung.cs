@@ -49,7 +49,7 @@ namespace Prilaria.Amts.Bo
         public object Clone()
         {
             // The clone leaves Version at its default 1.0.1 and does not take the source version.
-            // Since the hash ignores the version, the clone still compares as equal.
+            // Since Equals ignores the version, the clone still compares as equal.
             return new Einwilligung
             {
                 Datum = Datum,
@@ -72,10 +72,12 @@ namespace Prilaria.Amts.Bo
         /// <returns>true = gleich</returns>
         public override bool Equals(object? obj)
         {
-            // Equality is decided by hash only, so two different consents can count as equal if
-            // their XOR hashes collide. Swapping the values of two fields (for example first and
-            // last name) gives the same hash.
-            return obj is Einwilligung einwilligung && GetHashCode() == einwilligung.GetHashCode();
+            // Equality compares all fields except the version, matching the fields of the hash.
+            return obj is Einwilligung einwilligung && Nachname == einwilligung.Nachname &&
+                   Vorname == einwilligung.Vorname && Datum == einwilligung.Datum &&
+                   Plz == einwilligung.Plz && Ort == einwilligung.Ort && Strasse == einwilligung.Strasse &&
+                   Hausnummer == einwilligung.Hausnummer && Anschriftenzusatz == einwilligung.Anschriftenzusatz &&
+                   LaenderCode == einwilligung.LaenderCode;
         }
 
         /// <summary>
