@@ -37,7 +37,9 @@ namespace Prilaria.Amts.Bo
             // repeats that work.
             Emp emp = new Emp
             {
-                Xml = Xml
+                Xml = Xml,
+                Lanr = Lanr,
+                NutzungsgradKarte = NutzungsgradKarte
             };
             emp.ErmittelnDaten(emp.Xml);
             return emp;
