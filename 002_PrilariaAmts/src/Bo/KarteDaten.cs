@@ -146,8 +146,8 @@ namespace Prilaria.Amts.Bo
             //--------------------------------------------------------------------------------
             if ((ergebnis.Fehler != null) || (ergebnis.ErgebnisIstOk == false))
             {
-                Fehler = "Beim Auslesen des eMPs trat folgender Fehler auf:\n" + ergebnis.Fehler.Nachricht;
-                Fehlercode = ergebnis.Fehler.Fehlercode;
+                Fehler = "Beim Auslesen des eMPs trat folgender Fehler auf:\n" + (ergebnis.Fehler != null ? ergebnis.Fehler.Nachricht : "");
+                Fehlercode = ergebnis.Fehler != null ? ergebnis.Fehler.Fehlercode : 0;
                 return emp;
             }
 
@@ -197,8 +197,8 @@ namespace Prilaria.Amts.Bo
             //---------------------------------------------------------------------------------
             if ((ergebnis.Fehler != null) || (ergebnis.ErgebnisIstOk == false))
             {
-                Fehler = "Beim Schreiben des eMPs trat folgender Fehler auf:\n" + ergebnis.Fehler.Nachricht;
-                Fehlercode = ergebnis.Fehler.Fehlercode;
+                Fehler = "Beim Schreiben des eMPs trat folgender Fehler auf:\n" + (ergebnis.Fehler != null ? ergebnis.Fehler.Nachricht : "");
+                Fehlercode = ergebnis.Fehler != null ? ergebnis.Fehler.Fehlercode : 0;
                 return false;
             }
             
