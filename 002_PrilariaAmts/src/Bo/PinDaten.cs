@@ -65,9 +65,10 @@ namespace Prilaria.Amts.Bo
                 return;
             }
 
-            // The flags are not reset before the query, so a failed query keeps the values from
-            // the previous card.
+            // The flags are reset before the query, so a failed query leaves them false.
             PinStatusMeldung = "";
+            VertreterPinVorhanden = false;
+            VersichertenPinVorhanden = false;
             PinAktionErgebnis ergebnisVorlage = _tiVerwaltung.GibPinStatus(EgkHandle, PinPerson.Versicherter);
             if (ergebnisVorlage.Fehler != null)
             {
