@@ -134,7 +134,7 @@ namespace Prilaria.ERezept.Bo
           identifier.Type = new Hl7.Fhir.Model.CodeableConcept();
           var code = new Hl7.Fhir.Model.Coding();
           code.System = "http://terminology.hl7.org/CodeSystem/v2-0203";
-          code.Code = "PNR";
+          code.Code = "PRN";
           identifier.Type.Coding.Add(code);
           identifier.System = "https://gematik.de/fhir/sid/telematik-id";
           identifier.Value = TelematikId;
