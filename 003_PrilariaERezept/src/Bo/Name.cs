@@ -66,10 +66,12 @@ namespace Prilaria.ERezept.Bo {
 			// extension are only set when a surname exists.
 			if(Nachname != "") {
 				result.Family = (NachnameZusatz + " " + NachnameVorsatz + " " + Nachname).Trim();
+			} else if(NachnameZusatz != "" || NachnameVorsatz != "") {
+				result.FamilyElement = new FhirString();
 			}
 			if(NachnameZusatz != "") {
 				// The extensions are added to FamilyElement, which this line relies on existing
-				// after Family has been set above.
+				// after the block above.
 				result.FamilyElement.Extension.Add(new Extension("http://fhir.de/StructureDefinition/humanname-namenszusatz", new FhirString(NachnameZusatz.Left(20))));
 			}
 			if(Nachname != "") {
