@@ -93,8 +93,8 @@ namespace Prilaria.ERezept.Bo
 
         /// <summary>
         /// Returns every rule violation found, joined by line breaks; an empty string means the
-        /// split prescription passed. Only the first check returns early, so all later findings are
-        /// collected together.
+        /// split prescription passed. Only the first check and a non-split prescription return
+        /// early, so all later findings are collected together.
         /// </summary>
         public string PruefenMehrfachverordnung(WorkflowTyp workflowTyp, StatsusKennzeichenTyp status)
         {
@@ -105,6 +105,10 @@ namespace Prilaria.ERezept.Bo
                 || StartMehrfachverordnung.HasValue || EndeMehrfachverordnung.HasValue))
             {
                 meldung = "Die Verordnung ist keine Mehrfachverordnung, enthält aber Angaben für eine Mehrfachverordnung.";
+                return meldung;
+            }
+            if (!IstMehrfachVerordnung)
+            {
                 return meldung;
             }
             // Only the four plain prescription workflows (Muster16 and PKV, pharmacy or direct)
