@@ -1033,7 +1033,7 @@ namespace Prilaria.ERezept.Daten
                         if (reader.Read())
                         {
                             aussteller.Lanr = reader.GetFpString("nst_lanr");
-                            aussteller.Namen.Titel = reader.GetFpString(" nst__tit");
+                            aussteller.Namen.Titel = reader.GetFpString("nst__tit");
                             aussteller.Fachgebiet = reader.GetFpString("nst_fach");
                             found = true;
                         }
