@@ -204,6 +204,7 @@ namespace Prilaria.ERezept
 			{
 				_logger.Logeintrag("ErstellenRezept", ex);
 				_prozess.ErgebnisAktuell.SetzenFehlerMeldung("Beim Öffnen des Dialogs zur Rezepterstellung ist folgende allgemeine Ausnahme aufgetreten:" + Environment.NewLine + ex.Message, "");
+				rueckgabe = _prozess.ErgebnisAktuell.Rueckgabe;
 				ende = true;
 			}
 			// When _prozess is set and ende is false, the returned array comes entirely from
@@ -299,10 +300,12 @@ namespace Prilaria.ERezept
 			catch (ErezeptException ex)
 			{
 				_logger.Logeintrag("AbfragenFachdienst", ex);
+				rueckgabe = ex.Anzeige();
 			}
 			catch (Exception ex)
 			{
 				_logger.Logeintrag("AbfragenFachdienst", ex);
+				rueckgabe = ex.Message;
 			}
 			_logger.Logeintrag("AbfragenFachdienst: " + rueckgabe);
 			return rueckgabe;
