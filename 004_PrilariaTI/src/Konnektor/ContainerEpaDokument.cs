@@ -28,6 +28,7 @@ namespace Prilaria.TI.Konnektor
             this.DocumentEntryUniqueId = "";
             this.EntryUuid = "";
             this.Titel = "";
+            this.MimeType = "";
             this.Autor = new ObservableCollection<IheAutor>();
             this.ConfidentialityCode = new ObservableCollection<IHEXDSconfidentialityCode>();
             this.Ereignis = new ObservableCollection<IHEXDSeventCodeList>();
