@@ -25,7 +25,7 @@ namespace Prilaria.TI.Konnektor
             XElement retVal = new XElement(Namespaces.ihexds + "RetrieveDocumentSetRequest",
                 new XElement(Namespaces.ihexds + "DocumentRequest",
                     // hier ist der "lokale Teil" ("eigene Hcid") angegeben.
-                    new XElement(Namespaces.ihexds + "RepositoryUniqueId", this.HomeCommunityId.Substring(8)),
+                    new XElement(Namespaces.ihexds + "RepositoryUniqueId", this.HomeCommunityId != null && this.HomeCommunityId.StartsWith("urn:oid:", System.StringComparison.OrdinalIgnoreCase) ? this.HomeCommunityId.Substring(8) : this.HomeCommunityId),
                     // hier kann man ein einzelnes Dokument abgerufen werden
                     // es ist aber auch möglich mehrere anzufordern.
                     string.IsNullOrWhiteSpace(DocumentUniqueId) ? null : new XElement(Namespaces.ihexds + "DocumentUniqueId", DocumentUniqueId)
