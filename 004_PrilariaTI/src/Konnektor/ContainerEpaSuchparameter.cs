@@ -321,6 +321,7 @@ namespace Prilaria.TI.Konnektor
 
             AdhocQuery.Add(FillSlotValue(EntryUuid, "$XDSDocumentEntryEntryUUID"));
             AdhocQuery.Add(FillSlotValue(UniqueId, "$XDSDocumentEntryUniqueId"));
+            AdhocQuery.Add(FillSlotValue(AssociationTypes, "$AssociationTypes"));
             AdhocQuery.Add(FillSlotValue(Type, "$XDSDocumentEntryType"));
         }
         /// <summary>
