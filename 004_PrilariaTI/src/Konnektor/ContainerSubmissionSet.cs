@@ -41,7 +41,7 @@ namespace Prilaria.TI.Konnektor
             XElement regPackage = new XElement(Namespaces.ns6 + "RegistryPackage");
             regPackage.Add(new XAttribute("objectType", "urn:oasis:names:tc:ebxml-regrep:ObjectType:RegistryObject:RegistryPackage"));
             regPackage.Add(new XAttribute("id", "SubmissionSet"));
-            regPackage.Add(new XAttribute("home", this.HomeCommunityId));
+            regPackage.Add(this.HomeCommunityId == null ? null : new XAttribute("home", this.HomeCommunityId));
 
             regPackage.Add(new XComment("SubmissionSet.submissionTime"));
             regPackage.Add(this.FillSlotValue(dt, "submissionTime"));
