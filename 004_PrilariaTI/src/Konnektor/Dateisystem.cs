@@ -114,14 +114,15 @@ namespace Prilaria.TI.Konnektor
             }
             else if (Stream1 != null && Stream2 != null && Stream1.Length == Stream2.Length)
             {
-                // Both streams are read from their current position into buffers sized by Length,
-                // so a stream not positioned at 0 leaves trailing zero bytes in its buffer. A cast
-                // length over int.MaxValue fails here.
+                // Both streams are rewound and read from the start into buffers sized by Length.
+                // A cast length over int.MaxValue fails here.
                 byte[] byteArray1 = new byte[Stream1.Length];
                 byte[] byteArray2 = new byte[Stream1.Length];
 
                 // A single Read call may return fewer bytes than asked. Only equal counts go on to
                 // the content comparison.
+                Stream1.Position = 0;
+                Stream2.Position = 0;
                 int l_ByteRead1 = Stream1.Read(byteArray1, 0, (int)Stream1.Length);
                 int l_ByteRead2 = Stream2.Read(byteArray2, 0, (int)Stream2.Length);
                 if (l_ByteRead1 == l_ByteRead2)
