@@ -130,7 +130,13 @@ namespace Prilaria.TI.Konnektor
                     Logger.Write("Verbindungsanfrage vom CETP-Server akzeptiert " +
                         _tcpListener.Server.LocalEndPoint.ToString() + ", erwarte TLS " + _useTls.ToString(), LogLevel.Info);
 
-                    _workerTasks.Add(StartWorkerTaskAsync(client));
+                    _workerTasks.Add(Task.Run(async () =>
+                    {
+                        using (ct.Register(() => client.Close()))
+                        {
+                            await StartWorkerTaskAsync(client).ConfigureAwait(false);
+                        }
+                    }));
                     _workerTasks.RemoveAll(task => task.Status == TaskStatus.RanToCompletion);
                 }
                 catch (Exception ex)
@@ -145,10 +151,10 @@ namespace Prilaria.TI.Konnektor
         {
             try
             {
-                await Task.WhenAll(_workerTasks);
                 _cancellationTokenSource.Cancel();
                 _tcpListener.Stop();
                 await _listenerTask;
+                await Task.WhenAll(_workerTasks);
                 Logger.Write("EventManager (CETP-Server) erfolgreich gestoppt an " +
                     _host + ":" + _port + " ...", LogLevel.Info);
             }
