@@ -2879,9 +2879,10 @@ namespace Prilaria.TI.Konnektor
 
                         if (respSig != null && 0 < respSig.Count())
                         {
-                            // Starts out empty, so if no response contains DocumentWithSignature,
-                            // an empty array is written to the card.
+                            // Starts out empty; the card is written only when a signed document
+                            // was returned and no response reported an error.
                             byte[] arrBytes = new byte[0];
+                            bool llSignFehler = false;
 
                             foreach (OPB4.SignResponse1 lrSigResp in respSig)
                             {
@@ -2889,6 +2890,7 @@ namespace Prilaria.TI.Konnektor
                                 {
                                     lrErgebnis.StatusError = Konvertiere.Error2Fehler(lrSigResp.Status.Error);
                                     lrErgebnis.StatusResult = lrSigResp.Status.Result.ToString();
+                                    if (lrErgebnis.StatusResult != Ergebnis.Result.OK.ToString()) llSignFehler = true;
                                 }
                                 // SignatureObject ist hier bei ALl-inclusive nicht relevant
                                 object lcSignatureObject = lrSigResp.SignatureObject?.Item;
@@ -2901,7 +2903,14 @@ namespace Prilaria.TI.Konnektor
                                 }
                             } // foreach ( OPB4.SignResponse1 lrSigResp in respSig){
 
-                            schreibeNfd(meinKontext, EhcHandle, CardHandle, nfdUrl, lrErgebnis, lcert, arrBytes);
+                            if (!llSignFehler && 0 < arrBytes.Length)
+                            {
+                                schreibeNfd(meinKontext, EhcHandle, CardHandle, nfdUrl, lrErgebnis, lcert, arrBytes);
+                            }
+                            else if (!llSignFehler)
+                            {
+                                this.processFehlermeldung("Signatur lieferte kein signiertes Dokument, NFD wurde nicht geschrieben.", lrErgebnis, lcMethod);
+                            }
                         } // if (respSig != null && 0 < respSig.Count()) {
                     } // if (meinKontext.ServiceVersion.StartsWith("7.4")){
                     else 
@@ -2913,6 +2922,7 @@ namespace Prilaria.TI.Konnektor
                         if (respSig != null && 0 < respSig.Count())
                         {
                             byte[] arrBytes = new byte[0];
+                            bool llSignFehler = false;
 
                             foreach (OPB4.SignResponse lrSigResp in respSig)
                             {
@@ -2920,6 +2930,7 @@ namespace Prilaria.TI.Konnektor
                                 {
                                     lrErgebnis.StatusError = Konvertiere.Error2Fehler(lrSigResp.Status.Error);
                                     lrErgebnis.StatusResult = lrSigResp.Status.Result.ToString();
+                                    if (lrErgebnis.StatusResult != Ergebnis.Result.OK.ToString()) llSignFehler = true;
                                 }
                                 // SignatureObject ist hier bei ALl-inclusive nicht relevant
                                 object lcSignatureObject = lrSigResp.SignatureObject?.Item;
@@ -2930,7 +2941,14 @@ namespace Prilaria.TI.Konnektor
                                 }
                             } // foreach ( OPB4.SignResponse lrSigResp in respSig ) {
 
-                            schreibeNfd(meinKontext, EhcHandle, CardHandle, nfdUrl, lrErgebnis, lcert, arrBytes);
+                            if (!llSignFehler && 0 < arrBytes.Length)
+                            {
+                                schreibeNfd(meinKontext, EhcHandle, CardHandle, nfdUrl, lrErgebnis, lcert, arrBytes);
+                            }
+                            else if (!llSignFehler)
+                            {
+                                this.processFehlermeldung("Signatur lieferte kein signiertes Dokument, NFD wurde nicht geschrieben.", lrErgebnis, lcMethod);
+                            }
                         } // if (respSig != null && 0 < respSig.Count()) {
                     }
                 }
