@@ -36,6 +36,11 @@ namespace Prilaria.TI.Konnektor
         private const string NS_GEMATIK_ERROR = "http://ws.gematik.de/tel/error/v2.0";
 
         /// <summary>
+        /// Serializer for the error element, built once on first use and shared by all calls.
+        /// </summary>
+        private static readonly Lazy<XmlSerializer> ErrorSerializer = new Lazy<XmlSerializer>(() => new XmlSerializer(typeof(OPB4.Error), new XmlRootAttribute() { Namespace = NS_GEMATIK_ERROR }));
+
+        /// <summary>
         /// Never returns null. When the exception, its Detail or its first child is missing, the
         /// result is an empty Fehler with no MessageID, no Trace and a MinValue timestamp, and only
         /// a log line records what happened.
@@ -97,12 +102,9 @@ namespace Prilaria.TI.Konnektor
             OPB4.Error tiError = new OPB4.Error();
             // The serializer is created with an explicit root namespace, so it accepts the error
             // element under that namespace rather than the namespace the OPB4.Error type itself
-            // declares.
-            XmlRootAttribute root = new XmlRootAttribute();
-            root.Namespace = NS_GEMATIK_ERROR;
-            // This constructor overload is not cached by XmlSerializer. A new serializer assembly
-            // is therefore generated on each call, which matters if this path is called often.
-            XmlSerializer serializer = new XmlSerializer(typeof(OPB4.Error), root);
+            // declares. That constructor overload is not cached by XmlSerializer, so the
+            // serializer is built once and reused for every call.
+            XmlSerializer serializer = ErrorSerializer.Value;
             if (xr != null)
             {
                 try
