@@ -325,8 +325,8 @@ namespace Prilaria.TI.Konnektor
                     new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.8", "AUS"),
                     new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.8", "PLA"),
                     new UniqueCode("2.16.840.1.113883.6.1", "57016-8"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "VER"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "VID")
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.8", "VER"),
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.8", "VID")
                 };
             }
         }
@@ -465,17 +465,17 @@ namespace Prilaria.TI.Konnektor
                     new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "PATH"),
                     new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "PATI"),
                     new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "PFLG"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "QUAL"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "RETT"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "SCHR"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "GEBU"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "STUD"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "TRFU"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "TRPL"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "VERO"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "VERT"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "VIRO"),
-                    new UniqueCode("2.16.840.1.113883.6.1", "WUND")
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "QUAL"),
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "RETT"),
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "SCHR"),
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "GEBU"),
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "STUD"),
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "TRFU"),
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "TRPL"),
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "VERO"),
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "VERT"),
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "VIRO"),
+                    new UniqueCode("1.3.6.1.4.1.19376.3.276.1.5.9", "WUND")
                 };
             }
         }
