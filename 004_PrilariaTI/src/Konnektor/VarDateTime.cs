@@ -226,6 +226,7 @@ namespace Prilaria.TI.Konnektor
                     else
                     {
                         this.Jahr = jahr;
+                        this.Monat = null; this.Tag = null; this.Stunde = null; this.Minute = null; this.Sekunde = null;
                         datumString = datumString.Substring(4);
 
                         if (datumString.Length >= 2 && int.TryParse(datumString.Substring(0, 2), out int monat))
@@ -255,7 +256,7 @@ namespace Prilaria.TI.Konnektor
 
                                         if (datumString.Length >= 2 && int.TryParse(datumString.Substring(0, 2), out int stunde))
                                         {
-                                            if (stunde > 24 || stunde < 0)
+                                            if (stunde > 23 || stunde < 0)
                                             {
                                                 return;
                                             }
