@@ -116,7 +116,7 @@ namespace ServiceProvider.Common
                 logger.LogInfo("Plugin gestartet.");
                 ServiceProviderRequests.NotifyStatus(rpc, Enums.State.Running);
             }
-            catch (TaskCanceledException)
+            catch (TaskCanceledException) when (stopStartingCts.IsCancellationRequested)
             {
                 return;
             }
