@@ -80,6 +80,9 @@ namespace ServiceProvider.Common.Rpc {
 			} catch (TaskCanceledException) {
 			} catch (Exception ex) {
 				connection._logger.LogError("Unerwarteter Fehler in ReadLoop.", ex);
+				try {
+					connection._cts.Cancel();
+				} catch (ObjectDisposedException) { }
 			}
 		}
 
@@ -181,8 +184,8 @@ namespace ServiceProvider.Common.Rpc {
 					try {
 						_ = tcs.TrySetCanceled();
 						await WriteCanceled(id, _rpcCt);
-					} catch (ObjectDisposedException) {
-						throw new ObjectDisposedException(nameof(RpcConnection));
+					} catch (Exception ex) {
+						_logger.LogError($"Fehler beim Senden des Abbruchs für Id {id}", ex);
 					}
 				}))
 				using (_rpcCt.Register(() => tcs.TrySetException(new ObjectDisposedException(nameof(RpcConnection))))) {
@@ -334,7 +337,7 @@ namespace ServiceProvider.Common.Rpc {
 						await SendResponse(messageId, result, ct).ConfigureAwait(false);
 					} catch (TaskCanceledException) {
 						// Falls cts abgebrochen wurde, dann wurde er manuell abgebrochen. Ansonsten nicht
-						if (cts.IsCancellationRequested) {
+						if (cts.IsCancellationRequested || !ct.IsCancellationRequested) {
 							await SendError(messageId, _encoding.GetBytes("Anfrage abgebrochen."), ct).ConfigureAwait(false);
 						} else {
 							throw;
@@ -350,6 +353,7 @@ namespace ServiceProvider.Common.Rpc {
 						_ = _executingRequests.TryRemove(messageId, out _);
 					}
 				}
+			} catch (TaskCanceledException) {
 			} catch (Exception ex) when (!(ex is TaskCanceledException)) {
 				_logger.LogError("Unerwarteter Fehler in HandleRequest", ex);
 			}
