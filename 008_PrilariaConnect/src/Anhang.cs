@@ -30,10 +30,10 @@ namespace Prilaria.Connect
                     // name.
                     string ss = Attachment.FileName ?? "Unbekannt";
 
-                    // The file name is taken as ASCII bytes and run through RFC 2047 decoding, so
+                    // The file name is taken as UTF-8 bytes and run through RFC 2047 decoding, so
                     // encoded words in the header become readable text; plain names pass through
                     // unchanged.
-                    ss = MimeKit.Utils.Rfc2047.DecodeText(Encoding.ASCII.GetBytes(ss));
+                    ss = MimeKit.Utils.Rfc2047.DecodeText(Encoding.UTF8.GetBytes(ss));
 
 
                     // The FileInfo is built only to test the name: if its constructor throws, the
