@@ -62,7 +62,7 @@ namespace Prilaria.Connect
                     var signaturViewModel = new SignaturViewModel(_kontext, _logger);
                     var signedPdf = new SignedPdf
                     {
-                        Patient = patient.Fullname,
+                        Patient = patient?.Fullname,
                         Id = arztbrief.Id != Guid.Empty ? arztbrief.Id.ToString() : Guid.NewGuid().ToString(),
                         Unsigned = File.ReadAllBytes(pdfFileName)
                     };
@@ -275,7 +275,7 @@ namespace Prilaria.Connect
                 var messages = await mailClient.GetMessages(account, quittungen);
                 foreach (var message in messages)
                 {
-                    var emlPfad = Path.Combine(_kontext.GetConnectTempPath(), message.MessageId + ".eml");
+                    var emlPfad = Path.Combine(_kontext.GetConnectTempPath(), Guid.NewGuid().ToString() + ".eml");
                     message.WriteTo(emlPfad);
                     var quittungFilePath = string.Empty;
                     var attachments = message.Attachments.OfType<MimePart>();
