@@ -201,12 +201,12 @@ namespace Prilaria.Connect.KIM
                 int count = await pop3.GetMessageCountAsync().ConfigureAwait(false);
                 if (count > 0)
                 {
-                    List<MessageHeader> headers = await GetMessageHeaders(account).ConfigureAwait(false);
+                    IList<string> uids = await pop3.GetMessageUidsAsync().ConfigureAwait(false);
 
                     for (int i = 0; i < count; i++)
                     {
-                        MessageHeader header = headers[i];
-                        if (deleteHeaders.Any(h => h.Uid == header.Uid))
+                        string uid = uids[i];
+                        if (deleteHeaders.Any(h => h.Uid == uid))
                         {
                             await pop3.DeleteMessageAsync(i).ConfigureAwait(false);
                         }
