@@ -269,6 +269,12 @@ namespace Prilaria.Connect.ViewModels
 
             var account = CurrentAccount;
 
+            if (string.IsNullOrWhiteSpace(account.Mail))
+            {
+                new MessageBoxErzeuger().Erstellen().Show("Bitte eine Mailadresse eingeben");
+                return;
+            }
+
             var mimeMessage = account.GetCommonMimeMessage(true);
             mimeMessage.To.Add(MailboxAddress.Parse(account.Mail));
             mimeMessage.Subject = "Testnachricht Accountverwaltung";
