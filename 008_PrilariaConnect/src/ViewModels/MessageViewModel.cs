@@ -56,7 +56,12 @@ namespace Prilaria.Connect.ViewModels
 		{
 			try
 			{
-				var path = Path.Combine(Path.GetTempFileName() + "_" + GetAnhangDateiname(anhang.Name));
+				var dateiname = GetAnhangDateiname(anhang.Name);
+				if (IstAusfuehrbar(dateiname) && new MessageBoxErzeuger().Erstellen().Show($"Der Anhang {dateiname} ist ein Programm. Soll er wirklich geöffnet werden?", "Anhang öffnen", MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+				{
+					return;
+				}
+				var path = Path.Combine(Path.GetTempFileName() + "_" + dateiname);
 
 				using (var file = File.Create(path))
 				{
@@ -90,6 +95,18 @@ namespace Prilaria.Connect.ViewModels
 			}
 		}
 
+		private static bool IstAusfuehrbar(string dateiname)
+		{
+			string ext = Path.GetExtension((dateiname ?? string.Empty).TrimEnd('.', ' ')).ToLowerInvariant();
+			if (string.IsNullOrEmpty(ext))
+			{
+				return false;
+			}
+			var pathext = (Environment.GetEnvironmentVariable("PATHEXT") ?? string.Empty).ToLowerInvariant().Split(';');
+			string[] weitere = { ".exe", ".com", ".bat", ".cmd", ".scr", ".pif", ".msi", ".msp", ".vbs", ".vbe", ".js", ".jse", ".wsf", ".wsh", ".hta", ".lnk", ".cpl", ".jar", ".appref-ms", ".application" };
+			return pathext.Contains(ext) || weitere.Contains(ext);
+		}
+
 		private static string GetAnhangDateiname(string name)
 		{
 			if (string.IsNullOrEmpty(name))
@@ -104,14 +121,14 @@ namespace Prilaria.Connect.ViewModels
 		{
 			IsBusy = true;
 
-			var adapter = new TiAdapterClient(_kontext.ElPfad, _kontext.Station);
-			adapter.Init(_kontext.Mandant);
-
-			MemoryStream ms = new MemoryStream();
-			selected.Attachment.Content.DecodeTo(ms);
-
 			try
 			{
+				var adapter = new TiAdapterClient(_kontext.ElPfad, _kontext.Station);
+				adapter.Init(_kontext.Mandant);
+
+				MemoryStream ms = new MemoryStream();
+				selected.Attachment.Content.DecodeTo(ms);
+
 				VerifizierungErgebnis result = await Task.Run(() => adapter.VerifizierenDokument(SignaturTypTyp.Cms, "Verifikation eArztbrief", ms.ToArray(), ""));
 				if (result is { })
 				{
