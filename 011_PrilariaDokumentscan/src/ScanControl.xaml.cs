@@ -54,6 +54,7 @@ namespace Prilaria.Dokumentscan
 
 		private WfScanControl _scanControl; //Scantool	
 		private string _pseudoPfad; //nur als Übergabe für das Scantool ein "Pseudopfad", der aber natürlich nicht existiert 
+		private WindowsFormsHost _host; //Host des aktuellen Scantools
 
 
 		/// <summary>
@@ -143,6 +144,7 @@ namespace Prilaria.Dokumentscan
 			_scanControl = new WfScanControl();
 			host.Child = _scanControl;
 			ScanControlHostGrid.Children.Add(host);
+			_host = host;
 
 			// This must come after _scanControl is assigned, because it calls IsPicturePresent on
 			// it. A freshly created control normally starts with the edit buttons disabled.
@@ -174,6 +176,21 @@ namespace Prilaria.Dokumentscan
 			// later Loaded builds a new scan control.
 			ScanButton.IsEnabled = true;
 			_pseudoPfad = null;
+			if (_scanControl != null)
+			{
+				_scanControl.CroppedEvent -= Cropped;
+				_scanControl.NoScannerEvent -= OnNoScanner;
+			}
+			if (_host != null)
+			{
+				ScanControlHostGrid.Children.Remove(_host);
+				_host.Dispose();
+				_host = null;
+			}
+			if (_scanControl != null)
+			{
+				_scanControl.Dispose();
+			}
 			_scanControl = null;
 		}
 
