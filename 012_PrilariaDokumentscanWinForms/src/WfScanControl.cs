@@ -442,6 +442,11 @@ namespace Prilaria.Dokumentscan.WinForms
         {
             try
             {
+                if (_aktuellesDokument != null && !string.IsNullOrEmpty(_aktuellesDokument.Path) && pathWithoutExtension != Path.Combine(Path.GetDirectoryName(_aktuellesDokument.Path), Path.GetFileNameWithoutExtension(_aktuellesDokument.Path)))
+                {
+                    _gespeicherteSeitenZahl = 0;
+                    _aktuellesDokument = null;
+                }
                 // 1-bit images always go to TIFF. Any failure is only logged, and null comes back,
                 // so Append keeps its current document.
                 if (axLEAD1.BitmapBits == 1)
