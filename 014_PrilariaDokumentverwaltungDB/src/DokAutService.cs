@@ -96,9 +96,9 @@ namespace Prilaria.Dokumentverwaltung.DB
         public void GibAutoren(IDbConnection conn, Dokument dokument, bool nurFuerDokument = true,
             bool nurDuplikate = false)
         {
+            IDataReader? reader = null;
             try
             {
-                IDataReader? reader;
                 if (nurFuerDokument)
                 {
                     // The joins give one row per combination of role, contact and speciality, so
@@ -240,6 +240,10 @@ namespace Prilaria.Dokumentverwaltung.DB
             catch (Exception e)
             {
                 _logger.Error(e, "Fehler beim Auslesen der Autoren");
+            }
+            finally
+            {
+                reader?.Dispose();
             }
         }
     }
