@@ -501,7 +501,8 @@ namespace Prilaria.Dokumentverwaltung.DB
                     RelationTyp = RelationshipTyp.RevisionOf
                 };
                 // From here the object carries the new id Y. The delete update below therefore
-                // targets Y, not X.
+                // targets Y, not X: the deleted Y, revising X, takes the TE, BE or eArztbrief entry
+                // out of the list.
                 dokument.ContainerEpaDokument.DocumentEntryUniqueId = Oid.NeueDokumentOid();
 
                 try
@@ -642,6 +643,7 @@ namespace Prilaria.Dokumentverwaltung.DB
             string query = "SELECT * FROM dok_dok WHERE dok_must <> ? AND (dok__del = ? OR dok__del = ?)";
             IDataReader myReader = DbUtils.ExecuteQueryWithParameters(connection, query, string.Empty, DateTime.MinValue, new DateTime(1899, 12, 30));
             List<string> musterNamen = new List<string>();
+            int start = dokumente.Count;
 
             // Dokumente aus der Query mappen
             while (myReader.Read())
@@ -652,13 +654,12 @@ namespace Prilaria.Dokumentverwaltung.DB
                 musterNamen.Add(musterName);
             }
 
-            // Entry i of dokumente matches row i only when the list passed in was empty. Otherwise
-            // names get paired with earlier documents.
+            // Row i was appended at position start + i of dokumente.
             for (int i = 0; i < musterNamen.Count; i++)
             {
                 if (!retVal.ContainsKey(musterNamen[i]))
                 {
-                    retVal.Add(musterNamen[i], dokumente[i]);
+                    retVal.Add(musterNamen[i], dokumente[start + i]);
                 }
             }
 
