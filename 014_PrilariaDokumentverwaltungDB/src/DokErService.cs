@@ -69,7 +69,7 @@ public class DokErService : IDokErService {
     public void GibEreignisse(IDbConnection fileConn, Dokument dokument) {
         // Loads every event row stored for the document's DocumentEntryUniqueId and adds the
         // matching events to the document in place.
-        var reader = DbUtils.ExecuteQueryWithParameters(fileConn, "SELECT * FROM dok_er WHERE er_uuid = ?", dokument.ContainerEpaDokument.DocumentEntryUniqueId);
+        using var reader = DbUtils.ExecuteQueryWithParameters(fileConn, "SELECT * FROM dok_er WHERE er_uuid = ?", dokument.ContainerEpaDokument.DocumentEntryUniqueId);
 
         while (reader.Read()) {
             // Only codes found in IHEXDSeventCodeList.Alle are added, matched on both code and
