@@ -83,18 +83,20 @@ namespace Prilaria.Dokumentverwaltung.DB
         /// </summary>
         public void GibVertraulichkeiten(IDbConnection fileConn, Dokument dokument)
         {
-            var verReader =
+            using (var verReader =
                 DbUtils.ExecuteQueryWithParameters(fileConn, "SELECT * FROM dok_ver WHERE ver_uuid = ?",
-                    dokument.ContainerEpaDokument.DocumentEntryUniqueId);
-            while (verReader.Read())
+                    dokument.ContainerEpaDokument.DocumentEntryUniqueId))
             {
-                var code =
-                    IHEXDSconfidentialityCode.Alle.FirstOrDefault(
-                        x => x.Code == verReader.GetFpString("ver_vert") &&
-                             x.CodeSystem == verReader.GetFpString("ver_vero"));
-                if (code != null)
-                    if (!dokument.ContainerEpaDokument.ConfidentialityCode.Contains(code))
-                        dokument.ContainerEpaDokument.ConfidentialityCode.Add(code);
+                while (verReader.Read())
+                {
+                    var code =
+                        IHEXDSconfidentialityCode.Alle.FirstOrDefault(
+                            x => x.Code == verReader.GetFpString("ver_vert") &&
+                                 x.CodeSystem == verReader.GetFpString("ver_vero"));
+                    if (code != null)
+                        if (!dokument.ContainerEpaDokument.ConfidentialityCode.Contains(code))
+                            dokument.ContainerEpaDokument.ConfidentialityCode.Add(code);
+                }
             }
         }
     }
