@@ -354,14 +354,21 @@ namespace Prilaria.Dokumentverwaltung.DB
                         _dokService.VeralteDokument(dokument.ContainerEpaDokument.Relation.RelationTarget,connection);
                         if (_kontext.IstNebenstelle)
                         {
-                            // Deferred and run on the branch connection opened for the old-data
-                            // link below.
+                            // Deferred and run on a branch connection below, shared with the
+                            // old-data link when there is one.
                             nstAction = (nstConnection =>
                             {
                                 _dokService.VeralteDokumentNst(dokument.ContainerEpaDokument.Relation.RelationTarget, nstConnection);
                             });
                         }
                         
+                    }
+                    if (dokument.AlteTeDaten == null && nstAction != null)
+                    {
+                        using (OleDbConnection nstConnection = GetDbfNstConnection(_kontext))
+                        {
+                            nstAction(nstConnection);
+                        }
                     }
                     if (dokument.AlteTeDaten != null)
                     {
