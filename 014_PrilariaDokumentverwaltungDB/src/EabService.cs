@@ -85,7 +85,7 @@ namespace Prilaria.Dokumentverwaltung.DB
             dok.ContainerEpaDokument = new Prilaria.TI.Konnektor.ContainerEpaDokument();
             dok.Speicherort = new List<SpeicherortTyp> { SpeicherortTyp.Lokal };
             dok.ElNr = reader.GetFpString("eab__pat");
-            dok.DokPro = reader.GetFpString("be__pro");
+            dok.DokPro = reader.GetFpString("eab__pro");
             dok.DokDat = reader.GetFpDate("eab__dat");
             // CreationTime uses the yyyyMMdd form, for example 2021-03-05 becomes "20210305".
             dok.ContainerEpaDokument.CreationTime = new Prilaria.TI.Konnektor.VarDateTime(dok.DokDat.Year.ToString() + dok.DokDat.Month.ToString("d2") + dok.DokDat.Day.ToString("d2"));
