@@ -25,14 +25,15 @@ namespace Prilaria.Dokumentverwaltung.DB
 
             var commandText = "SELECT pro_pfil, pro_afil FROM el_ipro WHERE pro_mand = ? AND pro_name = ?";
 
-            var reader = DbUtils.ExecuteQueryWithParameters(connection, commandText, _kontext.Mandant, _kontext.Profil);
-
             var afils = "";
 
-            while (reader.Read())
+            using (var reader = DbUtils.ExecuteQueryWithParameters(connection, commandText, _kontext.Mandant, _kontext.Profil))
             {
-                returnValue.FilterAktiv = reader.GetSafeValue<bool>("pro_pfil");
-                afils = reader.GetFpString("pro_afil");
+                while (reader.Read())
+                {
+                    returnValue.FilterAktiv = reader.GetSafeValue<bool>("pro_pfil");
+                    afils = reader.GetFpString("pro_afil");
+                }
             }
 
             if (returnValue.FilterAktiv && !string.IsNullOrWhiteSpace(afils))
