@@ -281,7 +281,14 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
 
                 // This runs before DataContext is assigned, so the detail view already holds its
                 // document when it is activated.
-                SetDetailVmDokument(_startPosition, _uebergabeStartDokumente, _detailVM);
+                try
+                {
+                    SetDetailVmDokument(_startPosition, _uebergabeStartDokumente, _detailVM);
+                }
+                catch (Exception)
+                {
+                    // Already logged in SetDetailVmDokument; the window opens without a selection.
+                }
                 _verwaltungView.Logger = _logger;
                 _verwaltungVM.TheViewManager = _viewManager;
                 _verwaltungView.Dispatcher.Invoke(() => _verwaltungView.DataContext = _verwaltungVM);
@@ -295,8 +302,16 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
 
             // InitWebViewStuff has to run on the UI thread because WebView2 environment creation
             // is thread-affine. The event is raised only after the await has completed, so
-            // _environment and _mioAnzeigeHelfer are ready for the view models.
-            await _verwaltungView.Dispatcher.InvokeAsync(InitWebViewStuff);
+            // _environment and _mioAnzeigeHelfer are ready for the view models. If WebView2 cannot
+            // be set up, the error is logged and the window opens without a preview.
+            try
+            {
+                await await _verwaltungView.Dispatcher.InvokeAsync(InitWebViewStuff);
+            }
+            catch (Exception ex)
+            {
+                _logger?.Error(ex, "Fehler beim Initialisieren von WebView2");
+            }
             WebViewStuffInitializedEvent?.Invoke(this, EventArgs.Empty);
             ValueSetsInitialized -= OnValueSetsInitialized;
         }
@@ -673,7 +688,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                         dok = _dokumentDataService.GibAlleDokumente().FirstOrDefault(x => x.ContainerEpaDokument.DocumentEntryUniqueId == gesuchtesDokument.GUID);
                     }
                     // When both GUID and Te_spec are set, the Te lookup runs second and overwrites
-                    // the GUID result, even when it finds nothing.
+                    // the GUID result only when it finds a document.
                     if (!string.IsNullOrWhiteSpace(gesuchtesDokument.Te_spec))
                     {
                         // Te lookups are skipped for DateTime.MinValue and for any date in the
@@ -683,7 +698,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                         {
                             if (gesuchtesDokument.Te__dat.Year != 1899)
                             {
-                                dok = _dokumentDataService.GibTeDokumente().FirstOrDefault(x => x.DokDat == gesuchtesDokument.Te__dat && x.ContainerEpaDokument.Dateipfad == gesuchtesDokument.Te_spec);
+                                dok = _dokumentDataService.GibTeDokumente().FirstOrDefault(x => x.DokDat == gesuchtesDokument.Te__dat && x.ContainerEpaDokument.Dateipfad == gesuchtesDokument.Te_spec) ?? dok;
                             }
                         }
                     }
@@ -699,8 +714,8 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                 catch (Exception e)
                 {
                     _logger?.Error(e, "Fehler beim Laden des Dokuments für das eine Detail-Ansicht aufgerufen werden soll.");
-                    // The exception is rethrown after logging, so a failed lookup aborts the task
-                    // started in OnWebViewStuffInitialized.
+                    // The exception is rethrown after logging. The caller in OnWebViewStuffInitialized
+                    // catches it, and the detail view opens without a document.
                     throw;
                 }
             }
