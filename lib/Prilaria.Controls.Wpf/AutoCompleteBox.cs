@@ -1008,6 +1008,7 @@ namespace Prilaria.Controls.Wpf
                     ThisContent.DropDownButton.IsChecked = true;
                     ThisContent.LadeAnimation.Visibility = Visibility.Visible;
                     DropDownIsClickChecked(this, true);
+                    ExecuteAutoCompleteCommand(true);
                 }
             }
         }
