@@ -240,7 +240,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
                     }
 
                 if (vonBis == Enums.VonBisTyp.Von)
-                    if (SelectedBisMonat != 0)
+                    if (SelectedVonMonat != 0)
                     {
                         var monthlist = new List<int>();
                         foreach (DateTime item in DateTimes)
@@ -316,12 +316,12 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
                 //Wenn sich die Jahre im selben befinden, müssen wir noch zusätzlich den Monatsbereich
                 //des jeweils anderen Jahre berücksichtigen
                 if (vonBis == Enums.VonBisTyp.Bis)
-                    if (SelectedBisMonat != 0)//Wenn ein Monat ausgewählt ist, dann wird der andere Jahresmonatsbereich eingeschrenkt
-                        monthList = monthList.Where(x => x < SelectedBisMonat).ToList();
+                    if (SelectedVonMonat != 0)//Wenn ein Monat ausgewählt ist, dann wird der andere Jahresmonatsbereich eingeschrenkt
+                        monthList = monthList.Where(x => x >= SelectedVonMonat).ToList();
 
                 if (vonBis == Enums.VonBisTyp.Von)
                     if (SelectedBisMonat != 0)
-                        monthList = monthList.Where(x => x > SelectedBisMonat).ToList();
+                        monthList = monthList.Where(x => x <= SelectedBisMonat).ToList();
             }
             //convert our selected month list, into a dict that the itemssourcebinding understands
             var dict = new Dictionary<int, string>();
