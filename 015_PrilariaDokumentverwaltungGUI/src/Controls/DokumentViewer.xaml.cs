@@ -378,7 +378,8 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
             {
                 // The file stream stays open after this method returns. With
                 // BitmapCacheOption.Default the decoder may read frames from it lazily while they
-                // are displayed. It is only closed in DokumentViewer_Unloaded.
+                // are displayed. It is closed when the next TIFF is loaded or in DokumentViewer_Unloaded.
+                _imageStreamSource?.Dispose();
                 _imageStreamSource = new FileStream(DateiPfad, FileMode.Open, FileAccess.Read, FileShare.Read);
 
                 var decoder = new TiffBitmapDecoder(_imageStreamSource, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
@@ -475,9 +476,10 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
                 catch (Exception e)
                 {
                     Logger?.Error(e);
+                    Flower.Document = null;
                 }
-                // The view is switched even after an exception. Because Flower.Document is only
-                // replaced on success, the previous document stays visible in that case.
+                // The view is switched even after an exception. In that case Flower.Document is
+                // cleared, so the previous document does not stay visible.
                 Flower.ViewingMode = FlowDocumentReaderViewingMode.Scroll;
                 Browser.Visibility = Visibility.Collapsed;
                 Flower.Visibility = Visibility.Visible;
