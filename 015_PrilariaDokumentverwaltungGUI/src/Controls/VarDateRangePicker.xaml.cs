@@ -198,7 +198,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
         private void MonateEinschraenken(Enums.VonBisTyp vonBis)
         {
             // ist Von-bis-Jahr gleich, dann kann der Monateberech von Monat 1 bzw. bis Monat 12 eingeschränkt werden
-            if (this.SelectedBisJahr == this.SelectedVonJahr)
+            if (this.SelectedBisJahr == this.SelectedVonJahr && this.SelectedVonJahr != 0)
             {
                 if (vonBis == Enums.VonBisTyp.Bis && this.SelectedBisMonat != 0)
                 {
