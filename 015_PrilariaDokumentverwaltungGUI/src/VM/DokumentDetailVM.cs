@@ -202,6 +202,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
             {
                 Text = string.Empty;
                 Pfad = string.Empty;
+                MioBundle = "";
                 return;
             }
 
@@ -260,17 +261,14 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
 
         /// <summary>
         /// The property is raised again so bindings that depend on the selected version refresh.
-        /// The preview is rebuilt here only when the selection goes back to the current version.
+        /// The preview is rebuilt here whenever the selected version changes.
         /// </summary>
         private void Value_SelectedAlteVersionChanged(object sender, EventArgs e)
         {
             RaisePropertyChanged("SelectedDokument");
             // SelectedDokument must be set when this runs; it is, because the handler is only
             // attached to a non-null value.
-            if (SelectedDokument.SelectedAlteVersion == null)
-            {
-                ChangePreview();
-            }
+            ChangePreview();
         }
 
         private void AktiviereVideoBilderAnzeige()
@@ -321,8 +319,8 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
             var docTyp = DokToShow.DokDat;
             try
             {
-                // Unlike the e-letter step, this lookup is guarded. A failing path resolution only
-                // logs, leaving Pfad and ErrorText as they were.
+                // Unlike the e-letter step, this lookup is guarded. A failing path resolution logs,
+                // clears Pfad and sets the not-found message.
                 var fileName = _pfadHelfer.GibDateiPfad(DokToShow);
 
                 if (File.Exists(fileName))
@@ -344,6 +342,11 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
             catch (Exception exception)
             {
                 Logger.Error(exception, "Fehler beim Öffnen des Dokuments");
+                Pfad = null;
+                if (ErrorText != EpaVorschauError)
+                {
+                    ErrorText = PFAD_NICHT_GEFUNDEN;
+                }
             }
         }
         
