@@ -872,6 +872,8 @@ namespace Prilaria.Dokumentverwaltung.GUI
             }
             else
             {
+                _tabControl.HintText.Visibility = Visibility.Visible;
+                _dokumentListe.RightclickMenu.Visibility = Visibility.Visible;
                 TabControl_PreviewSelectedEvent(this, EventArgs.Empty);
             }
         }
