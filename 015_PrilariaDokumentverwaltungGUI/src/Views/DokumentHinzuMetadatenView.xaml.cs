@@ -242,9 +242,13 @@ namespace Prilaria.Dokumentverwaltung.GUI.Views
                 return;
             }
 
-            // Removing first keeps the adorner from being added twice. Unlike HideAdorner, a null
-            // layer is not checked here.
+            // Removing first keeps the adorner from being added twice. As in HideAdorner, a null
+            // layer means nothing happens.
             var layer = AdornerLayer.GetAdornerLayer(control);
+            if (layer == null)
+            {
+                return;
+            }
             layer.Remove(adorner);
             layer.Add(adorner);
         }
