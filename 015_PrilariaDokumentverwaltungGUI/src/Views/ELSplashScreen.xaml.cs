@@ -76,12 +76,12 @@ namespace Prilaria.Dokumentverwaltung.GUI.Views
             }
         }
         /// <summary>
-        /// Only VerticalGrid is hidden; on a horizontal splash screen HorizontalGrid stays visible
-        /// and overlaps the error grid.
+        /// Both VerticalGrid and HorizontalGrid are hidden, so only the error grid is shown.
         /// </summary>
         public void AktiviereFehlerModus()
         {
             this.VerticalGrid.Visibility = System.Windows.Visibility.Collapsed;
+            this.HorizontalGrid.Visibility = System.Windows.Visibility.Collapsed;
             this.VerticalFehlerGrid.Visibility = System.Windows.Visibility.Visible;
         }
 
