@@ -131,7 +131,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
           // above throws, which is logged and rethrown.
           int.TryParse(vorhandeneTeDateien.Select(a => a.Te_spec).Max().Substring(8, 3), out var iFileNr);
 
-          iFileNr++;
+          iFileNr = Math.Max(iFileNr + 1, int.Parse(cFileNr));
           cFileNr = $"{iFileNr:D3}";
           dateiname = $"{cFileMask}{cFileNr}.{c_type}";
         }
@@ -155,7 +155,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
         {
           int.TryParse(vorhandeneDokDateien.Select(a => a.Te_spec).Max().Substring(8, 3), out var iFileNr);
 
-          iFileNr++;
+          iFileNr = Math.Max(iFileNr + 1, int.Parse(cFileNr));
           cFileNr = $"{iFileNr:D3}";
           dateiname = $"{cFileMask}{cFileNr}.{c_type}";
         }
