@@ -151,7 +151,11 @@ namespace Prilaria.Dokumentverwaltung.Logic
                 string iD = props.GetProperty("GUID");
                 // Collects each GUID once, in first-seen order, which fixes the order of the
                 // returned groups.
-                if (!guids.Contains(iD))
+                if (iD == null)
+                {
+                    returnList.Add(new List<Dokument>() { beDok });
+                }
+                else if (!guids.Contains(iD))
                 {
                     guids.Add(iD);
                 }
@@ -159,7 +163,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
 
             foreach (string guid in guids)
             {
-                // Documents whose DokDtim has no GUID property are not placed in any group.
+                // Documents whose DokDtim has no GUID property already form their own groups.
                 if (guid != null)
                 {
                     List<Tuple<Dokument, DateTime>> temporaryList = new List<Tuple<Dokument, DateTime>>();
