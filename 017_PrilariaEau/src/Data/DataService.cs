@@ -216,9 +216,8 @@ namespace Prilaria.Eau.Data
         public List<string> GetIks(string ik)
         {
             List<string> resultList = new List<string>();
-            // The KVDT subfolder is fixed in the path, so the lookup always reads that one data
-            // directory.
-            var kvdtPath = Path.Combine(_elKontext.ElPfad, "KVDT", "2023_4", "KV");
+            // The lookup reads the newest KVDT quarter directory that holds a KV folder.
+            var kvdtPath = GetKvdtPath();
 
             try
             {
@@ -257,6 +256,34 @@ namespace Prilaria.Eau.Data
             }
 
             return resultList;
+        }
+
+        private string GetKvdtPath()
+        {
+            var kvdtRoot = Path.Combine(_elKontext.ElPfad, "KVDT");
+            var fallback = Path.Combine(kvdtRoot, "2023_4", "KV");
+            try
+            {
+                if (!Directory.Exists(kvdtRoot))
+                {
+                    return fallback;
+                }
+                var quarters = Directory.GetDirectories(kvdtRoot, "????_?");
+                Array.Sort(quarters, StringComparer.OrdinalIgnoreCase);
+                for (int i = quarters.Length - 1; i >= 0; i--)
+                {
+                    var kvPath = Path.Combine(quarters[i], "KV");
+                    if (Directory.Exists(kvPath))
+                    {
+                        return kvPath;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "Fehler bei Ermittlung des KVDT-Verzeichnisses");
+            }
+            return fallback;
         }
 
         #region Operations on eAU data in EauSend.dbf
