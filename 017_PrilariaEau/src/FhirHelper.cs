@@ -34,7 +34,7 @@ namespace Prilaria.Eau
                 foreach (var issue in issues)
                 {
                     var ext = issue.GetExtension("https://fhir.kbv.de/StructureDefinition/KBV_EX_EAU_health_insurance_Practitioner_Identifier");
-                    var bundleIdE = ext.GetExtension("Bundle-Identifier");
+                    var bundleIdE = ext?.GetExtension("Bundle-Identifier");
                     if (bundleIdE != null && bundleIdE.Value is Identifier i1 && i1.System == "urn:ietf:rfc:3986")
                     {
                         var b = i1.Value;
@@ -50,7 +50,7 @@ namespace Prilaria.Eau
                             Console.WriteLine($"Bundle-ID: {b}");
                         }
                     }
-                    bundleIdE = ext.GetExtension("Message-ID");
+                    bundleIdE = ext?.GetExtension("Message-ID");
                     // The message id is taken only when it carries the KIM message id naming
                     // system. Identifiers from other systems are ignored.
                     if (bundleIdE != null && bundleIdE.Value is Identifier i2 && i2.System == "https://fhir.kbv.de/NamingSystem/KBV_NS_EAU_Message_ID_KIM")
@@ -83,7 +83,7 @@ namespace Prilaria.Eau
                 foreach (var issue in issues)
                 {
                     var ext = issue.GetExtension("https://fhir.kbv.de/StructureDefinition/KBV_EX_EAU_health_insurance_Practitioner_Identifier");
-                    var bundleIdE = ext.GetExtension("Bundle-Identifier");
+                    var bundleIdE = ext?.GetExtension("Bundle-Identifier");
                     if (bundleIdE != null && bundleIdE.Value is Identifier i1 && i1.System == "urn:ietf:rfc:3986")
                     {
                         var b = i1.Value;
@@ -98,7 +98,7 @@ namespace Prilaria.Eau
                             Console.WriteLine($"Bundle-ID: {b}");
                         }
                     }
-                    bundleIdE = ext.GetExtension("Message-ID");
+                    bundleIdE = ext?.GetExtension("Message-ID");
                     if (bundleIdE != null && bundleIdE.Value is Identifier i2 && i2.System == "https://fhir.kbv.de/NamingSystem/KBV_NS_EAU_Message_ID_KIM")
                     {
                         messageId = i2.Value;
