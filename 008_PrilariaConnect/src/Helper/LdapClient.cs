@@ -290,9 +290,9 @@ namespace Prilaria.Connect.Helper
                 catch (DirectoryOperationException duex)
                 {
                     _logger.Error(duex);
-                    // Only the size-limit case is reported to the caller. Any other
+                    // The size-limit case keeps a partial result. Any other
                     // DirectoryOperationException is logged and yields an empty result with
-                    // HatFehler left unchanged.
+                    // HatFehler set.
                     if (duex.Response?.ResultCode == ResultCode.SizeLimitExceeded)
                     {
                         HatFehler = true;
@@ -306,6 +306,11 @@ namespace Prilaria.Connect.Helper
                             Fehlermeldung = $"Zuviele Ergebnisse (mehr als {sr?.Entries?.Count}). Bitte die Auswahl einschränken.";
                         }
 
+                    }
+                    else
+                    {
+                        HatFehler = true;
+                        Fehlermeldung = duex.Message;
                     }
                 }
                 catch (LdapException le)
@@ -372,6 +377,11 @@ namespace Prilaria.Connect.Helper
                             Fehlermeldung = $"Zuviele Ergebnisse (mehr als {sr?.Entries?.Count}). Bitte die Auswahl einschränken.";
                         }
 
+                    }
+                    else
+                    {
+                        HatFehler = true;
+                        Fehlermeldung = duex.Message;
                     }
                 }
                 catch (LdapException le)
