@@ -67,6 +67,7 @@ namespace Prilaria.Eau
             catch (Exception ex)
             {
                 _logger.Error(ex);
+                throw;
             }
         }
 
