@@ -110,6 +110,16 @@ namespace Prilaria.Eau
             catch (Exception ex)
             {
                 _logger.Error(ex, "Fehler bei Signatur");
+                if (eaus != null)
+                {
+                    foreach (var eau in eaus)
+                    {
+                        if (eau != null && eau.P7s == null)
+                        {
+                            eau.Fehler = ex.Message;
+                        }
+                    }
+                }
             }
             return eaus;
             
