@@ -33,7 +33,7 @@ namespace Prilaria.Eau.Models
         }
 
 
-        public Resource ToFhir()
+        public override Resource ToFhir()
         {
             var organisation = new Hl7.Fhir.Model.Organization();
             organisation.IdElement = new Id(Id.ToString());
