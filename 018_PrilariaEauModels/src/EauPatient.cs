@@ -132,7 +132,7 @@ namespace Prilaria.Eau.Models
             addr.CountryElement = new FhirString(string.IsNullOrEmpty(Land) ? "D" : Land);
             addr.CityElement = new FhirString(Ort);
             addr.PostalCodeElement = new FhirString(Plz);
-            addr.Type = Address.AddressType.Both;
+            addr.Type = HatPostfach ? Address.AddressType.Postal : Address.AddressType.Both;
 
             // The line text is street and number joined by one space, so with an empty Hausnummer
             // it ends in a trailing space.
@@ -157,6 +157,13 @@ namespace Prilaria.Eau.Models
             {
                 strasse.AddExtension("http://hl7.org/fhir/StructureDefinition/iso21090-ADXP-houseNumber", new FhirString(Hausnummer));
                 strasse.AddExtension("http://hl7.org/fhir/StructureDefinition/iso21090-ADXP-streetName", new FhirString(Strasse));
+            }
+
+            // With a post box, the Postfach line takes the place of the street line.
+            if (HatPostfach)
+            {
+                strasse = new FhirString(Postfach);
+                strasse.AddExtension("http://hl7.org/fhir/StructureDefinition/iso21090-ADXP-postBox", new FhirString(Postfach));
             }
 
             addr.LineElement.Add(strasse);
