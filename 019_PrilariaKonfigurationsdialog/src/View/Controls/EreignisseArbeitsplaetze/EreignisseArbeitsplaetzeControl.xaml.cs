@@ -395,7 +395,7 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.EreignisseArbeitsplaetze
         {
             // The collection is replaced rather than changed. Raising an empty property name tells
             // WPF that all properties changed, so every binding reads its value again.
-            CetpDatenDesKonnektors = new ObservableCollection<CetpKonfiguration>(KonUndManVm.VerbundenerKonnektor.CetpDaten) ?? new ObservableCollection<CetpKonfiguration>();
+            CetpDatenDesKonnektors = KonUndManVm.VerbundenerKonnektor.CetpDaten == null ? new ObservableCollection<CetpKonfiguration>() : new ObservableCollection<CetpKonfiguration>(KonUndManVm.VerbundenerKonnektor.CetpDaten);
             OnPropertyChanged(string.Empty);
         }
 
