@@ -212,10 +212,13 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.KonnektorUndMandanten
             {
                 VerbundenerKonnektor.ServerZertifikatPfad = gewaehlteDatei;
                 SpeichernKonnektordaten();
-                // Writes the connection defaults into the client model so they are stored on the
-                // next save. Until then they are only shown as fallbacks.
-                Mandant_EL = Verbindungsinformationen.Elmandant;
-                Arbeitsplatz = Verbindungsinformationen.Arbeitsplatz;
+                // Writes the connection defaults into the client model where it has no values of
+                // its own, so they are stored on the next save. Until then they are only shown as
+                // fallbacks.
+                if (string.IsNullOrEmpty(VerbundenerMandant.Mandant_EL))
+                    Mandant_EL = Verbindungsinformationen.Elmandant;
+                if (string.IsNullOrEmpty(VerbundenerMandant.Arbeitsplatz))
+                    Arbeitsplatz = Verbindungsinformationen.Arbeitsplatz;
                 OnPropertyChanged(nameof(Mandant_EL));
                 OnPropertyChanged(nameof(Arbeitsplatz));
                 OnPropertyChanged(nameof(ServerZertifikatPfad));
