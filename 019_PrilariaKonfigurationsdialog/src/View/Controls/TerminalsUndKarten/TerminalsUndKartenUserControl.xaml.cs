@@ -52,11 +52,14 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
         }
 
         /// <summary>
-        /// Unlike PinAendern, there is no null check on the selected card, so a click with no
-        /// selection throws outside any try block.
+        /// Like PinAendern, a click with no selected card does nothing.
         /// </summary>
         private void PinInitialisieren(object sender, RoutedEventArgs e)
         {
+            if (_terminalsUndKartenViewModel.AusgewaehlteKarte == null)
+            {
+                return;
+            }
             switch (_terminalsUndKartenViewModel.AusgewaehlteKarte.Typ)
             {
                 case KarteTyp.Egk:
