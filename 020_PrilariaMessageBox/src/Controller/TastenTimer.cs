@@ -33,9 +33,9 @@ namespace Prilaria.MessageBox.Controller
 
         private void TimerSekundenSchrittEvent(object source, ElapsedEventArgs e)
         {
-            // A start value of 0 or less makes timerZeit negative, so this test never matches and
-            // the timer keeps ticking with negative values.
-            if (timerZeit == 0)
+            // A start value of 0 or less makes timerZeit negative, so the first tick raises
+            // Abgelaufen.
+            if (timerZeit <= 0)
             {
                 tastenTimer.Stop();
                 TastenTimerAbgelaufen?.Invoke(this, EventArgs.Empty);
