@@ -102,11 +102,17 @@ namespace Prilaria.MessageBox.Kontrakt.Ausnahmen
         {
             // Relative path resolves against the current working directory. FileMode.Create
             // truncates, so the file holds only the code of the most recently constructed
-            // exception. Any I/O error here escapes from the constructor.
-            using (var stream = new FileStream("messageboxexception.dat",FileMode.Create))
+            // exception. Errors while writing are ignored so that the constructor does not throw.
+            try
             {
-                var formatter = new BinaryFormatter();
-                formatter.Serialize(stream, DialogFehlerCode);
+                using (var stream = new FileStream("messageboxexception.dat",FileMode.Create))
+                {
+                    var formatter = new BinaryFormatter();
+                    formatter.Serialize(stream, DialogFehlerCode);
+                }
+            }
+            catch (Exception)
+            {
             }
         }
     }
