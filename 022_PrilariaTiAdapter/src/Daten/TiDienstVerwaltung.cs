@@ -96,10 +96,9 @@ namespace Prilaria.TiAdapter.Daten
     public void HinzufuegenDienst(TiDienst dienst)
     {
       // prüfen, ob die Dienstversion die erforderliche Mindestversion erreicht
-      if (_erforderlicheDienste.ContainsKey(dienst.Name) && dienst.DienstVersion < _erforderlicheDienste[dienst.Name])
+      if (_erforderlicheDienste.ContainsKey(dienst.Id) && dienst.DienstVersion < _erforderlicheDienste[dienst.Id])
         return;
       
-      // The minimum check uses dienst.Name as given, not normalised, while storage uses dienst.Id.
       if (_dienste.ContainsKey(dienst.Id))
       {
         // Equal or older versions leave the stored service untouched; only a strictly greater
