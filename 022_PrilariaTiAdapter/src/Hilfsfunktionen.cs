@@ -29,10 +29,11 @@ namespace Prilaria.TiAdapter {
         public static string PfadOhneElPfad(string pfad, string elPfad) {
             var ergebnis = pfad;
             if (pfad.StartsWith(elPfad, StringComparison.InvariantCultureIgnoreCase)) {
-                if (pfad.Length <= (elPfad.Length + 1)) {
+                int laenge = elPfad.Length + (elPfad.EndsWith(Path.DirectorySeparatorChar.ToString()) || elPfad.EndsWith(Path.AltDirectorySeparatorChar.ToString()) ? 0 : 1);
+                if (pfad.Length <= laenge) {
                     return "";
                 }
-                ergebnis = pfad.Substring(elPfad.Length + 1);
+                ergebnis = pfad.Substring(laenge);
                 // Removes a second separator as well, so "C:\el\\a.pdf" also gives "a.pdf".
                 if (ergebnis.StartsWith(Path.DirectorySeparatorChar.ToString())) {
                     ergebnis = ergebnis.Substring(1);
