@@ -34,7 +34,9 @@ namespace Prilaria.TiAdapter {
             Inhaber = karte.Inhaber;
             Terminal = karte.Terminal;
             Slot = karte.Slot;
-            ObjektVersion = new System.Version(karte.ObjektVersion.Major, karte.ObjektVersion.Minor, karte.ObjektVersion.Build);
+            ObjektVersion = karte.ObjektVersion.Build < 0
+                ? new System.Version(karte.ObjektVersion.Major, karte.ObjektVersion.Minor)
+                : new System.Version(karte.ObjektVersion.Major, karte.ObjektVersion.Minor, karte.ObjektVersion.Build);
             EinsteckZeit = karte.EinsteckZeit;
         }
 
