@@ -103,7 +103,7 @@ namespace Prilaria.TiAdapter {
                 "Management-Port = " + ManagementPort.ToString() + System.Environment.NewLine +
                 "VZD-Port = " + VzdPort.ToString() + System.Environment.NewLine +
                 "CM-Pfad = " + ClientModulZertifikatPfad + System.Environment.NewLine +
-                "CM-Passwort = " + ClientModulZertifikatPasswort;
+                "CM-Passwort = " + (string.IsNullOrEmpty(ClientModulZertifikatPasswort) ? "" : "********");
         }
     }
 }
