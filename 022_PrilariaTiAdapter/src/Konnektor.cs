@@ -322,13 +322,13 @@ namespace Prilaria.TiAdapter {
         }
 
         /// <summary>
-        /// übergibt alle Daten der Konnektoradminklasse als String
+        /// übergibt die Daten der Konnektoradminklasse ohne Klartext-Passwort als String
         /// </summary>
         public override string ToString() {
             return
                 "KonnektorID = " + KonnektorId.ToString() + System.Environment.NewLine +
                 "Kontoname = " + Kontoname + System.Environment.NewLine +
-                "Passwort = " + Passwort;
+                "Passwort = " + (string.IsNullOrEmpty(Passwort) ? "" : "********");
         }
     }
 
