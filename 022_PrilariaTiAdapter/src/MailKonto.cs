@@ -145,7 +145,7 @@ namespace Prilaria.TiAdapter {
         public override string ToString() {
             return
                 "Adresse = " + Adresse + System.Environment.NewLine +
-                "Passwort = " + Passwort + System.Environment.NewLine +
+                "Passwort = " + (string.IsNullOrEmpty(Passwort) ? "" : "********") + System.Environment.NewLine +
                 "ClientmodulId = " + ClientmodulId.ToString() + System.Environment.NewLine +
                 "Typ = " + Typ.ToString() + System.Environment.NewLine +
                 "Status = " + Status.ToString() + System.Environment.NewLine +
