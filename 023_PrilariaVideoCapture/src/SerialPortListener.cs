@@ -384,6 +384,10 @@ public class SerialPortListener
                 _logger?.Info("Aufnahme durch Fußschalter ausgelöst");
             }
         }
+        else
+        {
+            _triggeredLastTime = false;
+        }
 
         // The flag is cleared on every tick, including the one skipped after a trigger, so a press
         // seen during the blocked tick is dropped and not kept for later.
