@@ -372,7 +372,10 @@ namespace Prilaria.VideoCapture
 
         private void FootswitchPressed(object? sender, EventArgs e)
         {
-            TakePictureCommand?.Execute(null);
+            if (TakePictureCommand != null && TakePictureCommand.CanExecute(null) && webcamImageView.Source != null)
+            {
+                TakePictureCommand.Execute(null);
+            }
         }
         #endregion
 
@@ -482,6 +485,7 @@ namespace Prilaria.VideoCapture
                 // read at load.
                 if (SwitchButton.IsChecked.HasValue && SwitchButton.IsChecked.Value)
                 {
+                    _cam.NewFrame -= _newFrameEventHandler;
                     _cam.NewFrame += _newFrameEventHandler;
                     _cam.Start();
                     _camIsRunning = true;
