@@ -314,10 +314,9 @@ namespace x.common.Net.Extensions
         /// <returns>"Menschenfreundlicher" String für den Abstand des Tages zum aktuellen Datum.</returns>
         public static string ToPassedTimeString(this DateTime date, DateTime currentDate)
         {
-            // Positive values lie in the past, negative ones in the future. currentDate keeps its
-            // time of day, so TotalDays can be fractional: the (int) casts truncate toward zero,
-            // while the tests against -1 and -2 match whole days only.
-            var daysDuration = currentDate - date.Date;
+            // Positive values lie in the past, negative ones in the future. Only the date parts
+            // are compared, so TotalDays is always a whole number of days.
+            var daysDuration = currentDate.Date - date.Date;
             if ((int)daysDuration.TotalDays == 0)
             {
                 return "heute";
