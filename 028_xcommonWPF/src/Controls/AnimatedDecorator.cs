@@ -159,6 +159,7 @@ namespace x.common.WPF.Controls
             }
             else if (double.IsNaN(_previousDesiredWidth) | hasWidthChanged)
             {
+                BeginAnimation(_currentWidthProperty, null);
                 SetCurrentValue(_currentWidthProperty, size.Width);
             }
             // Store the target, not the animated value, so the next pass compares targets. For
@@ -177,6 +178,7 @@ namespace x.common.WPF.Controls
             }
             else if(double.IsNaN(_previousDesiredHeight) | hasHeightChanged)
             {
+                BeginAnimation(_currentHeightProperty, null);
                 SetCurrentValue(_currentHeightProperty, size.Height);
             }
             _previousDesiredHeight = size.Height;
