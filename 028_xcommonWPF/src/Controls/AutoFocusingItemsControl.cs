@@ -87,7 +87,7 @@ namespace x.common.WPF.Controls
 
             for (int i = 0; i < Items.Count; i++)
             {
-                _itemOldIndex[Items[i]] = i;
+                if (Items[i] != null) _itemOldIndex[Items[i]] = i;
             }
         }
 
