@@ -241,11 +241,11 @@ namespace x.common.WPF.Controls.CollapsibleTable
                         // Floor splits the thumb value into a column index and a fraction. For
                         // example, 4.75 scrolls to column 4 with 0.75 of a column as the offset.
                         double roundedValue = Math.Floor(_partHorizontalScrollBar.Value);
-                        Boolean shallBeAlignedToLastColumn = !IsNewestValueToTheLeft;
+                        Boolean shallBeAlignedToLastColumn = !IsNewestValueToTheLeft && _partHorizontalScrollBar.Value >= _partHorizontalScrollBar.Maximum;
                         // The alignment is captured now and applied only after the next measure
-                        // pass. Scrolling to the left end turns aligning to the last column off
-                        // only when newest values are on the left, so a new layout cannot pull the
-                        // view back to the end during the drag.
+                        // pass. Aligning to the last column stays on only while newest values are
+                        // on the right and the thumb is at the right end, so a new layout cannot
+                        // pull the view back to the end during the drag.
                         _doAfterMeasure += () => ColumnManager.IsAlignedToLastColumn = shallBeAlignedToLastColumn;
                         ColumnManager.ScrollToColumn((Int32)roundedValue, false, _partHorizontalScrollBar.Value - roundedValue, true);
                     }
@@ -916,9 +916,8 @@ namespace x.common.WPF.Controls.CollapsibleTable
                         _partScrollViewer.ScrollToVerticalOffset(Math.Max(newIndex - 3, 0));
                     }
                 }
-                // The event fires only when the two containers differ. If neither the old item nor
-                // the new item has a realized row, both are null and no event is raised.
-                if (oldRow != newRow && CurrentItemChanged != null)
+                // The event fires whenever the item changed, whether or not its rows are realized.
+                if (CurrentItemChanged != null)
                 {
                     CurrentItemChanged(this, new ValueChangedEventArgs<Object>(oldValue, newValue));
                 }
