@@ -578,7 +578,7 @@ namespace x.common.WPF.Controls.CollapsibleTable
                 {
                     // The expander stays within the row's own part and does not cover the details
                     // area, so it centers on the row content.
-                    child.Arrange(new Rect(left, 0, width, finalSize.Height - _detailsHeight));
+                    child.Arrange(new Rect(left, _detailsHeight, width, finalSize.Height - _detailsHeight));
                 }
                 else if (child is Border)
                 {
