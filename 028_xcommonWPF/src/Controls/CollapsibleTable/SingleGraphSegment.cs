@@ -37,7 +37,7 @@ namespace x.common.WPF.Controls.CollapsibleTable
         /// Defaults to true, so backward arrows are drawn unless this is turned off.
         /// </summary>
         public static readonly DependencyProperty IsGraphBackwardsProperty = DependencyProperty.Register(nameof(IsGraphBackwards), typeof(bool), typeof(SingleGraphSegment),
-            new UIPropertyMetadata(true));
+            new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public bool IsGraphBackwards
         {
