@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using x.common.WPF.Tools;
 
@@ -103,6 +104,7 @@ namespace x.common.WPF.Controls.Comments
         #region fields
 
         private readonly ObservableCollectionWatcher _blockWatcher;
+        private readonly List<CommentsBlock> _hookedBlocks = new List<CommentsBlock>();
 
         #endregion
 
@@ -136,11 +138,26 @@ namespace x.common.WPF.Controls.Comments
 
         /// <summary>
         /// Items added to or removed from the current collection are handled here. A Reset carries
-        /// no OldItems, so the old blocks would stay subscribed.
+        /// no OldItems, so all hooked blocks are unhooked and the current ones hooked again.
         /// </summary>
         private void BlockWatcherOnCollectionContentChanged(INotifyCollectionChanged sender,
             NotifyCollectionChangedEventArgs args)
         {
+            if (args.Action == NotifyCollectionChangedAction.Reset)
+            {
+                foreach (CommentsBlock oldBlock in _hookedBlocks.ToList())
+                {
+                    RemoveBlock(oldBlock);
+                }
+                if (Blocks != null)
+                {
+                    foreach (CommentsBlock newBlock in Blocks)
+                    {
+                        AddBlock(newBlock);
+                    }
+                }
+                return;
+            }
             if (args.OldItems != null)
             {
                 foreach (CommentsBlock oldBlock in args.OldItems)
@@ -188,6 +205,7 @@ namespace x.common.WPF.Controls.Comments
             // Registering the block as a logical child lets it inherit resources and DataContext
             // through the logical tree.
             AddLogicalChild(item);
+            _hookedBlocks.Add(item);
 
             // watch the block itself for comment and attachment changes
             item.CommentsCountChanged += CountComments;
@@ -203,15 +221,16 @@ namespace x.common.WPF.Controls.Comments
         private void RemoveBlock(CommentsBlock item)
         {
             RemoveLogicalChild(item);
+            _hookedBlocks.Remove(item);
 
             item.CommentsCountChanged -= CountComments;
             item.AttachmentsCountChanged -= CountAttachments;
             item.IsAddNewAllowedChanged -= CalculateAddNew;
 
-            // CalculateAddNew is not run here, so IsAnyBlockAddNewAllowed can stay true after the
-            // only allowing block is removed.
+            // All totals are recalculated over the remaining blocks.
             CountComments();
             CountAttachments();
+            CalculateAddNew();
         }
         
         private void CountComments()
