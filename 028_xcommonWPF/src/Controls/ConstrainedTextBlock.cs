@@ -193,7 +193,8 @@ namespace x.common.WPF.Controls
         this._textBlock.UseValueAsHelpText = this.HasToolTip;
         // The link gets its own tooltip only when the text tooltip is off, so two tooltips never
         // show at once.
-        this._hyperlinkButton.ToolTip = this.HasToolTip ? (object) null : (object) "Weitere Informationen anzeigen";
+        if (this._hyperlinkButton != null)
+          this._hyperlinkButton.ToolTip = this.HasToolTip ? (object) null : (object) "Weitere Informationen anzeigen";
         this.SetToolTip();
         this._linkPanel.Visibility = Visibility.Visible;
         this._linkBackground.Visibility = Visibility.Visible;
@@ -207,14 +208,16 @@ namespace x.common.WPF.Controls
         this._tipBlock = (TextBlock) null;
         if (!this.HasToShowAlwaysMoreLink)
         {
-          this._hyperlinkButton.ToolTip = (object) null;
+          if (this._hyperlinkButton != null)
+            this._hyperlinkButton.ToolTip = (object) null;
           this._linkPanel.Visibility = Visibility.Hidden;
           this._linkBackground.Visibility = Visibility.Hidden;
         }
         else
         {
           // With the link forced on, it stays visible even when all the text fits.
-          this._hyperlinkButton.ToolTip = (object) "Weitere Informationen anzeigen";
+          if (this._hyperlinkButton != null)
+            this._hyperlinkButton.ToolTip = (object) "Weitere Informationen anzeigen";
           this._linkPanel.Visibility = Visibility.Visible;
           this._linkBackground.Visibility = this.InlineSource == null ? Visibility.Visible : Visibility.Hidden;
         }
@@ -280,6 +283,8 @@ namespace x.common.WPF.Controls
               Foreground = (Brush) Brushes.Transparent
             });
         }
+        else
+          this._textBlock.SetBinding(TextBlock.TextProperty, (BindingBase) new Binding("Text"){Source = (object) this});
       }
       if (this._measureTextBlock != null)
       {
@@ -291,6 +296,8 @@ namespace x.common.WPF.Controls
           if (this.HasToShowAlwaysMoreLink)
             this._measureTextBlock.Inlines.Add((Inline) new Run("  mehr..."));
         }
+        else
+          this._measureTextBlock.SetBinding(TextBlock.TextProperty, (BindingBase) new Binding("Text"){Source = (object) this});
       }
       // The tip block exists only while the text overflows with the tooltip on, so otherwise there
       // is nothing to update.
@@ -299,7 +306,10 @@ namespace x.common.WPF.Controls
       BindingOperations.ClearBinding((DependencyObject) this._tipBlock, TextBlock.TextProperty);
       this._tipBlock.Inlines.Clear();
       if (this.InlineSource == null)
+      {
+        this._tipBlock.SetBinding(TextBlock.TextProperty, (BindingBase) new Binding("Text"){Source = (object) this});
         return;
+      }
       this._tipBlock.Inlines.AddRange((System.Collections.IEnumerable) InlineHelper.CloneInlines(this.InlineSource));
     }
   }
