@@ -79,7 +79,7 @@ namespace x.common.WPF.Controls
                 /* Look for possible items to shrink */
                 for (int i = 0; i < this.Children.Count; i++)
                 {
-                    if (this.Children[i] is ContextBarSubPanel)
+                    if (this.Children[i] is ContextBarSubPanel && this.Children[i].Visibility != Visibility.Collapsed)
                     {
                         ContextBarSubPanel panel = this.Children[i] as ContextBarSubPanel;
 
@@ -88,7 +88,7 @@ namespace x.common.WPF.Controls
                             UIElement uiElement = panel.Children[j];
 
                             /* Don't shrink too small items (ie separators)*/
-                            if (uiElement.DesiredSize.Width > 25 && uiElement is FrameworkElement)
+                            if (uiElement.Visibility == Visibility.Visible && uiElement.DesiredSize.Width > 25 && uiElement is FrameworkElement)
                             {
                                 if (!(uiElement is ContextBarButton) || ((ContextBarButton)uiElement).ImageSource == null)
                                 {
