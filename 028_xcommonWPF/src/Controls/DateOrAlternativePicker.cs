@@ -90,6 +90,8 @@ namespace x.common.WPF.Controls
         /// <param name="e">event arguments.</param>
         protected override void OnSelectedDateChanged(System.Windows.Controls.SelectionChangedEventArgs e)
         {
+            base.OnSelectedDateChanged(e);
+
             // Choosing a date clears the alternative; a date cleared to null keeps the current
             // alternative. Together with the alternative's callback, at most one of the two holds
             // a value.
