@@ -573,7 +573,7 @@ namespace x.common.WPF.Controls
         /// </summary>
         protected override Size MeasureOverride(Size constraint)
         {
-            UpdatePositions(constraint.Width);
+            UpdatePositions(Double.IsInfinity(constraint.Width) ? Double.NaN : constraint.Width);
             return base.MeasureOverride(constraint);
         }
         /// <summary>
