@@ -495,6 +495,10 @@ namespace x.common.WPF.Controls
 
         private void UpdateAllBoxesFromProperties()
         {
+            if (!_hasAllTextBoxes)
+            {
+                return;
+            }
             _morningBox.Text = Morning;
             _noonBox.Text = Noon;
             _eveningBox.Text = Evening;
