@@ -179,8 +179,8 @@ namespace x.common.WPF.Controls
             // With unbounded space the panel reports its content size; otherwise it claims all the
             // space it was offered.
             return new Size(
-                double.IsPositiveInfinity(availableSize.Width) ? totalWidth : availableSize.Width,
-                double.IsPositiveInfinity(availableSize.Height) ? Math.Max(0, totalHeight) : availableSize.Height);
+                double.IsPositiveInfinity(availableSize.Width) ? totalWidth + Padding.Left + Padding.Right : availableSize.Width,
+                double.IsPositiveInfinity(availableSize.Height) ? Math.Max(0, totalHeight) + Padding.Top + Padding.Bottom : availableSize.Height);
         }
 
         /// <summary>
@@ -325,6 +325,11 @@ namespace x.common.WPF.Controls
 
             foreach (UIElement child in InternalChildren)
             {
+                if (child.Visibility == Visibility.Collapsed)
+                {
+                    continue;
+                }
+
                 int numberOfItemsInRow = GetNumberOfItemsInRow(currentRow);
 
                 if (numberOfItemsInRow > 1)
