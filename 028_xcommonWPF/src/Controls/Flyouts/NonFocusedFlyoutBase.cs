@@ -206,9 +206,9 @@ namespace x.common.WPF.Controls.Flyouts
             {
                 HandleEnterInFlyout(e);
             }
-            else if ((e.Key == Key.Up || e.Key == Key.Down) && e.KeyboardDevice.Modifiers == ModifierKeys.None)
+            else if ((e.Key == Key.Up || e.Key == Key.Down) && (e.KeyboardDevice.Modifiers == ModifierKeys.None || e.KeyboardDevice.Modifiers == ModifierKeys.Control))
             {
-                if (_selectedControlInFlyout is ListBox)
+                if (_selectedControlInFlyout is ListBox && e.KeyboardDevice.Modifiers == ModifierKeys.None)
                 {
                     HandleListKeyInFlyout(e, allowTabWithoutCtrl);
                 }
