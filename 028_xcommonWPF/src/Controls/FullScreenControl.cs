@@ -131,6 +131,13 @@ namespace x.common.WPF.Controls
         private void ToFullScreen()
         {
             var window = Window.GetWindow(this);
+            if (window == null)
+            {
+                // Not attached to a window yet; switch once the control is loaded.
+                Loaded -= OnLoadedToFullScreen;
+                Loaded += OnLoadedToFullScreen;
+                return;
+            }
             var originalWindowContent = (UIElement)window.Content;
 
             _maximizedContainer = new FullScreenMaximizedContainer();
@@ -162,8 +169,21 @@ namespace x.common.WPF.Controls
             }
         }
 
+        private void OnLoadedToFullScreen(object sender, RoutedEventArgs e)
+        {
+            Loaded -= OnLoadedToFullScreen;
+            if (IsFullScreen && _maximizedContainer == null)
+            {
+                ToFullScreen();
+            }
+        }
+
         private void FromFullScreen()
         {
+            if (_maximizedContainer == null)
+            {
+                return;
+            }
             var window = Window.GetWindow(this);
             // The content is detached from the container before it is handed back to the window,
             // because an element cannot have two parents.
