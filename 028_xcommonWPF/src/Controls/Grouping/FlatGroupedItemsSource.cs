@@ -29,6 +29,8 @@ namespace x.common.WPF.Controls.Grouping
         /// rebuilds and a group that empties and refills reuses its header.
         /// </summary>
         private Dictionary<object, GroupHeader> _groupHeaders = new Dictionary<object, GroupHeader>();
+        // Stands in for a null group name as the dictionary key.
+        private static readonly object NullGroupKey = new object();
         private readonly DeferableObservableCollection<object> _items;
         private DeepObservableCollectionWatcher _watcher = new DeepObservableCollectionWatcher();
         private ObservableCollectionWatcher _sortDescriptionOfGroupDescriptionWatcher = new ObservableCollectionWatcher();
@@ -224,7 +226,7 @@ namespace x.common.WPF.Controls.Grouping
 
         private GroupHeader FindOrAddGroupHeaderInCache(object name)
         {
-            if (_groupHeaders.TryGetValue(name, out GroupHeader group) == false)
+            if (_groupHeaders.TryGetValue(name ?? NullGroupKey, out GroupHeader group) == false)
             {
                 group = new GroupHeader(name);
                 // Subscribers may adjust the header, for example its IsExpanded, before it is
@@ -232,7 +234,7 @@ namespace x.common.WPF.Controls.Grouping
                 // is attached afterwards.
                 InitializeGroupHeader?.Invoke(group);
                 group.IsExpandedChanged += OnGroupHeaderExpandCollapse;
-                _groupHeaders[name] = group;
+                _groupHeaders[name ?? NullGroupKey] = group;
             }
             return group;
         }
@@ -303,6 +305,13 @@ namespace x.common.WPF.Controls.Grouping
                 // Only check for change in groups if the property in the group or sort description can be related to the property that has changed
                 // This is essential, because OnItemPropertyChanged will also be called if a property of a group header is changed,
                 // so the GroupDescription can not be used in any case
+                // An item hidden in a collapsed group cannot be traced to its former group, so
+                // the list is rebuilt.
+                if (GroupDescription != null && _items.IndexOf(sender) == -1)
+                {
+                    UpdateAll();
+                    return;
+                }
                 OnRemove(sender);
                 // Removing and reinserting moves the item to the position its changed value now
                 // requires.
@@ -453,7 +462,7 @@ namespace x.common.WPF.Controls.Grouping
                     {
                         // A moved item with no earlier item from its group goes right after its
                         // header if expanded; without grouping it goes to the top.
-                        if (name != null && _groupHeaders.TryGetValue(name, out var header))
+                        if (GroupDescription != null && _groupHeaders.TryGetValue(name ?? NullGroupKey, out var header))
                         {
                             if (header.IsExpanded)
                                 _items.Insert(_items.IndexOf(header) + 1, movedItem);
@@ -490,7 +499,7 @@ namespace x.common.WPF.Controls.Grouping
             else if (GroupDescription != null)
             {
                 // The item is not in the list, but there might be the case that the item is currently not loaded, but is contained in the group, and has to be decremented
-                if (_groupHeaders.TryGetValue(GroupDescription.GroupNameFromItem(item, 0, CultureInfo.CurrentCulture), out var hdr) && hdr.IsExpanded == false && hdr.Count > 0)
+                if (_groupHeaders.TryGetValue(GroupDescription.GroupNameFromItem(item, 0, CultureInfo.CurrentCulture) ?? NullGroupKey, out var hdr) && hdr.IsExpanded == false && hdr.Count > 0)
                     header = hdr;
             }
 
