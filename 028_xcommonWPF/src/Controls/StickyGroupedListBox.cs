@@ -103,7 +103,7 @@ namespace x.common.WPF.Controls
             }
 
             // Whole collection changed, so recreate the ItemsSource
-            CreateGroupsList(true);
+            CreateGroupsList(false);
         }
 
         private void GroupsCollectionContentChanged(INotifyCollectionChanged collection, NotifyCollectionChangedEventArgs args)
@@ -298,11 +298,11 @@ namespace x.common.WPF.Controls
 
         private void NormalizeVerticalOffset(int index, bool scrolledDown)
         {
-            // Only when the entry just above the top item is a group header is the offset moved by
-            // one, so the top item is not a header that already shows in the top panel. Scrolling
-            // down skips past it, and scrolling up moves back onto it.
-            if (_compositeCollection != null && index - 1 >= 0 && index - 1 < _compositeCollection.Count &&
-                _compositeCollection[index - 1] is StickyGroup)
+            // Only when the top item is a group header is the offset moved by one, so the top item
+            // is not a header that already shows in the top panel. Scrolling down skips past it,
+            // and scrolling up moves back above it.
+            if (_compositeCollection != null && index >= 0 && index < _compositeCollection.Count &&
+                _compositeCollection[index] is StickyGroup)
             {
                 // Deferred so that the scroll is not changed again from inside the ScrollChanged
                 // handler.
@@ -399,10 +399,10 @@ namespace x.common.WPF.Controls
                     // cannot dock at the bottom.
                     if (!isTopStickyGroup && !double.IsNaN(group.TempYPositionInList)) //Check Step 1.
                     {
-                        // A header whose in-list position is still at or below the space left at
-                        // the bottom stays in the list; the earlier headers take that space from
-                        // the bottom up.
-                        headerIsDockedAtBottom = group.TempYPositionInList + headerHeight < bottomCoordinate;
+                        // A header whose in-list position falls below the space left at the
+                        // bottom is docked there; the earlier headers take that space from the
+                        // bottom up.
+                        headerIsDockedAtBottom = group.TempYPositionInList + headerHeight > bottomCoordinate;
                     }
 
                     var oldIsScrolledOutOnTopValue = group.IsScrolledOutOnTop;
