@@ -52,7 +52,7 @@ namespace x.common.WPF.Converters
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            return (object[]) Binding.DoNothing;
+            return Array.ConvertAll(targetTypes, t => Binding.DoNothing);
         }
     }
 }
