@@ -317,8 +317,8 @@ namespace x.common.WPF.Printing
 
 			for (int i = _firstRowOnCurrentPage; i < _rowHeights.Length; i++)
 			{
-				// A row that alone is taller than the available height gives a count of 0.
-				if (_tableHeightOnCurrentPage + RowLineHeight + _rowHeights[i] > _availableHeightOnCurrentPage)
+				// A row that alone is taller than the available height is still placed, so each page holds at least one row.
+				if (_rowCountOnCurrentPage > 0 && _tableHeightOnCurrentPage + RowLineHeight + _rowHeights[i] > _availableHeightOnCurrentPage)
 				{
 					return;
 				}
@@ -337,7 +337,7 @@ namespace x.common.WPF.Printing
 			
 			for (int i = _firstColumnInCurrentTable; i < _columnWidths.Length; i++)
 			{
-				if (_tableWidthOfCurrentTable + ColumnLineWidth + _columnWidths[i] > _availableWidth)
+				if (_columnCountInCurrentTable > 0 && _tableWidthOfCurrentTable + ColumnLineWidth + _columnWidths[i] > _availableWidth)
 				{
 					return;
 				}
