@@ -76,6 +76,7 @@ namespace x.common.WPF.Tools
 				// until then.
 				sourceControl.Loaded -= OnControlLoaded;
 				sourceControl.Unloaded += OnControlUnloaded;
+				sourceControl.SetValue(BoundWindowProperty, window);
 				AddBindings(window, sourceControl);
 			}
 		}
@@ -166,9 +167,14 @@ namespace x.common.WPF.Tools
 			RemoveBindings(sourceControl);
 		}
 
+		// Window that holds the proxy bindings of a control, kept until the control unloads.
+		private static readonly DependencyProperty BoundWindowProperty =
+			DependencyProperty.RegisterAttached("BoundWindow", typeof(Window), typeof(KeyHelper), new PropertyMetadata(null));
+
 		private static void RemoveBindings(FrameworkElement sender)
 		{
-			var window = Window.GetWindow(sender);
+			var window = sender.GetValue(BoundWindowProperty) as Window ?? Window.GetWindow(sender);
+			sender.ClearValue(BoundWindowProperty);
 			if(window != null)
 			{
 				for(var i = window.InputBindings.Count - 1; i >= 0; i--) // Rückwärtszählen nur für Löschen
