@@ -52,7 +52,7 @@ namespace x.common.WPF.Tools
             SetProperty(win32Dialog, "PageRangeEnabled", dialog.UserPageRangeEnabled);
             // The page range is clamped to those bounds; for bounds 2..5, a range 1..9 becomes
             // 2..5.
-            SetProperty(win32Dialog, "PageRange", new PageRange(Math.Max((int)minPage, dialog.PageRange.PageFrom), Math.Min((int)maxPage, dialog.PageRange.PageTo)));
+            SetProperty(win32Dialog, "PageRange", new PageRange(Math.Min((int)maxPage, Math.Max((int)minPage, dialog.PageRange.PageFrom)), Math.Max((int)minPage, Math.Min((int)maxPage, dialog.PageRange.PageTo))));
             SetProperty(win32Dialog, "PageRangeSelection", dialog.PageRangeSelection);
 
             var result = ShowWin32PrintDialog(win32Dialog, owner);
@@ -136,7 +136,8 @@ namespace x.common.WPF.Tools
             {
                 // Compared by name, since that exception type lives in another assembly; every
                 // other exception is rethrown.
-                if (string.Equals(ex.GetType().FullName, "System.Printing.PrintingNotSupportedException", StringComparison.Ordinal))
+                var actual = (ex is TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
+                if (string.Equals(actual.GetType().FullName, "System.Printing.PrintingNotSupportedException", StringComparison.Ordinal))
                 {
                     MessageDialog.CreateError("Drucken nicht unterstützt", "Auf diesem System ist Drucken leider nicht möglich.", "Drucken").Show(owner);
                     return 0;
