@@ -166,6 +166,8 @@ namespace x.common.WPF.Undo
                         // its title, so one undo reverts both.
                         this._compositeActionSteps.Insert(0, _undoSteps.Last());
                         _undoSteps[_undoSteps.Count - 1] = new CompositeStep(_compositeActionSteps, _undoSteps.Last().StepTitle);
+                        this._redoSteps.Clear();
+                        CheckUndoSteps();
                     }
                     else
                     {
