@@ -193,13 +193,13 @@ namespace x.common.WPF.Validation
 
         /// <summary>
         /// Splits input without dots into day, month and rest, e.g. "010224" becomes "01", "02",
-        /// "24". Four digits stay one part.
+        /// "24". Four digits give day, month and an empty rest.
         /// </summary>
         private string[] GetDateParts(string value, bool isImmediateValidation)
         {
             string[] parts = value.Split('.');
 
-            if (parts.Length == 1 && parts[0].Length > 4)
+            if (parts.Length == 1 && parts[0].Length >= 4)
             {
                 parts = new[] { parts[0].Substring(0, 2), parts[0].Substring(2, 2), parts[0].Substring(4) };
             }
@@ -226,7 +226,7 @@ namespace x.common.WPF.Validation
             }
             else if (parts.Length == 1)
             {
-                // Just 4, 6 or 8 digits (without separator)
+                // Fewer than 4 digits (without separator) while typing
             }
             else if (parts.Length == 2 && !isImmediateValidation)
             {
