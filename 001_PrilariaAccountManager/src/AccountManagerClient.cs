@@ -139,7 +139,7 @@ namespace Prilaria.AccountManager
         /// </summary>
         public string IstClientmodulAktiv()
         {
-            Logger.LogeintragMethode(true);
+            Logger?.LogeintragMethode(true);
             try
             {
                 var antwort = PruefenStartBedingung();
@@ -163,11 +163,11 @@ namespace Prilaria.AccountManager
         /// </summary>
         public string StartenClientModul()
         {
-            Logger.LogeintragMethode(true);
+            Logger?.LogeintragMethode(true);
             var antwort = "";
 
             var quellOrdner = Directory.GetCurrentDirectory();
-            Logger.Logeintrag("Aktuelles Verzeichnis beim Start: " + quellOrdner, LoggingStufe.Fehler);
+            Logger?.Logeintrag("Aktuelles Verzeichnis beim Start: " + quellOrdner, LoggingStufe.Fehler);
             try
             {
 
@@ -187,10 +187,10 @@ namespace Prilaria.AccountManager
 
 
             var zielOrdner = Directory.GetCurrentDirectory();
-            Logger.Logeintrag("Aktuelles Verzeichnis nach Ausführung: " + zielOrdner, LoggingStufe.Fehler);
+            Logger?.Logeintrag("Aktuelles Verzeichnis nach Ausführung: " + zielOrdner, LoggingStufe.Fehler);
             Directory.SetCurrentDirectory(quellOrdner);
-            Logger.Logeintrag("Meldung: " + antwort);
-            Logger.LogeintragMethode(false);
+            Logger?.Logeintrag("Meldung: " + antwort);
+            Logger?.LogeintragMethode(false);
             return antwort;
         }
 
@@ -200,7 +200,7 @@ namespace Prilaria.AccountManager
         /// </summary>
         public string BeendenClientModul()
         {
-            Logger.LogeintragMethode(true);
+            Logger?.LogeintragMethode(true);
             var quellOrdner = Directory.GetCurrentDirectory();
             var antwort = "";
             try
@@ -220,17 +220,17 @@ namespace Prilaria.AccountManager
 
 
             Directory.SetCurrentDirectory(quellOrdner);
-            Logger.Logeintrag("Meldung: " + antwort);
-            Logger.LogeintragMethode(false);
+            Logger?.Logeintrag("Meldung: " + antwort);
+            Logger?.LogeintragMethode(false);
             return antwort;
 
         }
 
         public string SindRoutenGesetzt()
         {
-            Logger.LogeintragMethode(true);
+            Logger?.LogeintragMethode(true);
 
-            if (!InitDaten.Status.SindRoutenGesetzt)
+            if (InitDaten == null || !InitDaten.Status.SindRoutenGesetzt)
                 return "NEIN";
             Logger.LogeintragMethode(false);
             return "OK";
@@ -238,7 +238,7 @@ namespace Prilaria.AccountManager
 
         public string SetztenRouten()
         {
-            Logger.LogeintragMethode(true);
+            Logger?.LogeintragMethode(true);
             var antwort = "";
             try
             {
@@ -260,7 +260,7 @@ namespace Prilaria.AccountManager
 
         public string ErstellenClientmodulDaten(string updateOrdner)
         {
-            Logger.LogeintragMethode(true);
+            Logger?.LogeintragMethode(true);
             var antwort = "";
             var konvertierungErgebnis = new KonvertierungErgebnis();
             try
@@ -295,9 +295,9 @@ namespace Prilaria.AccountManager
             }
             finally
             {
-                InitDaten.AktionsManager.AbschliessenKonvertierung(konvertierungErgebnis, antwort, updateOrdner);
+                InitDaten?.AktionsManager.AbschliessenKonvertierung(konvertierungErgebnis, antwort, updateOrdner);
             }
-            Logger.LogeintragMethode(false);
+            Logger?.LogeintragMethode(false);
             return antwort;
         }
 
