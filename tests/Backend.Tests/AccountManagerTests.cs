@@ -219,6 +219,28 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void OhneInitialisierung_MeldenDieJobsDasFehlendeInitialisieren()
+        {
+            // ErstellenKimAccount öffnet das WPF-Fenster und läuft unter Mono nicht; die anderen Jobs prüfen ebenso zuerst den Start
+            var client = new AccountManagerClient();
+            Assert.Equal("Der AccountManager ist noch nicht initialisiert.", client.IstClientmodulAktiv());
+            Assert.Equal("NEIN", client.SindRoutenGesetzt());
+        }
+
+        [Fact]
+        public void ZustandRegistriert_OhneLesbareKarten_ZeigtDieIccsnDesKontos()
+        {
+            var ordner = NeuerOrdner();
+            // ohne Konnektordaten scheitert das Lesen der Karten mit einer Ausnahme des AccountManagers
+            var aktionen = NeueAktionen(ordner);
+            aktionen.ClientModule = new List<ClientModulDaten>();
+            var konto = new KimAccount { Email = "praxis@kim.test", Passwort = new Passwort("Abcdefg1$"), Iccsn = "80276001", Status = ErstellungStatusTyp.Registriert };
+            var vm = new VmZustandRegistriert(new ViewZustandParameter(konto, aktionen, null, e => { }, new AccountManagerStatus(), null), new AccountLogger(ordner, "1"));
+            Assert.Null(vm.AlleKarten);
+            Assert.Contains("(ICCSN 80276001)", vm.TextAlteKarte);
+        }
+
+        [Fact]
         public void IstClientmodulAktiv_PrueftProzessDerPidDatei()
         {
             var ordner = NeuerOrdner();
