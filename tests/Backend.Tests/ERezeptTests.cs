@@ -166,6 +166,24 @@ public class ERezeptTests
     }
 
     [Fact]
+    public void EinfacheVerordnungBestehtDiePruefungDerMehrfachverordnung()
+    {
+        var verordnung = new Verordnung { PackungsAnzahl = 1, Dosierung = "1-0-1", AusstellungsDatum = new DateTime(2024, 5, 2) };
+        Assert.Equal("", verordnung.PruefenMehrfachverordnung(WorkflowTyp.Muster16Apotheke, StatsusKennzeichenTyp.NichtGesetzt));
+    }
+
+    [Fact]
+    public void TelematikIdDesArztesTraegtDenTypPrn()
+    {
+        var arzt = new Arzt { Lanr = "123456601", TelematikId = "1-883110000092568", Berufsbezeichnung = "Arzt" };
+        arzt.Namen.Nachname = "Berg";
+        var practitioner = (F.Practitioner)arzt.WandelnInFhir();
+        var telematikId = practitioner.Identifier.Single(i => i.System == "https://gematik.de/fhir/sid/telematik-id");
+        Assert.Equal("http://terminology.hl7.org/CodeSystem/v2-0203", telematikId.Type.Coding[0].System);
+        Assert.Equal("PRN", telematikId.Type.Coding[0].Code);
+    }
+
+    [Fact]
     public void RezeptLoeschenUeberVau()
     {
         var server = new VauServer { Antwort = "HTTP/1.1 204 No Content\r\n\r\n" };
