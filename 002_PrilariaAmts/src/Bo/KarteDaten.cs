@@ -315,7 +315,7 @@ namespace Prilaria.Amts.Bo
             if (ergebnis.Fehler != null)
             {
                 Fehler = "Beim Löschen der Einwilligung trat folgender Fehler auf:\n" + ergebnis.Fehler.Nachricht;
-                Fehlercode = Fehlercode = ergebnis.Fehler.Fehlercode;
+                Fehlercode = ergebnis.Fehler.Fehlercode;
                 return false;
             }
             return true;
