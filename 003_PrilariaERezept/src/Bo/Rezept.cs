@@ -125,7 +125,7 @@ namespace Prilaria.ERezept.Bo
 
                 // The legal basis extension is always added first; unmapped enum values produce a
                 // coding with a null code.
-                var erzeugncifgDatum = new Extension
+                var rechtsgrundlage = new Extension
                 {
                     Url = "https://fhir.kbv.de/StructureDefinition/KBV_EX_FOR_Legal_basis",
                     Value = new Coding
@@ -146,7 +146,7 @@ namespace Prilaria.ERezept.Bo
                     }
                 };
 
-                fObjekt.Extension.Add(erzeugncifgDatum);
+                fObjekt.Extension.Add(rechtsgrundlage);
 
                 // The private tariff extension is only present for a set tariff, and always after
                 // the legal basis.
