@@ -166,11 +166,11 @@ namespace Prilaria.ERezept.Daten
             try
             {
                 string requestId = _vau.GibZufallHexString();
-                string Id2 = _vau.GibZufallHexString();
+                string antwortSchluessel = _vau.GibZufallHexString();
 
                 // Inner VAU format: version "1", token, request ID, response key, then the HTTP
-                // request, separated by single spaces. Id2 is needed later to decrypt the answer.
-                string nachricht = "1 " + accessToken + " " + requestId + " " + Id2 + " " + payload;
+                // request, separated by single spaces. antwortSchluessel is needed later to decrypt the answer.
+                string nachricht = "1 " + accessToken + " " + requestId + " " + antwortSchluessel + " " + payload;
                 byte[] verschluesselteNachricht = _vau.Verschluesseln(nachricht);
                 accessToken = "";
 
@@ -200,7 +200,7 @@ namespace Prilaria.ERezept.Daten
                 if (response.IsSuccessStatusCode)
                 {
                     byte[] responseBytes = response.Content.ReadAsByteArrayAsync().Result;
-                    byte[] ergebnis = _vau.Entschluesseln(responseBytes, Id2);
+                    byte[] ergebnis = _vau.Entschluesseln(responseBytes, antwortSchluessel);
                     string nachrichtErgebnis = Encoding.UTF8.GetString(ergebnis);
                     _logger.Logeintrag("Response: " + nachrichtErgebnis);
                     int statusCode = GibStatusCode(nachrichtErgebnis);
