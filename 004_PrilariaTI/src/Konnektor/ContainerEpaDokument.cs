@@ -322,7 +322,7 @@ namespace Prilaria.TI.Konnektor
             tmp.Add(new XAttribute("objectType", IheDocumentEntryType.Stable.Id));
             
             tmp.Add(new XAttribute("id", "DocumentEntry-" + ((this.i).ToString())));
-            tmp.Add(new XAttribute("home", this.HomeCommunityId));
+            tmp.Add(this.HomeCommunityId == null ? null : new XAttribute("home", this.HomeCommunityId));
             
             tmp.Add(new XComment("DocumentEntry.creationTime"));
             // CreationTime is nullable. When it is null, ToString() on the nullable yields an

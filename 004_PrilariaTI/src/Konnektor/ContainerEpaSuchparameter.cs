@@ -174,7 +174,7 @@ namespace Prilaria.TI.Konnektor
 
             // The query id attribute and slots are added later by the matching Prepare method.
             XElement AdhocQuery = new XElement(Namespaces.ns6 + "AdhocQuery");
-            AdhocQuery.Add(new XAttribute("home", HomeCommunityId));
+            AdhocQuery.Add(HomeCommunityId == null ? null : new XAttribute("home", HomeCommunityId));
 
             // Matching is exact and case-sensitive. An unknown or null QueryName adds no id and no
             // slots, and the request still goes out with an empty AdhocQuery.
