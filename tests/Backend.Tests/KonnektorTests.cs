@@ -142,6 +142,32 @@ namespace Backend.Tests
             }
         }
 
+        // A signing that reports an error writes nothing to the eGK, and its error stays in the result.
+        [Fact]
+        public void SignAndWriteNFD_SignaturfehlerSchreibtNichtsAufKarte()
+        {
+            const string ns = "http://ws.gematik.de/conn/SignatureService/v7.5";
+            string antwort = "<s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/'><s:Body><SignDocumentResponse xmlns='" + ns + "'>" +
+                "<SignResponse RequestID='NFD1'><Status xmlns='http://ws.gematik.de/conn/ConnectorCommon/v5.0'><Result>Warning</Result>" +
+                "<e:Error xmlns:e='http://ws.gematik.de/tel/error/v2.0'><e:MessageID>m1</e:MessageID><e:Timestamp>2024-01-02T03:04:05Z</e:Timestamp>" +
+                "<e:Trace><e:EventID>e1</e:EventID><e:Instance>i1</e:Instance><e:LogReference>l1</e:LogReference><e:CompType>Konnektor</e:CompType>" +
+                "<e:Code>4085</e:Code><e:Severity>Error</e:Severity><e:ErrorType>Technical</e:ErrorType><e:ErrorText>PIN nicht verifiziert</e:ErrorText></e:Trace></e:Error>" +
+                "</Status></SignResponse></SignDocumentResponse></s:Body></s:Envelope>";
+            const string geschrieben = "<s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/'><s:Body>" +
+                "<WriteNFDResponse xmlns='http://ws.gematik.de/conn/nfds/NFDService/v1.0'><Status><Result>OK</Result></Status></WriteNFDResponse></s:Body></s:Envelope>";
+            using (var sig = new KonnektorAttrappe(antwort, "text/xml; charset=utf-8"))
+            using (var nfd = new KonnektorAttrappe(geschrieben, "text/xml; charset=utf-8"))
+            {
+                var kontext = Kontext(sig.Url);
+                kontext.ServiceVersion = "7.5.0";
+                var auftrag = new ContainerSignRequest { arrRequests = new[] { new SignaturRequest { RequestID = "NFD1" } } };
+                Ergebnis e = new KonnektorClient().SignAndWriteNFD(kontext, "EGK-1", "HBA-1", auftrag, nfd.Url);
+                Assert.Null(nfd.Anfrage);
+                Assert.Equal("Warning", e.StatusResult);
+                Assert.Equal("4085", e.StatusError.Trace.Single().Code);
+            }
+        }
+
         [Fact]
         public void StartEventService_LiestCetpRahmen()
         {
