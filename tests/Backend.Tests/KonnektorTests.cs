@@ -200,6 +200,34 @@ namespace Backend.Tests
             finally { client.StopEventService(Kontext("http://127.0.0.1:1/"), port); }
         }
 
+        // A connection that sends nothing holds up neither the next one's event nor the stop of the listener.
+        [Fact]
+        public void StartEventService_StummeVerbindungHaeltNichtsAuf()
+        {
+            var client = new KonnektorClient();
+            int port = KonnektorAttrappe.FreierPort();
+            var empfangen = new TaskCompletionSource<KonEreignis>();
+            client.KonnektorEreignis += k => empfangen.TrySetResult(k);
+            Assert.Equal("OK", client.StartEventService(Kontext("http://127.0.0.1:1/"), "127.0.0.1", port).StatusResult);
+            using (var stumm = new TcpClient("127.0.0.1", port))
+            {
+                byte[] xml = Encoding.UTF8.GetBytes("<Event xmlns='http://ws.gematik.de/conn/EventService/v7.2'><Topic>CARD/REMOVED</Topic>" +
+                    "<Type>Operation</Type><Severity>Info</Severity><SubscriptionID>S-8</SubscriptionID><Message/></Event>");
+                byte[] laenge = BitConverter.GetBytes((uint)xml.Length).Reverse().ToArray();
+                using (var tcp = new TcpClient("127.0.0.1", port))
+                {
+                    var s = tcp.GetStream();
+                    s.Write(Encoding.ASCII.GetBytes("CETP"), 0, 4);
+                    s.Write(laenge, 0, 4);
+                    s.Write(xml, 0, xml.Length);
+                    Assert.True(empfangen.Task.Wait(10000));
+                }
+                Assert.Equal("CARD/REMOVED", empfangen.Task.Result.Topic);
+                var stop = Task.Run(() => client.StopEventService(Kontext("http://127.0.0.1:1/"), port));
+                Assert.True(stop.Wait(10000));
+            }
+        }
+
         // ePA 2.0: the authorisation list goes out with the v2.0 action that its v2.0 body needs (the stand-in checks it).
         [Fact]
         public void GetEpaAutorisierungsliste_Version2_ListetErteilteBerechtigung()
