@@ -26,6 +26,8 @@ namespace Backend.Tests
             public Pipe Peer;
             public Task WriteAsync(ArraySegment<byte> s, CancellationToken ct) { for (int i = 0; i < s.Count; i++) Peer._in.Add(s.Array[s.Offset + i]); return Task.CompletedTask; }
             public Task ReadExactlyAsync(ArraySegment<byte> s, CancellationToken ct) => Task.Run(() => { for (int i = 0; i < s.Count; i++) s.Array[s.Offset + i] = _in.Take(ct); });
+            // The peer's end closes: a read waiting on this end fails.
+            public void Schliessen() => Peer._in.CompleteAdding();
         }
 
         sealed class Log : ILogger
@@ -58,6 +60,18 @@ namespace Backend.Tests
             Assert.Equal("Patient 4711", Encoding.UTF8.GetString(await sep.Request("context", new byte[0], CancellationToken.None)));
             var ex = await Assert.ThrowsAsync<Exception>(() => sep.Request("gibtsnicht", new byte[3], CancellationToken.None));
             Assert.Contains("Unbekannter Request", ex.Message);
+        }
+
+        // The peer closes the pipe while a request waits for its reply: the request fails instead of waiting forever.
+        [Fact]
+        public async Task Rpc_PipeGeschlossen_WartendeAnfrageEndet()
+        {
+            var a = new Pipe(); var b = new Pipe(); a.Peer = b; b.Peer = a;
+            using var sep = new RpcConnection(a, new Log(), new Dictionary<string, Action<byte[]>>(), new Dictionary<string, Func<byte[], CancellationToken, Task<byte[]>>>());
+            var anfrage = sep.Request("context", new byte[0], CancellationToken.None);
+            b.Schliessen();
+            Assert.Same(anfrage, await Task.WhenAny(anfrage, Task.Delay(10000)));
+            await Assert.ThrowsAsync<ObjectDisposedException>(() => anfrage);
         }
 
         [Fact]
