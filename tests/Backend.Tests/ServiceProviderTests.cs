@@ -74,6 +74,25 @@ namespace Backend.Tests
             await Assert.ThrowsAsync<ObjectDisposedException>(() => anfrage);
         }
 
+        // A handler whose own timeout fires (nobody cancelled the request) answers the caller with an error.
+        [Fact]
+        public async Task Rpc_HandlerZeitueberschreitung_AntwortetMitFehler()
+        {
+            var a = new Pipe(); var b = new Pipe(); a.Peer = b; b.Peer = a;
+            var log = new Log();
+            Func<byte[], CancellationToken, Task<byte[]>> langsam = async (p, ct) =>
+            {
+                using (var zeit = new CancellationTokenSource(50)) await Task.Delay(Timeout.Infinite, zeit.Token);
+                return new byte[0];
+            };
+            using var sep = new RpcConnection(a, log, new Dictionary<string, Action<byte[]>>(), new Dictionary<string, Func<byte[], CancellationToken, Task<byte[]>>>());
+            using var plugin = new RpcConnection(b, log, new Dictionary<string, Action<byte[]>>(), new Dictionary<string, Func<byte[], CancellationToken, Task<byte[]>>> { { "context", langsam } });
+            var anfrage = sep.Request("context", new byte[0], CancellationToken.None);
+            Assert.Same(anfrage, await Task.WhenAny(anfrage, Task.Delay(10000)));
+            var ex = await Assert.ThrowsAsync<Exception>(() => anfrage);
+            Assert.Equal("Anfrage abgebrochen.", ex.Message);
+        }
+
         [Fact]
         public void Config_FromSePEnvironment()
         {
