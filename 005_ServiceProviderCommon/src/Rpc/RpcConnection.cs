@@ -21,11 +21,11 @@ namespace ServiceProvider.Common.Rpc {
 		/// This buffer holds a header plus a method name of up to 255 bytes. The name length is
 		/// checked against Byte.MaxValue before it is written here.
 		/// </summary>
-		private readonly Byte[] _writeBuffer = new Byte[267];
+		private readonly Byte[] _writeBuffer = new Byte[MessageHeader.HeaderLength + Byte.MaxValue];
 		/// <summary>
 		/// This buffer only ever holds a header or a method name; payloads get their own array.
 		/// </summary>
-		private readonly Byte[] _readBuffer = new Byte[255];
+		private readonly Byte[] _readBuffer = new Byte[Byte.MaxValue];
 
 		private Int32 _nextWriteId;
 
