@@ -50,6 +50,19 @@ namespace Backend.Tests
             Assert.Equal(MessageType.Arztbrief, gelesen.GetMessageFromMimeMessage(Praxis, "inbox").Typ);
         }
 
+        // ShowMessage: der Name eines empfangenen Anhangs behält seine Umlaute
+        [Fact]
+        public void AnhangNameMitUmlauten()
+        {
+            var m = Praxis.GetCommonMimeMessage(false);
+            var teil = new MimePart("application", "pdf") { Content = new MimeContent(new MemoryStream(new byte[] { 1 })), FileName = "Befund Müller.pdf" };
+            m.Body = new Multipart("mixed") { teil };
+
+            var anhang = new Anhang { Attachment = (MimePart)Neu(m).Attachments.Single() };
+
+            Assert.Equal("Befund Müller.pdf", anhang.Name);
+        }
+
         // ShowZentrale: die Eingangsbestätigung (MDN) wird als Quittung erkannt und nennt die Original-Message-ID; sie selbst verlangt keine
         [Fact]
         public void EingangsbestaetigungErkannt()
