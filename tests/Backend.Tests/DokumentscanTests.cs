@@ -90,6 +90,21 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void Speichern_unter_anderem_Pfad_nach_Anhaengen_beginnt_ein_neues_Dokument()
+        {
+            using (var scan = new WfScanControl())
+            {
+                var bild = Bild("neu");
+                scan.LoadPic(bild, 0, 0, 1);
+                scan.Append(Path.ChangeExtension(bild, null) + "_mehrseitig");
+                var ziel = Path.ChangeExtension(bild, null) + "_einzeln";
+                var gespeichert = scan.Save(ziel);
+
+                Assert.Equal(ziel + ".jpg", gespeichert.Path);
+            }
+        }
+
+        [Fact]
         public void Scannen_holt_die_Seiten_aus_dem_Scanner_Ordner_und_speichert_sie_als_Tif()
         {
             // The TWAIN stand-in's source: the image files in "Scanner" beside the program, in name order.
