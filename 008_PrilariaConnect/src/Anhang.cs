@@ -28,12 +28,12 @@ namespace Prilaria.Connect
                 {
                     // A part without a file name is shown as "Unbekannt" rather than an empty
                     // name.
-                    string ss = Attachment.FileName ?? "Unbekannt";
+                    string name = Attachment.FileName ?? "Unbekannt";
 
                     // The file name is taken as UTF-8 bytes and run through RFC 2047 decoding, so
                     // encoded words in the header become readable text; plain names pass through
                     // unchanged.
-                    ss = MimeKit.Utils.Rfc2047.DecodeText(Encoding.UTF8.GetBytes(ss));
+                    name = MimeKit.Utils.Rfc2047.DecodeText(Encoding.UTF8.GetBytes(name));
 
 
                     // The FileInfo is built only to test the name: if its constructor throws, the
@@ -41,16 +41,16 @@ namespace Prilaria.Connect
                     // character replaced by a hyphen.
                     try
                     {
-                        FileInfo fileInfo = new FileInfo(ss);
+                        FileInfo fileInfo = new FileInfo(name);
                     }
                     catch (Exception ex)
                     {
-                        return RemoveInvalidFilePathCharacters(ss, "-");
+                        return RemoveInvalidFilePathCharacters(name, "-");
                     }
 
 
 
-                    return ss;
+                    return name;
                 }
                 else
                     return string.Empty;
