@@ -264,19 +264,19 @@ namespace Prilaria.Connect
 
             _logger.Debug(parameter);
 
-            Prilaria.Connect.ViewModels.ProgressViewModel contextPg = new Prilaria.Connect.ViewModels.ProgressViewModel(_kontext, _logger);
-            contextPg.Params = parameter;
+            Prilaria.Connect.ViewModels.ProgressViewModel progressViewModel = new Prilaria.Connect.ViewModels.ProgressViewModel(_kontext, _logger);
+            progressViewModel.Params = parameter;
 
-            Prilaria.Connect.Views.ProgressView win2 = new Prilaria.Connect.Views.ProgressView(contextPg)
+            Prilaria.Connect.Views.ProgressView progressView = new Prilaria.Connect.Views.ProgressView(progressViewModel)
             {
                 Beschreibung = "Versende Arztbrief",
                 IsIndeterminate = true
             };
             // ShowDialog blocks until the progress window closes, so Result holds whatever the
             // view model set before it closed.
-            win2.ShowDialog();
+            progressView.ShowDialog();
 
-            return contextPg.Result;
+            return progressViewModel.Result;
         }
 
         /// <summary xml:lang="de">
@@ -355,8 +355,8 @@ namespace Prilaria.Connect
             // gets a string.
             try
             {
-                ConnectClient _client = new ConnectClient(_kontext, _logger);
-                var resultDale = _client.SendDaleUvAbrechnung(From, To, Subject, Auftragsdatei, Nutzdatendatei);
+                ConnectClient client = new ConnectClient(_kontext, _logger);
+                var resultDale = client.SendDaleUvAbrechnung(From, To, Subject, Auftragsdatei, Nutzdatendatei);
                 return resultDale.Result;
             }
             catch (Exception ex)
@@ -382,8 +382,8 @@ namespace Prilaria.Connect
             var To = prop.GetProperty("To");
             try
             {
-                ConnectClient _client = new ConnectClient(_kontext, _logger);
-                var resultDale = _client.GetDaleUvQuittung(To);
+                ConnectClient client = new ConnectClient(_kontext, _logger);
+                var resultDale = client.GetDaleUvQuittung(To);
                 return resultDale.Result;
             }
             catch (Exception ex)
