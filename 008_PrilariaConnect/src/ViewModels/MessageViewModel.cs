@@ -597,9 +597,9 @@ namespace Prilaria.Connect.ViewModels
 						ds.UpdateMessages(acc.Id, new Message[] { _selectedMessage });
 
 						var messenger = global::Prilaria.Connect.Messaging.Messenger.Default;
-						var xx = new ZugeordnetMessage();
-						xx.Message = $"{patient.PatNr};{ab.Datum.ToString("yyyy-MM-dd")};{ab.Id.ToString()}";
-						messenger.Send(xx);
+						var zugeordnetMessage = new ZugeordnetMessage();
+						zugeordnetMessage.Message = $"{patient.PatNr};{ab.Datum.ToString("yyyy-MM-dd")};{ab.Id.ToString()}";
+						messenger.Send(zugeordnetMessage);
 					}
 				}
 			}
