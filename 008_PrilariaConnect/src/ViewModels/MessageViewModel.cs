@@ -153,7 +153,6 @@ namespace Prilaria.Connect.ViewModels
 						if (cert is { })
 						{
 							string name = cert.GetNameInfo(X509NameType.SimpleName, false);
-							string name2 = cert.GetNameInfo(X509NameType.SimpleName, true);
 							sb.Append("Unterschrieben von: ").AppendLine(name).AppendLine()
 								.Append("Signaturzertifikat: ").AppendLine(cert.Subject).AppendLine()
 								.Append("Gültig ab: ").AppendLine(cert.NotBefore.ToString())
