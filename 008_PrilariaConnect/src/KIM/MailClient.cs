@@ -95,26 +95,26 @@ namespace Prilaria.Connect.KIM
                         MessageHeader messageHeader = new MessageHeader();
                         using (System.IO.Stream st = await pop3.GetStreamAsync(i, true).ConfigureAwait(false))
                         {
-                            HeaderList headerList2 = HeaderList.Load(st);
-                            messageHeader.Absender = headerList2[HeaderId.From];
-                            messageHeader.Betreff = headerList2[HeaderId.Subject];
-                            messageHeader.Datum = headerList2[HeaderId.Date];
-                            messageHeader.Dienstkennung = headerList2["X-KIM-Dienstkennung"];
-                            messageHeader.DispositionNotificationTo = headerList2[HeaderId.DispositionNotificationTo];
-                            messageHeader.Empfaenger = headerList2[HeaderId.To];
-                            messageHeader.InReplyTo = headerList2[HeaderId.InReplyTo];
-                            messageHeader.MessageId = headerList2[HeaderId.MessageId];
-                            messageHeader.ReturnPath = headerList2[HeaderId.ReturnPath];
+                            HeaderList headers = HeaderList.Load(st);
+                            messageHeader.Absender = headers[HeaderId.From];
+                            messageHeader.Betreff = headers[HeaderId.Subject];
+                            messageHeader.Datum = headers[HeaderId.Date];
+                            messageHeader.Dienstkennung = headers["X-KIM-Dienstkennung"];
+                            messageHeader.DispositionNotificationTo = headers[HeaderId.DispositionNotificationTo];
+                            messageHeader.Empfaenger = headers[HeaderId.To];
+                            messageHeader.InReplyTo = headers[HeaderId.InReplyTo];
+                            messageHeader.MessageId = headers[HeaderId.MessageId];
+                            messageHeader.ReturnPath = headers[HeaderId.ReturnPath];
                             messageHeader.Uid = uids[i];
                             // Mail Größe ermitteln
                             messageHeader.Size = sizes[i];
-                            string size = headerList2["X-KIM-KAS-Size"];
+                            string size = headers["X-KIM-KAS-Size"];
                             if(!string.IsNullOrEmpty(size) && int.TryParse(size, out int groesse))
                             {
                                 messageHeader.Size = groesse;
                             }
                             //Dienstkennung aus Header holen DSN ist RFC 3462
-                            if (ContentType.TryParse(headerList2[HeaderId.ContentType], out ContentType type))
+                            if (ContentType.TryParse(headers[HeaderId.ContentType], out ContentType type))
                             {
                                 if (type.Parameters["report-type"] == "delivery-status")
                                 {
