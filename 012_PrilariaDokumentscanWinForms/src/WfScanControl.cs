@@ -271,8 +271,8 @@ namespace Prilaria.Dokumentscan.WinForms
             if (max)
             {
                 int vertScrollWidth = SystemInformation.VerticalScrollBarWidth;
-                int hozSclHeight = SystemInformation.HorizontalScrollBarHeight;
-                float vertRatio = ((axLEAD1.Height - hozSclHeight) / axLEAD1.DstHeight);
+                int horzScrollHeight = SystemInformation.HorizontalScrollBarHeight;
+                float vertRatio = ((axLEAD1.Height - horzScrollHeight) / axLEAD1.DstHeight);
                 float horzRatio = ((axLEAD1.Width - vertScrollWidth) / axLEAD1.DstWidth);
                 if (vertRatio > horzRatio)
                 {
@@ -468,7 +468,7 @@ namespace Prilaria.Dokumentscan.WinForms
             const int quality = 0;
             const short bitPerPixel = 1;
             const short format = FormatSchwarzWeiss;
-            axLEAD1.Save(pathWithoutExtension + ".tif", format, (short)bitPerPixel, quality, (short)SaveMode);
+            axLEAD1.Save(pathWithoutExtension + ".tif", format, bitPerPixel, quality, (short)SaveMode);
 
             return new SaveSettings
             {
