@@ -175,8 +175,7 @@ namespace DokumentZugriff.ViewModel
                 this.DokumenteDerPatienten.Clear();
                 foreach (var patient in this.SelectedPatienten)
                 {
-                    List<global::DokumentZugriff.Model.Dokument> tmpresult = _dbService.BesorgeDokumente(_kontext, patient.ElNr);
-                    DokumenteDerPatienten.AddRange(tmpresult);
+                    DokumenteDerPatienten.AddRange(_dbService.BesorgeDokumente(_kontext, patient.ElNr));
                 }
             }
             catch (Exception ex)
