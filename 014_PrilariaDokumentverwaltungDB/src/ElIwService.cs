@@ -29,9 +29,9 @@ namespace Prilaria.Dokumentverwaltung.DB
             try
             {
                 var qry = "SELECT iw_ti FROM el_iw WHERE iw_comp = ?";
-                var reader = DbUtils.ExecuteQueryWithParameters(sysConnection, qry, _station);
-                while (reader.Read())
-                    returnVal = reader.GetSafeValue<bool>("iw_ti");
+                using (var reader = DbUtils.ExecuteQueryWithParameters(sysConnection, qry, _station))
+                    while (reader.Read())
+                        returnVal = reader.GetSafeValue<bool>("iw_ti");
             }
             catch (Exception ex)
             {

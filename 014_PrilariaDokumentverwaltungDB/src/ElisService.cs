@@ -26,9 +26,9 @@ namespace Prilaria.Dokumentverwaltung.DB
             try
             {
                 var qry = "SELECT is__epa FROM el_is";
-                var reader = DbUtils.ExecuteQuery(sysConnection, qry);
-                while (reader.Read())
-                    returnVal = reader.GetSafeValue<bool>("is__epa");
+                using (var reader = DbUtils.ExecuteQuery(sysConnection, qry))
+                    while (reader.Read())
+                        returnVal = reader.GetSafeValue<bool>("is__epa");
             }
             catch (Exception ex)
             {
@@ -49,9 +49,9 @@ namespace Prilaria.Dokumentverwaltung.DB
             try
             {
                 var qry = "SELECT is_ti FROM el_is";
-                var reader = DbUtils.ExecuteQuery(sysConnection, qry);
-                while (reader.Read())
-                    returnVal = reader.GetSafeValue<bool>("is_ti");
+                using (var reader = DbUtils.ExecuteQuery(sysConnection, qry))
+                    while (reader.Read())
+                        returnVal = reader.GetSafeValue<bool>("is_ti");
             }
             catch (Exception ex)
             {

@@ -17,10 +17,10 @@ namespace Prilaria.Dokumentverwaltung.DB
             try
             {
                 var qry = "SELECT fkt___nr FROM el_fkt";
-                var reader = DbUtils.ExecuteQuery(sysConnection, qry);
-                while (reader.Read())
-                    if (reader.GetFpString("fkt___nr") == "S96")
-                        returnVal = true;
+                using (var reader = DbUtils.ExecuteQuery(sysConnection, qry))
+                    while (reader.Read())
+                        if (reader.GetFpString("fkt___nr") == "S96")
+                            returnVal = true;
             }
             catch (Exception) { throw; }
             return returnVal;

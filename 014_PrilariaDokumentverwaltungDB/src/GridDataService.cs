@@ -69,12 +69,14 @@ namespace Prilaria.Dokumentverwaltung.DB
                 var qry = $"SELECT * FROM grids WHERE name = ?";
                 foreach (var name in names)
                 {
-                    var reader = DbUtils.ExecuteQueryWithParameters(elWinLocConnection, qry, name);
-                    while (reader.Read())
+                    using (var reader = DbUtils.ExecuteQueryWithParameters(elWinLocConnection, qry, name))
                     {
-                        var heigthPercent = reader.GetFpDouble("hoch");
-                        var widthPercent = reader.GetFpDouble("breit");
-                        returnSizes.Add(new GridSize { Name = name, HeightPercent = heigthPercent, WidthPercent = widthPercent });
+                        while (reader.Read())
+                        {
+                            var heigthPercent = reader.GetFpDouble("hoch");
+                            var widthPercent = reader.GetFpDouble("breit");
+                            returnSizes.Add(new GridSize { Name = name, HeightPercent = heigthPercent, WidthPercent = widthPercent });
+                        }
                     }
                 }
             }
