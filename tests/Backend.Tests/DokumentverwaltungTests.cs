@@ -88,6 +88,17 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void RelationshipManager_BehaeltBefundOhneGuid()
+        {
+            // A finding whose be_dtim is blank carries no GUID property.
+            var befund = Dok("b1", SpeicherortTyp.Lokal);
+
+            var ergebnis = new RelationshipManager().SetRelationships(new List<Dokument>(), new List<Dokument> { befund }, new List<Dokument>(), new List<Dokument>());
+
+            Assert.Equal(new[] { befund }, ergebnis);
+        }
+
+        [Fact]
         public void DateiSpeicherung_NaechsterDateinameUndPdfAusEml()
         {
             var kontext = new Kontext { ElPfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), ElNr = "123456", Mandant = "A" };
@@ -144,6 +155,38 @@ namespace Backend.Tests
             Assert.False(dok.ContainerEpaDokument.Status);
             Assert.Equal(RelationshipTyp.RevisionOf, dok.ContainerEpaDokument.Relation.RelationTyp);
             Assert.True(dok.Deleted);
+        }
+
+        [Fact]
+        public void EabService_LiestArztbriefZeile()
+        {
+            IHEXDSclassCode.Alle ??= new IHEXDSclassCode[0];
+            var jahr = DateTime.Now.Year;
+            var kontext = new Kontext { ElPfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), ElNr = "123456", Mandant = "A" };
+            Directory.CreateDirectory(Path.Combine(kontext.ElPfad, "Data"));
+            File.WriteAllText(Path.Combine(kontext.ElPfad, "Data", $"eab_{jahr}.dbf"), "");
+            var tabelle = new DataTable();
+            foreach (var spalte in "eab__pat eab__pro eab__typ eab_file eab_info eab__gyr eab___id".Split(' '))
+                tabelle.Columns.Add(spalte).DefaultValue = "";
+            tabelle.Columns.Add("eab__dat", typeof(DateTime));
+            var zeile = tabelle.NewRow();
+            zeile["eab__pat"] = "123456"; zeile["eab__pro"] = "P1"; zeile["eab__typ"] = "a"; zeile["eab_info"] = "Titel=Brief"; zeile["eab___id"] = "2.25.7";
+            zeile["eab__dat"] = new DateTime(jahr, 1, 2);
+            tabelle.Rows.Add(zeile);
+            var befehl = new Mock<IDbCommand>();
+            befehl.Setup(x => x.Parameters).Returns(new SqlCommand().Parameters);
+            befehl.Setup(x => x.CreateParameter()).Returns(() => new SqlParameter());
+            befehl.Setup(x => x.ExecuteReader()).Returns(tabelle.CreateDataReader());
+            var verbindung = new Mock<IDbConnection>();
+            verbindung.Setup(x => x.CreateCommand()).Returns(befehl.Object);
+            var pkb = new Mock<IPkbService>();
+            pkb.Setup(x => x.GibBehandlungszeitraum(It.IsAny<IDbConnection>())).Returns(Tuple.Create(jahr.ToString(), jahr.ToString()));
+
+            var dok = Assert.Single(new EabService(new Mock<ILogger>().Object, kontext, pkb.Object).GibEabs(verbindung.Object));
+
+            Assert.Equal("P1", dok.DokPro);
+            Assert.Equal(EintragTyp.EArztA, dok.DokBed);
+            Assert.Equal("Brief", dok.ContainerEpaDokument.Titel);
         }
     }
 }
