@@ -285,12 +285,12 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
         {
             // mögliche Monatswerte für jeweils Von und Bis setzen.
             List<int> monate = DateTimes.Where(x => x.Jahr == jahr && x.Monat.HasValue).Select(x => x.Monat.Value).ToList();
-            // The narrowing by the Bis month applies only while both sides share a year.
+            // The narrowing by the opposite side's month applies only while both sides share a year.
             if (this.SelectedBisJahr == this.SelectedVonJahr)
             {
-                if (vonBis == Enums.VonBisTyp.Bis && this.SelectedBisMonat != 0)
+                if (vonBis == Enums.VonBisTyp.Bis && this.SelectedVonMonat != 0)
                 {
-                    monate = monate.Where(x => x >= this.SelectedBisMonat).ToList();
+                    monate = monate.Where(x => x >= this.SelectedVonMonat).ToList();
                 }
                 if (vonBis == Enums.VonBisTyp.Von && this.SelectedBisMonat != 0)
                 {
