@@ -221,9 +221,9 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
                 }
                 if (vonBis == Enums.VonBisTyp.Von)
                 {
-                    // The Bis months are narrowed to those at or after the Von month, and only
-                    // once a Bis month has been chosen.
-                    if (this.SelectedBisMonat != 0)
+                    // The Bis months are narrowed to those at or after the Von month, once a Von
+                    // month has been chosen.
+                    if (this.SelectedVonMonat != 0)
                     {
                         // Monate im Bis - Bereich, die ab einschliesslich dem VonMonat liegen und dabei gleichzeitig im gleichen Jahr "vonBis" wie der SelectedVonMonat liegen
                         var monate = new List<int>();
