@@ -209,7 +209,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
 
 
         /// <summary>
-        /// Acts only when both years are equal. A chosen to month limits the from months to those
+        /// Acts only when both years are chosen and equal. A chosen to month limits the from months to those
         /// at or before it, and a chosen from month limits the to months to those at or after it,
         /// both within that year. For example, with both years 2023 and to month 6, the from list
         /// keeps only months 1–6 that occur in 2023.
@@ -217,7 +217,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
         private void MonateEinschraenken(Enums.VonBisTyp vonBis)
         {
             //Defines the range of available months based on the lower and upper bound if the years are the same
-            if (SelectedBisJahr == SelectedVonJahr)
+            if (SelectedBisJahr == SelectedVonJahr && SelectedVonJahr != 0)
             {
                 if (vonBis == Enums.VonBisTyp.Bis)
                     if (SelectedBisMonat != 0)
