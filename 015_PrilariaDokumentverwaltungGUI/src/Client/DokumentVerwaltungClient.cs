@@ -110,17 +110,13 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
         public ElDok[] OeffneDokumentverwaltung(ElKontext kontext)
         {
             Init(GibKontext(kontext), StartPositionTyp.Liste, null);
-            var malWiederHergeben = GibAenderungen();
-
-            return malWiederHergeben;
+            return GibAenderungen();
         }
 
         public ElDok[] OeffneDokumentverwaltungMitDokumenten(ElKontext kontext, ElDok[] dokumente)
         {
             Init(GibKontext(kontext), StartPositionTyp.Liste, GibElDokumentArray(dokumente));
-            var malWiederHergeben = GibAenderungen();
-
-            return malWiederHergeben;
+            return GibAenderungen();
         }
 
         public ElDok[] ZeigeDetails(ElKontext kontext, ElDok dokument)
@@ -128,17 +124,13 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
             var doks = new[] { GibElDokument(dokument) };
 
             Init(GibKontext(kontext), StartPositionTyp.Details, doks);
-            var malWiederHergeben = GibAenderungen();
-
-            return malWiederHergeben;
+            return GibAenderungen();
         }
 
         public ElDok[] DateiHinzufuegen(ElKontext kontext)
         {
             Init(GibKontext(kontext), StartPositionTyp.Hinzu, null);
-            var malWiederHergeben = GibAenderungen();
-
-            return malWiederHergeben;
+            return GibAenderungen();
         }
 
         /// <summary>
