@@ -497,7 +497,7 @@ namespace Prilaria.Dokumentverwaltung.GUI
                 _structure.Sidebar.Visibility = Visibility.Collapsed;
                 // Sub-stage 1 is the file picker, 2 the scanner and 3 the camera. Any other value
                 // shows nothing in stage 2.
-                if (HinzuVM.UnterStufe == 1)
+                if (HinzuVM.UnterStufe == (int)HinzuVmEnumUnter.Oeffnen)
                 {
                     _structure.FullBlockHeading.Text = "Dokument von PC wählen";
                     if (_pfadeView == null)
@@ -508,7 +508,7 @@ namespace Prilaria.Dokumentverwaltung.GUI
                     _pfadeView.DataContext = HinzuVM;
                     _structure.FullContentArea.Children.Add(_pfadeView);
                 }
-                else if (HinzuVM.UnterStufe == 2)
+                else if (HinzuVM.UnterStufe == (int)HinzuVmEnumUnter.Scanner)
                 {
                     _structure.FullBlockHeading.Text = "Dokument scannen";
                     if (_scanView == null)
@@ -519,7 +519,7 @@ namespace Prilaria.Dokumentverwaltung.GUI
                     _scanView.DataContext = HinzuVM;
                     _structure.FullContentArea.Children.Add(_scanView);
                 }
-                else if (HinzuVM.UnterStufe == 3)
+                else if (HinzuVM.UnterStufe == (int)HinzuVmEnumUnter.Videoquelle)
                 {
                     _structure.FullBlockHeading.Text = "Dokument scannen";
                     if (_videoView == null)
