@@ -316,7 +316,6 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
         private void AktiviereDokumentAnzeige()
         {
             Text = null;
-            var docTyp = DokToShow.DokDat;
             try
             {
                 // Unlike the e-letter step, this lookup is guarded. A failing path resolution logs,
