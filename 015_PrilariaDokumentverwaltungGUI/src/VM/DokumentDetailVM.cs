@@ -410,9 +410,9 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
                     // that line's line break, so free text after the structured fields is kept. If
                     // "Menge=" is the last line with no line break after it, IndexOf returns -1,
                     // Substring throws, and the empty catch drops only this tail.
-                    var dstrx = DokToShow.DokText.Substring(DokToShow.DokText.IndexOf("Menge="));
-                    var bstr2 = dstrx.Substring(dstrx.IndexOf("\r\n"));
-                    this.Text += bstr2;
+                    var abMenge = DokToShow.DokText.Substring(DokToShow.DokText.IndexOf("Menge="));
+                    var nachMenge = abMenge.Substring(abMenge.IndexOf("\r\n"));
+                    this.Text += nachMenge;
                 }
             }
             catch (Exception)
