@@ -33,10 +33,10 @@ namespace Prilaria.Dokumentverwaltung.GUI.Converter
                             // skipped without renumbering.
                             for (int i = 1; i <= NrOfPictures; i++)
                             {
-                                string var = slProp.GetProperty("Bild" + i);
-                                if (var != null)
+                                string bild = slProp.GetProperty("Bild" + i);
+                                if (bild != null)
                                 {
-                                    result += var != null ? "Bild " + i + ": " + var + "\r\n" : string.Empty;
+                                    result += bild != null ? "Bild " + i + ": " + bild + "\r\n" : string.Empty;
                                 }
                             }
                             return result;
