@@ -26,8 +26,7 @@ public class ShortListMultiConverter : IMultiValueConverter
 
         try
         {
-            var b = values[2];
-            if (b is bool shortlist)
+            if (values[2] is bool shortlist)
             {
                 if (values[0] is IEnumerable<IheValueEnum> iheValueList)
                 {
