@@ -26,14 +26,14 @@ public class ShortListMultiConverter : IMultiValueConverter
 
         try
         {
-            if (values[2] is bool shortlist)
+            if (values[2] is bool volleListe)
             {
                 if (values[0] is IEnumerable<IheValueEnum> iheValueList)
                 {
                     if (values[1] is IEnumerable<IheValueEnum> shortIheValueList)
                     {
                         // With the bool true, the full list is shown.
-                        if (shortlist)
+                        if (volleListe)
                         {
                             var wantedList = iheValueList.ToList();
 
