@@ -67,9 +67,9 @@ namespace Prilaria.Dokumentverwaltung.GUI.Converter
                         }
                     }
                 }
-                if (val is ObservableCollection<Filter<SpeicherortTyp>> i)
+                if (val is ObservableCollection<Filter<SpeicherortTyp>> orte)
                 {
-                    foreach (var item in i)
+                    foreach (var item in orte)
                     {
                         if (item.Gesetzt)
                         {
@@ -89,25 +89,25 @@ namespace Prilaria.Dokumentverwaltung.GUI.Converter
                 }
                 // Single filters for date range, text and links are pushed without checking
                 // Gesetzt, so they are listed even when inactive.
-                if (val is Filter<Tuple<DateTime, DateTime>> l)
+                if (val is Filter<Tuple<DateTime, DateTime>> datum)
                 {
-                    stack.Push(l);
+                    stack.Push(datum);
                 }
                 if (val is Filter<string> str)
                 {
                     stack.Push(str);
                 }
-                if (val is Filter<List<string>> str1)
+                if (val is Filter<List<string>> links)
                 {
-                    stack.Push(str1);
+                    stack.Push(links);
                 }
-                if (val is ObservableCollection<Filter<string>> s6)
+                if (val is ObservableCollection<Filter<string>> elTypen)
                 {
-                    foreach (var str2 in s6)
+                    foreach (var elTyp in elTypen)
                     {
-                        if (str2.Gesetzt)
+                        if (elTyp.Gesetzt)
                         {
-                            stack.Push(str2);
+                            stack.Push(elTyp);
                         }
                     }
                 }
