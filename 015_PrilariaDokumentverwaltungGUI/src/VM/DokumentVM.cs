@@ -59,11 +59,10 @@ namespace Prilaria.Dokumentverwaltung.GUI.VM
             else
             {
                 // Non-image files are shown with the icon Windows associates with their type.
-                var vorschau = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(
+                this.DokumentVorschau = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(
                             System.Drawing.Icon.ExtractAssociatedIcon(DateiPfad)!.Handle,
                             System.Windows.Int32Rect.Empty,
                             System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                this.DokumentVorschau = vorschau;
             }
 
             this.RaisePropertyChanged(nameof(DokumentVorschau));
