@@ -484,7 +484,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
             }
         }
 
-        private void OnVerwaltungViewClosing(object se, System.ComponentModel.CancelEventArgs ear)
+        private void OnVerwaltungViewClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             bool willBeClosed = true;
             if (_verwaltungVM != null)
@@ -506,7 +506,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                     var actionResult = msgBx.Show(nachricht);
                     if (actionResult == DialogAntwortTyp.Abbrechen)
                     {
-                        ear.Cancel = true;
+                        e.Cancel = true;
                         willBeClosed = false;
                     }
                 }
@@ -530,7 +530,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                 var actionResult = msgBx.Show(nachricht);
                 if (actionResult == DialogAntwortTyp.Abbrechen)
                 {
-                    ear.Cancel = true;
+                    e.Cancel = true;
                     willBeClosed = false;
                 }
             }
