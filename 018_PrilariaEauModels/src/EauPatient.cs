@@ -51,7 +51,7 @@ namespace Prilaria.Eau.Models
         }
 
 
-        public Resource ToFhir()
+        public override Resource ToFhir()
         {
             var pati = new Hl7.Fhir.Model.Patient();
             pati.IdElement = new Id(Id.ToString());

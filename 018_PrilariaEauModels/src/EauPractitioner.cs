@@ -31,7 +31,7 @@ namespace Prilaria.Eau.Models
         }
 
 
-        public Resource ToFhir()
+        public override Resource ToFhir()
         {
             var pracr = new Hl7.Fhir.Model.Practitioner();
             pracr.Id = Id.ToString();

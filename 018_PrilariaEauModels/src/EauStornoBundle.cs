@@ -38,7 +38,7 @@ namespace Prilaria.Eau.Models
 
 
 
-        public Resource ToFhir()
+        public override Resource ToFhir()
         {
             var outbundle = new Hl7.Fhir.Model.Bundle();
             // The bundle's technical id is new on every call; only the identifier stays stable

@@ -46,7 +46,7 @@ namespace Prilaria.Eau.Models
         /// Erstellt eine FHIR Ressource
         /// </summary>
         /// <returns></returns>
-        public Resource ToFhir()
+        public override Resource ToFhir()
         {
             var outcomposition = new Hl7.Fhir.Model.Composition();
             outcomposition.Id = Id.ToString();
