@@ -33,9 +33,7 @@ namespace Prilaria.Eau.Models
                 foreach (var issue in operationOutCome.Issue)
                 {
                     var exIdentifier = issue.GetExtension("https://fhir.kbv.de/StructureDefinition/KBV_EX_EAU_health_insurance_Practitioner_Identifier");
-                    // The issue is expected to carry the identifier extension; without it
-                    // exIdentifier is null and this call throws.
-                    var exBundle = exIdentifier.GetExtension("Bundle-Identifier");
+                    var exBundle = exIdentifier?.GetExtension("Bundle-Identifier");
                     if (exBundle != null)
                     {
                         var bundleId = exBundle.Value as Identifier;
@@ -51,7 +49,7 @@ namespace Prilaria.Eau.Models
                         }
                     }
 
-                    var exMessage = exIdentifier.GetExtension("Message-ID");
+                    var exMessage = exIdentifier?.GetExtension("Message-ID");
                     if (exMessage != null)
                     {
                         var messageId = exMessage.Value as Identifier;
