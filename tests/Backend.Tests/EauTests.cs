@@ -116,6 +116,16 @@ namespace Backend.Tests
             Assert.Null(FhirHelper.ParseFehlernachricht(new FhirXmlSerializer().SerializeToString(oo)).Item1);
         }
 
+        // Receive: Fehlernachricht der Kasse (1.1.0), deren Issue keine Ursprungs-IDs trägt, gibt Code und Text
+        [Fact]
+        public void Receive_KassenfehlerOhneIdentifier()
+        {
+            var issue = new OperationOutcome.IssueComponent { Details = new CodeableConcept { Coding = { new Coding("https://fhir.kbv.de/CodeSystem/KBV_CS_SFHIR_EAU_AU_ERROR_KASSE", "101", "falsch") } } };
+            var oo = new OperationOutcome { Meta = new Meta { Profile = new[] { "https://fhir.kbv.de/StructureDefinition/KBV_PR_EAU_health_insurance_Practitioner|1.1.0" } }, Issue = { issue } };
+
+            Assert.Equal(("101", "falsch", (string)null, (string)null), FhirHelper.ParseFehlernachricht(new FhirXmlSerializer().SerializeToString(oo)));
+        }
+
         // SendEaus: KIM-Mail der eAU und des Stornos, wie EauViewModel sie baut, gelesen wie ReceiveViewModel (Typ, Anhang am Content-Description)
         [Fact]
         public void SendEau_KimMailGelesen()
