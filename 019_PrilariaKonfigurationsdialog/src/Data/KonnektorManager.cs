@@ -204,18 +204,18 @@ namespace Prilaria.Konfigurationsdialog.Data
                     ClientId = konnektor.ClientID,
 
                 };
-                // Authentisierung.Keine is 0, so Keine maps to KeinTls and TLS maps back to
-                // ServerTlsClientTls, not to the type originally read.
-                neuerKonnektor.ServicesVerbindung = (int)konnektor.ServicesVerbindung == 0 ? TiVerbindungTyp.KeinTls : TiVerbindungTyp.ServerTlsClientTls;
+                // Keine maps to KeinTls and TLS maps back to ServerTlsClientTls, not to the type
+                // originally read.
+                neuerKonnektor.ServicesVerbindung = konnektor.ServicesVerbindung == Authentisierung.Keine ? TiVerbindungTyp.KeinTls : TiVerbindungTyp.ServerTlsClientTls;
                 // The certificate path is kept only when the services connection uses TLS,
                 // otherwise it is cleared.
                 neuerKonnektor.ServerZertifikatPfad = konnektor.ServicesVerbindung == Authentisierung.TlsServerUndClient ? konnektor.ServerZertifikatPfad : string.Empty;
 
-                neuerKonnektor.ServiceDienstVerbindung = (int)konnektor.ServiceDienstVerbindung == 0 ? TiVerbindungTyp.KeinTls : TiVerbindungTyp.ServerTlsClientTls;
+                neuerKonnektor.ServiceDienstVerbindung = konnektor.ServiceDienstVerbindung == Authentisierung.Keine ? TiVerbindungTyp.KeinTls : TiVerbindungTyp.ServerTlsClientTls;
                 // Ports are saved as 0 when the value is null or the service connection is Keine;
                 // for example TLS with TlsPort 443 keeps 443, Keine with 443 saves 0.
-                neuerKonnektor.TlsPort = konnektor.TlsPort.HasValue && (int)konnektor.ServiceDienstVerbindung != 0 ? konnektor.TlsPort.Value : 0;
-                neuerKonnektor.ServiceDienstPort = konnektor.ServiceDienstPort.HasValue && (int)konnektor.ServiceDienstVerbindung != 0 ? konnektor.ServiceDienstPort.Value : 0;
+                neuerKonnektor.TlsPort = konnektor.TlsPort.HasValue && konnektor.ServiceDienstVerbindung != Authentisierung.Keine ? konnektor.TlsPort.Value : 0;
+                neuerKonnektor.ServiceDienstPort = konnektor.ServiceDienstPort.HasValue && konnektor.ServiceDienstVerbindung != Authentisierung.Keine ? konnektor.ServiceDienstPort.Value : 0;
 
                 neuerKonnektor.BenutzenKomfortSignatur = konnektor.BenutzenKomfortSignatur;
                 neuerKonnektor.Name = konnektor.Name;
