@@ -300,7 +300,7 @@ namespace Prilaria.Eau
             patient.HatPostfach = false;
             patient.Nachname = kopf["Kopf_Name"];
             patient.Namenszusatz = more["Pat_NZusatz"];
-            //#41288 eGk Adresse hat Vorrang vor der Adresse im comHap
+            //eGk Adresse hat Vorrang vor der Adresse im comHap
             if (!string.IsNullOrEmpty(more["eGK_Str"]))
             {
                 patient.Anschriftenzusatz = more["eGK_Zusatz"];
