@@ -564,12 +564,12 @@ namespace Prilaria.Eau
         /// </summary>
         public void LadeKarten()
         {
-            var ctd = new TiAdapterClient(_kontext.ElPfad, _kontext.Station);
+            var tia = new TiAdapterClient(_kontext.ElPfad, _kontext.Station);
             try
             {
-                ctd.Init(_kontext.Mandant);
-                var karten = ctd.GibAlleKarten();
-                var terminals = ctd.GibAlleTerminals();
+                tia.Init(_kontext.Mandant);
+                var karten = tia.GibAlleKarten();
+                var terminals = tia.GibAlleTerminals();
 
                 var hbas = karten.Where(k => k.Typ == KarteTyp.Hba);
                 var smcbs = karten.Where(k => k.Typ == KarteTyp.Smcb);
