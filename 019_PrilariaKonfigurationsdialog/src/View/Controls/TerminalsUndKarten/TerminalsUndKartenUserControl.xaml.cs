@@ -282,10 +282,10 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
                             default:
                                 {
                                     var usedPinArt = auswahl == MessageBoxResult.Yes ? PinArtTyp.Ch : PinArtTyp.AmtsRep;
-                                    var frageNeuePintypCast = XceedMessagebox.MessageboxMitEntscheidung("Möchten Sie im Anschluss gleich eine neue PIN vergeben?", "Entsperrungsvorgang", "Ja, neue PIN vergeben", "Nein, keine neue PIN vergeben", "Abbrechen");
-                                    if (frageNeuePintypCast != MessageBoxResult.Cancel)
+                                    var frageNeuePinEgk = XceedMessagebox.MessageboxMitEntscheidung("Möchten Sie im Anschluss gleich eine neue PIN vergeben?", "Entsperrungsvorgang", "Ja, neue PIN vergeben", "Nein, keine neue PIN vergeben", "Abbrechen");
+                                    if (frageNeuePinEgk != MessageBoxResult.Cancel)
                                     {
-                                        pinErgebnis = _terminalsUndKartenViewModel.EntsperrenKarte(usedPinArt, frageNeuePintypCast == MessageBoxResult.Yes);
+                                        pinErgebnis = _terminalsUndKartenViewModel.EntsperrenKarte(usedPinArt, frageNeuePinEgk == MessageBoxResult.Yes);
                                     }
                                     break;
                                 }
