@@ -17,8 +17,8 @@ namespace Prilaria.Eau
         /// </summary>
         public static (string, string, string, string) ParseFehlernachricht(string xml)
         {
-            FhirXmlParser fhirJsonParser = new FhirXmlParser();
-            var or = fhirJsonParser.Parse<OperationOutcome>(xml);
+            FhirXmlParser fhirXmlParser = new FhirXmlParser();
+            var or = fhirXmlParser.Parse<OperationOutcome>(xml);
             // The profile must match including its version suffix. The two versions differ only in
             // the code system used for the error code.
             if (or.Meta.Profile.Any(p => p == "https://fhir.kbv.de/StructureDefinition/KBV_PR_EAU_health_insurance_Practitioner|1.0.2"))

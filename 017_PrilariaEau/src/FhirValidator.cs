@@ -59,9 +59,9 @@ namespace Prilaria.Eau
             ergebnis = "Valide";
             try
             {
-                FhirXmlParser fhirJsonParser = new FhirXmlParser();
+                FhirXmlParser fhirXmlParser = new FhirXmlParser();
                 Bundle bundle = null;
-                bundle = fhirJsonParser.Parse<Bundle>(eau);
+                bundle = fhirXmlParser.Parse<Bundle>(eau);
 
                 var result = _validator.Value.Validate(bundle);
                 var r = (result.Errors > 0 || result.Fatals > 0);
