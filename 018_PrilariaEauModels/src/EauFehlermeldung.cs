@@ -68,10 +68,8 @@ namespace Prilaria.Eau.Models
                     {
                         if (coding.System == "https://fhir.kbv.de/CodeSystem/KBV_CS_SFHIR_EAU_AU_ERROR_KASSE")
                         {
-                            var code = coding.Code;
-                            var display = coding.Display;
-                            objekt.Code = code;
-                            objekt.Display = display;
+                            objekt.Code = coding.Code;
+                            objekt.Display = coding.Display;
                         }
                     }
                 }
