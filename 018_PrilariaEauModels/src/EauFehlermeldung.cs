@@ -24,8 +24,8 @@ namespace Prilaria.Eau.Models
         public static EauFehlermeldung Parse(string xml)
         {
             var objekt = new EauFehlermeldung();
-            var FhirXmlParser = new FhirXmlParser();
-            var operationOutCome = FhirXmlParser.Parse<OperationOutcome>(xml);
+            var fhirXmlParser = new FhirXmlParser();
+            var operationOutCome = fhirXmlParser.Parse<OperationOutcome>(xml);
             // Only replies declaring this exact profile and version are read; any other reply
             // returns an object with every field null.
             if (operationOutCome.Meta.Profile.Any(p => p == "https://fhir.kbv.de/StructureDefinition/KBV_PR_EAU_health_insurance_Practitioner|1.1.0"))

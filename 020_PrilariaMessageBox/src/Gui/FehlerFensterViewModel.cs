@@ -131,10 +131,10 @@ namespace Prilaria.MessageBox.Gui
 
 				// The handlers are attached before Start so that events raised from Start reach
 				// them.
-				TastenTimer TastenTimer = new TastenTimer();
-				TastenTimer.TastenTimerSekundenTick += TastenSekundenTickEvent;
-				TastenTimer.TastenTimerAbgelaufen += TastenTimerAbgelaufenEvent;
-				TastenTimer.Start(tastenFreischaltenZeit);
+				TastenTimer tastenTimer = new TastenTimer();
+				tastenTimer.TastenTimerSekundenTick += TastenSekundenTickEvent;
+				tastenTimer.TastenTimerAbgelaufen += TastenTimerAbgelaufenEvent;
+				tastenTimer.Start(tastenFreischaltenZeit);
 			}
 			else
 			{
