@@ -203,11 +203,11 @@ namespace Prilaria.TiAdapter {
                 "POP3-Port-FD = " + Pop3PortFd.ToString() + System.Environment.NewLine +
                 "SMTP-Port-FD = " + SmtpPortFd.ToString() + System.Environment.NewLine +
                 "Management-Port-FD = " + ManagementPortFd.ToString() + System.Environment.NewLine +
-                "CM-Passwort = " + ClientModulZertifikatPasswort + System.Environment.NewLine +
+                "CM-Passwort = " + (string.IsNullOrEmpty(ClientModulZertifikatPasswort) ? "" : "********") + System.Environment.NewLine +
                 "NutzenGrosseDateien = " + NutzenGrosseDateien.ToString() + System.Environment.NewLine +
                 "IstIbmModul = " + IstIbmModul.ToString() + System.Environment.NewLine +
                 "KimVersion = " + KimVersion.ToString() + System.Environment.NewLine +
-                "Master-Passwort = " + MasterPasswort + System.Environment.NewLine +
+                "Master-Passwort = " + (string.IsNullOrEmpty(MasterPasswort) ? "" : "********") + System.Environment.NewLine +
                 "IPv4-Adresse = " + IpAdresse;
         }
     }
