@@ -72,7 +72,7 @@ namespace Prilaria.TiAdapter {
                 "Arbeitsplatz = " + Arbeitsplatz + System.Environment.NewLine +
                 "IPv4 Arbeitsplatz = " + ArbeitsplatzIpv4 + System.Environment.NewLine +
                 "Zertifikat-Pfad = " + ZertifikatPfad + System.Environment.NewLine +
-                "Zertifikat-Passwort = " + ZertifikatPasswort + System.Environment.NewLine +
+                "Zertifikat-Passwort = " + (string.IsNullOrEmpty(ZertifikatPasswort) ? "" : "********") + System.Environment.NewLine +
                 "Port = " + Port.ToString() + System.Environment.NewLine +
                 "Verbindung = " + Hilfsfunktionen.GibVerbindungstypNamen(Verbindung);
         }
