@@ -19,5 +19,15 @@ namespace Backend.Tests
             // ueber Neujahr hinweg
             Assert.Equal(new DateTime(2025, 1, 2), new DateTime(2024, 12, 31).AddWorkdays(1, 0, false));
         }
+
+        [Fact]
+        public void ToPassedTimeString_CountsWholeDaysWhenNowHasATimeOfDay()
+        {
+            // "now" in the morning of Mi 15.05.2024; a date two days ahead is "übermorgen", not "in 0 Monaten"
+            var jetzt = new DateTime(2024, 5, 15, 10, 30, 0);
+            Assert.Equal("übermorgen", new DateTime(2024, 5, 17).ToPassedTimeString(jetzt));
+            Assert.Equal("morgen", new DateTime(2024, 5, 16).ToPassedTimeString(jetzt));
+            Assert.Equal("in 5 Tagen", new DateTime(2024, 5, 20).ToPassedTimeString(jetzt));
+        }
     }
 }
