@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
@@ -71,6 +72,18 @@ namespace Backend.Tests
             Assert.NotEqual("Konnektor-Pw1", gespeichert);
             Assert.Equal("Konnektor-Pw1", Hilfsfunktionen.EntschluesselnPasswort(gespeichert));
             Assert.Equal("", Hilfsfunktionen.EntschluesselnPasswort(""));
+        }
+
+        [Fact]
+        public void ZertifikatPfad_BleibtBeimZurueckschreibenRelativZumElPfad()
+        {
+            // As ElDaten reads a stored certificate path (PfadMitElPfad) and writes it back (PfadOhneElPfad),
+            // with the Elwin folder given with its closing separator.
+            string elPfad = Path.Combine(Path.GetTempPath(), "Elwin") + Path.DirectorySeparatorChar;
+            string gespeichert = Path.Combine("TI", "konnektor.pem");
+            string voll = Hilfsfunktionen.PfadMitElPfad(gespeichert, elPfad);
+            Assert.Equal(gespeichert, Hilfsfunktionen.PfadOhneElPfad(voll, elPfad));
+            Assert.Equal(gespeichert, Hilfsfunktionen.PfadOhneElPfad(voll, elPfad.TrimEnd(Path.DirectorySeparatorChar)));
         }
 
         const string Soap = "<s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/' xmlns:c='http://ws.gematik.de/conn/ConnectorCommon/v5.0'" +
