@@ -121,6 +121,24 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void KonnektorDienste_UnterDerMindestversionWerdenNichtUebernommen()
+        {
+            // The service directory of the Konnektor stand-in names its services as "EventService", "PHRService" (1.3.0
+            // and 2.0.1); a minimum of 3.0.0 for the PHRService leaves it out, the other services are taken.
+            using (var konnektor = new KonnektorServer.KonnektorServer())
+            {
+                int port = KonnektorAttrappe.FreierPort();
+                konnektor.Starten(port);
+                var dienste = new TiDienstVerwaltung(new Konnektor { Url = "127.0.0.1", ServiceDienstPort = port }, "WP1", "M1");
+                dienste.HinzufuegenErforderlicherDienst("PHRService", "3.0.0");
+                new TiDaten(dienste, null, new KonnektorClient()).GibKonnektorDienste();
+
+                Assert.Equal(new Version(0, 0, 0), dienste.GibDienstVersion("PHRService"));
+                Assert.Equal(new Version(7, 2, 0), dienste.GibDienstVersion("EventService"));
+            }
+        }
+
+        [Fact]
         public void VerifizierenDokument_CmsSignaturMitUnterzeichner()
         {
             // As 008's "Signatur prüfen" on a received eArztbrief, against the Konnektor stand-in: the HBA signs the letter
