@@ -153,7 +153,7 @@ namespace Prilaria.TiAdapter.Daten
       if (_dienste.ContainsKey(dienstName))
       {
         Version osDe = _dienste[dienstName].DienstVersion;
-        dEr = new Version(osDe.Major, osDe.Minor, osDe.Build);
+        dEr = new Version(osDe.Major, osDe.Minor, Math.Max(osDe.Build, 0));
       }
       else
       {
