@@ -148,20 +148,20 @@ namespace Prilaria.TiAdapter.Daten
     {
       // Lowercased and trimmed so it matches the keys used for stored services.
       dienstName = dienstName.ToLower().Trim();
-      Version dEr;
+      Version ergebnis;
       
       if (_dienste.ContainsKey(dienstName))
       {
-        Version osDe = _dienste[dienstName].DienstVersion;
-        dEr = new Version(osDe.Major, osDe.Minor, Math.Max(osDe.Build, 0));
+        Version version = _dienste[dienstName].DienstVersion;
+        ergebnis = new Version(version.Major, version.Minor, Math.Max(version.Build, 0));
       }
       else
       {
         // An unknown service gives 0.0.0, which compares lower than any real version.
-        dEr = new Version(0, 0, 0);
+        ergebnis = new Version(0, 0, 0);
       }
 
-      return dEr;
+      return ergebnis;
     }
 
     /// <summary>
