@@ -458,6 +458,7 @@ namespace x.common.WPF.Controls
             }
             else
             {
+                BeginAnimation(VerticalOffsetProperty, null);
                 SetCurrentValue(VerticalOffsetProperty, (double)index);
             }
         }
