@@ -100,6 +100,7 @@ namespace x.common.WPF.Controls
 				}
 				else
 				{
+					_containingScrollViewer.BeginAnimation(AdvancedScrollViewer.BindableVerticalOffsetProperty, null);
 					_containingScrollViewer.ScrollToVerticalOffset(yOffset);
 				}
 			}
