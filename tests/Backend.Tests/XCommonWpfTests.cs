@@ -42,6 +42,23 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void UndoManager_CompositeActionAppendedAfterUndo_ClearsRedo()
+        {
+            var undo = new UndoManager();
+            int x = 0, y = 0;
+            undo.DoWithUndo(() => x = 1, () => x = 0, "x");
+            undo.DoWithUndo(() => y = 1, () => y = 0, "y");
+            undo.Undo();
+            using (undo.StartCompositeAction("x2", true))
+            {
+                undo.DoWithUndo(() => x = 2, () => x = 1, "x2");
+            }
+            Assert.False(undo.RedoCommand.Executable);
+            undo.Redo();
+            Assert.Equal((2, 0), (x, y));
+        }
+
+        [Fact]
         public void ExtendedValidatedProperty_ShowsImmediateErrorsWhileTypingAndFinalErrorsAfter()
         {
             var property = new ExtendedValidatedProperty<string>(new DateValidator());
