@@ -74,6 +74,15 @@ namespace Backend.Tests
             Assert.Equal(new[] { "2023 ist kein Schaltjahr." }, property.ValidationErrors);
         }
 
+        [Fact]
+        public void DateValidator_FourDigitsAreCheckedAsDayAndMonth()
+        {
+            var validator = new DateValidator();
+            Assert.Empty(validator.GetValueValidationErrors("0102"));
+            Assert.Equal(new[] { "Der Monat darf maximal 12 sein.", "Der Tag darf maximal 31 sein." },
+                validator.GetValueValidationErrors("3213"));
+        }
+
         private class Node : VirtualizingTreeViewItemViewModelBase
         {
             public Node(IList list, int indentation) : base(list, indentation, true, false) { }
