@@ -25,48 +25,48 @@ namespace x.common.WPF.Controls
   {
     public static readonly DependencyProperty TextProperty =
       DependencyProperty.Register(nameof (Text), typeof (string), typeof (ConstrainedTextBlock),
-        (PropertyMetadata) new UIPropertyMetadata((PropertyChangedCallback) null));
+        new UIPropertyMetadata((PropertyChangedCallback) null));
 
     public static readonly DependencyProperty InlineSourceProperty = DependencyProperty.Register("InlineSource",
       typeof (IEnumerable<Inline>), typeof (ConstrainedTextBlock),
-      (PropertyMetadata) new UIPropertyMetadata((object) null, new PropertyChangedCallback(InlineSourceChanged)));
+      new UIPropertyMetadata(null, new PropertyChangedCallback(InlineSourceChanged)));
 
     public static readonly DependencyProperty WindowMessageProperty = DependencyProperty.Register(nameof (WindowMessage),
-      typeof (string), typeof (ConstrainedTextBlock), (PropertyMetadata) new UIPropertyMetadata((object) string.Empty));
+      typeof (string), typeof (ConstrainedTextBlock), new UIPropertyMetadata(string.Empty));
 
     public static readonly DependencyProperty WindowTitleProperty = DependencyProperty.Register(nameof (WindowTitle),
       typeof (string), typeof (ConstrainedTextBlock),
-      (PropertyMetadata) new UIPropertyMetadata((object) "Vollständiger Text"));
+      new UIPropertyMetadata("Vollständiger Text"));
 
     public static readonly DependencyProperty WindowDefaultWidthProperty =
       DependencyProperty.Register(nameof (WindowDefaultWidth), typeof (double), typeof (ConstrainedTextBlock),
-        new PropertyMetadata((object) 900.0));
+        new PropertyMetadata(900.0));
 
     public static readonly DependencyProperty WindowAutomationIdProperty = DependencyProperty.Register(
       nameof (WindowAutomationId), typeof (string), typeof (ConstrainedTextBlock),
-      new PropertyMetadata((object) "CompleteTextWindow"));
+      new PropertyMetadata("CompleteTextWindow"));
 
     public static readonly DependencyProperty WindowMaxWidthProperty = DependencyProperty.Register(
       nameof (WindowMaxWidth), typeof (double?), typeof (ConstrainedTextBlock), new PropertyMetadata((PropertyChangedCallback) null));
 
     public static readonly DependencyProperty IsHyphenationEnabledProperty = DependencyProperty.Register(
       nameof (IsHyphenationEnabled), typeof (bool), typeof (ConstrainedTextBlock),
-      (PropertyMetadata) new UIPropertyMetadata((object) false));
+      new UIPropertyMetadata(false));
 
     public static readonly DependencyProperty MoreCommandProperty = DependencyProperty.Register(
       nameof (MoreCommand), typeof (ICommand), typeof (ConstrainedTextBlock),
-      (PropertyMetadata) new UIPropertyMetadata((object) null));
+      new UIPropertyMetadata((object) null));
 
     public static readonly DependencyProperty HasToShowAlwaysMoreLinkProperty = DependencyProperty.Register(
-      nameof (HasToShowAlwaysMoreLink), typeof (bool), typeof (ConstrainedTextBlock), new PropertyMetadata((object) false,
+      nameof (HasToShowAlwaysMoreLink), typeof (bool), typeof (ConstrainedTextBlock), new PropertyMetadata(false,
         new PropertyChangedCallback(HasToShowAlwaysMoreLinkChanged)));
 
     /// <summary>
     /// Turning the tooltip on or off takes effect at once, without waiting for a size change.
     /// </summary>
     public static readonly DependencyProperty HasToolTipProperty = DependencyProperty.Register(nameof (HasToolTip),
-      typeof (bool), typeof (ConstrainedTextBlock), new PropertyMetadata((object) true,
-        (PropertyChangedCallback) ((o, e) => ((ConstrainedTextBlock) o).UpdateLinkAndToolTip())));
+      typeof (bool), typeof (ConstrainedTextBlock), new PropertyMetadata(true,
+        (o, e) => ((ConstrainedTextBlock) o).UpdateLinkAndToolTip()));
 
     private AutomationValueTextBlock _textBlock;
     private TextBlock _measureTextBlock;
@@ -76,72 +76,72 @@ namespace x.common.WPF.Controls
     private TextBlock _tipBlock;
 
     static ConstrainedTextBlock() => DefaultStyleKeyProperty.OverrideMetadata(typeof (ConstrainedTextBlock),
-      (PropertyMetadata) new FrameworkPropertyMetadata((object) typeof (ConstrainedTextBlock)));
+      new FrameworkPropertyMetadata(typeof (ConstrainedTextBlock)));
 
     public string Text
     {
       get => (string) this.GetValue(ConstrainedTextBlock.TextProperty);
-      set => this.SetValue(ConstrainedTextBlock.TextProperty, (object) value);
+      set => this.SetValue(ConstrainedTextBlock.TextProperty, value);
     }
 
     public IEnumerable<Inline> InlineSource
     {
       get => (IEnumerable<Inline>) this.GetValue(ConstrainedTextBlock.InlineSourceProperty);
-      set => this.SetValue(ConstrainedTextBlock.InlineSourceProperty, (object) value);
+      set => this.SetValue(ConstrainedTextBlock.InlineSourceProperty, value);
     }
 
     public string WindowMessage
     {
       get => (string) this.GetValue(ConstrainedTextBlock.WindowMessageProperty);
-      set => this.SetValue(ConstrainedTextBlock.WindowMessageProperty, (object) value);
+      set => this.SetValue(ConstrainedTextBlock.WindowMessageProperty, value);
     }
 
     public string WindowTitle
     {
       get => (string) this.GetValue(ConstrainedTextBlock.WindowTitleProperty);
-      set => this.SetValue(ConstrainedTextBlock.WindowTitleProperty, (object) value);
+      set => this.SetValue(ConstrainedTextBlock.WindowTitleProperty, value);
     }
 
     public double WindowDefaultWidth
     {
       get => (double) this.GetValue(ConstrainedTextBlock.WindowDefaultWidthProperty);
-      set => this.SetValue(ConstrainedTextBlock.WindowDefaultWidthProperty, (object) value);
+      set => this.SetValue(ConstrainedTextBlock.WindowDefaultWidthProperty, value);
     }
 
     public string WindowAutomationId
     {
       get => (string) this.GetValue(ConstrainedTextBlock.WindowAutomationIdProperty);
-      set => this.SetValue(ConstrainedTextBlock.WindowAutomationIdProperty, (object) value);
+      set => this.SetValue(ConstrainedTextBlock.WindowAutomationIdProperty, value);
     }
 
     public double? WindowMaxWidth
     {
       get => (double?) this.GetValue(ConstrainedTextBlock.WindowMaxWidthProperty);
-      set => this.SetValue(ConstrainedTextBlock.WindowMaxWidthProperty, (object) value);
+      set => this.SetValue(ConstrainedTextBlock.WindowMaxWidthProperty, value);
     }
 
     public bool IsHyphenationEnabled
     {
       get => (bool) this.GetValue(ConstrainedTextBlock.IsHyphenationEnabledProperty);
-      set => this.SetValue(ConstrainedTextBlock.IsHyphenationEnabledProperty, (object) value);
+      set => this.SetValue(ConstrainedTextBlock.IsHyphenationEnabledProperty, value);
     }
 
     public ICommand MoreCommand
     {
       get => (ICommand) this.GetValue(ConstrainedTextBlock.MoreCommandProperty);
-      set => this.SetValue(ConstrainedTextBlock.MoreCommandProperty, (object) value);
+      set => this.SetValue(ConstrainedTextBlock.MoreCommandProperty, value);
     }
 
     public bool HasToShowAlwaysMoreLink
     {
       get => (bool) this.GetValue(ConstrainedTextBlock.HasToShowAlwaysMoreLinkProperty);
-      set => this.SetValue(ConstrainedTextBlock.HasToShowAlwaysMoreLinkProperty, (object) value);
+      set => this.SetValue(ConstrainedTextBlock.HasToShowAlwaysMoreLinkProperty, value);
     }
 
     public bool HasToolTip
     {
       get => (bool) this.GetValue(ConstrainedTextBlock.HasToolTipProperty);
-      set => this.SetValue(ConstrainedTextBlock.HasToolTipProperty, (object) value);
+      set => this.SetValue(ConstrainedTextBlock.HasToolTipProperty, value);
     }
 
     public override void OnApplyTemplate()
@@ -170,9 +170,9 @@ namespace x.common.WPF.Controls
     {
       // A MoreCommand replaces the built-in dialog and is executed with a null parameter.
       if (this.MoreCommand != null)
-        this.MoreCommand.Execute((object) null);
+        this.MoreCommand.Execute(null);
       else
-        x.common.WPF.Dialogs.TextDisplayDialogInternal.Show(Window.GetWindow((DependencyObject) this), this.WindowMessage, this.Text,
+        x.common.WPF.Dialogs.TextDisplayDialogInternal.Show(Window.GetWindow(this), this.WindowMessage, this.Text,
           this.WindowTitle, this.InlineSource, this.WindowDefaultWidth, this.WindowMaxWidth, this.WindowAutomationId,
           false);
     }
@@ -194,7 +194,7 @@ namespace x.common.WPF.Controls
         // The link gets its own tooltip only when the text tooltip is off, so two tooltips never
         // show at once.
         if (this._hyperlinkButton != null)
-          this._hyperlinkButton.ToolTip = this.HasToolTip ? (object) null : (object) "Weitere Informationen anzeigen";
+          this._hyperlinkButton.ToolTip = this.HasToolTip ? null : "Weitere Informationen anzeigen";
         this.SetToolTip();
         this._linkPanel.Visibility = Visibility.Visible;
         this._linkBackground.Visibility = Visibility.Visible;
@@ -202,14 +202,14 @@ namespace x.common.WPF.Controls
       else
       {
         this._textBlock.UseValueAsHelpText = false;
-        this.ToolTip = (object) null;
+        this.ToolTip = null;
         // Dropping the cached tip block makes the next overflow build it again from the current
         // Text or InlineSource.
-        this._tipBlock = (TextBlock) null;
+        this._tipBlock = null;
         if (!this.HasToShowAlwaysMoreLink)
         {
           if (this._hyperlinkButton != null)
-            this._hyperlinkButton.ToolTip = (object) null;
+            this._hyperlinkButton.ToolTip = null;
           this._linkPanel.Visibility = Visibility.Hidden;
           this._linkBackground.Visibility = Visibility.Hidden;
         }
@@ -217,7 +217,7 @@ namespace x.common.WPF.Controls
         {
           // With the link forced on, it stays visible even when all the text fits.
           if (this._hyperlinkButton != null)
-            this._hyperlinkButton.ToolTip = (object) "Weitere Informationen anzeigen";
+            this._hyperlinkButton.ToolTip = "Weitere Informationen anzeigen";
           this._linkPanel.Visibility = Visibility.Visible;
           this._linkBackground.Visibility = this.InlineSource == null ? Visibility.Visible : Visibility.Hidden;
         }
@@ -232,15 +232,15 @@ namespace x.common.WPF.Controls
         {
           this._tipBlock = new TextBlock();
           if (this.InlineSource == null)
-            this._tipBlock.SetBinding(TextBlock.TextProperty, (BindingBase) new Binding("Text"){Source = (object) this});
+            this._tipBlock.SetBinding(TextBlock.TextProperty, new Binding("Text"){Source = this});
           else
-            this._tipBlock.Inlines.AddRange((System.Collections.IEnumerable) InlineHelper.CloneInlines(this.InlineSource));
+            this._tipBlock.Inlines.AddRange(InlineHelper.CloneInlines(this.InlineSource));
           this._tipBlock.TextWrapping = TextWrapping.Wrap;
           this._tipBlock.TextTrimming = TextTrimming.CharacterEllipsis;
           // A very long text is cut off with an ellipsis at this height instead of growing the
           // tooltip without limit.
           this._tipBlock.MaxHeight = 300.0;
-          this.ToolTip = (object) this._tipBlock;
+          this.ToolTip = this._tipBlock;
         }
         // Runs on every size change, so the tooltip wraps at the current width of the displayed
         // text.
@@ -248,8 +248,8 @@ namespace x.common.WPF.Controls
       }
       else
       {
-        this.ToolTip = (object) null;
-        this._tipBlock = (TextBlock) null;
+        this.ToolTip = null;
+        this._tipBlock = null;
       }
     }
 
@@ -270,47 +270,47 @@ namespace x.common.WPF.Controls
       {
         // Removes any binding on Text first, because setting Text on a TextBlock replaces its
         // inlines.
-        BindingOperations.ClearBinding((DependencyObject) this._textBlock, TextBlock.TextProperty);
+        BindingOperations.ClearBinding(this._textBlock, TextBlock.TextProperty);
         this._textBlock.Inlines.Clear();
         if (this.InlineSource != null)
         {
-          this._textBlock.Inlines.AddRange((System.Collections.IEnumerable) InlineHelper.CloneInlines(this.InlineSource));
+          this._textBlock.Inlines.AddRange(InlineHelper.CloneInlines(this.InlineSource));
           // The trailing run is transparent here but visible in the measure block, so both blocks
           // wrap the same characters and their heights stay comparable.
           if (this.HasToShowAlwaysMoreLink)
-            this._textBlock.Inlines.Add((Inline) new Run("  mehr...")
+            this._textBlock.Inlines.Add(new Run("  mehr...")
             {
-              Foreground = (Brush) Brushes.Transparent
+              Foreground = Brushes.Transparent
             });
         }
         else
-          this._textBlock.SetBinding(TextBlock.TextProperty, (BindingBase) new Binding("Text"){Source = (object) this});
+          this._textBlock.SetBinding(TextBlock.TextProperty, new Binding("Text"){Source = this});
       }
       if (this._measureTextBlock != null)
       {
-        BindingOperations.ClearBinding((DependencyObject) this._measureTextBlock, TextBlock.TextProperty);
+        BindingOperations.ClearBinding(this._measureTextBlock, TextBlock.TextProperty);
         this._measureTextBlock.Inlines.Clear();
         if (this.InlineSource != null)
         {
-          this._measureTextBlock.Inlines.AddRange((System.Collections.IEnumerable) InlineHelper.CloneInlines(this.InlineSource));
+          this._measureTextBlock.Inlines.AddRange(InlineHelper.CloneInlines(this.InlineSource));
           if (this.HasToShowAlwaysMoreLink)
-            this._measureTextBlock.Inlines.Add((Inline) new Run("  mehr..."));
+            this._measureTextBlock.Inlines.Add(new Run("  mehr..."));
         }
         else
-          this._measureTextBlock.SetBinding(TextBlock.TextProperty, (BindingBase) new Binding("Text"){Source = (object) this});
+          this._measureTextBlock.SetBinding(TextBlock.TextProperty, new Binding("Text"){Source = this});
       }
       // The tip block exists only while the text overflows with the tooltip on, so otherwise there
       // is nothing to update.
       if (this._tipBlock == null)
         return;
-      BindingOperations.ClearBinding((DependencyObject) this._tipBlock, TextBlock.TextProperty);
+      BindingOperations.ClearBinding(this._tipBlock, TextBlock.TextProperty);
       this._tipBlock.Inlines.Clear();
       if (this.InlineSource == null)
       {
-        this._tipBlock.SetBinding(TextBlock.TextProperty, (BindingBase) new Binding("Text"){Source = (object) this});
+        this._tipBlock.SetBinding(TextBlock.TextProperty, new Binding("Text"){Source = this});
         return;
       }
-      this._tipBlock.Inlines.AddRange((System.Collections.IEnumerable) InlineHelper.CloneInlines(this.InlineSource));
+      this._tipBlock.Inlines.AddRange(InlineHelper.CloneInlines(this.InlineSource));
     }
   }
 }
