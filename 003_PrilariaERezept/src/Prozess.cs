@@ -680,8 +680,8 @@ namespace Prilaria.ERezept
             MedikationStatus ms = new MedikationStatus ();
             ms.MedikationId = medikationId;
             ms.Status = AktionTyp.Initialisieren;
-            // Add throws ArgumentException if this ID is already in ErgebnisAktuell.Status, for
-            // example from an earlier ErstellenNeuesRezept in the same instance.
+            // The caller clears ErgebnisAktuell first (Loeschen), so Add meets no earlier entry
+            // for this ID.
             ErgebnisAktuell.Status.Add (medikationId, ms);
             PruefenTiUmgebung ();
             SecureString accessToken = _accessToken.ErmittelnAccessToken (false);

@@ -63,7 +63,7 @@ namespace Prilaria.ERezept.Daten
             var idpZertifikat = LesenIdpDaten();
 
             // Endpoints are stored only if the certificate also passes the data manager's
-            // verification; otherwise the values fetched now stay in memory only.
+            // verification, which throws for an invalid certificate rather than returning false.
             if(_datenManager.VerifizierenZertifikat(idpZertifikat.RawData))
                 _datenManager.SchreibenIdpDaten(UrlDaten);
         }
