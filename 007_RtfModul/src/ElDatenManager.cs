@@ -138,7 +138,7 @@ namespace RtfModul
                 }
 
                 // Kv-Bereich bestimmen
-                var quartal = (int)Math.Ceiling(((double)DateTime.Now.Month) / 3.0);
+                var quartal = (int)Math.Ceiling(DateTime.Now.Month / 3.0);
                 var jahr = DateTime.Now.Year;
                 bool verzeichnisFound = false;
                 var verzeichnisName = "";
