@@ -71,7 +71,7 @@ namespace Prilaria.Dokumentverwaltung.DataClasses
             var typPath = IHEXDStypeCode.GetValue("PATH", "1.3.6.1.4.1.19376.3.276.1.5.9");
             var typFoto = IHEXDStypeCode.GetValue("FOTO", "1.3.6.1.4.1.19376.3.276.1.5.9");
             var typOp = IHEXDStypeCode.GetValue("OPDK", "1.3.6.1.4.1.19376.3.276.1.5.9");
-            var typOpVorb = IHEXDStypeCode.GetValue("FPRO", "1.3.6.1.4.1.19376.3.276.1.5.9");
+            var typTherapie = IHEXDStypeCode.GetValue("FPRO", "1.3.6.1.4.1.19376.3.276.1.5.9");
             var typPf = IHEXDStypeCode.GetValue("AUFN", "1.3.6.1.4.1.19376.3.276.1.5.9");
             var typAngehoerige = IHEXDStypeCode.GetValue("PATD", "1.3.6.1.4.1.19376.3.276.1.5.9");
 
@@ -108,12 +108,12 @@ namespace Prilaria.Dokumentverwaltung.DataClasses
                 new Tuple<Vorgabe, string>(new Vorgabe("Fotodokumentation", null, bild, typFoto, null, null), "Bilddaten"),
                 new Tuple<Vorgabe, string>(new Vorgabe("OP-Dokumente (OP-Bericht)", null, dokumentation, typOp, evenOpBericht, null), "Protokolle"),
                 new Tuple<Vorgabe, string>(new Vorgabe("OP-Dokumente (OP-Vorbereitung)", null, dokumentation, typOp, null, null), "Protokolle"),
-                new Tuple<Vorgabe, string>(new Vorgabe("Therapiedokumentation (Dialyse)", null, dokumentation, typOpVorb, evenDialyse, null), "Protokolle"),
+                new Tuple<Vorgabe, string>(new Vorgabe("Therapiedokumentation (Dialyse)", null, dokumentation, typTherapie, evenDialyse, null), "Protokolle"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Überweisung (Überweisungsschein)", null, verodnung, typPf, evenUeber,null), "Verordnungen"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Verordnung von Krankenhausbehandlung", null, verodnung, typPf, evenAdm, null), "Verordnungen"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Anamnese", null, dokumentation, typPf, null, null), "Protokolle"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Anamnesebogen", null, dokumentation, typPf, evenAnam, null), "Protokolle"),
-                new Tuple<Vorgabe, string>(new Vorgabe("Therapiedokumentation", null, anforderung, typOpVorb, null, null), "Anforderungen"),
+                new Tuple<Vorgabe, string>(new Vorgabe("Therapiedokumentation", null, anforderung, typTherapie, null, null), "Anforderungen"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Histologieanforderung", null, anforderung, typPath, evenHisto, null), "Anforderungen"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Kontaktdaten Angehörige", null, administratives, typAngehoerige, null, null), "Sonstige"),
             };
