@@ -77,7 +77,7 @@ namespace Prilaria.Dokumentverwaltung.DataClasses
 
             // Event codes come from a third code system. Templates without a specific event pass
             // null instead of one of these.
-            var evenAene = IHEXDSeventCodeList.GetValue("AD010104", "1.2.276.0.76.5.533");
+            var evenEntlassung = IHEXDSeventCodeList.GetValue("AD010104", "1.2.276.0.76.5.533");
             var evenDiagBild = IHEXDSeventCodeList.GetValue("DG020110", "1.2.276.0.76.5.533");
             var evenDiagSon = IHEXDSeventCodeList.GetValue("DG020111", "1.2.276.0.76.5.533");
             var evenFunEkg = IHEXDSeventCodeList.GetValue("DG060111", "1.2.276.0.76.5.533");
@@ -97,7 +97,7 @@ namespace Prilaria.Dokumentverwaltung.DataClasses
             return new List<Tuple<Vorgabe, string>>
             {
                 new Tuple<Vorgabe, string>(new Vorgabe("Arztbericht/Arztbrief", null, brief, typBrief, null, null), "Briefe"),
-                new Tuple<Vorgabe, string>(new Vorgabe("Krankenhausentlassungsbericht", null, brief, typBrief, evenAene, null), "Briefe"),
+                new Tuple<Vorgabe, string>(new Vorgabe("Krankenhausentlassungsbericht", null, brief, typBrief, evenEntlassung, null), "Briefe"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Ergebnisse Diagnostik", null, bericht, typBericht, null,null), "Befunde"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Ergebnisse bildgebender Diagnostik (Radiologie)", null, bericht, typBild, evenDiagBild, null), "Befunde"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Ergebnisse bildgebender Diagnostik (Sonographie)", null, bericht, typBild, evenDiagSon, null), "Befunde"),
