@@ -29,8 +29,8 @@ namespace x.archiv.Communication
             var url = this.GetAdress(out var configuration, sharedDataPath);
             _connection = new HubConnection(url);
 
-            var cfg = new ConnectionAdapter();
-            cfg.InitHttpConnection(configuration);
+            var connectionAdapter = new ConnectionAdapter();
+            connectionAdapter.InitHttpConnection(configuration);
 
             // The hub proxy and its UpdateSessionContext handler must exist before Start,
             // otherwise server calls arriving right after connecting are not handled.
