@@ -48,9 +48,7 @@ namespace x.archiv.Communication
 
         private string GetAdress(out ConnectionInformation configuration, string sharedDataPath)
         {
-            var sharedDataFile = ConfigurationReader.TryRead(sharedDataPath, out configuration);
-
-            if (!sharedDataFile)
+            if (!ConfigurationReader.TryRead(sharedDataPath, out configuration))
             {
                 throw new IOException("Die ServiceProvider Konfiguration konnte nicht ermittelt werden.");
             }
