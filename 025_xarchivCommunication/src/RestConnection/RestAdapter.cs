@@ -70,8 +70,7 @@ namespace x.archiv.Communication.RestConnection
                 // request path.
                 using (var response = await HttpClientInstance.HttpClient.GetAsync("echo/" + text))
                 {
-                    var result = await response.EnsureSuccess().ToValueTupleAsync<string>();
-                    return result;
+                    return await response.EnsureSuccess().ToValueTupleAsync<string>();
                 }
             }
             catch (HttpRequestException e)
