@@ -34,10 +34,10 @@ namespace x.archiv.Body
             }
 
             // The Create option creates the folder if it is missing, so the path always exists.
-            var fisyDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+            var localAppDataDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
                 Environment.SpecialFolderOption.Create);
 
-            _fileSystemAccess = new FileSystemAccess(Path.Combine(fisyDir, "welsarix"), true);
+            _fileSystemAccess = new FileSystemAccess(Path.Combine(localAppDataDir, "welsarix"), true);
             _thumbnailSettingsFileName = GetFileName();
         }
 
