@@ -169,7 +169,7 @@ namespace Prilaria.Controls.Wpf
 
         public object AutoCompleteCommandParameter
         {
-            get { return (object)GetValue(AutoCompleteCommandParameterProperty); }
+            get { return GetValue(AutoCompleteCommandParameterProperty); }
             set { SetValue(AutoCompleteCommandParameterProperty, value); }
         }
         #endregion
@@ -609,9 +609,8 @@ namespace Prilaria.Controls.Wpf
                 foreach (object item in e.NewItems)
                 {
 
-                    if (item is T)
+                    if (item is T eintrag)
                     {
-                        var eintrag = (T)item;
                         // A null entry ends processing of the whole change, so any items after it
                         // in the same batch get no chips.
                         if (eintrag == null)
