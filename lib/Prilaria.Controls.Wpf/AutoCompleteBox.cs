@@ -206,10 +206,9 @@ namespace Prilaria.Controls.Wpf
         private static void OnNutzeDropDownButtonChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var autoBox = sender as AutoCompleteBox<T>;
-            if (autoBox != null && e.NewValue is bool)
+            if (autoBox != null && e.NewValue is bool nutzeDropDownButton)
             {
-                var truth = (bool)e.NewValue;
-                if (truth)
+                if (nutzeDropDownButton)
                 {
                     autoBox.ThisContent.DropDownButton.Visibility = Visibility.Visible;
                 }
@@ -378,12 +377,12 @@ namespace Prilaria.Controls.Wpf
             var autoBox = sender as AutoCompleteBox<T>;
             if (autoBox != null)
             {
-                if (e.NewValue is bool usestrings)
+                if (e.NewValue is bool nutzeStrings)
                 {
                     // The handler is always removed first, so switching the value back and forth
                     // never attaches it twice.
                     autoBox.ThisContent.EingabeBox.PreviewKeyDown -= autoBox.ErstelleBoxAufEnter;
-                    if (usestrings)
+                    if (nutzeStrings)
                         autoBox.ThisContent.EingabeBox.PreviewKeyDown += autoBox.ErstelleBoxAufEnter;
                 }             
             }
@@ -516,9 +515,9 @@ namespace Prilaria.Controls.Wpf
             var autoBox = sender as AutoCompleteBox<T>;
             if (autoBox != null)
             {
-                if (e.NewValue is bool trueFalse)
+                if (e.NewValue is bool nutzeAutoComplete)
                 {
-                    if (trueFalse)
+                    if (nutzeAutoComplete)
                     {
                         // All three handlers are removed before being added, so that setting true
                         // repeatedly leaves exactly one subscription each.
