@@ -271,7 +271,7 @@ namespace Prilaria.Controls.Wpf
         {
             var autoBox = d as AutoCompleteBox<T>;
 
-            if (autoBox != null && autoBox != null && autoBox.ThisContent != null && autoBox.ThisContent.EingabeBox != null)
+            if (autoBox != null && autoBox.ThisContent != null && autoBox.ThisContent.EingabeBox != null)
             {
                 autoBox.ThisContent.EingabeBox.MaxLength = autoBox.MaxLength;
             }
