@@ -119,6 +119,18 @@ namespace Backend.Tests
             Assert.Equal("%PDF-1.4", File.ReadAllText(speicherung.GibPdfPfad(dok)));
         }
 
+        // A connection whose command answers every query with the rows of the table.
+        private static Mock<IDbConnection> VerbindungMit(DataTable tabelle)
+        {
+            var befehl = new Mock<IDbCommand>();
+            befehl.Setup(x => x.Parameters).Returns(new SqlCommand().Parameters);
+            befehl.Setup(x => x.CreateParameter()).Returns(() => new SqlParameter());
+            befehl.Setup(x => x.ExecuteReader()).Returns(tabelle.CreateDataReader());
+            var verbindung = new Mock<IDbConnection>();
+            verbindung.Setup(x => x.CreateCommand()).Returns(befehl.Object);
+            return verbindung;
+        }
+
         [Fact]
         public void DokDokService_MapptZeileAufDokument()
         {
@@ -139,12 +151,7 @@ namespace Backend.Tests
             zeile["dok_uuid"] = "2.25.1"; zeile["dok__ort"] = "b"; zeile["dok__typ"] = "BRI"; zeile["dok_typo"] = "1.3.6.1.4.1.19376.3.276.1.5.8";
             zeile["dok_stat"] = "D"; zeile["dok_bezi"] = "R"; zeile["dok_ziel"] = "2.25.0"; zeile["dok__del"] = new DateTime(2023, 2, 1);
             tabelle.Rows.Add(zeile);
-            var befehl = new Mock<IDbCommand>();
-            befehl.Setup(x => x.Parameters).Returns(new SqlCommand().Parameters);
-            befehl.Setup(x => x.CreateParameter()).Returns(() => new SqlParameter());
-            befehl.Setup(x => x.ExecuteReader()).Returns(tabelle.CreateDataReader());
-            var verbindung = new Mock<IDbConnection>();
-            verbindung.Setup(x => x.CreateCommand()).Returns(befehl.Object);
+            var verbindung = VerbindungMit(tabelle);
 
             var dokumente = new List<Dokument>();
             new DokDokService(new Mock<ILogger>().Object, new QryHelper(), new Kontext { ElNr = "1" }).GibAlleDokumente(verbindung.Object, dokumente);
@@ -173,12 +180,7 @@ namespace Backend.Tests
             zeile["eab__pat"] = "123456"; zeile["eab__pro"] = "P1"; zeile["eab__typ"] = "a"; zeile["eab_info"] = "Titel=Brief"; zeile["eab___id"] = "2.25.7";
             zeile["eab__dat"] = new DateTime(jahr, 1, 2);
             tabelle.Rows.Add(zeile);
-            var befehl = new Mock<IDbCommand>();
-            befehl.Setup(x => x.Parameters).Returns(new SqlCommand().Parameters);
-            befehl.Setup(x => x.CreateParameter()).Returns(() => new SqlParameter());
-            befehl.Setup(x => x.ExecuteReader()).Returns(tabelle.CreateDataReader());
-            var verbindung = new Mock<IDbConnection>();
-            verbindung.Setup(x => x.CreateCommand()).Returns(befehl.Object);
+            var verbindung = VerbindungMit(tabelle);
             var pkb = new Mock<IPkbService>();
             pkb.Setup(x => x.GibBehandlungszeitraum(It.IsAny<IDbConnection>())).Returns(Tuple.Create(jahr.ToString(), jahr.ToString()));
 

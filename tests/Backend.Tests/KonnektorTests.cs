@@ -181,15 +181,8 @@ namespace Backend.Tests
                 byte[] xml = Encoding.UTF8.GetBytes("<Event xmlns='http://ws.gematik.de/conn/EventService/v7.2'><Topic>CARD/INSERTED</Topic>" +
                     "<Type>Operation</Type><Severity>Info</Severity><SubscriptionID>S-7</SubscriptionID>" +
                     "<Message><Parameter><Key>CardHandle</Key><Value>H-1</Value></Parameter></Message></Event>");
-                byte[] laenge = BitConverter.GetBytes((uint)xml.Length).Reverse().ToArray();
-                using (var tcp = new TcpClient("127.0.0.1", port))
-                {
-                    var s = tcp.GetStream();
-                    s.Write(Encoding.ASCII.GetBytes("CETP"), 0, 4);
-                    s.Write(laenge, 0, 4);
-                    s.Write(xml, 0, xml.Length);
-                    Assert.True(empfangen.Task.Wait(10000));
-                }
+                SendeCetp(port, xml);
+                Assert.True(empfangen.Task.Wait(10000));
                 KonEreignis ev = empfangen.Task.Result;
                 Assert.Equal("CARD/INSERTED", ev.Topic);
                 Assert.Equal("S-7", ev.SubscriptionID);
@@ -198,6 +191,19 @@ namespace Backend.Tests
                 Assert.Contains("CardHandle=H-1", ev.Parameter);
             }
             finally { client.StopEventService(Kontext("http://127.0.0.1:1/"), port); }
+        }
+
+        // Sends one CETP frame ("CETP", the length big-endian, the event XML) as the Konnektor does.
+        private static void SendeCetp(int port, byte[] xml)
+        {
+            byte[] laenge = BitConverter.GetBytes((uint)xml.Length).Reverse().ToArray();
+            using (var tcp = new TcpClient("127.0.0.1", port))
+            {
+                var s = tcp.GetStream();
+                s.Write(Encoding.ASCII.GetBytes("CETP"), 0, 4);
+                s.Write(laenge, 0, 4);
+                s.Write(xml, 0, xml.Length);
+            }
         }
 
         // A connection that sends nothing holds up neither the next one's event nor the stop of the listener.
@@ -213,15 +219,8 @@ namespace Backend.Tests
             {
                 byte[] xml = Encoding.UTF8.GetBytes("<Event xmlns='http://ws.gematik.de/conn/EventService/v7.2'><Topic>CARD/REMOVED</Topic>" +
                     "<Type>Operation</Type><Severity>Info</Severity><SubscriptionID>S-8</SubscriptionID><Message/></Event>");
-                byte[] laenge = BitConverter.GetBytes((uint)xml.Length).Reverse().ToArray();
-                using (var tcp = new TcpClient("127.0.0.1", port))
-                {
-                    var s = tcp.GetStream();
-                    s.Write(Encoding.ASCII.GetBytes("CETP"), 0, 4);
-                    s.Write(laenge, 0, 4);
-                    s.Write(xml, 0, xml.Length);
-                    Assert.True(empfangen.Task.Wait(10000));
-                }
+                SendeCetp(port, xml);
+                Assert.True(empfangen.Task.Wait(10000));
                 Assert.Equal("CARD/REMOVED", empfangen.Task.Result.Topic);
                 var stop = Task.Run(() => client.StopEventService(Kontext("http://127.0.0.1:1/"), port));
                 Assert.True(stop.Wait(10000));
