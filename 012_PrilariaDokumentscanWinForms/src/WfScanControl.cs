@@ -271,8 +271,8 @@ namespace Prilaria.Dokumentscan.WinForms
             if (max)
             {
                 int vertScrollWidth = SystemInformation.VerticalScrollBarWidth;
-                int hozSclHeight = SystemInformation.HorizontalScrollBarHeight;
-                float vertRatio = ((axLEAD1.Height - hozSclHeight) / axLEAD1.DstHeight);
+                int horzScrollHeight = SystemInformation.HorizontalScrollBarHeight;
+                float vertRatio = ((axLEAD1.Height - horzScrollHeight) / axLEAD1.DstHeight);
                 float horzRatio = ((axLEAD1.Width - vertScrollWidth) / axLEAD1.DstWidth);
                 if (vertRatio > horzRatio)
                 {
@@ -442,6 +442,11 @@ namespace Prilaria.Dokumentscan.WinForms
         {
             try
             {
+                if (_aktuellesDokument != null && !string.IsNullOrEmpty(_aktuellesDokument.Path) && pathWithoutExtension != Path.Combine(Path.GetDirectoryName(_aktuellesDokument.Path), Path.GetFileNameWithoutExtension(_aktuellesDokument.Path)))
+                {
+                    _gespeicherteSeitenZahl = 0;
+                    _aktuellesDokument = null;
+                }
                 // 1-bit images always go to TIFF. Any failure is only logged, and null comes back,
                 // so Append keeps its current document.
                 if (axLEAD1.BitmapBits == 1)
@@ -463,7 +468,7 @@ namespace Prilaria.Dokumentscan.WinForms
             const int quality = 0;
             const short bitPerPixel = 1;
             const short format = FormatSchwarzWeiss;
-            axLEAD1.Save(pathWithoutExtension + ".tif", format, (short)bitPerPixel, quality, (short)SaveMode);
+            axLEAD1.Save(pathWithoutExtension + ".tif", format, bitPerPixel, quality, (short)SaveMode);
 
             return new SaveSettings
             {

@@ -24,8 +24,8 @@ namespace Prilaria.Eau.Models
         public static EauFehlermeldung Parse(string xml)
         {
             var objekt = new EauFehlermeldung();
-            var FhirXmlParser = new FhirXmlParser();
-            var operationOutCome = FhirXmlParser.Parse<OperationOutcome>(xml);
+            var fhirXmlParser = new FhirXmlParser();
+            var operationOutCome = fhirXmlParser.Parse<OperationOutcome>(xml);
             // Only replies declaring this exact profile and version are read; any other reply
             // returns an object with every field null.
             if (operationOutCome.Meta.Profile.Any(p => p == "https://fhir.kbv.de/StructureDefinition/KBV_PR_EAU_health_insurance_Practitioner|1.1.0"))
@@ -33,9 +33,7 @@ namespace Prilaria.Eau.Models
                 foreach (var issue in operationOutCome.Issue)
                 {
                     var exIdentifier = issue.GetExtension("https://fhir.kbv.de/StructureDefinition/KBV_EX_EAU_health_insurance_Practitioner_Identifier");
-                    // The issue is expected to carry the identifier extension; without it
-                    // exIdentifier is null and this call throws.
-                    var exBundle = exIdentifier.GetExtension("Bundle-Identifier");
+                    var exBundle = exIdentifier?.GetExtension("Bundle-Identifier");
                     if (exBundle != null)
                     {
                         var bundleId = exBundle.Value as Identifier;
@@ -51,7 +49,7 @@ namespace Prilaria.Eau.Models
                         }
                     }
 
-                    var exMessage = exIdentifier.GetExtension("Message-ID");
+                    var exMessage = exIdentifier?.GetExtension("Message-ID");
                     if (exMessage != null)
                     {
                         var messageId = exMessage.Value as Identifier;
@@ -70,10 +68,8 @@ namespace Prilaria.Eau.Models
                     {
                         if (coding.System == "https://fhir.kbv.de/CodeSystem/KBV_CS_SFHIR_EAU_AU_ERROR_KASSE")
                         {
-                            var code = coding.Code;
-                            var display = coding.Display;
-                            objekt.Code = code;
-                            objekt.Display = display;
+                            objekt.Code = coding.Code;
+                            objekt.Display = coding.Display;
                         }
                     }
                 }

@@ -29,8 +29,8 @@ namespace x.archiv.Communication
             var url = this.GetAdress(out var configuration, sharedDataPath);
             _connection = new HubConnection(url);
 
-            var cfg = new ConnectionAdapter();
-            cfg.InitHttpConnection(configuration);
+            var connectionAdapter = new ConnectionAdapter();
+            connectionAdapter.InitHttpConnection(configuration);
 
             // The hub proxy and its UpdateSessionContext handler must exist before Start,
             // otherwise server calls arriving right after connecting are not handled.
@@ -48,9 +48,7 @@ namespace x.archiv.Communication
 
         private string GetAdress(out ConnectionInformation configuration, string sharedDataPath)
         {
-            var sharedDataFile = ConfigurationReader.TryRead(sharedDataPath, out configuration);
-
-            if (!sharedDataFile)
+            if (!ConfigurationReader.TryRead(sharedDataPath, out configuration))
             {
                 throw new IOException("Die ServiceProvider Konfiguration konnte nicht ermittelt werden.");
             }

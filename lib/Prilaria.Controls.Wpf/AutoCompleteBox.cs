@@ -169,7 +169,7 @@ namespace Prilaria.Controls.Wpf
 
         public object AutoCompleteCommandParameter
         {
-            get { return (object)GetValue(AutoCompleteCommandParameterProperty); }
+            get { return GetValue(AutoCompleteCommandParameterProperty); }
             set { SetValue(AutoCompleteCommandParameterProperty, value); }
         }
         #endregion
@@ -206,10 +206,9 @@ namespace Prilaria.Controls.Wpf
         private static void OnNutzeDropDownButtonChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var autoBox = sender as AutoCompleteBox<T>;
-            if (autoBox != null && e.NewValue is bool)
+            if (autoBox != null && e.NewValue is bool nutzeDropDownButton)
             {
-                var truth = (bool)e.NewValue;
-                if (truth)
+                if (nutzeDropDownButton)
                 {
                     autoBox.ThisContent.DropDownButton.Visibility = Visibility.Visible;
                 }
@@ -272,7 +271,7 @@ namespace Prilaria.Controls.Wpf
         {
             var autoBox = d as AutoCompleteBox<T>;
 
-            if (autoBox != null && autoBox != null && autoBox.ThisContent != null && autoBox.ThisContent.EingabeBox != null)
+            if (autoBox != null && autoBox.ThisContent != null && autoBox.ThisContent.EingabeBox != null)
             {
                 autoBox.ThisContent.EingabeBox.MaxLength = autoBox.MaxLength;
             }
@@ -378,12 +377,12 @@ namespace Prilaria.Controls.Wpf
             var autoBox = sender as AutoCompleteBox<T>;
             if (autoBox != null)
             {
-                if (e.NewValue is bool usestrings)
+                if (e.NewValue is bool nutzeStrings)
                 {
                     // The handler is always removed first, so switching the value back and forth
                     // never attaches it twice.
                     autoBox.ThisContent.EingabeBox.PreviewKeyDown -= autoBox.ErstelleBoxAufEnter;
-                    if (usestrings)
+                    if (nutzeStrings)
                         autoBox.ThisContent.EingabeBox.PreviewKeyDown += autoBox.ErstelleBoxAufEnter;
                 }             
             }
@@ -516,9 +515,9 @@ namespace Prilaria.Controls.Wpf
             var autoBox = sender as AutoCompleteBox<T>;
             if (autoBox != null)
             {
-                if (e.NewValue is bool trueFalse)
+                if (e.NewValue is bool nutzeAutoComplete)
                 {
-                    if (trueFalse)
+                    if (nutzeAutoComplete)
                     {
                         // All three handlers are removed before being added, so that setting true
                         // repeatedly leaves exactly one subscription each.
@@ -609,9 +608,8 @@ namespace Prilaria.Controls.Wpf
                 foreach (object item in e.NewItems)
                 {
 
-                    if (item is T)
+                    if (item is T eintrag)
                     {
-                        var eintrag = (T)item;
                         // A null entry ends processing of the whole change, so any items after it
                         // in the same batch get no chips.
                         if (eintrag == null)
@@ -1008,6 +1006,7 @@ namespace Prilaria.Controls.Wpf
                     ThisContent.DropDownButton.IsChecked = true;
                     ThisContent.LadeAnimation.Visibility = Visibility.Visible;
                     DropDownIsClickChecked(this, true);
+                    ExecuteAutoCompleteCommand(true);
                 }
             }
         }

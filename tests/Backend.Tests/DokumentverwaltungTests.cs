@@ -88,6 +88,17 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void RelationshipManager_BehaeltBefundOhneGuid()
+        {
+            // A finding whose be_dtim is blank carries no GUID property.
+            var befund = Dok("b1", SpeicherortTyp.Lokal);
+
+            var ergebnis = new RelationshipManager().SetRelationships(new List<Dokument>(), new List<Dokument> { befund }, new List<Dokument>(), new List<Dokument>());
+
+            Assert.Equal(new[] { befund }, ergebnis);
+        }
+
+        [Fact]
         public void DateiSpeicherung_NaechsterDateinameUndPdfAusEml()
         {
             var kontext = new Kontext { ElPfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), ElNr = "123456", Mandant = "A" };
@@ -106,6 +117,18 @@ namespace Backend.Tests
             var dok = Dok(Guid.NewGuid().ToString(), SpeicherortTyp.Lokal);
             dok.ContainerEpaDokument.Dateipfad = eml;
             Assert.Equal("%PDF-1.4", File.ReadAllText(speicherung.GibPdfPfad(dok)));
+        }
+
+        // A connection whose command answers every query with the rows of the table.
+        private static Mock<IDbConnection> VerbindungMit(DataTable tabelle)
+        {
+            var befehl = new Mock<IDbCommand>();
+            befehl.Setup(x => x.Parameters).Returns(new SqlCommand().Parameters);
+            befehl.Setup(x => x.CreateParameter()).Returns(() => new SqlParameter());
+            befehl.Setup(x => x.ExecuteReader()).Returns(tabelle.CreateDataReader());
+            var verbindung = new Mock<IDbConnection>();
+            verbindung.Setup(x => x.CreateCommand()).Returns(befehl.Object);
+            return verbindung;
         }
 
         [Fact]
@@ -128,12 +151,7 @@ namespace Backend.Tests
             zeile["dok_uuid"] = "2.25.1"; zeile["dok__ort"] = "b"; zeile["dok__typ"] = "BRI"; zeile["dok_typo"] = "1.3.6.1.4.1.19376.3.276.1.5.8";
             zeile["dok_stat"] = "D"; zeile["dok_bezi"] = "R"; zeile["dok_ziel"] = "2.25.0"; zeile["dok__del"] = new DateTime(2023, 2, 1);
             tabelle.Rows.Add(zeile);
-            var befehl = new Mock<IDbCommand>();
-            befehl.Setup(x => x.Parameters).Returns(new SqlCommand().Parameters);
-            befehl.Setup(x => x.CreateParameter()).Returns(() => new SqlParameter());
-            befehl.Setup(x => x.ExecuteReader()).Returns(tabelle.CreateDataReader());
-            var verbindung = new Mock<IDbConnection>();
-            verbindung.Setup(x => x.CreateCommand()).Returns(befehl.Object);
+            var verbindung = VerbindungMit(tabelle);
 
             var dokumente = new List<Dokument>();
             new DokDokService(new Mock<ILogger>().Object, new QryHelper(), new Kontext { ElNr = "1" }).GibAlleDokumente(verbindung.Object, dokumente);
@@ -144,6 +162,33 @@ namespace Backend.Tests
             Assert.False(dok.ContainerEpaDokument.Status);
             Assert.Equal(RelationshipTyp.RevisionOf, dok.ContainerEpaDokument.Relation.RelationTyp);
             Assert.True(dok.Deleted);
+        }
+
+        [Fact]
+        public void EabService_LiestArztbriefZeile()
+        {
+            IHEXDSclassCode.Alle ??= new IHEXDSclassCode[0];
+            var jahr = DateTime.Now.Year;
+            var kontext = new Kontext { ElPfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), ElNr = "123456", Mandant = "A" };
+            Directory.CreateDirectory(Path.Combine(kontext.ElPfad, "Data"));
+            File.WriteAllText(Path.Combine(kontext.ElPfad, "Data", $"eab_{jahr}.dbf"), "");
+            var tabelle = new DataTable();
+            foreach (var spalte in "eab__pat eab__pro eab__typ eab_file eab_info eab__gyr eab___id".Split(' '))
+                tabelle.Columns.Add(spalte).DefaultValue = "";
+            tabelle.Columns.Add("eab__dat", typeof(DateTime));
+            var zeile = tabelle.NewRow();
+            zeile["eab__pat"] = "123456"; zeile["eab__pro"] = "P1"; zeile["eab__typ"] = "a"; zeile["eab_info"] = "Titel=Brief"; zeile["eab___id"] = "2.25.7";
+            zeile["eab__dat"] = new DateTime(jahr, 1, 2);
+            tabelle.Rows.Add(zeile);
+            var verbindung = VerbindungMit(tabelle);
+            var pkb = new Mock<IPkbService>();
+            pkb.Setup(x => x.GibBehandlungszeitraum(It.IsAny<IDbConnection>())).Returns(Tuple.Create(jahr.ToString(), jahr.ToString()));
+
+            var dok = Assert.Single(new EabService(new Mock<ILogger>().Object, kontext, pkb.Object).GibEabs(verbindung.Object));
+
+            Assert.Equal("P1", dok.DokPro);
+            Assert.Equal(EintragTyp.EArztA, dok.DokBed);
+            Assert.Equal("Brief", dok.ContainerEpaDokument.Titel);
         }
     }
 }

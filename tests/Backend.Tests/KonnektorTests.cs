@@ -142,6 +142,32 @@ namespace Backend.Tests
             }
         }
 
+        // A signing that reports an error writes nothing to the eGK, and its error stays in the result.
+        [Fact]
+        public void SignAndWriteNFD_SignaturfehlerSchreibtNichtsAufKarte()
+        {
+            const string ns = "http://ws.gematik.de/conn/SignatureService/v7.5";
+            string antwort = "<s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/'><s:Body><SignDocumentResponse xmlns='" + ns + "'>" +
+                "<SignResponse RequestID='NFD1'><Status xmlns='http://ws.gematik.de/conn/ConnectorCommon/v5.0'><Result>Warning</Result>" +
+                "<e:Error xmlns:e='http://ws.gematik.de/tel/error/v2.0'><e:MessageID>m1</e:MessageID><e:Timestamp>2024-01-02T03:04:05Z</e:Timestamp>" +
+                "<e:Trace><e:EventID>e1</e:EventID><e:Instance>i1</e:Instance><e:LogReference>l1</e:LogReference><e:CompType>Konnektor</e:CompType>" +
+                "<e:Code>4085</e:Code><e:Severity>Error</e:Severity><e:ErrorType>Technical</e:ErrorType><e:ErrorText>PIN nicht verifiziert</e:ErrorText></e:Trace></e:Error>" +
+                "</Status></SignResponse></SignDocumentResponse></s:Body></s:Envelope>";
+            const string geschrieben = "<s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/'><s:Body>" +
+                "<WriteNFDResponse xmlns='http://ws.gematik.de/conn/nfds/NFDService/v1.0'><Status><Result>OK</Result></Status></WriteNFDResponse></s:Body></s:Envelope>";
+            using (var sig = new KonnektorAttrappe(antwort, "text/xml; charset=utf-8"))
+            using (var nfd = new KonnektorAttrappe(geschrieben, "text/xml; charset=utf-8"))
+            {
+                var kontext = Kontext(sig.Url);
+                kontext.ServiceVersion = "7.5.0";
+                var auftrag = new ContainerSignRequest { arrRequests = new[] { new SignaturRequest { RequestID = "NFD1" } } };
+                Ergebnis e = new KonnektorClient().SignAndWriteNFD(kontext, "EGK-1", "HBA-1", auftrag, nfd.Url);
+                Assert.Null(nfd.Anfrage);
+                Assert.Equal("Warning", e.StatusResult);
+                Assert.Equal("4085", e.StatusError.Trace.Single().Code);
+            }
+        }
+
         [Fact]
         public void StartEventService_LiestCetpRahmen()
         {
@@ -155,15 +181,8 @@ namespace Backend.Tests
                 byte[] xml = Encoding.UTF8.GetBytes("<Event xmlns='http://ws.gematik.de/conn/EventService/v7.2'><Topic>CARD/INSERTED</Topic>" +
                     "<Type>Operation</Type><Severity>Info</Severity><SubscriptionID>S-7</SubscriptionID>" +
                     "<Message><Parameter><Key>CardHandle</Key><Value>H-1</Value></Parameter></Message></Event>");
-                byte[] laenge = BitConverter.GetBytes((uint)xml.Length).Reverse().ToArray();
-                using (var tcp = new TcpClient("127.0.0.1", port))
-                {
-                    var s = tcp.GetStream();
-                    s.Write(Encoding.ASCII.GetBytes("CETP"), 0, 4);
-                    s.Write(laenge, 0, 4);
-                    s.Write(xml, 0, xml.Length);
-                    Assert.True(empfangen.Task.Wait(10000));
-                }
+                SendeCetp(port, xml);
+                Assert.True(empfangen.Task.Wait(10000));
                 KonEreignis ev = empfangen.Task.Result;
                 Assert.Equal("CARD/INSERTED", ev.Topic);
                 Assert.Equal("S-7", ev.SubscriptionID);
@@ -172,6 +191,40 @@ namespace Backend.Tests
                 Assert.Contains("CardHandle=H-1", ev.Parameter);
             }
             finally { client.StopEventService(Kontext("http://127.0.0.1:1/"), port); }
+        }
+
+        // Sends one CETP frame ("CETP", the length big-endian, the event XML) as the Konnektor does.
+        private static void SendeCetp(int port, byte[] xml)
+        {
+            byte[] laenge = BitConverter.GetBytes((uint)xml.Length).Reverse().ToArray();
+            using (var tcp = new TcpClient("127.0.0.1", port))
+            {
+                var s = tcp.GetStream();
+                s.Write(Encoding.ASCII.GetBytes("CETP"), 0, 4);
+                s.Write(laenge, 0, 4);
+                s.Write(xml, 0, xml.Length);
+            }
+        }
+
+        // A connection that sends nothing holds up neither the next one's event nor the stop of the listener.
+        [Fact]
+        public void StartEventService_StummeVerbindungHaeltNichtsAuf()
+        {
+            var client = new KonnektorClient();
+            int port = KonnektorAttrappe.FreierPort();
+            var empfangen = new TaskCompletionSource<KonEreignis>();
+            client.KonnektorEreignis += k => empfangen.TrySetResult(k);
+            Assert.Equal("OK", client.StartEventService(Kontext("http://127.0.0.1:1/"), "127.0.0.1", port).StatusResult);
+            using (var stumm = new TcpClient("127.0.0.1", port))
+            {
+                byte[] xml = Encoding.UTF8.GetBytes("<Event xmlns='http://ws.gematik.de/conn/EventService/v7.2'><Topic>CARD/REMOVED</Topic>" +
+                    "<Type>Operation</Type><Severity>Info</Severity><SubscriptionID>S-8</SubscriptionID><Message/></Event>");
+                SendeCetp(port, xml);
+                Assert.True(empfangen.Task.Wait(10000));
+                Assert.Equal("CARD/REMOVED", empfangen.Task.Result.Topic);
+                var stop = Task.Run(() => client.StopEventService(Kontext("http://127.0.0.1:1/"), port));
+                Assert.True(stop.Wait(10000));
+            }
         }
 
         // ePA 2.0: the authorisation list goes out with the v2.0 action that its v2.0 body needs (the stand-in checks it).

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
@@ -73,6 +74,18 @@ namespace Backend.Tests
             Assert.Equal("", Hilfsfunktionen.EntschluesselnPasswort(""));
         }
 
+        [Fact]
+        public void ZertifikatPfad_BleibtBeimZurueckschreibenRelativZumElPfad()
+        {
+            // As ElDaten reads a stored certificate path (PfadMitElPfad) and writes it back (PfadOhneElPfad),
+            // with the Elwin folder given with its closing separator.
+            string elPfad = Path.Combine(Path.GetTempPath(), "Elwin") + Path.DirectorySeparatorChar;
+            string gespeichert = Path.Combine("TI", "konnektor.pem");
+            string voll = Hilfsfunktionen.PfadMitElPfad(gespeichert, elPfad);
+            Assert.Equal(gespeichert, Hilfsfunktionen.PfadOhneElPfad(voll, elPfad));
+            Assert.Equal(gespeichert, Hilfsfunktionen.PfadOhneElPfad(voll, elPfad.TrimEnd(Path.DirectorySeparatorChar)));
+        }
+
         const string Soap = "<s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/' xmlns:c='http://ws.gematik.de/conn/ConnectorCommon/v5.0'" +
             " xmlns:cs='http://ws.gematik.de/conn/CardService/v8.1' xmlns:cc='http://ws.gematik.de/conn/CardServiceCommon/v2.0'><s:Body>{0}</s:Body></s:Envelope>";
 
@@ -104,6 +117,24 @@ namespace Backend.Tests
                 Assert.Contains("PIN.SMC", cards.Anfrage);
                 Assert.Equal(PinErgebnisTyp.PinFalsch, pin.Ergebnis);
                 Assert.Equal(2, pin.VerbleibendeVersuche);
+            }
+        }
+
+        [Fact]
+        public void KonnektorDienste_UnterDerMindestversionWerdenNichtUebernommen()
+        {
+            // The service directory of the Konnektor stand-in names its services as "EventService", "PHRService" (1.3.0
+            // and 2.0.1); a minimum of 3.0.0 for the PHRService leaves it out, the other services are taken.
+            using (var konnektor = new KonnektorServer.KonnektorServer())
+            {
+                int port = KonnektorAttrappe.FreierPort();
+                konnektor.Starten(port);
+                var dienste = new TiDienstVerwaltung(new Konnektor { Url = "127.0.0.1", ServiceDienstPort = port }, "WP1", "M1");
+                dienste.HinzufuegenErforderlicherDienst("PHRService", "3.0.0");
+                new TiDaten(dienste, null, new KonnektorClient()).GibKonnektorDienste();
+
+                Assert.Equal(new Version(0, 0, 0), dienste.GibDienstVersion("PHRService"));
+                Assert.Equal(new Version(7, 2, 0), dienste.GibDienstVersion("EventService"));
             }
         }
 

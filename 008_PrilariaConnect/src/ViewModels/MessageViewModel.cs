@@ -56,7 +56,12 @@ namespace Prilaria.Connect.ViewModels
 		{
 			try
 			{
-				var path = Path.Combine(Path.GetTempFileName() + "_" + GetAnhangDateiname(anhang.Name));
+				var dateiname = GetAnhangDateiname(anhang.Name);
+				if (IstAusfuehrbar(dateiname) && new MessageBoxErzeuger().Erstellen().Show($"Der Anhang {dateiname} ist ein Programm. Soll er wirklich geöffnet werden?", "Anhang öffnen", MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+				{
+					return;
+				}
+				var path = Path.Combine(Path.GetTempFileName() + "_" + dateiname);
 
 				using (var file = File.Create(path))
 				{
@@ -90,6 +95,18 @@ namespace Prilaria.Connect.ViewModels
 			}
 		}
 
+		private static bool IstAusfuehrbar(string dateiname)
+		{
+			string ext = Path.GetExtension((dateiname ?? string.Empty).TrimEnd('.', ' ')).ToLowerInvariant();
+			if (string.IsNullOrEmpty(ext))
+			{
+				return false;
+			}
+			var pathext = (Environment.GetEnvironmentVariable("PATHEXT") ?? string.Empty).ToLowerInvariant().Split(';');
+			string[] weitere = { ".exe", ".com", ".bat", ".cmd", ".scr", ".pif", ".msi", ".msp", ".vbs", ".vbe", ".js", ".jse", ".wsf", ".wsh", ".hta", ".lnk", ".cpl", ".jar", ".appref-ms", ".application" };
+			return pathext.Contains(ext) || weitere.Contains(ext);
+		}
+
 		private static string GetAnhangDateiname(string name)
 		{
 			if (string.IsNullOrEmpty(name))
@@ -104,14 +121,14 @@ namespace Prilaria.Connect.ViewModels
 		{
 			IsBusy = true;
 
-			var adapter = new TiAdapterClient(_kontext.ElPfad, _kontext.Station);
-			adapter.Init(_kontext.Mandant);
-
-			MemoryStream ms = new MemoryStream();
-			selected.Attachment.Content.DecodeTo(ms);
-
 			try
 			{
+				var adapter = new TiAdapterClient(_kontext.ElPfad, _kontext.Station);
+				adapter.Init(_kontext.Mandant);
+
+				MemoryStream ms = new MemoryStream();
+				selected.Attachment.Content.DecodeTo(ms);
+
 				VerifizierungErgebnis result = await Task.Run(() => adapter.VerifizierenDokument(SignaturTypTyp.Cms, "Verifikation eArztbrief", ms.ToArray(), ""));
 				if (result is { })
 				{
@@ -136,7 +153,6 @@ namespace Prilaria.Connect.ViewModels
 						if (cert is { })
 						{
 							string name = cert.GetNameInfo(X509NameType.SimpleName, false);
-							string name2 = cert.GetNameInfo(X509NameType.SimpleName, true);
 							sb.Append("Unterschrieben von: ").AppendLine(name).AppendLine()
 								.Append("Signaturzertifikat: ").AppendLine(cert.Subject).AppendLine()
 								.Append("Gültig ab: ").AppendLine(cert.NotBefore.ToString())
@@ -580,9 +596,9 @@ namespace Prilaria.Connect.ViewModels
 						ds.UpdateMessages(acc.Id, new Message[] { _selectedMessage });
 
 						var messenger = global::Prilaria.Connect.Messaging.Messenger.Default;
-						var xx = new ZugeordnetMessage();
-						xx.Message = $"{patient.PatNr};{ab.Datum.ToString("yyyy-MM-dd")};{ab.Id.ToString()}";
-						messenger.Send(xx);
+						var zugeordnetMessage = new ZugeordnetMessage();
+						zugeordnetMessage.Message = $"{patient.PatNr};{ab.Datum.ToString("yyyy-MM-dd")};{ab.Id.ToString()}";
+						messenger.Send(zugeordnetMessage);
 					}
 				}
 			}

@@ -71,13 +71,13 @@ namespace Prilaria.Dokumentverwaltung.DataClasses
             var typPath = IHEXDStypeCode.GetValue("PATH", "1.3.6.1.4.1.19376.3.276.1.5.9");
             var typFoto = IHEXDStypeCode.GetValue("FOTO", "1.3.6.1.4.1.19376.3.276.1.5.9");
             var typOp = IHEXDStypeCode.GetValue("OPDK", "1.3.6.1.4.1.19376.3.276.1.5.9");
-            var typOpVorb = IHEXDStypeCode.GetValue("FPRO", "1.3.6.1.4.1.19376.3.276.1.5.9");
+            var typTherapie = IHEXDStypeCode.GetValue("FPRO", "1.3.6.1.4.1.19376.3.276.1.5.9");
             var typPf = IHEXDStypeCode.GetValue("AUFN", "1.3.6.1.4.1.19376.3.276.1.5.9");
             var typAngehoerige = IHEXDStypeCode.GetValue("PATD", "1.3.6.1.4.1.19376.3.276.1.5.9");
 
             // Event codes come from a third code system. Templates without a specific event pass
             // null instead of one of these.
-            var evenAene = IHEXDSeventCodeList.GetValue("AD010104", "1.2.276.0.76.5.533");
+            var evenEntlassung = IHEXDSeventCodeList.GetValue("AD010104", "1.2.276.0.76.5.533");
             var evenDiagBild = IHEXDSeventCodeList.GetValue("DG020110", "1.2.276.0.76.5.533");
             var evenDiagSon = IHEXDSeventCodeList.GetValue("DG020111", "1.2.276.0.76.5.533");
             var evenFunEkg = IHEXDSeventCodeList.GetValue("DG060111", "1.2.276.0.76.5.533");
@@ -97,7 +97,7 @@ namespace Prilaria.Dokumentverwaltung.DataClasses
             return new List<Tuple<Vorgabe, string>>
             {
                 new Tuple<Vorgabe, string>(new Vorgabe("Arztbericht/Arztbrief", null, brief, typBrief, null, null), "Briefe"),
-                new Tuple<Vorgabe, string>(new Vorgabe("Krankenhausentlassungsbericht", null, brief, typBrief, evenAene, null), "Briefe"),
+                new Tuple<Vorgabe, string>(new Vorgabe("Krankenhausentlassungsbericht", null, brief, typBrief, evenEntlassung, null), "Briefe"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Ergebnisse Diagnostik", null, bericht, typBericht, null,null), "Befunde"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Ergebnisse bildgebender Diagnostik (Radiologie)", null, bericht, typBild, evenDiagBild, null), "Befunde"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Ergebnisse bildgebender Diagnostik (Sonographie)", null, bericht, typBild, evenDiagSon, null), "Befunde"),
@@ -108,12 +108,12 @@ namespace Prilaria.Dokumentverwaltung.DataClasses
                 new Tuple<Vorgabe, string>(new Vorgabe("Fotodokumentation", null, bild, typFoto, null, null), "Bilddaten"),
                 new Tuple<Vorgabe, string>(new Vorgabe("OP-Dokumente (OP-Bericht)", null, dokumentation, typOp, evenOpBericht, null), "Protokolle"),
                 new Tuple<Vorgabe, string>(new Vorgabe("OP-Dokumente (OP-Vorbereitung)", null, dokumentation, typOp, null, null), "Protokolle"),
-                new Tuple<Vorgabe, string>(new Vorgabe("Therapiedokumentation (Dialyse)", null, dokumentation, typOpVorb, evenDialyse, null), "Protokolle"),
+                new Tuple<Vorgabe, string>(new Vorgabe("Therapiedokumentation (Dialyse)", null, dokumentation, typTherapie, evenDialyse, null), "Protokolle"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Überweisung (Überweisungsschein)", null, verodnung, typPf, evenUeber,null), "Verordnungen"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Verordnung von Krankenhausbehandlung", null, verodnung, typPf, evenAdm, null), "Verordnungen"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Anamnese", null, dokumentation, typPf, null, null), "Protokolle"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Anamnesebogen", null, dokumentation, typPf, evenAnam, null), "Protokolle"),
-                new Tuple<Vorgabe, string>(new Vorgabe("Therapiedokumentation", null, anforderung, typOpVorb, null, null), "Anforderungen"),
+                new Tuple<Vorgabe, string>(new Vorgabe("Therapiedokumentation", null, anforderung, typTherapie, null, null), "Anforderungen"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Histologieanforderung", null, anforderung, typPath, evenHisto, null), "Anforderungen"),
                 new Tuple<Vorgabe, string>(new Vorgabe("Kontaktdaten Angehörige", null, administratives, typAngehoerige, null, null), "Sonstige"),
             };

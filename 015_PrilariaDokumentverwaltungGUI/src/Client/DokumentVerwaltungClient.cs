@@ -110,17 +110,13 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
         public ElDok[] OeffneDokumentverwaltung(ElKontext kontext)
         {
             Init(GibKontext(kontext), StartPositionTyp.Liste, null);
-            var malWiederHergeben = GibAenderungen();
-
-            return malWiederHergeben;
+            return GibAenderungen();
         }
 
         public ElDok[] OeffneDokumentverwaltungMitDokumenten(ElKontext kontext, ElDok[] dokumente)
         {
             Init(GibKontext(kontext), StartPositionTyp.Liste, GibElDokumentArray(dokumente));
-            var malWiederHergeben = GibAenderungen();
-
-            return malWiederHergeben;
+            return GibAenderungen();
         }
 
         public ElDok[] ZeigeDetails(ElKontext kontext, ElDok dokument)
@@ -128,17 +124,13 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
             var doks = new[] { GibElDokument(dokument) };
 
             Init(GibKontext(kontext), StartPositionTyp.Details, doks);
-            var malWiederHergeben = GibAenderungen();
-
-            return malWiederHergeben;
+            return GibAenderungen();
         }
 
         public ElDok[] DateiHinzufuegen(ElKontext kontext)
         {
             Init(GibKontext(kontext), StartPositionTyp.Hinzu, null);
-            var malWiederHergeben = GibAenderungen();
-
-            return malWiederHergeben;
+            return GibAenderungen();
         }
 
         /// <summary>
@@ -281,7 +273,14 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
 
                 // This runs before DataContext is assigned, so the detail view already holds its
                 // document when it is activated.
-                SetDetailVmDokument(_startPosition, _uebergabeStartDokumente, _detailVM);
+                try
+                {
+                    SetDetailVmDokument(_startPosition, _uebergabeStartDokumente, _detailVM);
+                }
+                catch (Exception)
+                {
+                    // Already logged in SetDetailVmDokument; the window opens without a selection.
+                }
                 _verwaltungView.Logger = _logger;
                 _verwaltungVM.TheViewManager = _viewManager;
                 _verwaltungView.Dispatcher.Invoke(() => _verwaltungView.DataContext = _verwaltungVM);
@@ -295,8 +294,16 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
 
             // InitWebViewStuff has to run on the UI thread because WebView2 environment creation
             // is thread-affine. The event is raised only after the await has completed, so
-            // _environment and _mioAnzeigeHelfer are ready for the view models.
-            await _verwaltungView.Dispatcher.InvokeAsync(InitWebViewStuff);
+            // _environment and _mioAnzeigeHelfer are ready for the view models. If WebView2 cannot
+            // be set up, the error is logged and the window opens without a preview.
+            try
+            {
+                await await _verwaltungView.Dispatcher.InvokeAsync(InitWebViewStuff);
+            }
+            catch (Exception ex)
+            {
+                _logger?.Error(ex, "Fehler beim Initialisieren von WebView2");
+            }
             WebViewStuffInitializedEvent?.Invoke(this, EventArgs.Empty);
             ValueSetsInitialized -= OnValueSetsInitialized;
         }
@@ -477,7 +484,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
             }
         }
 
-        private void OnVerwaltungViewClosing(object se, System.ComponentModel.CancelEventArgs ear)
+        private void OnVerwaltungViewClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             bool willBeClosed = true;
             if (_verwaltungVM != null)
@@ -499,7 +506,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                     var actionResult = msgBx.Show(nachricht);
                     if (actionResult == DialogAntwortTyp.Abbrechen)
                     {
-                        ear.Cancel = true;
+                        e.Cancel = true;
                         willBeClosed = false;
                     }
                 }
@@ -523,7 +530,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                 var actionResult = msgBx.Show(nachricht);
                 if (actionResult == DialogAntwortTyp.Abbrechen)
                 {
-                    ear.Cancel = true;
+                    e.Cancel = true;
                     willBeClosed = false;
                 }
             }
@@ -673,7 +680,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                         dok = _dokumentDataService.GibAlleDokumente().FirstOrDefault(x => x.ContainerEpaDokument.DocumentEntryUniqueId == gesuchtesDokument.GUID);
                     }
                     // When both GUID and Te_spec are set, the Te lookup runs second and overwrites
-                    // the GUID result, even when it finds nothing.
+                    // the GUID result only when it finds a document.
                     if (!string.IsNullOrWhiteSpace(gesuchtesDokument.Te_spec))
                     {
                         // Te lookups are skipped for DateTime.MinValue and for any date in the
@@ -683,7 +690,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                         {
                             if (gesuchtesDokument.Te__dat.Year != 1899)
                             {
-                                dok = _dokumentDataService.GibTeDokumente().FirstOrDefault(x => x.DokDat == gesuchtesDokument.Te__dat && x.ContainerEpaDokument.Dateipfad == gesuchtesDokument.Te_spec);
+                                dok = _dokumentDataService.GibTeDokumente().FirstOrDefault(x => x.DokDat == gesuchtesDokument.Te__dat && x.ContainerEpaDokument.Dateipfad == gesuchtesDokument.Te_spec) ?? dok;
                             }
                         }
                     }
@@ -699,8 +706,8 @@ namespace Prilaria.Dokumentverwaltung.GUI.Client
                 catch (Exception e)
                 {
                     _logger?.Error(e, "Fehler beim Laden des Dokuments für das eine Detail-Ansicht aufgerufen werden soll.");
-                    // The exception is rethrown after logging, so a failed lookup aborts the task
-                    // started in OnWebViewStuffInitialized.
+                    // The exception is rethrown after logging. The caller in OnWebViewStuffInitialized
+                    // catches it, and the detail view opens without a document.
                     throw;
                 }
             }

@@ -209,7 +209,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
 
 
         /// <summary>
-        /// Acts only when both years are equal. A chosen to month limits the from months to those
+        /// Acts only when both years are chosen and equal. A chosen to month limits the from months to those
         /// at or before it, and a chosen from month limits the to months to those at or after it,
         /// both within that year. For example, with both years 2023 and to month 6, the from list
         /// keeps only months 1–6 that occur in 2023.
@@ -217,7 +217,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
         private void MonateEinschraenken(Enums.VonBisTyp vonBis)
         {
             //Defines the range of available months based on the lower and upper bound if the years are the same
-            if (SelectedBisJahr == SelectedVonJahr)
+            if (SelectedBisJahr == SelectedVonJahr && SelectedVonJahr != 0)
             {
                 if (vonBis == Enums.VonBisTyp.Bis)
                     if (SelectedBisMonat != 0)
@@ -240,7 +240,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
                     }
 
                 if (vonBis == Enums.VonBisTyp.Von)
-                    if (SelectedBisMonat != 0)
+                    if (SelectedVonMonat != 0)
                     {
                         var monthlist = new List<int>();
                         foreach (DateTime item in DateTimes)
@@ -316,12 +316,12 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
                 //Wenn sich die Jahre im selben befinden, müssen wir noch zusätzlich den Monatsbereich
                 //des jeweils anderen Jahre berücksichtigen
                 if (vonBis == Enums.VonBisTyp.Bis)
-                    if (SelectedBisMonat != 0)//Wenn ein Monat ausgewählt ist, dann wird der andere Jahresmonatsbereich eingeschrenkt
-                        monthList = monthList.Where(x => x < SelectedBisMonat).ToList();
+                    if (SelectedVonMonat != 0)//Wenn ein Monat ausgewählt ist, dann wird der andere Jahresmonatsbereich eingeschrenkt
+                        monthList = monthList.Where(x => x >= SelectedVonMonat).ToList();
 
                 if (vonBis == Enums.VonBisTyp.Von)
                     if (SelectedBisMonat != 0)
-                        monthList = monthList.Where(x => x > SelectedBisMonat).ToList();
+                        monthList = monthList.Where(x => x <= SelectedBisMonat).ToList();
             }
             //convert our selected month list, into a dict that the itemssourcebinding understands
             var dict = new Dictionary<int, string>();

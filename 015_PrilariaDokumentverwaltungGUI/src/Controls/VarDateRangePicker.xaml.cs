@@ -198,7 +198,7 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
         private void MonateEinschraenken(Enums.VonBisTyp vonBis)
         {
             // ist Von-bis-Jahr gleich, dann kann der Monateberech von Monat 1 bzw. bis Monat 12 eingeschränkt werden
-            if (this.SelectedBisJahr == this.SelectedVonJahr)
+            if (this.SelectedBisJahr == this.SelectedVonJahr && this.SelectedVonJahr != 0)
             {
                 if (vonBis == Enums.VonBisTyp.Bis && this.SelectedBisMonat != 0)
                 {
@@ -221,9 +221,9 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
                 }
                 if (vonBis == Enums.VonBisTyp.Von)
                 {
-                    // The Bis months are narrowed to those at or after the Von month, and only
-                    // once a Bis month has been chosen.
-                    if (this.SelectedBisMonat != 0)
+                    // The Bis months are narrowed to those at or after the Von month, once a Von
+                    // month has been chosen.
+                    if (this.SelectedVonMonat != 0)
                     {
                         // Monate im Bis - Bereich, die ab einschliesslich dem VonMonat liegen und dabei gleichzeitig im gleichen Jahr "vonBis" wie der SelectedVonMonat liegen
                         var monate = new List<int>();
@@ -285,12 +285,12 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
         {
             // mögliche Monatswerte für jeweils Von und Bis setzen.
             List<int> monate = DateTimes.Where(x => x.Jahr == jahr && x.Monat.HasValue).Select(x => x.Monat.Value).ToList();
-            // The narrowing by the Bis month applies only while both sides share a year.
+            // The narrowing by the opposite side's month applies only while both sides share a year.
             if (this.SelectedBisJahr == this.SelectedVonJahr)
             {
-                if (vonBis == Enums.VonBisTyp.Bis && this.SelectedBisMonat != 0)
+                if (vonBis == Enums.VonBisTyp.Bis && this.SelectedVonMonat != 0)
                 {
-                    monate = monate.Where(x => x >= this.SelectedBisMonat).ToList();
+                    monate = monate.Where(x => x >= this.SelectedVonMonat).ToList();
                 }
                 if (vonBis == Enums.VonBisTyp.Von && this.SelectedBisMonat != 0)
                 {

@@ -96,10 +96,9 @@ namespace Prilaria.TiAdapter.Daten
     public void HinzufuegenDienst(TiDienst dienst)
     {
       // prüfen, ob die Dienstversion die erforderliche Mindestversion erreicht
-      if (_erforderlicheDienste.ContainsKey(dienst.Name) && dienst.DienstVersion < _erforderlicheDienste[dienst.Name])
+      if (_erforderlicheDienste.ContainsKey(dienst.Id) && dienst.DienstVersion < _erforderlicheDienste[dienst.Id])
         return;
       
-      // The minimum check uses dienst.Name as given, not normalised, while storage uses dienst.Id.
       if (_dienste.ContainsKey(dienst.Id))
       {
         // Equal or older versions leave the stored service untouched; only a strictly greater
@@ -149,20 +148,20 @@ namespace Prilaria.TiAdapter.Daten
     {
       // Lowercased and trimmed so it matches the keys used for stored services.
       dienstName = dienstName.ToLower().Trim();
-      Version dEr;
+      Version ergebnis;
       
       if (_dienste.ContainsKey(dienstName))
       {
-        Version osDe = _dienste[dienstName].DienstVersion;
-        dEr = new Version(osDe.Major, osDe.Minor, osDe.Build);
+        Version version = _dienste[dienstName].DienstVersion;
+        ergebnis = new Version(version.Major, version.Minor, Math.Max(version.Build, 0));
       }
       else
       {
         // An unknown service gives 0.0.0, which compares lower than any real version.
-        dEr = new Version(0, 0, 0);
+        ergebnis = new Version(0, 0, 0);
       }
 
-      return dEr;
+      return ergebnis;
     }
 
     /// <summary>

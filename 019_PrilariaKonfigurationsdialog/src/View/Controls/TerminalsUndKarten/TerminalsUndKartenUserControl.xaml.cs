@@ -52,11 +52,14 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
         }
 
         /// <summary>
-        /// Unlike PinAendern, there is no null check on the selected card, so a click with no
-        /// selection throws outside any try block.
+        /// Like PinAendern, a click with no selected card does nothing.
         /// </summary>
         private void PinInitialisieren(object sender, RoutedEventArgs e)
         {
+            if (_terminalsUndKartenViewModel.AusgewaehlteKarte == null)
+            {
+                return;
+            }
             switch (_terminalsUndKartenViewModel.AusgewaehlteKarte.Typ)
             {
                 case KarteTyp.Egk:
@@ -279,10 +282,10 @@ namespace Prilaria.Konfigurationsdialog.View.Controls.TerminalsUndKarten
                             default:
                                 {
                                     var usedPinArt = auswahl == MessageBoxResult.Yes ? PinArtTyp.Ch : PinArtTyp.AmtsRep;
-                                    var frageNeuePintypCast = XceedMessagebox.MessageboxMitEntscheidung("Möchten Sie im Anschluss gleich eine neue PIN vergeben?", "Entsperrungsvorgang", "Ja, neue PIN vergeben", "Nein, keine neue PIN vergeben", "Abbrechen");
-                                    if (frageNeuePintypCast != MessageBoxResult.Cancel)
+                                    var frageNeuePinEgk = XceedMessagebox.MessageboxMitEntscheidung("Möchten Sie im Anschluss gleich eine neue PIN vergeben?", "Entsperrungsvorgang", "Ja, neue PIN vergeben", "Nein, keine neue PIN vergeben", "Abbrechen");
+                                    if (frageNeuePinEgk != MessageBoxResult.Cancel)
                                     {
-                                        pinErgebnis = _terminalsUndKartenViewModel.EntsperrenKarte(usedPinArt, frageNeuePintypCast == MessageBoxResult.Yes);
+                                        pinErgebnis = _terminalsUndKartenViewModel.EntsperrenKarte(usedPinArt, frageNeuePinEgk == MessageBoxResult.Yes);
                                     }
                                     break;
                                 }
