@@ -308,6 +308,20 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void LdapManager_NimmtNurDasHinterlegteServerzertifikatDesKonnektors()
+        {
+            var ordner = NeuerOrdner();
+            var konnektor = ErzeugenZertifikat(Path.Combine(ordner, "konnektor.p12"), "x");
+            var anderer = ErzeugenZertifikat(Path.Combine(ordner, "anderer.p12"), "x");
+            var cer = Path.Combine(ordner, "konnektor.cer");
+            File.WriteAllBytes(cer, konnektor.RawData);
+            var ldap = new LdapManager("konnektor.local", 636, "", "", cer);
+            var pruefen = typeof(LdapManager).GetMethod("VerifizierenServerZertifikat", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True((bool)pruefen.Invoke(ldap, new object[] { null, konnektor }));
+            Assert.False((bool)pruefen.Invoke(ldap, new object[] { null, anderer }));
+        }
+
+        [Fact]
         public void Passwort_RegelnDerGematik()
         {
             var text = new Passwort("abc").TestenKontoPasswort();

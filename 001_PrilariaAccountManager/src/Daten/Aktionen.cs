@@ -504,7 +504,7 @@ namespace Prilaria.AccountManager.Daten
         {
             var cm = ClientModule.FirstOrDefault(c => c.IstIbmModul) ?? ClientModule.FirstOrDefault();
             var cetp = GibCetpDaten();
-            return new LdapManager(GibKonnektorDaten().Url, cm?.VzdPort ?? 636, cetp?.ZertifikatPfad ?? "", cetp?.ZertifikatPasswort ?? "")
+            return new LdapManager(GibKonnektorDaten().Url, cm?.VzdPort ?? 636, cetp?.ZertifikatPfad ?? "", cetp?.ZertifikatPasswort ?? "", Konnektor.ServerZertifikatPfad)
                 .ErmittelnDatenZuAdresse(kimAdresse);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.DirectoryServices.Protocols;
 using Prilaria.AccountManager.Helper;
@@ -43,12 +44,13 @@ namespace Prilaria.AccountManager.Daten
 
     internal class LdapManager
     {
-        public LdapManager(string konnektorAdresse, Int32 vzdPort, string zertifikat, string zertifikatPasswort)
+        public LdapManager(string konnektorAdresse, Int32 vzdPort, string zertifikat, string zertifikatPasswort, string konnektorZertifikatPfad)
         {
             KonnektorAdresse = konnektorAdresse;
             VzdPort = vzdPort;
             Zertifikat = zertifikat;
             ZertifikatPasswort = zertifikatPasswort;
+            KonnektorZertifikat = File.Exists(konnektorZertifikatPfad) ? new X509Certificate2(konnektorZertifikatPfad) : null;
         }
 
 
@@ -56,6 +58,7 @@ namespace Prilaria.AccountManager.Daten
         private Int32 VzdPort { get; set; }
         private string Zertifikat { get; set; }
         private string ZertifikatPasswort { get; set; }
+        private X509Certificate2 KonnektorZertifikat { get; set; }
 
 
         public LdapSucheErgebnis ErmittelnZertifikateZuAdresse(string kimAddresse)
@@ -143,7 +146,8 @@ namespace Prilaria.AccountManager.Daten
                 {
                     connection.SessionOptions.ProtocolVersion = 3;
                     connection.SessionOptions.SecureSocketLayer = true;
-                    connection.SessionOptions.VerifyServerCertificate = VerifizierenServerZertifikat;
+                    // mit hinterlegtem Serverzertifikat des Konnektors gilt nur dieses, sonst prüft Windows Kette und Namen
+                    if (KonnektorZertifikat != null) connection.SessionOptions.VerifyServerCertificate = VerifizierenServerZertifikat;
                     X509Certificate2 cert = new X509Certificate2(Zertifikat, ZertifikatPasswort);
                     connection.ClientCertificates.Add(cert);
                     connection.AuthType = AuthType.Basic;
@@ -215,7 +219,7 @@ namespace Prilaria.AccountManager.Daten
 
         private Boolean VerifizierenServerZertifikat(LdapConnection connection, X509Certificate certificate)
         {
-            return true;
+            return certificate.GetRawCertData().SequenceEqual(KonnektorZertifikat.GetRawCertData());
         }
     }
 }
