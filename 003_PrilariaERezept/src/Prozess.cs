@@ -321,7 +321,7 @@ namespace Prilaria.ERezept
             _rezeptAktuell.AktuelleAktion = AktionTyp.Initialisieren;
             // Each run gets its own service object, which is shared by creation and activation of
             // all its medications.
-            _rezeptAktuell.ErezeptFachdienst = new Fachdienst (new VauDienst (_logger), _logger);
+            _rezeptAktuell.ErezeptFachdienst = new Fachdienst (new VauDienst (_logger, _datenManager), _logger);
             _rezeptAktuell.Workflow = workflowTyp;
             AktionAktuell = AktionTyp.Initialisieren;
             foreach (string medikationId in medikationIds)
@@ -699,7 +699,7 @@ namespace Prilaria.ERezept
                 throw new ProzessException ("Es sind kein Access-Code zum eRezept für die Medikation "
                                             + medikationId + " vorhanden.");
             }
-            Fachdienst fd = new Fachdienst (new VauDienst (_logger), _logger);
+            Fachdienst fd = new Fachdienst (new VauDienst (_logger, _datenManager), _logger);
             fd.LoeschenRezept (td.AccessCode, accessToken, td.TaskId);
             // Aktivieren is the status recorded for a completed delete. If anything above throws,
             // the status stays Initialisieren.

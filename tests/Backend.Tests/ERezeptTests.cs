@@ -261,4 +261,36 @@ public class ERezeptTests
         Assert.False(status.Idp);
         Umgebung.Instanz.SetzenTyp(1);
     }
+
+    // TiDatenVerwaltung über den Konnektor-Stand-in mit seinem CertificateService (wie TiAdapterTests ihn aufruft).
+    static TiDatenVerwaltung TiDatenMit(KonnektorServer.KonnektorServer konnektor)
+    {
+        int port = Backend.Tests.KonnektorAttrappe.FreierPort();
+        konnektor.Starten(port);
+        var dienste = new TiDienstVerwaltung(new Konnektor(), "WP1", "M1");
+        dienste.SetzenDienste(new List<TiDienst> {
+            new TiDienst { Name = "CertificateService", DienstVersion = new Version(6, 0, 1), Url = "http://127.0.0.1:" + port + "/CertificateService" } });
+        var adapter = new TiAdapterClient(System.IO.Path.GetTempPath(), "P1");
+        Setzen(adapter, "_tiDaten", new TiDaten(dienste, null, new Prilaria.TI.Konnektor.KonnektorClient()));
+        var ti = (TiDatenVerwaltung)FormatterServices.GetUninitializedObject(typeof(TiDatenVerwaltung));
+        Setzen(ti, "_adapterClient", adapter);
+        return ti;
+    }
+
+    [Fact]
+    public void VauZertifikatOhneGueltigePruefungWirdNichtBenutzt()
+    {
+        // Das selbst ausgestellte Zertifikat des VauServer stammt nicht von der CA des Konnektor-Stand-ins
+        using (var konnektor = new KonnektorServer.KonnektorServer())
+        {
+            Umgebung.Instanz.SetzenTyp(1);
+            var daten = (DatenManager)FormatterServices.GetUninitializedObject(typeof(DatenManager));
+            Setzen(daten, "_tiDaten", TiDatenMit(konnektor));
+            var vau = new VauDienst(new ErezeptLogger(), daten);
+            Setzen(vau, "_clientHandler", new VauServer());
+            var ex = Assert.Throws<RestException>(() => vau.Verschluesseln("POST /Task/$create HTTP/1.1"));
+            Assert.Contains("Zertifikatsüberprüfung", ex.InnerException.InnerException.Message);
+            Assert.Null(vau.VauZertfikat);
+        }
+    }
 }

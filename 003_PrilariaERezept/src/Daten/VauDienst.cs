@@ -38,6 +38,11 @@ namespace Prilaria.ERezept.Daten
     /// </summary>
     private Logging.ILogger _logger;
 
+    /// <summary>
+    /// Über den Konnektor wird das VAU-Zertifikat geprüft.
+    /// </summary>
+    private DatenManager _datenManager;
+
     #endregion Felder
 
     #region Konstruktoren
@@ -46,10 +51,12 @@ namespace Prilaria.ERezept.Daten
     /// Konstruiert ein neues Objekt der Klasse <see cref="VauDienst"></see>.
     /// </summary>
     /// <param name="logger">Das zu verwendende Logmodul.</param>
-    public VauDienst(Logging.ILogger logger)
+    /// <param name="datenManager">Prüft das VAU-Zertifikat mit der Konnektor-Operation VerifyCertificate.</param>
+    public VauDienst(Logging.ILogger logger, DatenManager datenManager = null)
     {
       VauZertfikat = null;
       _logger = logger;
+      _datenManager = datenManager;
 
       _clientHandler = new HttpClientHandler();
       // Only server certificates that pass the default checks with no policy error at all are
@@ -283,6 +290,9 @@ namespace Prilaria.ERezept.Daten
           _logger.Logeintrag($"UserAgent: {Umgebung.Instanz.UserAgent}");
           // This blocks the calling thread until the download has completed.
           byte[] cert = httpClient.GetByteArrayAsync($"{Umgebung.Instanz.FachdienstUrl}/VAUCertificate").GetAwaiter().GetResult();
+          // Only a certificate that the connector verifies as valid is used; an invalid one throws
+          // and is not kept.
+          _datenManager?.VerifizierenZertifikat(cert);
           VauZertfikat = new X509Certificate2(cert);
           _logger.Logeintrag($"Zertifikat: {VauZertfikat.ToString()}");
         }
