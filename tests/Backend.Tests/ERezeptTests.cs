@@ -278,6 +278,17 @@ public class ERezeptTests
     }
 
     [Fact]
+    public void QesZertifikatDesHba()
+    {
+        using (var konnektor = new KonnektorServer.KonnektorServer())
+        {
+            var ti = TiDatenMit(konnektor);
+            Assert.Contains("C.QES", ti.GibZertifikat("hba-2", true, "").Subject);
+            Assert.Contains("C.AUT", ti.GibZertifikat("smcb-1", false, "").Subject);
+        }
+    }
+
+    [Fact]
     public void VauZertifikatOhneGueltigePruefungWirdNichtBenutzt()
     {
         // Das selbst ausgestellte Zertifikat des VauServer stammt nicht von der CA des Konnektor-Stand-ins

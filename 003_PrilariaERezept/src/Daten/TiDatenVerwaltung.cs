@@ -275,7 +275,7 @@ namespace Prilaria.ERezept.Daten
         {
             try
             {
-                return this._adapterClient.GibKartenZertifikat(kartenHandle, ZertifikatTyp.Authentisierung, userId);
+                return this._adapterClient.GibKartenZertifikat(kartenHandle, istQes ? ZertifikatTyp.Qes : ZertifikatTyp.Authentisierung, userId);
             }
             catch (TiAdapterException ex)
             {
