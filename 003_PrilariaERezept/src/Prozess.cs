@@ -530,9 +530,9 @@ namespace Prilaria.ERezept
                     AusfuehrenAktion (AktionTyp.Signieren);
                     warteText ("Aktivierung der eRezepte");
                     AusfuehrenAktion (AktionTyp.Aktivieren, warteText);
-                    // The overall message is replaced with the success text only when it is
-                    // already non-empty and no medication has recorded an error.
-                    if (ErgebnisAktuell.FehlerMeldung != "")
+                    // The success text is set only when no overall error message exists and no
+                    // medication has recorded an error.
+                    if (ErgebnisAktuell.FehlerMeldung == "")
                     {
                         bool istFehlerFrei = !ErgebnisAktuell.Status.Values.Any (s => s.FehlerMeldung != "");
                         if (istFehlerFrei)
