@@ -227,6 +227,22 @@ namespace Backend.Tests
             }
         }
 
+        // An ePA request goes to the Konnektor and leaves no copy of its SOAP part in the working directory.
+        [Fact]
+        public void EpaDokumentHerunterladen_SchreibtKeineDatei()
+        {
+            File.Delete("xopPart.dat");
+            using (var kon = new KonnektorAttrappe("<x/>", "text/xml"))
+            {
+                var kontext = Kontext(kon.Url);
+                kontext.ServiceVersion = "2.0.1";
+                new KonnektorClient().EpaDokumentHerunterladen(kontext, new ContainerEpaDokumentHerunterladen
+                    { KVNR = "X110411675", HomeCommunityId = "urn:oid:1.2.3", DocumentUniqueId = "1.2.3.4" });
+                Assert.Contains("1.2.3.4", kon.Anfrage);
+            }
+            Assert.False(File.Exists("xopPart.dat"));
+        }
+
         // ePA 2.0: the authorisation list goes out with the v2.0 action that its v2.0 body needs (the stand-in checks it).
         [Fact]
         public void GetEpaAutorisierungsliste_Version2_ListetErteilteBerechtigung()

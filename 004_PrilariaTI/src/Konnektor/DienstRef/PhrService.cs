@@ -490,9 +490,6 @@ namespace Prilaria.TI.Konnektor.DienstRef
             // This Content-ID is the one that the start parameter of the HTTP Content-Type points
             // to.
             soapContent.ContentId = "root@el.local";
-            // Each call writes the root part to "xopPart.dat" in the current working directory and
-            // overwrites the file from the previous call.
-            soapContent.WriteTo("xopPart.dat");
 
 
             content.Root = soapContent;
