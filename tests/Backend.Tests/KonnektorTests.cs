@@ -227,6 +227,22 @@ namespace Backend.Tests
             }
         }
 
+        // Without a ServiceVersion the record is activated over v1.3, and the Konnektor's answer is read with the same version.
+        [Fact]
+        public void AktiviereAktenkonto_OhneServiceversion_LiestAntwort()
+        {
+            int port = KonnektorAttrappe.FreierPort();
+            var server = new KonnektorServer.KonnektorServer();
+            server.Starten(port);
+            try
+            {
+                var kontext = Kontext("http://127.0.0.1:" + port + "/PHRManagementService");
+                Ergebnis e = new KonnektorClient().AktiviereAktenkonto(kontext, "EGK-1", KonnektorServer.KonnektorServer.EpaHomeCommunityId, "X110411675");
+                Assert.Equal("OK", e.StatusResult);
+            }
+            finally { server.Beenden(); }
+        }
+
         // An ePA request goes to the Konnektor and leaves no copy of its SOAP part in the working directory.
         [Fact]
         public void EpaDokumentHerunterladen_SchreibtKeineDatei()

@@ -298,7 +298,7 @@ namespace Prilaria.TI.Konnektor.DienstRef
 
             string tcFehler = "";
 
-            XNamespace xmlNamespace = serviceversion.StartsWith("2") ? Namespaces.PHRM20 : Namespaces.PHRM13;
+            XNamespace xmlNamespace = !string.IsNullOrWhiteSpace(serviceversion) && serviceversion.StartsWith("2") ? Namespaces.PHRM20 : Namespaces.PHRM13;
 
             String content1 = result.Content.ReadAsStringAsync().GetAwaiter().GetResult();
 
@@ -401,7 +401,7 @@ namespace Prilaria.TI.Konnektor.DienstRef
         {
             string tcFehler = "";
 
-            XNamespace xmlNamespace = serviceversion.StartsWith("2") ? Namespaces.PHRM20 : Namespaces.PHRM13;
+            XNamespace xmlNamespace = !string.IsNullOrWhiteSpace(serviceversion) && serviceversion.StartsWith("2") ? Namespaces.PHRM20 : Namespaces.PHRM13;
 
             String content1 = result.Content.ReadAsStringAsync().GetAwaiter().GetResult();
 
