@@ -259,6 +259,19 @@ namespace Backend.Tests
             Assert.False(File.Exists("xopPart.dat"));
         }
 
+        // Each author of a document is an author classification of its own, with its own slots.
+        [Fact]
+        public void FillExtrinsicObject1_JeAutorEigeneKlassifikation()
+        {
+            var dok = new ContainerEpaDokument { KVNR = "X110411675" };
+            dok.Autor.Add(new Prilaria.TI.Ihe.IheAutor { Nachname = "Arzt" });
+            dok.Autor.Add(new Prilaria.TI.Ihe.IheAutor { Nachname = "Helfer" });
+            var autoren = dok.FillExtrinsicObject1(1).Elements()
+                .Where(k => (string)k.Attribute("classificationScheme") == "urn:uuid:93606bcf-9494-43ec-9b4e-a7748d1a838d").ToList();
+            Assert.Equal(new[] { "author_0", "author_1" }, autoren.Select(k => (string)k.Attribute("id")));
+            Assert.All(autoren, k => Assert.Single(k.Elements().Where(s => (string)s.Attribute("name") == "authorPerson")));
+        }
+
         // ePA 2.0: the authorisation list goes out with the v2.0 action that its v2.0 body needs (the stand-in checks it).
         [Fact]
         public void GetEpaAutorisierungsliste_Version2_ListetErteilteBerechtigung()

@@ -524,7 +524,7 @@ namespace Prilaria.TI.Konnektor
 
 
 
-        private XElement FillAuthorClassificationDocumentEntry()
+        private List<XElement> FillAuthorClassificationDocumentEntry()
         {
             Console.WriteLine("ContainerEpaDokument.FillAuthorClassificationDocumentEntry()");
             return FillAuthorClassification("urn:uuid:93606bcf-9494-43ec-9b4e-a7748d1a838d", "DocumentEntry-" + ((this.i).ToString()), this.Autor);

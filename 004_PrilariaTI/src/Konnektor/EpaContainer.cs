@@ -145,22 +145,25 @@ namespace Prilaria.TI.Konnektor
         }
 
         /// <summary>
-        /// Builds one Classification carrying a slot per author property; all authors share the id
-        /// "author_0", so the classification id does not depend on the number of authors.
+        /// Builds one Classification per author, carrying a slot per author property; the ids are
+        /// "author_0", "author_1", … in the order of the authors.
         /// </summary>
-        internal XElement FillAuthorClassification(string classificationScheme, string classifiedObject, ICollection<IheAutor> Autor)
+        internal List<XElement> FillAuthorClassification(string classificationScheme, string classifiedObject, ICollection<IheAutor> Autor)
         {
             if (Autor == null || 1 > Autor.Count) { return null; }
 
-            XElement Classification = new XElement(Namespaces.ns6 + "Classification");
-
-            Classification.Add(new XAttribute("classificationScheme", classificationScheme));
-            Classification.Add(new XAttribute("classifiedObject", classifiedObject));
-            Classification.Add(new XAttribute("objectType", ObjectTypeRegistryObjectClassification));
-            Classification.Add(new XAttribute("id", "author_0"));
+            List<XElement> Classifications = new List<XElement>();
 
             foreach (IheAutor xdsAuthor in Autor)
             {
+                XElement Classification = new XElement(Namespaces.ns6 + "Classification");
+
+                Classification.Add(new XAttribute("classificationScheme", classificationScheme));
+                Classification.Add(new XAttribute("classifiedObject", classifiedObject));
+                Classification.Add(new XAttribute("objectType", ObjectTypeRegistryObjectClassification));
+                Classification.Add(new XAttribute("id", "author_" + Classifications.Count));
+                Classifications.Add(Classification);
+
                 List<IHEXDSauthorRole> rollen = xdsAuthor.Rolle;
                 if (rollen != null && 0 < rollen.Count)
                 {
@@ -182,7 +185,7 @@ namespace Prilaria.TI.Konnektor
                 }     
             }
 
-            return Classification;
+            return Classifications;
         }
     }
 }
