@@ -13,15 +13,11 @@ namespace Prilaria.TI.Ihe
         public static readonly IheFormatCode category_nfd = new IheFormatCode("urn:gematik:ig:Notfalldatensatz:r3.1", "category_nfd", "Notfalldaten");
         public static readonly IheFormatCode category_eab = new IheFormatCode("urn:gematik:ig:Arztbrief:r3.1", "category_eab", "eArztbrief");
         public static readonly IheFormatCode category_dentalrecord = new IheFormatCode("urn:gematik:ig:Zahnbonusheft:r4.0", "category_dentalrecord", "Zahnbonusheft");
-        /// <summary>
-        /// The URN has a space inside "Kinderuntersuchungs heft", and GetValue sends it exactly as
-        /// written.
-        /// </summary>
-        public static readonly IheFormatCode category_childsrecord = new IheFormatCode("urn:gematik:ig:Kinderuntersuchungs heft:r4.0", "category_childsrecord", "Kinderuntersuchungsheft");
+        public static readonly IheFormatCode category_childsrecord = new IheFormatCode("urn:gematik:ig:Kinderuntersuchungsheft:r4.0", "category_childsrecord", "Kinderuntersuchungsheft");
         public static readonly IheFormatCode category_mothersrecord = new IheFormatCode("urn:gematik:ig:Mutterpass:r4.0", "category_mothersrecord", "Mutterpass");
         public static readonly IheFormatCode category_vaccination = new IheFormatCode("urn:gematik:ig:Impfausweis:r4.0", "category_vaccination", "Impfpass");
         public static readonly IheFormatCode category_prescription = new IheFormatCode("urn:gematik:ig:VerordnungsdatensatzMedikation:r4.0", "category_prescription", "Rezept");
-        public static readonly IheFormatCode category_eau = new IheFormatCode("urn:gematik:ig:Arbeitsunfähigkeitsbescheinigung:r4.0", "category_eau", "Arbeitsunfähigkeitsbescheinigung");
+        public static readonly IheFormatCode category_eau = new IheFormatCode("urn:gematik:ig:Arbeitsunfaehigkeitsbescheinigung:r4.0", "category_eau", "Arbeitsunfähigkeitsbescheinigung");
 
         public IheFormatCode(string id, string name, string beschreibung)
             : base(id, name, beschreibung)
