@@ -115,8 +115,8 @@ namespace Prilaria.Connect
         }
 
         /// <summary>
-        /// Marks the part as an unsigned eArztbrief PDF in Content-Description and renames it,
-        /// while Typ is set to the signed value, the same as in the signed variant.
+        /// Marks the part as an unsigned eArztbrief PDF in Content-Description and Typ and renames
+        /// it.
         /// </summary>
         public static Anhang GetAnhangFromFileUnsigned(string filename)
         {
@@ -124,7 +124,7 @@ namespace Prilaria.Connect
             if (a != null)
             {
                 a.Attachment.Headers.Add(HeaderId.ContentDescription, "eAB-PDF-unsigned");
-                a.Typ = AnhangTyp.eArztbriefPdfSigned;
+                a.Typ = AnhangTyp.eArztbriefPdfUnsigned;
                 a.Attachment.FileName = "eArztbrief.pdf";
             }
 

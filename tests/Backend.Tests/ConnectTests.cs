@@ -50,6 +50,15 @@ namespace Backend.Tests
             Assert.Equal(MessageType.Arztbrief, gelesen.GetMessageFromMimeMessage(Praxis, "inbox").Typ);
         }
 
+        // SendArztbrief ohne Signatur: der PDF-Anhang ist auch im Typ unsigniert, wie in seiner Content-Description
+        [Fact]
+        public void UnsignierterArztbriefTypUnsigniert()
+        {
+            var pdf = Path.GetTempFileName();
+
+            Assert.Equal(AnhangTyp.eArztbriefPdfUnsigned, Anhang.GetAnhangFromFileUnsigned(pdf).Typ);
+        }
+
         // ShowMessage: der Name eines empfangenen Anhangs behält seine Umlaute
         [Fact]
         public void AnhangNameMitUmlauten()
