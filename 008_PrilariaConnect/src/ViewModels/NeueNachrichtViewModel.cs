@@ -248,8 +248,8 @@ namespace Prilaria.Connect.ViewModels
 
         /// <summary>
         /// Fills the message created by the caller with To, Cc, subject, body and attachments. This
-        /// runs in Send before its try block, so an address that MailboxAddress.Parse rejects
-        /// throws out of Send.
+        /// runs inside Send's try block, so an address that MailboxAddress.Parse rejects or an
+        /// attachment that cannot be opened is shown as an error like a failed send.
         /// </summary>
         private void MailErstellen(MimeMessage mimeMessage)
         {
@@ -299,11 +299,11 @@ namespace Prilaria.Connect.ViewModels
 
         private async Task Send()
         {
-            var mailMessage = KomUtils.GetCommonMimeMessage(_account, MdnAnfordern);
-            MailErstellen(mailMessage);
-
             try
             {
+                var mailMessage = KomUtils.GetCommonMimeMessage(_account, MdnAnfordern);
+                MailErstellen(mailMessage);
+
                 BusyMessage = "Versende Nachricht";
                 IsBusy = true;
 
