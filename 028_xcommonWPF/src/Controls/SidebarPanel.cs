@@ -380,6 +380,9 @@ namespace x.common.WPF.Controls
         #region Derived Methods
         protected override void OnRender(DrawingContext dc)
         {
+            // Base rendering paints the panel's Background first, so the decorations drawn after
+            // it stay visible. The child elements are drawn above both.
+            base.OnRender(dc);
             if (_previousPositionInformations != null)
             {
                 foreach (ElementPositionInformation info in _previousPositionInformations)
@@ -389,8 +392,6 @@ namespace x.common.WPF.Controls
                     _drawer.DrawElement(dc, info, RenderSize.Width);
                 }
             }
-            // Decorations are drawn before base rendering, so they sit beneath the child elements.
-            base.OnRender(dc);
         }
 
         /// <summary>
