@@ -488,28 +488,36 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
 
         private void LadeRtf()
         {
-            // Switches to the FlowDocumentReader before the file is read. If reading throws, the
-            // reader is already visible.
+            // Switches to the FlowDocumentReader before the file is read. If reading fails, the
+            // error is logged and the reader is left empty, as for a zip.
             Flower.ViewingMode = FlowDocumentReaderViewingMode.Scroll;
             Flower.Visibility = Visibility.Visible;
             Browser.Visibility = Visibility.Collapsed;
-            var text = File.ReadAllText(DateiPfad);
-            var doc = new FlowDocument();
-            var range = new TextRange(doc.ContentStart, doc.ContentEnd);
-            // An empty file leaves the document empty but still replaces the previous one.
-            if (range.CanLoad(DataFormats.Rtf))
+            try
             {
-                if (!string.IsNullOrEmpty(text))
+                var text = File.ReadAllText(DateiPfad);
+                var doc = new FlowDocument();
+                var range = new TextRange(doc.ContentStart, doc.ContentEnd);
+                // An empty file leaves the document empty but still replaces the previous one.
+                if (range.CanLoad(DataFormats.Rtf))
                 {
-                    // The text is turned back into bytes as ASCII before RTF parsing.
-                    using (var ms = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(text)))
+                    if (!string.IsNullOrEmpty(text))
                     {
-                        range.Load(ms, DataFormats.Rtf);
+                        // The text is turned back into bytes as ASCII before RTF parsing.
+                        using (var ms = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(text)))
+                        {
+                            range.Load(ms, DataFormats.Rtf);
+                        }
                     }
                 }
-            }
 
-            Flower.Document = doc;
+                Flower.Document = doc;
+            }
+            catch (Exception e)
+            {
+                Logger?.Error(e);
+                Flower.Document = null;
+            }
         }
         #endregion
     }
