@@ -376,44 +376,52 @@ namespace Prilaria.Dokumentverwaltung.GUI.Controls
         {
             if (File.Exists(DateiPfad))
             {
-                // The file stream stays open after this method returns. With
-                // BitmapCacheOption.Default the decoder may read frames from it lazily while they
-                // are displayed. It is closed when the next TIFF is loaded or in DokumentViewer_Unloaded.
-                _imageStreamSource?.Dispose();
-                _imageStreamSource = new FileStream(DateiPfad, FileMode.Open, FileAccess.Read, FileShare.Read);
-
-                var decoder = new TiffBitmapDecoder(_imageStreamSource, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
-
-                var flowDoc = new FlowDocument();
-                // Each TIFF frame becomes its own block in the document, keeping the frame order.
-                foreach (var frame in decoder.Frames)
+                try
                 {
-                    var img = new Image
+                    // The file stream stays open after this method returns. With
+                    // BitmapCacheOption.Default the decoder may read frames from it lazily while they
+                    // are displayed. It is closed when the next TIFF is loaded or in DokumentViewer_Unloaded.
+                    _imageStreamSource?.Dispose();
+                    _imageStreamSource = new FileStream(DateiPfad, FileMode.Open, FileAccess.Read, FileShare.Read);
+
+                    var decoder = new TiffBitmapDecoder(_imageStreamSource, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+
+                    var flowDoc = new FlowDocument();
+                    // Each TIFF frame becomes its own block in the document, keeping the frame order.
+                    foreach (var frame in decoder.Frames)
                     {
-                        Source = frame,
-                        Stretch = Stretch.Uniform,
-                        Margin = new Thickness(0)
-                    };
-                    var bdc = new BlockUIContainer
-                    {
-                        Child = img
-                    };
-                    flowDoc.Blocks.Add(bdc);
+                        var img = new Image
+                        {
+                            Source = frame,
+                            Stretch = Stretch.Uniform,
+                            Margin = new Thickness(0)
+                        };
+                        var bdc = new BlockUIContainer
+                        {
+                            Child = img
+                        };
+                        flowDoc.Blocks.Add(bdc);
 
+                    }
+                    // A single frame is shown as a scrolling view. Two or more frames are shown page
+                    // by page, one frame per page.
+                    if(decoder.Frames.Count < 2)
+                    {
+                        Flower.ViewingMode = FlowDocumentReaderViewingMode.Scroll;
+                    }
+                    else
+                    {
+                        Flower.ViewingMode = FlowDocumentReaderViewingMode.Page;
+                    }
+                    Browser.Visibility = Visibility.Collapsed;
+                    Flower.Visibility = Visibility.Visible;
+                    Flower.Document = flowDoc;
                 }
-                // A single frame is shown as a scrolling view. Two or more frames are shown page
-                // by page, one frame per page.
-                if(decoder.Frames.Count < 2)
+                catch (Exception e)
                 {
-                    Flower.ViewingMode = FlowDocumentReaderViewingMode.Scroll;
+                    Logger?.Error(e);
+                    Flower.Document = null;
                 }
-                else
-                {
-                    Flower.ViewingMode = FlowDocumentReaderViewingMode.Page;
-                }
-                Browser.Visibility = Visibility.Collapsed;
-                Flower.Visibility = Visibility.Visible;
-                Flower.Document = flowDoc;
             }
         }
 
