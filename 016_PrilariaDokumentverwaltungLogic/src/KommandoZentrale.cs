@@ -575,9 +575,10 @@ namespace Prilaria.Dokumentverwaltung.Logic
             {
                 foreach (var dok in dokumente)
                 {
-                    // The storage location list is replaced, not extended. After this loop, every
-                    // document lists only Epa.
-                    dok.Speicherort = new List<SpeicherortTyp> { SpeicherortTyp.Epa };
+                    // Epa is added to the storage locations, so a document that is stored locally
+                    // as well keeps Lokal.
+                    dok.Speicherort ??= new List<SpeicherortTyp>();
+                    if (!dok.Speicherort.Contains(SpeicherortTyp.Epa)) dok.Speicherort.Add(SpeicherortTyp.Epa);
                 }
 
                 // When a local upload follows, the database write and the change notifications are

@@ -5,12 +5,15 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
+using DateiTypChecker.Interface;
 using MimeKit;
 using Moq;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Dokumentverwaltung.Logic;
+using Prilaria.Dokumentverwaltung.Logic.Contract;
 using Prilaria.Logger;
 using Prilaria.TI.Ihe;
 using Prilaria.TI.Konnektor;
@@ -189,6 +192,27 @@ namespace Backend.Tests
             Assert.Equal("P1", dok.DokPro);
             Assert.Equal(EintragTyp.EArztA, dok.DokBed);
             Assert.Equal("Brief", dok.ContainerEpaDokument.Titel);
+        }
+
+        // A command centre over the given ePA query, with a blank mock for every other service.
+        private static KommandoZentrale Zentrale(IEpaAbfrage epa, Action<bool, Dokument> aenderung = null)
+        {
+            var kontext = new Kontext { ElPfad = Path.GetTempPath(), ElNr = "1", Mandant = "A" };
+            return new KommandoZentrale(() => Task.FromResult(epa), new Mock<IDateiSpeicherung>().Object, new Mock<IDokumentDataService>().Object, new Mock<IDateiTypCheck>().Object,
+                                        new Mock<ILogger>().Object, aenderung ?? ((neu, dok) => { }), kontext, null, new PfadHelfer(kontext), null, null);
+        }
+
+        [Fact]
+        public async Task KommandoZentrale_MultiUploadBehaeltLokal()
+        {
+            var dok = Dok("2.25.3", SpeicherortTyp.Lokal);
+            dok.ContainerEpaDokument.Dateipfad = "d1_001.pdf";
+            var epa = new Mock<IEpaAbfrage>();
+            epa.Setup(x => x.UploadEpaDokumente(It.IsAny<List<Dokument>>())).ReturnsAsync(new ErfolgsFehlermeldung());
+
+            Assert.True(await Zentrale(epa.Object).MultiUploadEpa(new List<Dokument> { dok }));
+
+            Assert.Equal(new[] { SpeicherortTyp.Lokal, SpeicherortTyp.Epa }, dok.Speicherort.ToArray());
         }
     }
 }
