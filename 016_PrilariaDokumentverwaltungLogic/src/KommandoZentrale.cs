@@ -146,6 +146,9 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     if (!doc.Speicherort.Contains(SpeicherortTyp.Lokal))
                     {
                         (dok, _) = await DownloadDokumentInKrankenblatt(doc);
+                        // A part whose download failed or was declined is left out, as a part
+                        // without a file is below.
+                        if (dok == null) continue;
                     }
 
                     var pfad = _pfadHelfer.GibDateiPfad(dok);

@@ -214,5 +214,19 @@ namespace Backend.Tests
 
             Assert.Equal(new[] { SpeicherortTyp.Lokal, SpeicherortTyp.Epa }, dok.Speicherort.ToArray());
         }
+
+        [Fact]
+        public async Task KommandoZentrale_BundeltMioOhneFehlgeschlagenenTeil()
+        {
+            var mio = Dok("2.25.4", SpeicherortTyp.Epa);
+            mio.MioID = "IMM";
+            mio.MioParts = new List<Dokument> { Dok("2.25.5", SpeicherortTyp.Epa) };
+            var epa = new Mock<IEpaAbfrage>();
+            epa.Setup(x => x.DownloadDokument(It.IsAny<ContainerEpaDokument>())).Returns(Tuple.Create(new ErfolgsFehlermeldung { Fehler = "Nicht gefunden" }, (ePADownload)null));
+
+            await Zentrale(epa.Object).CreateBundleDokument(mio);
+
+            Assert.Null(mio.MioContent);
+        }
     }
 }
