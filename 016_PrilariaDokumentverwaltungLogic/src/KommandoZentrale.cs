@@ -438,9 +438,10 @@ namespace Prilaria.Dokumentverwaltung.Logic
                 }
             }, dokument);
             // From here on, the document is whatever Download returned: the same instance after a
-            // completed download, or null after an error or a declined type check.
+            // completed download, or null after an error or a declined type check. Only a
+            // downloaded document is reported as changed.
             dokument = download;
-            _declareChangesAction(true, dokument);
+            if (dokument != null) _declareChangesAction(true, dokument);
             return new Tuple<Dokument?, ErfolgsFehlermeldung?>(dokument, meldung);
         }
 

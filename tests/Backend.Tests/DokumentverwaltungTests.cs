@@ -228,5 +228,18 @@ namespace Backend.Tests
 
             Assert.Null(mio.MioContent);
         }
+
+        [Fact]
+        public async Task KommandoZentrale_MeldetFehlgeschlagenenDownloadNichtAlsAenderung()
+        {
+            var gemeldet = new List<Dokument>();
+            var epa = new Mock<IEpaAbfrage>();
+            epa.Setup(x => x.DownloadDokument(It.IsAny<ContainerEpaDokument>())).Returns(Tuple.Create(new ErfolgsFehlermeldung { Fehler = "Nicht gefunden" }, (ePADownload)null));
+
+            var (dok, _) = await Zentrale(epa.Object, (neu, d) => gemeldet.Add(d)).DownloadDokumentInKrankenblatt(Dok("2.25.6", SpeicherortTyp.Epa));
+
+            Assert.Null(dok);
+            Assert.Empty(gemeldet);
+        }
     }
 }
