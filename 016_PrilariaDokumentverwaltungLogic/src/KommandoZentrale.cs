@@ -116,13 +116,21 @@ namespace Prilaria.Dokumentverwaltung.Logic
 
         /// <summary>
         /// This method is async void, so the caller cannot await it, and exceptions from the
-        /// bundling do not reach OpenDokument.
+        /// bundling do not reach OpenDokument: they are caught here and shown as an error toast.
         /// </summary>
         private async void OpenMio(Dokument dokument)
         {
             if (string.IsNullOrWhiteSpace(dokument.MioContent))
             {
-                await CreateBundleDokument(dokument);
+                try
+                {
+                    await CreateBundleDokument(dokument);
+                }
+                catch (Exception e)
+                {
+                    _logger.Error(e, "Fehler beim Bündeln des MIO");
+                    ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokument konnte nicht geöffnet werden", SubMessage = "Es ist eine Ausnahme im Programmablauf aufgetreten", Typ = ToastType.Error, ToastTime = 0, Exc = e });
+                }
             }
 
             // This is checked again after bundling because the bundle may still be empty, for

@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using DateiTypChecker.Interface;
 using MimeKit;
@@ -240,6 +241,35 @@ namespace Backend.Tests
 
             Assert.Null(dok);
             Assert.Empty(gemeldet);
+        }
+
+        // Runs what an async void method posts to it, and keeps what that throws.
+        private class FehlerKontext : SynchronizationContext
+        {
+            public Exception Fehler;
+            public override void Post(SendOrPostCallback d, object state) { try { d(state); } catch (Exception e) { Fehler = e; } }
+        }
+
+        [Fact]
+        public void KommandoZentrale_ZeigtFehlerBeimBuendelnDefektenMios()
+        {
+            var teil = Dok("2.25.8", SpeicherortTyp.Lokal);
+            teil.ContainerEpaDokument.Dateipfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".p7m");
+            File.WriteAllText(teil.ContainerEpaDokument.Dateipfad, "kein CMS");
+            var mio = Dok("2.25.7", SpeicherortTyp.Epa);
+            mio.MioID = "IMM";
+            mio.MioParts = new List<Dokument> { teil };
+            var zentrale = Zentrale(new Mock<IEpaAbfrage>().Object);
+            var toasts = new List<ToastEventArgs>();
+            zentrale.ToastEvent += (s, e) => toasts.Add(e);
+            var kontext = new FehlerKontext();
+            var vorher = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(kontext);
+            try { zentrale.OpenDokument(mio); } finally { SynchronizationContext.SetSynchronizationContext(vorher); }
+
+            Assert.True(SpinWait.SpinUntil(() => toasts.Count > 0 || kontext.Fehler != null, 10000));
+            Assert.Null(kontext.Fehler);
+            Assert.Equal(ToastType.Error, Assert.Single(toasts).Typ);
         }
     }
 }
