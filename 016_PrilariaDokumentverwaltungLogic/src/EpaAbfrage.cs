@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using Prilaria.TI.Konnektor;
 using Dokument = Prilaria.Dokumentverwaltung.DataClasses.Dokument;
@@ -125,6 +126,9 @@ namespace Prilaria.Dokumentverwaltung.Logic
             }
             var toAdd = new List<Dokument>();
             var existing = new List<Dokument>();
+            // A failed record search is thrown again inside the upload's try below, so that its
+            // finally still turns the documents back.
+            ExceptionDispatchInfo suchFehler = null;
             //check if alte versionen of the document were already added
             if (dokumente != null && dokumente.Count == 1 && dokumente[0].AlteVersionen != null && dokumente[0].AlteVersionen.Count > 0)
             {
@@ -135,12 +139,13 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     (ids, meldung) = await RufeEpaAb();
                     if (!string.IsNullOrWhiteSpace(meldung.Fehler)) { throw new Exception(meldung.Fehler); }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-                    throw;
+                    suchFehler = ExceptionDispatchInfo.Capture(e);
                 }
                 foreach (var alteVersion in dokumente[0].AlteVersionen)
                 {
+                    if (suchFehler != null) break;
                     // If the record has no documents yet, every valid old version is uploaded.
                     if (ids.Dokumente == null || ids.Dokumente.Count < 1)
                     {
@@ -179,6 +184,7 @@ namespace Prilaria.Dokumentverwaltung.Logic
             ErfolgsFehlermeldung ergebnis = new ErfolgsFehlermeldung();
             try
             {
+                suchFehler?.Throw();
                 var doks = dokumente.Select(x => x.ContainerEpaDokument).ToList();
 
                 if (toAdd.Count > 0 || existing.Count > 0)

@@ -15,6 +15,7 @@ using Prilaria.Dokumentverwaltung.DB;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Dokumentverwaltung.Logic;
 using Prilaria.Dokumentverwaltung.Logic.Contract;
+using Prilaria.Epa;
 using Prilaria.Logger;
 using Prilaria.TI.Ihe;
 using Prilaria.TI.Konnektor;
@@ -270,6 +271,21 @@ namespace Backend.Tests
             Assert.True(SpinWait.SpinUntil(() => toasts.Count > 0 || kontext.Fehler != null, 10000));
             Assert.Null(kontext.Fehler);
             Assert.Equal(ToastType.Error, Assert.Single(toasts).Typ);
+        }
+
+        [Fact]
+        public async Task EpaAbfrage_GibtDokumentZurueckWennSucheNachAltenVersionenScheitert()
+        {
+            var kontext = new Kontext { ElPfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), ElNr = "1", Mandant = "A" };
+            var dok = Dok("2.25.10", SpeicherortTyp.Lokal);
+            dok.ContainerEpaDokument.Dateipfad = "d1_001.pdf";
+            dok.AlteVersionen.Add(Dok("2.25.9", SpeicherortTyp.Lokal));
+            // The client was never connected, so the record search fails.
+            var abfrage = new EpaAbfrage(new EpaClient(new EpaKontext { ElPfad = kontext.ElPfad, ElMandant = "A" }), new ElPv(), new PfadHelfer(kontext));
+
+            await Assert.ThrowsAnyAsync<Exception>(() => abfrage.UploadEpaDokumente(new List<Dokument> { dok }));
+
+            Assert.Equal("d1_001.pdf", dok.ContainerEpaDokument.Dateipfad);
         }
     }
 }
