@@ -404,10 +404,19 @@ namespace Prilaria.Dokumentverwaltung.Logic
             _logger.Info("DownloadDokumentInKrankenblatt() gestartet. ID:" + (dokument?.ContainerEpaDokument == null ? "" : dokument.ContainerEpaDokument.DocumentEntryUniqueId));
 
             // A MIO entry with parts is not downloaded as a whole. Its parts are fetched and
-            // bundled instead, and the document is returned with no message.
+            // bundled instead, and the document is returned with no message. If bundling fails,
+            // null and the error come back, as after a failed download.
             if (!string.IsNullOrWhiteSpace(dokument.MioID) && dokument.MioParts != null && dokument.MioParts.Count > 0)
             {
-                 await CreateBundleDokument(dokument);
+                 try
+                 {
+                     await CreateBundleDokument(dokument);
+                 }
+                 catch (Exception e)
+                 {
+                     _logger.Error(e, "Fehler beim Bündeln des MIO");
+                     return new Tuple<Dokument?, ErfolgsFehlermeldung?>(null, new ErfolgsFehlermeldung { Fehler = e.Message });
+                 }
                  return new Tuple<Dokument?, ErfolgsFehlermeldung?>(dokument, null);
             }
             var (download, meldung) = await Download(download =>

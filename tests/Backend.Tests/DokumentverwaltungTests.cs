@@ -287,5 +287,21 @@ namespace Backend.Tests
 
             Assert.Equal("d1_001.pdf", dok.ContainerEpaDokument.Dateipfad);
         }
+
+        [Fact]
+        public async Task KommandoZentrale_MeldetFehlerBeimBuendelnAlsDownloadFehler()
+        {
+            var teil = Dok("2.25.12", SpeicherortTyp.Lokal);
+            teil.ContainerEpaDokument.Dateipfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".p7m");
+            File.WriteAllText(teil.ContainerEpaDokument.Dateipfad, "kein CMS");
+            var mio = Dok("2.25.11", SpeicherortTyp.Epa);
+            mio.MioID = "IMM";
+            mio.MioParts = new List<Dokument> { teil };
+
+            var (dok, meldung) = await Zentrale(new Mock<IEpaAbfrage>().Object).DownloadDokumentInKrankenblatt(mio);
+
+            Assert.Null(dok);
+            Assert.False(string.IsNullOrWhiteSpace(meldung.Fehler));
+        }
     }
 }
