@@ -326,29 +326,30 @@ namespace Prilaria.Konfigurationsdialog.Data
         /// <param name="aboIds">Die Abo-Ids der Events</param>
         public void LoescheAbonniertesEreignis(List<string> aboIds)
         {
-            try
+            // Any failure other than Code=4102 stops the loop, so later ids in the list are not
+            // unsubscribed.
+            foreach (string aboId in aboIds)
             {
-                // The loop stops at the first failure, so later ids in the list are not
-                // unsubscribed.
-                foreach (string aboId in aboIds)
+                try
                 {
                     this._tiAdapterClient.AbmeldenEreignis(this._ereignisClient, aboId);
                 }
-            }
-            catch(TiAdapterException ex)
-            {
-                // A trace with Code=4102 is ignored silently, but the loop has already ended, so
-                // the remaining ids are skipped as well. TiTrace must not be null here.
-                if (!ex.TiTrace.Contains("Code=4102"))
+                catch(TiAdapterException ex)
                 {
-                    this._logger.Fehler(ex, "Es wurde versucht, über den TiAdapter ein abonniertes Ereignis zu entfernen", false);
+                    // A trace with Code=4102 (the subscription is already gone on the Konnektor)
+                    // is ignored silently and the next id is unsubscribed. TiTrace must not be
+                    // null here.
+                    if (!ex.TiTrace.Contains("Code=4102"))
+                    {
+                        this._logger.Fehler(ex, "Es wurde versucht, über den TiAdapter ein abonniertes Ereignis zu entfernen", false);
+                        throw;
+                    }
+                }
+                catch(Exception e)
+                {
+                    this._logger.Fehler(e, "Es wurde versucht, über den TiAdapter ein abonniertes Ereignis zu entfernen", false);
                     throw;
                 }
-            }
-            catch(Exception e)
-            {
-                this._logger.Fehler(e, "Es wurde versucht, über den TiAdapter ein abonniertes Ereignis zu entfernen", false);
-                throw;
             }
         }
 
