@@ -179,7 +179,11 @@ namespace XArchivServer
                     Antworten(ctx, HttpStatusCode.OK, null);
                     return;
                 case "GET getexaminationinformation" when pfad.Length == 2:
-                    Antworten(ctx, HttpStatusCode.OK, JsonConvert.SerializeObject(UntersuchungenVon(pfad[1]).Select(u => new
+                    // The query's paging: offset examinations skipped, then at most limit (0 or none: all).
+                    int.TryParse(ctx.Request.QueryString["offset"], out var offset);
+                    int.TryParse(ctx.Request.QueryString["limit"], out var limit);
+                    var seite = UntersuchungenVon(pfad[1]).Skip(offset);
+                    Antworten(ctx, HttpStatusCode.OK, JsonConvert.SerializeObject((limit > 0 ? seite.Take(limit) : seite).Select(u => new
                     {
                         u.Id, Description = u.Beschreibung, Category = u.Kategorie, CategoryToken = u.Kategorie,
                         ExaminationDate = u.Datum.ToString("yyyy-MM-dd"), SaveDate = u.Speicherdatum.ToString("yyyy-MM-dd"),

@@ -88,6 +88,20 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void Schnittstelle_GetExaminationInformation_SendsQuery() => InEigenerDomain(() => Sync(ExaminationQuery));
+
+        static async Task ExaminationQuery()
+        {
+            var elPfad = TempDir();
+            using var server = Server(elPfad);
+            server.Untersuchungen.Add(new XArchivServer.Untersuchung { PatientId = "4711", Id = "U2" });
+            using var s = new Schnittstelle(Path.Combine(elPfad, "SeP"), () => new CurrentContextDto { PatientId = "4711" });
+
+            var (_, untersuchungen) = await s.GetExaminationInformationAsync("4711", new MediDokExaminationQueryDto { offset = 1, limit = 1 });
+            Assert.Equal("U2", Assert.Single(untersuchungen).Id);
+        }
+
+        [Fact]
         public async Task LocalSettingsProvider_WritesAndReadsThumbnailSettings()
         {
             var alt = Environment.GetEnvironmentVariable("XDG_DATA_HOME");

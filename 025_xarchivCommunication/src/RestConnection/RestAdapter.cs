@@ -135,8 +135,8 @@ namespace x.archiv.Communication.RestConnection
 
         public async Task<(HttpStatusCode StatusCode, IList<MediDokExaminationInformationDto> Value)> GetExaminationInformationAsync(string patientId, MediDokExaminationQueryDto dto)
         {
-            // The query dto is not sent; only the patient id reaches the server.
-            var message = new HttpMessage($"GetExaminationInformation/{patientId}", HttpClientInstance.HttpClient);
+            // The query dto travels as the query string after the patient id.
+            var message = new HttpMessage($"GetExaminationInformation/{patientId}?offset={dto.offset}&limit={dto.limit}&sortField={WebUtility.UrlEncode(dto.sortField)}&sortOrder={dto.sortOrder}", HttpClientInstance.HttpClient);
 
             return await message.Get<IList<MediDokExaminationInformationDto>>();
         }
