@@ -8,6 +8,7 @@ using x.archiv.Body;
 using x.archiv.Contract.Dtos;
 using x.archiv.Contract.Dtos.MediDok;
 using x.archiv.Contract.Dtos.Settings;
+using x.archiv.Contract.Dtos.xArchiv;
 using Xunit;
 
 namespace Backend.Tests
@@ -99,6 +100,12 @@ namespace Backend.Tests
 
             var (_, untersuchungen) = await s.GetExaminationInformationAsync("4711", new MediDokExaminationQueryDto { offset = 1, limit = 1 });
             Assert.Equal("U2", Assert.Single(untersuchungen).Id);
+        }
+
+        [Fact]
+        public void PatientsWithCount_CountsEachPatientOnce()
+        {
+            Assert.Equal(4, new PatientsWithCount(Enumerable.Repeat(new PatientDto(), 4)).count);
         }
 
         [Fact]

@@ -62,8 +62,8 @@ namespace x.archiv.Contract.Dtos.xArchiv
         public IEnumerable<PatientDto> patients { get; } = patients;
 
         /// <summary>
-        /// The count is three times the number of patients, e.g. 4 patients give 12.
+        /// The number of patients, e.g. 4 patients give 4.
         /// </summary>
-        public int count { get; } = patients.Count() * 3;
+        public int count { get; } = patients.Count();
     }
 }
