@@ -116,13 +116,21 @@ namespace Prilaria.Dokumentverwaltung.Logic
 
         /// <summary>
         /// This method is async void, so the caller cannot await it, and exceptions from the
-        /// bundling do not reach OpenDokument.
+        /// bundling do not reach OpenDokument: they are caught here and shown as an error toast.
         /// </summary>
         private async void OpenMio(Dokument dokument)
         {
             if (string.IsNullOrWhiteSpace(dokument.MioContent))
             {
-                await CreateBundleDokument(dokument);
+                try
+                {
+                    await CreateBundleDokument(dokument);
+                }
+                catch (Exception e)
+                {
+                    _logger.Error(e, "Fehler beim Bündeln des MIO");
+                    ToastEvent?.Invoke(this, new ToastEventArgs { MainMessage = "Dokument konnte nicht geöffnet werden", SubMessage = "Es ist eine Ausnahme im Programmablauf aufgetreten", Typ = ToastType.Error, ToastTime = 0, Exc = e });
+                }
             }
 
             // This is checked again after bundling because the bundle may still be empty, for
@@ -146,6 +154,9 @@ namespace Prilaria.Dokumentverwaltung.Logic
                     if (!doc.Speicherort.Contains(SpeicherortTyp.Lokal))
                     {
                         (dok, _) = await DownloadDokumentInKrankenblatt(doc);
+                        // A part whose download failed or was declined is left out, as a part
+                        // without a file is below.
+                        if (dok == null) continue;
                     }
 
                     var pfad = _pfadHelfer.GibDateiPfad(dok);
@@ -393,10 +404,19 @@ namespace Prilaria.Dokumentverwaltung.Logic
             _logger.Info("DownloadDokumentInKrankenblatt() gestartet. ID:" + (dokument?.ContainerEpaDokument == null ? "" : dokument.ContainerEpaDokument.DocumentEntryUniqueId));
 
             // A MIO entry with parts is not downloaded as a whole. Its parts are fetched and
-            // bundled instead, and the document is returned with no message.
+            // bundled instead, and the document is returned with no message. If bundling fails,
+            // null and the error come back, as after a failed download.
             if (!string.IsNullOrWhiteSpace(dokument.MioID) && dokument.MioParts != null && dokument.MioParts.Count > 0)
             {
-                 await CreateBundleDokument(dokument);
+                 try
+                 {
+                     await CreateBundleDokument(dokument);
+                 }
+                 catch (Exception e)
+                 {
+                     _logger.Error(e, "Fehler beim Bündeln des MIO");
+                     return new Tuple<Dokument?, ErfolgsFehlermeldung?>(null, new ErfolgsFehlermeldung { Fehler = e.Message });
+                 }
                  return new Tuple<Dokument?, ErfolgsFehlermeldung?>(dokument, null);
             }
             var (download, meldung) = await Download(download =>
@@ -435,9 +455,10 @@ namespace Prilaria.Dokumentverwaltung.Logic
                 }
             }, dokument);
             // From here on, the document is whatever Download returned: the same instance after a
-            // completed download, or null after an error or a declined type check.
+            // completed download, or null after an error or a declined type check. Only a
+            // downloaded document is reported as changed.
             dokument = download;
-            _declareChangesAction(true, dokument);
+            if (dokument != null) _declareChangesAction(true, dokument);
             return new Tuple<Dokument?, ErfolgsFehlermeldung?>(dokument, meldung);
         }
 
@@ -575,9 +596,10 @@ namespace Prilaria.Dokumentverwaltung.Logic
             {
                 foreach (var dok in dokumente)
                 {
-                    // The storage location list is replaced, not extended. After this loop, every
-                    // document lists only Epa.
-                    dok.Speicherort = new List<SpeicherortTyp> { SpeicherortTyp.Epa };
+                    // Epa is added to the storage locations, so a document that is stored locally
+                    // as well keeps Lokal.
+                    dok.Speicherort ??= new List<SpeicherortTyp>();
+                    if (!dok.Speicherort.Contains(SpeicherortTyp.Epa)) dok.Speicherort.Add(SpeicherortTyp.Epa);
                 }
 
                 // When a local upload follows, the database write and the change notifications are

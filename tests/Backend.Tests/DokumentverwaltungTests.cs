@@ -5,12 +5,17 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using DateiTypChecker.Interface;
 using MimeKit;
 using Moq;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB;
 using Prilaria.Dokumentverwaltung.DB.Contract;
 using Prilaria.Dokumentverwaltung.Logic;
+using Prilaria.Dokumentverwaltung.Logic.Contract;
+using Prilaria.Epa;
 using Prilaria.Logger;
 using Prilaria.TI.Ihe;
 using Prilaria.TI.Konnektor;
@@ -189,6 +194,114 @@ namespace Backend.Tests
             Assert.Equal("P1", dok.DokPro);
             Assert.Equal(EintragTyp.EArztA, dok.DokBed);
             Assert.Equal("Brief", dok.ContainerEpaDokument.Titel);
+        }
+
+        // A command centre over the given ePA query, with a blank mock for every other service.
+        private static KommandoZentrale Zentrale(IEpaAbfrage epa, Action<bool, Dokument> aenderung = null)
+        {
+            var kontext = new Kontext { ElPfad = Path.GetTempPath(), ElNr = "1", Mandant = "A" };
+            return new KommandoZentrale(() => Task.FromResult(epa), new Mock<IDateiSpeicherung>().Object, new Mock<IDokumentDataService>().Object, new Mock<IDateiTypCheck>().Object,
+                                        new Mock<ILogger>().Object, aenderung ?? ((neu, dok) => { }), kontext, null, new PfadHelfer(kontext), null, null);
+        }
+
+        [Fact]
+        public async Task KommandoZentrale_MultiUploadBehaeltLokal()
+        {
+            var dok = Dok("2.25.3", SpeicherortTyp.Lokal);
+            dok.ContainerEpaDokument.Dateipfad = "d1_001.pdf";
+            var epa = new Mock<IEpaAbfrage>();
+            epa.Setup(x => x.UploadEpaDokumente(It.IsAny<List<Dokument>>())).ReturnsAsync(new ErfolgsFehlermeldung());
+
+            Assert.True(await Zentrale(epa.Object).MultiUploadEpa(new List<Dokument> { dok }));
+
+            Assert.Equal(new[] { SpeicherortTyp.Lokal, SpeicherortTyp.Epa }, dok.Speicherort.ToArray());
+        }
+
+        [Fact]
+        public async Task KommandoZentrale_BundeltMioOhneFehlgeschlagenenTeil()
+        {
+            var mio = Dok("2.25.4", SpeicherortTyp.Epa);
+            mio.MioID = "IMM";
+            mio.MioParts = new List<Dokument> { Dok("2.25.5", SpeicherortTyp.Epa) };
+            var epa = new Mock<IEpaAbfrage>();
+            epa.Setup(x => x.DownloadDokument(It.IsAny<ContainerEpaDokument>())).Returns(Tuple.Create(new ErfolgsFehlermeldung { Fehler = "Nicht gefunden" }, (ePADownload)null));
+
+            await Zentrale(epa.Object).CreateBundleDokument(mio);
+
+            Assert.Null(mio.MioContent);
+        }
+
+        [Fact]
+        public async Task KommandoZentrale_MeldetFehlgeschlagenenDownloadNichtAlsAenderung()
+        {
+            var gemeldet = new List<Dokument>();
+            var epa = new Mock<IEpaAbfrage>();
+            epa.Setup(x => x.DownloadDokument(It.IsAny<ContainerEpaDokument>())).Returns(Tuple.Create(new ErfolgsFehlermeldung { Fehler = "Nicht gefunden" }, (ePADownload)null));
+
+            var (dok, _) = await Zentrale(epa.Object, (neu, d) => gemeldet.Add(d)).DownloadDokumentInKrankenblatt(Dok("2.25.6", SpeicherortTyp.Epa));
+
+            Assert.Null(dok);
+            Assert.Empty(gemeldet);
+        }
+
+        // Runs what an async void method posts to it, and keeps what that throws.
+        private class FehlerKontext : SynchronizationContext
+        {
+            public Exception Fehler;
+            public override void Post(SendOrPostCallback d, object state) { try { d(state); } catch (Exception e) { Fehler = e; } }
+        }
+
+        [Fact]
+        public void KommandoZentrale_ZeigtFehlerBeimBuendelnDefektenMios()
+        {
+            var teil = Dok("2.25.8", SpeicherortTyp.Lokal);
+            teil.ContainerEpaDokument.Dateipfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".p7m");
+            File.WriteAllText(teil.ContainerEpaDokument.Dateipfad, "kein CMS");
+            var mio = Dok("2.25.7", SpeicherortTyp.Epa);
+            mio.MioID = "IMM";
+            mio.MioParts = new List<Dokument> { teil };
+            var zentrale = Zentrale(new Mock<IEpaAbfrage>().Object);
+            var toasts = new List<ToastEventArgs>();
+            zentrale.ToastEvent += (s, e) => toasts.Add(e);
+            var kontext = new FehlerKontext();
+            var vorher = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(kontext);
+            try { zentrale.OpenDokument(mio); } finally { SynchronizationContext.SetSynchronizationContext(vorher); }
+
+            Assert.True(SpinWait.SpinUntil(() => toasts.Count > 0 || kontext.Fehler != null, 10000));
+            Assert.Null(kontext.Fehler);
+            Assert.Equal(ToastType.Error, Assert.Single(toasts).Typ);
+        }
+
+        [Fact]
+        public async Task EpaAbfrage_GibtDokumentZurueckWennSucheNachAltenVersionenScheitert()
+        {
+            var kontext = new Kontext { ElPfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), ElNr = "1", Mandant = "A" };
+            var dok = Dok("2.25.10", SpeicherortTyp.Lokal);
+            dok.ContainerEpaDokument.Dateipfad = "d1_001.pdf";
+            dok.AlteVersionen.Add(Dok("2.25.9", SpeicherortTyp.Lokal));
+            // The client was never connected, so the record search fails.
+            var abfrage = new EpaAbfrage(new EpaClient(new EpaKontext { ElPfad = kontext.ElPfad, ElMandant = "A" }), new ElPv(), new PfadHelfer(kontext));
+
+            await Assert.ThrowsAnyAsync<Exception>(() => abfrage.UploadEpaDokumente(new List<Dokument> { dok }));
+
+            Assert.Equal("d1_001.pdf", dok.ContainerEpaDokument.Dateipfad);
+        }
+
+        [Fact]
+        public async Task KommandoZentrale_MeldetFehlerBeimBuendelnAlsDownloadFehler()
+        {
+            var teil = Dok("2.25.12", SpeicherortTyp.Lokal);
+            teil.ContainerEpaDokument.Dateipfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".p7m");
+            File.WriteAllText(teil.ContainerEpaDokument.Dateipfad, "kein CMS");
+            var mio = Dok("2.25.11", SpeicherortTyp.Epa);
+            mio.MioID = "IMM";
+            mio.MioParts = new List<Dokument> { teil };
+
+            var (dok, meldung) = await Zentrale(new Mock<IEpaAbfrage>().Object).DownloadDokumentInKrankenblatt(mio);
+
+            Assert.Null(dok);
+            Assert.False(string.IsNullOrWhiteSpace(meldung.Fehler));
         }
     }
 }

@@ -227,6 +227,51 @@ namespace Backend.Tests
             }
         }
 
+        // Without a ServiceVersion the record is activated over v1.3, and the Konnektor's answer is read with the same version.
+        [Fact]
+        public void AktiviereAktenkonto_OhneServiceversion_LiestAntwort()
+        {
+            int port = KonnektorAttrappe.FreierPort();
+            var server = new KonnektorServer.KonnektorServer();
+            server.Starten(port);
+            try
+            {
+                var kontext = Kontext("http://127.0.0.1:" + port + "/PHRManagementService");
+                Ergebnis e = new KonnektorClient().AktiviereAktenkonto(kontext, "EGK-1", KonnektorServer.KonnektorServer.EpaHomeCommunityId, "X110411675");
+                Assert.Equal("OK", e.StatusResult);
+            }
+            finally { server.Beenden(); }
+        }
+
+        // An ePA request goes to the Konnektor and leaves no copy of its SOAP part in the working directory.
+        [Fact]
+        public void EpaDokumentHerunterladen_SchreibtKeineDatei()
+        {
+            File.Delete("xopPart.dat");
+            using (var kon = new KonnektorAttrappe("<x/>", "text/xml"))
+            {
+                var kontext = Kontext(kon.Url);
+                kontext.ServiceVersion = "2.0.1";
+                new KonnektorClient().EpaDokumentHerunterladen(kontext, new ContainerEpaDokumentHerunterladen
+                    { KVNR = "X110411675", HomeCommunityId = "urn:oid:1.2.3", DocumentUniqueId = "1.2.3.4" });
+                Assert.Contains("1.2.3.4", kon.Anfrage);
+            }
+            Assert.False(File.Exists("xopPart.dat"));
+        }
+
+        // Each author of a document is an author classification of its own, with its own slots.
+        [Fact]
+        public void FillExtrinsicObject1_JeAutorEigeneKlassifikation()
+        {
+            var dok = new ContainerEpaDokument { KVNR = "X110411675" };
+            dok.Autor.Add(new Prilaria.TI.Ihe.IheAutor { Nachname = "Arzt" });
+            dok.Autor.Add(new Prilaria.TI.Ihe.IheAutor { Nachname = "Helfer" });
+            var autoren = dok.FillExtrinsicObject1(1).Elements()
+                .Where(k => (string)k.Attribute("classificationScheme") == "urn:uuid:93606bcf-9494-43ec-9b4e-a7748d1a838d").ToList();
+            Assert.Equal(new[] { "author_0", "author_1" }, autoren.Select(k => (string)k.Attribute("id")));
+            Assert.All(autoren, k => Assert.Single(k.Elements().Where(s => (string)s.Attribute("name") == "authorPerson")));
+        }
+
         // ePA 2.0: the authorisation list goes out with the v2.0 action that its v2.0 body needs (the stand-in checks it).
         [Fact]
         public void GetEpaAutorisierungsliste_Version2_ListetErteilteBerechtigung()

@@ -8,6 +8,7 @@ using x.archiv.Body;
 using x.archiv.Contract.Dtos;
 using x.archiv.Contract.Dtos.MediDok;
 using x.archiv.Contract.Dtos.Settings;
+using x.archiv.Contract.Dtos.xArchiv;
 using Xunit;
 
 namespace Backend.Tests
@@ -85,6 +86,26 @@ namespace Backend.Tests
             await s.SaveKarteiSettingsAsync(new KarteikarteDto { Kat0 = "Röntgen", CreateRueckschriebForSaveDate = true });
             var kartei = await s.LoadKarteiSettingsAsync();
             Assert.Equal(("Röntgen", true), (kartei.Kat0, kartei.CreateRueckschriebForSaveDate));
+        }
+
+        [Fact]
+        public void Schnittstelle_GetExaminationInformation_SendsQuery() => InEigenerDomain(() => Sync(ExaminationQuery));
+
+        static async Task ExaminationQuery()
+        {
+            var elPfad = TempDir();
+            using var server = Server(elPfad);
+            server.Untersuchungen.Add(new XArchivServer.Untersuchung { PatientId = "4711", Id = "U2" });
+            using var s = new Schnittstelle(Path.Combine(elPfad, "SeP"), () => new CurrentContextDto { PatientId = "4711" });
+
+            var (_, untersuchungen) = await s.GetExaminationInformationAsync("4711", new MediDokExaminationQueryDto { offset = 1, limit = 1 });
+            Assert.Equal("U2", Assert.Single(untersuchungen).Id);
+        }
+
+        [Fact]
+        public void PatientsWithCount_CountsEachPatientOnce()
+        {
+            Assert.Equal(4, new PatientsWithCount(Enumerable.Repeat(new PatientDto(), 4)).count);
         }
 
         [Fact]

@@ -298,7 +298,7 @@ namespace Prilaria.TI.Konnektor.DienstRef
 
             string tcFehler = "";
 
-            XNamespace xmlNamespace = serviceversion.StartsWith("2") ? Namespaces.PHRM20 : Namespaces.PHRM13;
+            XNamespace xmlNamespace = !string.IsNullOrWhiteSpace(serviceversion) && serviceversion.StartsWith("2") ? Namespaces.PHRM20 : Namespaces.PHRM13;
 
             String content1 = result.Content.ReadAsStringAsync().GetAwaiter().GetResult();
 
@@ -401,7 +401,7 @@ namespace Prilaria.TI.Konnektor.DienstRef
         {
             string tcFehler = "";
 
-            XNamespace xmlNamespace = serviceversion.StartsWith("2") ? Namespaces.PHRM20 : Namespaces.PHRM13;
+            XNamespace xmlNamespace = !string.IsNullOrWhiteSpace(serviceversion) && serviceversion.StartsWith("2") ? Namespaces.PHRM20 : Namespaces.PHRM13;
 
             String content1 = result.Content.ReadAsStringAsync().GetAwaiter().GetResult();
 
@@ -490,9 +490,6 @@ namespace Prilaria.TI.Konnektor.DienstRef
             // This Content-ID is the one that the start parameter of the HTTP Content-Type points
             // to.
             soapContent.ContentId = "root@el.local";
-            // Each call writes the root part to "xopPart.dat" in the current working directory and
-            // overwrites the file from the previous call.
-            soapContent.WriteTo("xopPart.dat");
 
 
             content.Root = soapContent;
