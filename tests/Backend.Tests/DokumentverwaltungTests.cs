@@ -244,6 +244,18 @@ namespace Backend.Tests
             Assert.Empty(gemeldet);
         }
 
+        // A MIO entry whose one part is a local signed file that is no CMS, so bundling it throws.
+        private static Dokument MioMitDefektemTeil(string id, string teilId)
+        {
+            var teil = Dok(teilId, SpeicherortTyp.Lokal);
+            teil.ContainerEpaDokument.Dateipfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".p7m");
+            File.WriteAllText(teil.ContainerEpaDokument.Dateipfad, "kein CMS");
+            var mio = Dok(id, SpeicherortTyp.Epa);
+            mio.MioID = "IMM";
+            mio.MioParts = new List<Dokument> { teil };
+            return mio;
+        }
+
         // Runs what an async void method posts to it, and keeps what that throws.
         private class FehlerKontext : SynchronizationContext
         {
@@ -254,12 +266,7 @@ namespace Backend.Tests
         [Fact]
         public void KommandoZentrale_ZeigtFehlerBeimBuendelnDefektenMios()
         {
-            var teil = Dok("2.25.8", SpeicherortTyp.Lokal);
-            teil.ContainerEpaDokument.Dateipfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".p7m");
-            File.WriteAllText(teil.ContainerEpaDokument.Dateipfad, "kein CMS");
-            var mio = Dok("2.25.7", SpeicherortTyp.Epa);
-            mio.MioID = "IMM";
-            mio.MioParts = new List<Dokument> { teil };
+            var mio = MioMitDefektemTeil("2.25.7", "2.25.8");
             var zentrale = Zentrale(new Mock<IEpaAbfrage>().Object);
             var toasts = new List<ToastEventArgs>();
             zentrale.ToastEvent += (s, e) => toasts.Add(e);
@@ -291,12 +298,7 @@ namespace Backend.Tests
         [Fact]
         public async Task KommandoZentrale_MeldetFehlerBeimBuendelnAlsDownloadFehler()
         {
-            var teil = Dok("2.25.12", SpeicherortTyp.Lokal);
-            teil.ContainerEpaDokument.Dateipfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".p7m");
-            File.WriteAllText(teil.ContainerEpaDokument.Dateipfad, "kein CMS");
-            var mio = Dok("2.25.11", SpeicherortTyp.Epa);
-            mio.MioID = "IMM";
-            mio.MioParts = new List<Dokument> { teil };
+            var mio = MioMitDefektemTeil("2.25.11", "2.25.12");
 
             var (dok, meldung) = await Zentrale(new Mock<IEpaAbfrage>().Object).DownloadDokumentInKrankenblatt(mio);
 
