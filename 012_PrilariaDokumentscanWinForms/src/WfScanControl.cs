@@ -520,9 +520,11 @@ namespace Prilaria.Dokumentscan.WinForms
             // Later pages reuse the current document's path without extension, so Save appends
             // them to the same file. Only the first page uses path.
             SaveSettings neuername = Save(_aktuellesDokument != null && !string.IsNullOrEmpty(_aktuellesDokument.Path) ? Path.Combine(Path.GetDirectoryName(_aktuellesDokument.Path), Path.GetFileNameWithoutExtension(_aktuellesDokument.Path)) : path, true);
-            if (neuername != null)
-                _aktuellesDokument = neuername;
-            // The count rises even when Save returned null, so the next call tries to append.
+            // A failed save keeps the page in the control: nothing is counted and no next page is
+            // scanned, so the page can be saved again.
+            if (neuername == null)
+                return;
+            _aktuellesDokument = neuername;
             _gespeicherteSeitenZahl++;
             // The next page is scanned right after saving.
             TwainAcquire();

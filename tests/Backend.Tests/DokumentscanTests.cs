@@ -123,6 +123,7 @@ namespace Backend.Tests
                     var ziel = Path.Combine(Path.GetTempPath(), "scan" + Guid.NewGuid().ToString("N"));
 
                     scan.TwainAcquire();
+                    scan.Append(Path.Combine(ziel, "fehlt", "x")); // no such folder: the first page stays
                     scan.Append(ziel); // saves the first page, scans the second
                     var gespeichert = scan.Save(ziel);
 
