@@ -103,10 +103,9 @@ namespace Prilaria.Dokumentverwaltung.Logic
             // checked here.
             var content = xadesSignedXML.SignedContent;
 
-            // The .xml file is written next to the signed file. Only the exact spellings ".P7M"
-            // and ".p7m" are swapped.
-            var xmlPath = pfad.Replace(".P7M", ".xml");
-            xmlPath = xmlPath.Replace(".p7m", ".xml");
+            // The .xml file is written next to the signed file: only the extension is swapped, in
+            // any spelling, so the signed original is never overwritten.
+            var xmlPath = Path.ChangeExtension(pfad, ".xml");
             using (var xml = File.Create(xmlPath))
             {
                 content.Write(xml);

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using DateiTypChecker.Interface;
 using MimeKit;
 using Moq;
+using Org.BouncyCastle.Cms;
 using Prilaria.Dokumentverwaltung.DataClasses;
 using Prilaria.Dokumentverwaltung.DB;
 using Prilaria.Dokumentverwaltung.DB.Contract;
@@ -242,6 +243,23 @@ namespace Backend.Tests
 
             Assert.Null(dok);
             Assert.Empty(gemeldet);
+        }
+
+        [Fact]
+        public async Task KommandoZentrale_BuendelnUeberschreibtSigniertesTeilNicht()
+        {
+            var teil = Dok("2.25.14", SpeicherortTyp.Lokal);
+            teil.ContainerEpaDokument.Dateipfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".P7m");
+            var signiert = new CmsSignedDataGenerator().Generate(new CmsProcessableByteArray(Encoding.UTF8.GetBytes("<Bundle/>")), true).GetEncoded();
+            File.WriteAllBytes(teil.ContainerEpaDokument.Dateipfad, signiert);
+            var mio = Dok("2.25.13", SpeicherortTyp.Epa);
+            mio.MioID = "IMM";
+            mio.MioParts = new List<Dokument> { teil };
+
+            await Zentrale(new Mock<IEpaAbfrage>().Object).CreateBundleDokument(mio);
+
+            Assert.Equal(signiert, File.ReadAllBytes(teil.ContainerEpaDokument.Dateipfad));
+            Assert.Equal("<Bundle/>", File.ReadAllText(Path.ChangeExtension(teil.ContainerEpaDokument.Dateipfad, ".xml")));
         }
 
         // A MIO entry whose one part is a local signed file that is no CMS, so bundling it throws.
