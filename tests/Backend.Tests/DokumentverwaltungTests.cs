@@ -248,13 +248,9 @@ namespace Backend.Tests
         [Fact]
         public async Task KommandoZentrale_BuendelnUeberschreibtSigniertesTeilNicht()
         {
-            var teil = Dok("2.25.14", SpeicherortTyp.Lokal);
-            teil.ContainerEpaDokument.Dateipfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".P7m");
             var signiert = new CmsSignedDataGenerator().Generate(new CmsProcessableByteArray(Encoding.UTF8.GetBytes("<Bundle/>")), true).GetEncoded();
-            File.WriteAllBytes(teil.ContainerEpaDokument.Dateipfad, signiert);
-            var mio = Dok("2.25.13", SpeicherortTyp.Epa);
-            mio.MioID = "IMM";
-            mio.MioParts = new List<Dokument> { teil };
+            var mio = MioMitSigniertemTeil("2.25.13", "2.25.14", ".P7m", signiert);
+            var teil = mio.MioParts[0];
 
             await Zentrale(new Mock<IEpaAbfrage>().Object).CreateBundleDokument(mio);
 
@@ -262,12 +258,12 @@ namespace Backend.Tests
             Assert.Equal("<Bundle/>", File.ReadAllText(Path.ChangeExtension(teil.ContainerEpaDokument.Dateipfad, ".xml")));
         }
 
-        // A MIO entry whose one part is a local signed file that is no CMS, so bundling it throws.
-        private static Dokument MioMitDefektemTeil(string id, string teilId)
+        // A MIO entry whose one part is a local signed file with the given extension and bytes.
+        private static Dokument MioMitSigniertemTeil(string id, string teilId, string endung, byte[] inhalt)
         {
             var teil = Dok(teilId, SpeicherortTyp.Lokal);
-            teil.ContainerEpaDokument.Dateipfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".p7m");
-            File.WriteAllText(teil.ContainerEpaDokument.Dateipfad, "kein CMS");
+            teil.ContainerEpaDokument.Dateipfad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + endung);
+            File.WriteAllBytes(teil.ContainerEpaDokument.Dateipfad, inhalt);
             var mio = Dok(id, SpeicherortTyp.Epa);
             mio.MioID = "IMM";
             mio.MioParts = new List<Dokument> { teil };
@@ -284,7 +280,7 @@ namespace Backend.Tests
         [Fact]
         public void KommandoZentrale_ZeigtFehlerBeimBuendelnDefektenMios()
         {
-            var mio = MioMitDefektemTeil("2.25.7", "2.25.8");
+            var mio = MioMitSigniertemTeil("2.25.7", "2.25.8", ".p7m", Encoding.UTF8.GetBytes("kein CMS"));
             var zentrale = Zentrale(new Mock<IEpaAbfrage>().Object);
             var toasts = new List<ToastEventArgs>();
             zentrale.ToastEvent += (s, e) => toasts.Add(e);
@@ -316,7 +312,7 @@ namespace Backend.Tests
         [Fact]
         public async Task KommandoZentrale_MeldetFehlerBeimBuendelnAlsDownloadFehler()
         {
-            var mio = MioMitDefektemTeil("2.25.11", "2.25.12");
+            var mio = MioMitSigniertemTeil("2.25.11", "2.25.12", ".p7m", Encoding.UTF8.GetBytes("kein CMS"));
 
             var (dok, meldung) = await Zentrale(new Mock<IEpaAbfrage>().Object).DownloadDokumentInKrankenblatt(mio);
 
